@@ -1,0 +1,23 @@
+using DG.Tweening;
+using MonsterLove.StateMachine;
+using Fentafen.Scaffold;
+using UnityEngine;
+
+namespace Fentafen.Reigns.Jalnenor.Combat
+{
+    /// <summary>
+    /// The scenery behind a combat minigame. None means no background.
+    /// </summary>
+    public enum MinigameBackground
+    {
+        None,
+        Swamps,
+        Mountains,
+        Village,
+        City,
+        Forest,
+        Road,
+        Night,
+        Underwater
+    }
+}

@@ -1,0 +1,31 @@
+using DG.Tweening;
+using MonsterLove.StateMachine;
+using UnityEngine;
+using Fentafen.Scaffold;
+using Fentafen.Scaffold.Components;
+using Fentafen.Scaffold.DependencyInjection;
+using Sequence = DG.Tweening.Sequence;
+
+namespace Fentafen.Reigns.Jalnenor.Combat
+{
+    /// <summary>
+    /// The board material drawn under the crossboard minigame.
+    /// </summary>
+    public enum MinigameBoardBackground {
+        Stone,
+        Wood,
+    }
+
+    /// <summary>
+    /// Ordered from easiest to hardest, with Tutorial first.
+    /// </summary>
+    public enum MinigameDifficulty
+    {
+        Tutorial,
+        VeryEasy,
+        Easy,
+        Medium,
+        Hard,
+        VeryHard
+    }
+}

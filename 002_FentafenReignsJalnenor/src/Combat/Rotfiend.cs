@@ -1,0 +1,70 @@
+using Scaffold;
+using UnityEngine;
+using DG.Tweening;
+using Scaffold.Audio;
+
+namespace Fentafen.Reigns.Jalnenor.Combat
+{
+    //==================================================================================================================
+    public class Rotfiend: Monster
+    {
+        #region Serlialized 
+
+        [SerializeField] GameObject m_Explosion;
+
+        #endregion
+
+        // Mono Methods 
+        
+        #region Methods 
+        
+        //-------------------------------------------------------------------------------------------------------------- 
+        protected void Awake()
+        {
+            m_Explosion.Ref()?.SetActive(false);
+        }
+
+        //-------------------------------------------------------------------------------------------------------------- 
+        protected void OnDisable()
+        {
+            m_Explosion.Ref()?.SetActive(false);
+        }
+
+        #endregion
+
+        #region Methods 
+
+        //-------------------------------------------------------------------------------------------------------------- 
+        protected override void CardsEventManager_LosingHealth(int value)
+        {
+            base.CardsEventManager_LosingHealth(value);
+
+            // Explosion follows the base damage handling, so the hurt reaction and end of combat
+            // start first.
+            if (CurrentHealth <= 0)
+            {
+                Explode();
+            }
+        }
+
+        //-------------------------------------------------------------------------------------------------------------- 
+        private void Explode()
+        {
+            // The hidden shaker marks an explosion that already happened; this guard stops the
+            // extra damage below from exploding again.
+            if (!Shaker.activeSelf)
+            {
+                return;
+            }
+
+            Shaker.SetActive(false);
+            m_Explosion.Ref()?.SetActive(true);
+
+            // This re-enters the damage handler at zero health, which is why the guard above is
+            // needed.
+            CardsEventManager.MonsterLosingHealth(1);
+        }
+
+        #endregion
+    }
+}

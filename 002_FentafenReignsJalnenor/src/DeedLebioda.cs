@@ -1,0 +1,192 @@
+namespace Fentafen.Reigns.Jalnenor
+{
+    using System.Collections.Generic;
+    using IGD;
+    using IGD.Cards.Effects.DoD;
+
+    /// <summary>
+    /// Deed that pays out once per witnessed combat win, counts drops in the MONSTER header from
+    /// card choices, and at run end can unlock the ARTIFACT_ARCHITECT_SEEING objective.
+    /// </summary>
+    public class DeedLebioda : DeedEffectModel
+    {
+        private DeedLebiodaParameters deedEffectParameters;
+
+        public override ObjectiveType type
+        {
+            get { return ObjectiveType.DEED_LEBIODA; }
+        }
+
+        public override ObjectiveParameters Parameters
+        {
+            get { return this.deedEffectParameters; }
+        }
+
+        public override string PopUp
+        {
+            get { return this.deedEffectParameters.popUp; }
+        }
+
+        public override void Init()
+        {
+            this.deedEffectParameters = this.DeedEffectManager.DeedEffectParameters.DeedLebiodaParameters;
+        }
+
+        public override void Apply()
+        {
+            this.GameModel.OnPostHeaderUpdates += this.CountNegativeMonsterHeaderChanges;
+            this.GameModel.OnCombatWin += this.EffectTriggered;
+        }
+
+        public override void Remove()
+        {
+            this.GameModel.OnPostHeaderUpdates -= this.CountNegativeMonsterHeaderChanges;
+            this.GameModel.OnCombatWin -= this.EffectTriggered;
+        }
+
+        /// <summary>
+        /// Runs on every combat win but acts only while BOOL_LEBIODA_WITNESSED is set, so at most
+        /// one trigger per witnessing.
+        /// </summary>
+        private void EffectTriggered(BearerType bearerID, bool isNewVictory, bool isNarrative, bool wasAutoWon)
+        {
+            bool cultistWitnessed = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.BOOL_LEBIODA_WITNESSED) > 0;
+            if (cultistWitnessed)
+            {
+                // Clearing the flag before applying outcomes means a second win without a new
+                // witnessing does nothing.
+                this.GameModel.CurrentContext.SetCustomVarValue(CustomType.BOOL_LEBIODA_WITNESSED, 0);
+                this.OnEffectTriggered?.Invoke();
+
+                int church = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.CHURCH);
+                int people = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.PEOPLE);
+                int cults = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.CULTS);
+                int monster = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.MONSTER);
+                   
+                // Only CHURCH is changed; the other three headers are written back with their
+                // current values so they stay as they are.
+                church -= this.deedEffectParameters.monsterKillHumanChange;
+                        
+                // The shared deedActivationEffect array is overwritten each time, so its four
+                // slots must stay in CHURCH, PEOPLE, CULTS, MONSTER order.
+                ConstantDataElements.deedActivationEffect[0].SetValue(church);
+                ConstantDataElements.deedActivationEffect[1].SetValue(people);
+                ConstantDataElements.deedActivationEffect[2].SetValue(cults);
+                ConstantDataElements.deedActivationEffect[3].SetValue(monster);                                    
+                this.GameModel.IntegrateOutcomes(ConstantDataElements.deedActivationEffect);
+            }
+        }
+
+        /// <summary>
+        /// Counts only card-based changes; a choice that lowers MONSTER by any amount adds exactly
+        /// one to the count.
+        /// </summary>
+        private void CountNegativeMonsterHeaderChanges(bool isLeft)
+        {
+            HeaderStateChange change = this.DeedEffectManager.GetCardBasedHeaderChanges(isLeft);
+                   
+            int monsterIncrease = change.Values[HeaderType.MONSTER];
+            if (monsterIncrease < 0)
+            {
+                this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.INT_MONSTER_HEADER_DROP_COUNT);
+            }
+        }
+        
+        public override List<RunRecordEntry> GetResults()
+        {
+            List<RunRecordEntry> results = new List<RunRecordEntry>();
+                       
+            // The unlock is granted only if the objective state is still 0, so the reward is not
+            // paid twice once it is unlocked.
+            if (this.GameModel.CurrentContext.GetCustomVarValue(CustomType.BOOL_DEED_NOT_TELL_ARCHITECT_SEEING) > 0 && 
+                this.GameModel.CurrentGame.ObjectivesState[(int)ObjectiveType.ARTIFACT_ARCHITECT_SEEING] == 0)
+            {
+                ReignsCore.DoD.DataElement[] e = new[]
+                {
+                    new ReignsCore.DoD.DataElement(
+                        DataElementType.OBJSTATE,
+                        (int)ObjectiveType.ARTIFACT_ARCHITECT_SEEING,
+                        1,
+                        ReignsCore.DoD.ElementOp.SET,
+                        false,
+                        "")
+                };
+
+                string popUp = "";
+                RunRecordEntry res = new RunRecordEntry(
+                    RunRecordType.Deed,
+                    popUp,
+                    this.deedEffectParameters.cultWitnessRepAwarded,
+                    0f,
+                    0,
+                    true,
+                    e,
+                    (int)this.type);
+                results.Add(res);
+                // The unlock is applied here, while the record is being built, so calling
+                // GetResults a second time after this finds the objective already set and adds no
+                // entry.
+                this.GameModel.IntegrateOutcomes(e);
+            }
+
+            // Paid as a multiplier, not flat reputation: 3 helps with a multiplier of 0.1 give
+            // 0.3.
+            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_HUMAN_HELPED);
+            if (num > 0)
+            {
+                string popUp = "";
+                RunRecordEntry res = new RunRecordEntry(
+                    RunRecordType.Deed,
+                    popUp,
+                    0,
+                    num * this.deedEffectParameters.cultistHelpedRepMultiplier,
+                    0,
+                    false,
+                    null,
+                    (int)this.type);
+                results.Add(res);
+            }
+
+            // Flat reputation per avoided fight: 2 avoided with an award of 5 give 10.
+            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_FIGHTS_AVOIDED);
+            if (num > 0)
+            {
+                string popUp = "";
+                RunRecordEntry res = new RunRecordEntry(
+                    RunRecordType.Deed,
+                    popUp,
+                    num * this.deedEffectParameters.fightAvoidanceAwarded,
+                    0f,
+                    0,
+                    false,
+                    null,
+                    (int)this.type);
+                results.Add(res);
+            }
+
+            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_MONSTER_HEADER_DROP_COUNT);
+            if (num > 0)
+            {
+                results.Add(GenerateRepAwardedRecord(num, this.deedEffectParameters.monsterHeaderMinusAwarded, "deed_cultists_score_sg", "deed_cultists_score_pl"));
+            }
+
+            return results;
+        }
+
+        public override List<RunRecordEntry> GenerateStarRatingRecords()
+        {
+            List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
+                        
+            int repTransferred = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_HUMAN_HELPED);
+            // One star always shows the objective text; two and three stars show the help count
+            // once there is at least one.
+            string starPopUpText = repTransferred > 0 ? TextUtil.GetTextForReward(repTransferred, "deed_cultists_score_sg", "deed_cultists_score_pl") : this.ObjectiveString;
+
+            starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, this.ObjectiveString, 0, 0, 0, false, null, (int)this.type));
+            starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));
+            starRatingEntries.Add(new RunRecordEntry(RunRecordType.ThreeStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));
+
+            return starRatingEntries;
+        }
+    }
+}

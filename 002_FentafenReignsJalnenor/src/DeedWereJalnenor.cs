@@ -1,0 +1,103 @@
+using Fentafen.Scaffold;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Fentafen.Reigns.Jalnenor
+{
+    /// <summary>
+    /// Deed that shifts all four headers after each answer to the were card and rewards meetings
+    /// and reunions.
+    /// </summary>
+    public class DeedWereJalnenor : DeedEffectModel
+    {
+        private DeedWereJalnenorParameters deedEffectParameters;
+
+        public override ObjectiveType type
+        {
+            get => ObjectiveType.DH_WeAreTheRealMonsters;
+        }
+
+        public override ObjectiveParameters Parameters
+        {
+            get => deedEffectParameters;
+        }
+
+        public override string PopUp
+        {
+            get => deedEffectParameters.popUp;
+        }
+
+        public override void Init()
+        {
+            deedEffectParameters = DeedEffectManager.DeedEffectParameters.DeedWereJalnenorParameters;
+        }
+
+        /// <summary>
+        /// Returns null when the last answer did not touch the counter in any of the three checked
+        /// ways, so callers must accept null.
+        /// </summary>
+        public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState)
+        {
+            // Each call checks one flag position of the last answer; at most the matching ones
+            // come out true.
+            bool CheckedBoard = CheckLastAnswerCustomVar(CustomType.ChatWithWere, true, false, false);
+            bool LegitBoard = CheckLastAnswerCustomVar(CustomType.ChatWithWere, false, true, false);
+            bool AfterReuniteIn = CheckLastAnswerCustomVar(CustomType.ChatWithWere, false, false, true);
+
+            if (!CheckedBoard && !LegitBoard && !AfterReuniteIn)
+            {
+                return null;
+            }
+
+            // The first and third cases raise every header; the second alone lowers them. For
+            // example, with a change of 5, Left 10 becomes 15 or 5.
+            int repAward = CheckedBoard || AfterReuniteIn ? 1 : -1;
+
+            return new HeaderState()
+            {
+                Values =
+                    {
+                        [HeaderType.Center] = headerState.Values[HeaderType.Center] + deedEffectParameters.headerValueChange * repAward,
+                        [HeaderType.Left] = headerState.Values[HeaderType.Left] + deedEffectParameters.headerValueChange * repAward,
+                        [HeaderType.Right] = headerState.Values[HeaderType.Right] + deedEffectParameters.headerValueChange * repAward,
+                        [HeaderType.Balance] = headerState.Values[HeaderType.Balance] + deedEffectParameters.headerValueChange * repAward
+                    }
+            };
+        }
+
+        public override List<RunRecordEntry> GetResults()
+        {
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
+
+            int numWereBoardsMet = GameModel.CurrentContext.GetCustomVarValue(CustomType.ChatWithWere);
+
+            // Always added, even with no meetings, and then awards 0 reputation.
+            RunRecordEntry gainedSingleRepForBoards = new RunRecordEntry(RunRecordType.Deed, "", numWereBoardsMet * deedEffectParameters.wereBoardMetRepAwarded, 0, 0, false, null, (int)type, RunRecordTheme.None);
+            records.Add(gainedSingleRepForBoards);
+
+            // A single multiplier however many families were reunited, because the count is only
+            // tested against zero.
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.ReunitedFamilies) > 0)
+            {
+                RunRecordEntry gainedMultiplierRepForReunion = new RunRecordEntry(RunRecordType.Deed, "", 0, deedEffectParameters.reunitedRepMultiplier, 0, false, null, (int)type, RunRecordTheme.None);
+                records.Add(gainedMultiplierRepForReunion);
+            }
+
+            return records;
+        }
+
+        public override List<RunRecordEntry> GenerateStarRatingRecords()
+        {
+            List<RunRecordEntry> starGoals = new List<RunRecordEntry>();
+
+            // The first two stars share the objective text.
+            string stars3Text = NameUtil.NameFromKeyword("deed_werejalnenor_score")[LocalisationUtil.CurrentLanguageIndex];
+
+            starGoals.Add(new RunRecordEntry(RunRecordType.OneStar, ObjectiveString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
+            starGoals.Add(new RunRecordEntry(RunRecordType.TwoStar, ObjectiveString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
+            starGoals.Add(new RunRecordEntry(RunRecordType.ThreeStar, stars3Text, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
+
+            return starGoals;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+/// <summary>
+/// The int value of each member is used as a serialised data key, so members should not be
+/// reordered.
+/// </summary>
+public enum DataElementType
+{
+	none,
+	custom,
+	header,
+	objective,
+	time,
+	trigger,
+	link,
+	seen,
+	bearer,
+	tint,
+	companion,
+	musing,
+	bearermet,
+	death,
+}

@@ -1,0 +1,8 @@
+using Scaffold;
+using UnityEngine;
+
+[System.Serializable]
+public struct LocalisedString
+{
+	public string[] values;
+}
