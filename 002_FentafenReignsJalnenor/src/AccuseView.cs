@@ -1,6 +1,5 @@
-using Fentafen.Scaffold;
+using Scaffold;
 
-using Fentafen.Reigns.Hud;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -140,7 +139,7 @@ namespace Fentafen.Reigns.Jalnenor
             foreach (DataElement element in dataCollection.values)
             {            
                 // Only a BeginBranch element with uid 274 enables the hand.
-                if(element.type == DataElementType.BeginBranch && element.uid == 274)
+                if(element.type == DataElementType.custom && element.uid == 274)
                 {
                     m_JAccuse = true;
                     return;

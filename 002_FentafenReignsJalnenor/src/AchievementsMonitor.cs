@@ -202,7 +202,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         private void CheckDaysSurvived()
         {
-            int days = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.Days);
+            int days = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.days);
 
             // Needs more than one game-over check as well as fewer than 5 days. With 3 days and a
             // count of 2 it unlocks; with a count of 1 it does not.
@@ -259,7 +259,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         private bool HasReachedLevel(int threshold)
         {
-            return m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.Level) >= threshold;
+            return m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.level) >= threshold;
         }
 
         private bool AreAllSongPuzzlesCompleted()

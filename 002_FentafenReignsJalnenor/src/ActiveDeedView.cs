@@ -4,7 +4,6 @@ namespace Fentafen.Reigns.Jalnenor
 	using Scaffold;
 	using Scaffold.UI;
 	using TMPro;
-	using UI;
 	using UnityEngine;
 
 	/// <summary>

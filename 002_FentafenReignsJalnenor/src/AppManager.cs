@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using MonsterLove.StateMachine;
 using Fentafen.Reigns.Jalnenor.Automation;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Platform;
+using Scaffold;
+using Scaffold.Platform;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -334,7 +334,7 @@ namespace Fentafen.Reigns.Jalnenor
             bool canShowInAppReviewUI = Services.Get<IPlatformManager>()?.CanShowInAppReviewUI ?? false;
             // Story scripts read this custom variable as 1 or 0 to decide whether to offer the
             // rate-game prompt.
-            gameModel.CurrentContext.SetCustomVarValue((int)CustomType.show_rate_game, canShowInAppReviewUI ? 1 : 0);
+            gameModel.CurrentContext.SetCustomVarValue(CustomType.show_rate_game, canShowInAppReviewUI ? 1 : 0);
 
             narrativeViewModel.ResumeNarrative();
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

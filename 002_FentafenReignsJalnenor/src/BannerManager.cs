@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Scaffold.Audio;
 using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -263,7 +262,7 @@ namespace Fentafen.Reigns.Jalnenor
 			RequestAchievementBanner(BannerType.NewVictory, bearerName, combatsWon, combatsTotal);
 			
 			// increment var that tracks victories earned
-			m_GameModel.Ref.CurrentContext.IncrementCustomVarValue(CustomType.new_victories, 1);
+			m_GameModel.Ref.CurrentContext.IncrementCustomVarValue(CustomType.new_victories_won, 1);
 		}
 
 		//-----------------------------------------------------------------------
@@ -350,7 +349,7 @@ namespace Fentafen.Reigns.Jalnenor
 				}
 
                 // increment var that tracks characters met
-                m_GameModel.Ref.CurrentContext.IncrementCustomVarValue(CustomType.new_characters, 1);
+                m_GameModel.Ref.CurrentContext.IncrementCustomVarValue(CustomType.new_characters_met, 1);
 			}
 		}
 

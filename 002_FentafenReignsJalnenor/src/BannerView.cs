@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Fentafen.Scaffold;
+using Scaffold;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Console;
+using Scaffold;
+using Scaffold.Console;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -273,7 +273,7 @@ namespace Fentafen.Reigns.Jalnenor
 			{
 				// None and Stayer are never listed nor touched by "all"; they stay reachable by
 				// explicit index or name.
-				if (bearerID == BearerType.None || bearerID == BearerType.Stayer) { continue; }
+				if (bearerID == BearerType.none || bearerID == BearerType.all) { continue; }
 				yield return bearerID;
 			}
 		}

@@ -1,4 +1,3 @@
-using Fentafen.Reigns.UnityScripts;
 using Scaffold;
 using UnityEngine;
 using UnityEngine.Serialization;

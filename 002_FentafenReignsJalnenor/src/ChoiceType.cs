@@ -9,6 +9,7 @@ namespace Fentafen.Reigns.Jalnenor
         Yes,
         No,
         Debug,
-        Battle
+        Battle,
+        Chance
     }
 }

@@ -24,7 +24,7 @@ namespace Fentafen.Reigns.Jalnenor
         [SerializeField]
         private int m_NumWins = default;
         [SerializeField]
-        private BearerType m_SandboxBearer = BearerType.Random;
+        private BearerType m_SandboxBearer = BearerType.anyone;
 
         /// <summary>
         /// Always -1, whatever m_OverrideRhythm and m_Rhythm hold, so callers should read -1 as "no
@@ -40,7 +40,7 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public int NumWins => -1;
         /// <summary>
-        /// The only combat value read from the asset; it is BearerType.Random unless changed in the
+        /// The only combat value read from the asset; it is BearerType.anyone unless changed in the
         /// Inspector.
         /// </summary>
         public BearerType SandboxBearer => m_SandboxBearer;

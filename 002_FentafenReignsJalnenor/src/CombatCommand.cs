@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Console;
+using Scaffold;
+using Scaffold.Console;
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
 

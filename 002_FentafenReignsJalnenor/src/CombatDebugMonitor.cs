@@ -1,7 +1,7 @@
 using System.Text;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold;
+using Scaffold.DebugMonitors;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -38,7 +38,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 m_Output.AppendLine(config.Error("No Minigame Manager"));
             }
-            else if (minigameManager.State == EState.NotStarted)
+            else if (minigameManager.State == MinigameManager.CombatStates.NotStarted)
             {
                 m_Output.AppendLine(config.Grey("No combat running"));
             }

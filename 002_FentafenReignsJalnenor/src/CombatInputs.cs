@@ -1,7 +1,6 @@
 using System;
 using Scaffold;
 using Scaffold.Input;
-using Scaffold.Services;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

@@ -1,6 +1,6 @@
 using System.Collections;
 using MonsterLove.StateMachine;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -1,8 +1,6 @@
-using Fentafen.Reigns.DataRuntimeLinks;
 using Scaffold;
 using Scaffold.Audio;
 using Scaffold.Bindings;
-using Scaffold.EntityData;
 using Scaffold.UI;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,8 @@
 using Scaffold;
 using System.Linq;
 using System;
-using Scaffold.UI;
 using UnityEngine.UI;
 using UnityEngine;
-using Scaffold.Systems;
 
 namespace Fentafen.Reigns.Jalnenor
 {

@@ -3,7 +3,6 @@ using Scaffold;
 using Scaffold.Audio;
 using Scaffold.UI;
 using Scaffold.UIScreens;
-using Scaffold.UX;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,5 @@
 using Scaffold;
 using Scaffold.Input;
-using Scaffold.Services;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

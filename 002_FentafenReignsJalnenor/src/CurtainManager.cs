@@ -1,6 +1,4 @@
 using Scaffold;
-using Scaffold.Audio;
-using Scaffold.Transitions;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

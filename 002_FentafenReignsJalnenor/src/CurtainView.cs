@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

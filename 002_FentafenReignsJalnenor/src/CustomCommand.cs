@@ -1,6 +1,6 @@
 using System;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Console;
+using Scaffold;
+using Scaffold.Console;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

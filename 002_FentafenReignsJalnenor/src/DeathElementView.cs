@@ -75,7 +75,7 @@ namespace Fentafen.Reigns.Jalnenor
 		{
 			// None and Error have no art or text, so labels are cleared and the hidden panel is
 			// always shown.
-			if (m_DeathID == DeathType.None || m_DeathID == DeathType.Error)
+			if (m_DeathID == DeathType.none || m_DeathID == DeathType.all)
 			{
 				m_DeathImage.sprite = null;
 				m_NameLabel.Ref()?.SetText("");
@@ -104,7 +104,7 @@ namespace Fentafen.Reigns.Jalnenor
 
 		private void SyncRevealed()
 		{
-			if (m_DeathID == DeathType.None || m_DeathID == DeathType.Error)
+			if (m_DeathID == DeathType.none || m_DeathID == DeathType.all)
 			{
 				m_HiddenPanel.Ref()?.SetActive(true);
 				m_RevealedPanel.Ref()?.SetActive(false);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Console;
+using Scaffold;
+using Scaffold.Console;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

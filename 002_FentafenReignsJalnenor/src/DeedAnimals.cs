@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using AnimaDesign;
 
 namespace Fentafen.Reigns.Jalnenor
 {
@@ -10,7 +9,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedAnimals : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedAnimals; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_animals; } }
 
         DeedAnimalsParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -23,7 +22,7 @@ namespace Fentafen.Reigns.Jalnenor
         }
         public override void Apply()
         {
-            DeedEffectManager.ShowHeaderValues(HeaderType.Animal);
+            DeedEffectManager.ShowHeaderValues(HeaderType.nonhuman);
             // Both handlers are added here and removed in Remove; the pairs must stay matched, or
             // a reapplied deed counts every event twice.
             GameModel.OnPostHeaderUpdates += CountNegativeMonsterHeaderChanges;
@@ -43,7 +42,7 @@ namespace Fentafen.Reigns.Jalnenor
             // no hint, and an Animal change of zero shows none either.
             var change = DeedEffectManager.HeaderStateChanges.FirstOrDefault(c => c.ChangeType == HeaderChangeType.Final);
             if (change == null) return false;
-            return change.Header.Values[HeaderType.Animal] != 0;
+            return change.Header.Values[HeaderType.nonhuman] != 0;
         }
 
         public void AnimalBearerCount(CardSelectionZones inputState)
@@ -62,7 +61,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Only the card-based change is read, so Monster shifts that come from other deed
             // effects are not counted. A change of zero is not counted.
-            int changeToMonsterHeader = DeedEffectManager.GetCardBasedHeaderChanges(isLeft).Values[HeaderType.Monster];
+            int changeToMonsterHeader = DeedEffectManager.GetCardBasedHeaderChanges(isLeft).Values[HeaderType.monster];
             if (changeToMonsterHeader >= 0) return;
             GameModel.CurrentContext.IncrementCustomVarValue(CustomType.DEED_ANIMALS_MONSTER_HEADER_MINUS, 1);
         }

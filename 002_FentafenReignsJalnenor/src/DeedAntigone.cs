@@ -8,7 +8,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedAntigone : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedAntigone; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_antigone; } }
 
         DeedAntigoneParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -38,7 +38,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 return;
             }
-            GameModel.CurrentContext.IncrementCustomVarValue(CustomType.DEED_ANTIGONE_AFTERLIFE_COUNT, 1);
+            GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_antigone_afterlifecount, 1);
             OnEffectTriggered?.Invoke();
         }
 
@@ -47,7 +47,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> list = new List<RunRecordEntry>();
 
-            int afterlifeCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_ANTIGONE_AFTERLIFE_COUNT);
+            int afterlifeCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_antigone_afterlifecount);
             if (afterlifeCount > 0)
                 list.Add(GenerateRepAwardedRecord(afterlifeCount, deedEffectParameters.afterlifeEncounterRepAwarded, "deed_antigone_reward_afterlife_sg", "deed_antigone_reward_afterlife_pl"));
 

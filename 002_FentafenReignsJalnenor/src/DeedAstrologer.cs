@@ -10,7 +10,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedAstrologer : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedAstrologer; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_astrologer; } }
 
         DeedAstrologerParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -59,10 +59,10 @@ namespace Fentafen.Reigns.Jalnenor
             }
             
             m_SeeFuture = true;
-            DeedEffectManager.ShowHeaderValues(HeaderType.Business);
-            DeedEffectManager.ShowHeaderValues(HeaderType.Animal);
-            DeedEffectManager.ShowHeaderValues(HeaderType.Supernatural);
-            DeedEffectManager.ShowHeaderValues(HeaderType.Monster);
+            DeedEffectManager.ShowHeaderValues(HeaderType.human);
+            DeedEffectManager.ShowHeaderValues(HeaderType.nonhuman);
+            DeedEffectManager.ShowHeaderValues(HeaderType.sorcerer);
+            DeedEffectManager.ShowHeaderValues(HeaderType.monster);
         }
         
         public void MageEffectTriggered(CardSelectionZones inputState)
@@ -95,7 +95,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (!magicalBearers.Contains(bearerType) &&
                 !magicalTraits.Contains(nodeManager.nodeData.bearerTrait[currentNodeIndex])) return;
 
-            GameModel.CurrentContext.IncrementCustomVarValue(CustomType.DEED_ASTROLOGER_MAGIC_ENCOUNTERED, 1);
+            GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_astrologer_magecount, 1);
             OnEffectTriggered?.Invoke();
         }
 
@@ -104,7 +104,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> list = new List<RunRecordEntry>();
 
 
-            int magesMet = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_ASTROLOGER_MAGIC_ENCOUNTERED);
+            int magesMet = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_astrologer_magecount);
             // This record is added even when the count is zero, unlike most deeds.
             list.Add(GenerateMultiplierAwardedRecord(magesMet, deedEffectParameters.repMultiplier, "deed_astrologer_reward_mage_sg", "deed_astrologer_reward_mage_pl"));
 
@@ -116,7 +116,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> returnList = new List<RunRecordEntry>();
 
 
-            int magesMet = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_ASTROLOGER_MAGIC_ENCOUNTERED);
+            int magesMet = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_astrologer_magecount);
             string recordValue = magesMet > 0
                 ? TextUtil.GetTextForReward(magesMet, "deed_astrologer_score_sg", "deed_astrologer_score_pl")
                 : ObjectiveString;

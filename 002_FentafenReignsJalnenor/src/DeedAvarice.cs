@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using Fentafen.Scaffold;
-using ReignsCore.Runtime;
+using Scaffold;
 using ReignsCore.DoD;
 using System;
 
@@ -12,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedAvarice : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedAvarice; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_avarice; } }
 
         private DeedAvariceParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -39,7 +38,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Reacts only to the greedy-answer var, playing the one-shot effect. A missing overlay
             // service is skipped.
-            if ((int)uid != (int)ExplicitCustomType.AVARICE_CHOSE_GREEDY_ANSWER) return;
+            if ((int)uid != (int)CustomType.greedy) return;
 
             EffectOverlayViewModel overlayViewModel = Scaffold.Services.Get<EffectOverlayViewModel>();
             overlayViewModel?.TriggerOneShotDeedEffectVFX(EffectOverlayViewModel.DeedEffectVFX.DeedAvarice);
@@ -57,15 +56,15 @@ namespace Fentafen.Reigns.Jalnenor
             if (!greedyPlusAnswer)
                 return null;
 
-            int currentHeader = GameModel.CurrentContext.GetHeaderValue(HeaderType.Animal);
-            int currentBusiness = GameModel.CurrentContext.GetHeaderValue(HeaderType.Business);
-            int currentSecret = GameModel.CurrentContext.GetHeaderValue(HeaderType.Supernatural);
-            int currentMonster = GameModel.CurrentContext.GetHeaderValue(HeaderType.Monster);
+            int currentHeader = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentBusiness = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentSecret = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentMonster = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
-            int nextHeader = currentHeader + headerState.Values[HeaderType.Animal];
-            int nextBusiness = currentBusiness + headerState.Values[HeaderType.Business];
-            int nextSecret = currentSecret + headerState.Values[HeaderType.Supernatural];
-            int nextMonster = currentMonster + headerState.Values[HeaderType.Monster];
+            int nextHeader = currentHeader + headerState.Values[HeaderType.nonhuman];
+            int nextBusiness = currentBusiness + headerState.Values[HeaderType.human];
+            int nextSecret = currentSecret + headerState.Values[HeaderType.sorcerer];
+            int nextMonster = currentMonster + headerState.Values[HeaderType.monster];
 
             int newHeader = CalculateNewHeaderValue(nextHeader);
             int newBusiness = CalculateNewHeaderValue(nextBusiness);
@@ -83,10 +82,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.Animal] = modifiedHeader,
-                    [HeaderType.Business] = modifiedBusiness,
-                    [HeaderType.Supernatural] = modifiedSecret,
-                    [HeaderType.Monster] = modifiedMonster
+                    [HeaderType.nonhuman] = modifiedHeader,
+                    [HeaderType.human] = modifiedBusiness,
+                    [HeaderType.sorcerer] = modifiedSecret,
+                    [HeaderType.monster] = modifiedMonster
                 }
             };
         }
@@ -117,7 +116,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Only the yes side of the node is checked; a greedy var with a positive value makes
             // it a greedy answer.
             foreach (DataElement dataValue in currentNode.yes[currentNodeIndex].values)
-                if (dataValue.uid == (int)ExplicitCustomType.AVARICE_CHOSE_GREEDY_ANSWER && dataValue.value > 0)
+                if (dataValue.uid == (int)CustomType.greedy && dataValue.value > 0)
                     return true;
 
             return false;
@@ -129,13 +128,13 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> list = new List<RunRecordEntry>();
 
 
-            int countGreedyAnswers = CountAnswers((CustomType)ExplicitCustomType.AVARICE_CHOSE_GREEDY_ANSWER, true, true, true);
+            int countGreedyAnswers = CountAnswers(CustomType.greedy, true, true, true);
             if (countGreedyAnswers > 0)
                 list.Add(GenerateMultiplierAwardedRecord(countGreedyAnswers, deedEffectParameters.greedyRepMultiplier, "deed_avarice_reward_plus_sg", "deed_avarice_reward_plus_pl"));
 
             // Same var as the greedy count, but with different flags, so the selfless answers are
             // counted instead.
-            int countSelflessAnswers = CountAnswers((CustomType)ExplicitCustomType.AVARICE_CHOSE_GREEDY_ANSWER, true, true, false, true);
+            int countSelflessAnswers = CountAnswers(CustomType.greedy, true, true, false, true);
             if (countSelflessAnswers > 0)
                 list.Add(GenerateRepAwardedRecord(countSelflessAnswers, deedEffectParameters.selflessnessRepAwarded, "deed_avarice_reward_minus_sg", "deed_avarice_reward_minus_pl"));
 
@@ -149,7 +148,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> returnList = new List<RunRecordEntry>();
 
 
-            int countGreedyAnswers = CountAnswers((CustomType)ExplicitCustomType.AVARICE_CHOSE_GREEDY_ANSWER, true, true, true);
+            int countGreedyAnswers = CountAnswers(CustomType.greedy, true, true, true);
             string value = countGreedyAnswers > 0 ? TextUtil.GetTextForReward(countGreedyAnswers, "deed_avarice_score_sg", "deed_avarice_score_pl") : ObjectiveString;
 
 

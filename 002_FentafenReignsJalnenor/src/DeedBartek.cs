@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ReignsCore.Runtime;
 
 namespace Fentafen.Reigns.Jalnenor
 {
@@ -10,7 +9,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedBartek : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedBartek; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_bartek; } }
 
         private DeedBartekParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -34,8 +33,8 @@ namespace Fentafen.Reigns.Jalnenor
         public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState)
         {
 
-            int vigilanteValue = headerState.Values[HeaderType.Animal];
-            int draconianValue = headerState.Values[HeaderType.Business];
+            int vigilanteValue = headerState.Values[HeaderType.nonhuman];
+            int draconianValue = headerState.Values[HeaderType.human];
             
             // With both deltas zero, a copy of the input is returned unchanged, since the swap
             // would do nothing.
@@ -44,10 +43,10 @@ namespace Fentafen.Reigns.Jalnenor
                 {
                     Values =
                     {
-                        [HeaderType.Animal] = headerState.Values[HeaderType.Animal],
-                        [HeaderType.Business] = headerState.Values[HeaderType.Business],
-                        [HeaderType.Supernatural] = headerState.Values[HeaderType.Supernatural],
-                        [HeaderType.Monster] = headerState.Values[HeaderType.Monster]
+                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman],
+                        [HeaderType.human] = headerState.Values[HeaderType.human],
+                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer],
+                        [HeaderType.monster] = headerState.Values[HeaderType.monster]
                     }
                 };
             
@@ -60,28 +59,28 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.Animal] = newVigilanteValue,
-                    [HeaderType.Business] = newDraconianValue,
-                    [HeaderType.Supernatural] = headerState.Values[HeaderType.Supernatural],
-                    [HeaderType.Monster] = headerState.Values[HeaderType.Monster]
+                    [HeaderType.nonhuman] = newVigilanteValue,
+                    [HeaderType.human] = newDraconianValue,
+                    [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer],
+                    [HeaderType.monster] = headerState.Values[HeaderType.monster]
                 }
             };
         }
         
         public override void ProcessPostHeaderChangeEffects(HeaderState before, HeaderState after, Dictionary<CustomType, int> postHeaderEffectChanges)
         {
-            int jalnenorVigilante = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.JALNENOR_VIGILANTE);
-            int jalnenorMutant = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.JALNENOR_MUTANT);
+            int jalnenorVigilante = GameModel.CurrentContext.GetCustomVarValue(CustomType.bartek_vigilante);
+            int jalnenorMutant = GameModel.CurrentContext.GetCustomVarValue(CustomType.bartek_authority);
 
             // Sets each flag to 1 rather than adding to it, so this pass reports at most one event
             // per flag. Only a strict rise counts.
-            if (jalnenorMutant > 0 && after.Values[HeaderType.Business] > before.Values[HeaderType.Business])
+            if (jalnenorMutant > 0 && after.Values[HeaderType.human] > before.Values[HeaderType.human])
             {
-                postHeaderEffectChanges[(CustomType)ExplicitCustomType.SUPERNATURAL_INCREASED_BY_MUTANT] = 1;
+                postHeaderEffectChanges[CustomType.deedeffect_bartek_authority_count] = 1;
             }
-            if (jalnenorVigilante > 0 && after.Values[HeaderType.Animal] > before.Values[HeaderType.Animal])
+            if (jalnenorVigilante > 0 && after.Values[HeaderType.nonhuman] > before.Values[HeaderType.nonhuman])
             {
-                postHeaderEffectChanges[(CustomType)ExplicitCustomType.MONSTER_INCREASED_BY_VIGILANTE] = 1;
+                postHeaderEffectChanges[CustomType.deedeffect_bartek_vigilante_count] = 1;
             }
         }
 
@@ -89,7 +88,7 @@ namespace Fentafen.Reigns.Jalnenor
         public void EffectTriggered(CustomType uid, int valueBefore, int valueAfter)
         {
             // Only the two choice vars trigger feedback; their values are ignored.
-            if (uid == (CustomType)ExplicitCustomType.BARTEK_CHOSE_VIGILANTE || uid == (CustomType)ExplicitCustomType.BARTEK_CHOSE_MUTANT)
+            if (uid == CustomType.bartek_vigilante || uid == CustomType.bartek_authority)
             {
                 OnEffectTriggered?.Invoke();
             }
@@ -101,20 +100,20 @@ namespace Fentafen.Reigns.Jalnenor
 
             // Each reward needs both its choice flag and a positive count. The two branches can
             // both add records.
-            bool isVigilante = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.JALNENOR_VIGILANTE) > 0;
+            bool isVigilante = GameModel.CurrentContext.GetCustomVarValue(CustomType.bartek_vigilante) > 0;
             if (isVigilante)
             {
-                int vigilanteCount = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.MONSTER_INCREASED_BY_VIGILANTE);
+                int vigilanteCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_bartek_vigilante_count);
 
                 if (vigilanteCount > 0)
                     list.Add(GenerateRepAwardedRecord(vigilanteCount, deedEffectParameters.vigilanteRepAwarded, "deed_bartek_reward_vigilante", "deed_bartek_reward_vigilante"));
             }
 
-            bool isMutant = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.JALNENOR_MUTANT) > 0;
+            bool isMutant = GameModel.CurrentContext.GetCustomVarValue(CustomType.bartek_authority) > 0;
 
             if (isMutant)
             {
-                int mutantCount = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.SUPERNATURAL_INCREASED_BY_MUTANT);
+                int mutantCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_bartek_authority_count);
 
                 if (mutantCount > 0)
                     list.Add(GenerateRepAwardedRecord(mutantCount, deedEffectParameters.draconianRepAwarded, "deed_bartek_reward_draconian", "deed_bartek_reward_draconian"));

@@ -8,7 +8,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedBathed : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedBathed; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_bathed; } }
 
         DeedBathedParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -37,7 +37,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            int totalValue = CountAnswers((CustomType)ExplicitCustomType.ROMANTIC_ANSWER_COUNT,
+            int totalValue = CountAnswers(CustomType.ROMANTIC_ANSWER_COUNT,
                 true,
                 true,
                 true);
@@ -55,7 +55,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> returnList = new List<RunRecordEntry>();
 
-            int countAnswers = CountAnswers((CustomType)ExplicitCustomType.ROMANTIC_ANSWER_COUNT, true, true, true);
+            int countAnswers = CountAnswers(CustomType.ROMANTIC_ANSWER_COUNT, true, true, true);
             string value = countAnswers > 0 ? TextUtil.GetTextForReward(countAnswers, "deed_bathed_score_sg", "deed_bathed_score_pl") : ObjectiveString;
 
 

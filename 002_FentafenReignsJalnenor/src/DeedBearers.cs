@@ -7,7 +7,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedBearers : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedBearers; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_bearers; } }
 
         DeedBearersParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -34,7 +34,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> list = new List<RunRecordEntry>();
 
-            int uniqueTotal = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.UNIQUE_BEARERS_TOTAL);
+            int uniqueTotal = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_unique_bearers_count);
             // With no unique bearers the result is an empty list and no record is added.
             if (uniqueTotal <= 0) return list;
             list.Add(GenerateMultiplierAwardedRecord(uniqueTotal, deedEffectParameters.highFiveRepMultiplier, "deed_bearers_reward_highfive_sg", "deed_bearers_reward_highfive_pl"));
@@ -47,7 +47,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> returnList = new List<RunRecordEntry>();
 
 
-            int uniqueTotal = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.UNIQUE_BEARERS_TOTAL);
+            int uniqueTotal = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_unique_bearers_count);
             string recordValue = uniqueTotal > 0
                 ? TextUtil.GetTextForReward(uniqueTotal, "deed_bearers_score_sg", "deed_bearers_score_pl")
                 : ObjectiveString;

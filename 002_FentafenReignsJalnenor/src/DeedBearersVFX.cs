@@ -1,6 +1,5 @@
 using DG.Tweening;
-using Fentafen.Scaffold;
-using Reigns;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

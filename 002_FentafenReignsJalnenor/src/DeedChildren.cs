@@ -8,7 +8,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedChildren : DeedEffectModel
     {
-        public override ObjectiveType type { get { return ObjectiveType.JalnenorDeedChildren; } }
+        public override ObjectiveType type { get { return ObjectiveType.deed_children; } }
 
         DeedChildrenParameters deedEffectParameters;
         public override ObjectiveParameters Parameters => deedEffectParameters;
@@ -31,10 +31,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.Animal] = headerState.Values[HeaderType.Animal] + deedEffectParameters.headerValueChange,
-                    [HeaderType.Business] = headerState.Values[HeaderType.Business] + deedEffectParameters.headerValueChange,
-                    [HeaderType.Supernatural] = headerState.Values[HeaderType.Supernatural] + deedEffectParameters.headerValueChange,
-                    [HeaderType.Monster] = headerState.Values[HeaderType.Monster] + deedEffectParameters.headerValueChange
+                    [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman] + deedEffectParameters.headerValueChange,
+                    [HeaderType.human] = headerState.Values[HeaderType.human] + deedEffectParameters.headerValueChange,
+                    [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer] + deedEffectParameters.headerValueChange,
+                    [HeaderType.monster] = headerState.Values[HeaderType.monster] + deedEffectParameters.headerValueChange
                 }
             };
         }
@@ -52,7 +52,7 @@ namespace Fentafen.Reigns.Jalnenor
             list.Add(runRecordEntryOne);
 
 
-            int girlReturned = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_CHILDREN_22_RETURNED);
+            int girlReturned = GameModel.CurrentContext.GetCustomVarValue(CustomType.childreturned);
             if (girlReturned > 0)
             {
                 objective = "";
@@ -69,8 +69,8 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> returnList = new List<RunRecordEntry>();
 
-            // Reads the same var as GetResults, through the ExplicitCustomType cast.
-            int childAnswersCount = GameModel.CurrentContext.GetCustomVarValue((CustomType)ExplicitCustomType.DEED_CHILDREN_NICE_ANSWER);
+            // Reads the same custom var as GetResults.
+            int childAnswersCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_CHILDREN_NICE_ANSWER);
             string levelTwoObjective = childAnswersCount > 0
                 ? TextUtil.GetTextForReward(childAnswersCount, "deed_children_score_1_sg", "deed_children_score_1_pl")
                 : ObjectiveString;

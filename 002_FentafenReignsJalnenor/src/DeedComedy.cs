@@ -1,4 +1,4 @@
-using Fentafen.Scaffold;
+using Scaffold;
 using System.Collections.Generic;
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Fentafen.Scaffold;
+using Scaffold;
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
 
@@ -51,7 +51,7 @@ namespace Fentafen.Reigns.Jalnenor
                 // be current.
                 if (trs.nodeData.bearerTrait[currentIndex] == TraitType.commoner)
                 {
-                    GameModel.CurrentContext.IncrementCustomVarValue(CustomType.commoner, 1);
+                    GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_cormoran_commonercount, 1);
                     OnEffectTriggered?.Invoke();
                 }
             }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Fentafen.Scaffold;
+using Scaffold;
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
 

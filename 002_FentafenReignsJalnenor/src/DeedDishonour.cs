@@ -1,6 +1,6 @@
 using Fentafen.Reigns.Jalnenor.Combat;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

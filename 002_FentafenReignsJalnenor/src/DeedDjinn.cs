@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Fentafen.Scaffold;
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
 

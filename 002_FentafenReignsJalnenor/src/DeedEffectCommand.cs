@@ -1,5 +1,5 @@
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Console;
+using Scaffold;
+using Scaffold.Console;
 using System;
 using UnityEngine;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold;
+using Scaffold.DebugMonitors;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -160,10 +160,10 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ShowHeaderChanges(Config config, HeaderState before, HeaderState after)
         {
-            string h0 = ColouriseHeaderValue(config, before.Values[HeaderType.H0], after.Values[HeaderType.H0]);
-            string h1 = ColouriseHeaderValue(config, before.Values[HeaderType.H1], after.Values[HeaderType.H1]);
-            string h2 = ColouriseHeaderValue(config, before.Values[HeaderType.H2], after.Values[HeaderType.H2]);
-            string h3 = ColouriseHeaderValue(config, before.Values[HeaderType.H3], after.Values[HeaderType.H3]);
+            string h0 = ColouriseHeaderValue(config, before.Values[HeaderType.human], after.Values[HeaderType.human]);
+            string h1 = ColouriseHeaderValue(config, before.Values[HeaderType.nonhuman], after.Values[HeaderType.nonhuman]);
+            string h2 = ColouriseHeaderValue(config, before.Values[HeaderType.sorcerer], after.Values[HeaderType.sorcerer]);
+            string h3 = ColouriseHeaderValue(config, before.Values[HeaderType.monster], after.Values[HeaderType.monster]);
             
             m_Output.AppendLine(h0 + " " + h1 + " " + h2 + " " + h3);
         }
@@ -174,20 +174,20 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ShowUniqueEffects(Config config, string deedName, HeaderState headers)
         {
-            string h0 = ColouriseValue(config, headers.Values[HeaderType.H0]);
-            string h1 = ColouriseValue(config, headers.Values[HeaderType.H1]);
-            string h2 = ColouriseValue(config, headers.Values[HeaderType.H2]);
-            string h3 = ColouriseValue(config, headers.Values[HeaderType.H3]);
+            string h0 = ColouriseValue(config, headers.Values[HeaderType.human]);
+            string h1 = ColouriseValue(config, headers.Values[HeaderType.nonhuman]);
+            string h2 = ColouriseValue(config, headers.Values[HeaderType.sorcerer]);
+            string h3 = ColouriseValue(config, headers.Values[HeaderType.monster]);
             
             m_Output.AppendLine(deedName + " : " + h0 + " " + h1 + " " + h2 + " " + h3);
         }
 
         private void ShowNormaliseEffects(Config config, string deedName, HeaderState headers)
         {
-            string h0 = ColouriseValue(config, headers.Values[HeaderType.H0]);
-            string h1 = ColouriseValue(config, headers.Values[HeaderType.H1]);
-            string h2 = ColouriseValue(config, headers.Values[HeaderType.H2]);
-            string h3 = ColouriseValue(config, headers.Values[HeaderType.H3]);
+            string h0 = ColouriseValue(config, headers.Values[HeaderType.human]);
+            string h1 = ColouriseValue(config, headers.Values[HeaderType.nonhuman]);
+            string h2 = ColouriseValue(config, headers.Values[HeaderType.sorcerer]);
+            string h3 = ColouriseValue(config, headers.Values[HeaderType.monster]);
             
             m_Output.AppendLine(deedName + " : " + h0 + " " + h1 + " " + h2 + " " + h3);
         }
@@ -198,10 +198,10 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ShowMultipliers(Config config, string deedName, MonitorDeedMultiplierRecord multipliers )
         {
-            float h0 = multipliers.DeedMultiplierRecord[HeaderType.H0];
-            float h1 = multipliers.DeedMultiplierRecord[HeaderType.H1];
-            float h2 = multipliers.DeedMultiplierRecord[HeaderType.H2];
-            float h3 = multipliers.DeedMultiplierRecord[HeaderType.H3];
+            float h0 = multipliers.DeedMultiplierRecord[HeaderType.human];
+            float h1 = multipliers.DeedMultiplierRecord[HeaderType.nonhuman];
+            float h2 = multipliers.DeedMultiplierRecord[HeaderType.sorcerer];
+            float h3 = multipliers.DeedMultiplierRecord[HeaderType.monster];
 
             var h0text = ColouriseMultiplier(config, h0);
             var h1text = ColouriseMultiplier(config, h1);
@@ -264,10 +264,10 @@ namespace Fentafen.Reigns.Jalnenor
             var totalMultiplier = new MonitorDeedMultiplierRecord();
             // Every header starts at the neutral 1.0, so a header no deed touches shows 1 and
             // prints grey.
-            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.H0, 1.0f);
-            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.H1, 1.0f);
-            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.H2, 1.0f);
-            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.H3, 1.0f);
+            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.human, 1.0f);
+            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.nonhuman, 1.0f);
+            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.sorcerer, 1.0f);
+            totalMultiplier.DeedMultiplierRecord.Add(HeaderType.monster, 1.0f);
             
             // Rebuilt on each call, so records from an earlier card or stage never carry over.
             m_DeedMultiplierRecords = new Dictionary<string, MonitorDeedMultiplierRecord>();
@@ -276,10 +276,10 @@ namespace Fentafen.Reigns.Jalnenor
                 foreach (var deedMultiplier in multiplier.DeedMultipliers)
                 {
                     var deedMultiplierRecord = new MonitorDeedMultiplierRecord();
-                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.H0, 1.0f);
-                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.H1, 1.0f);
-                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.H2, 1.0f);
-                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.H3, 1.0f);
+                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.human, 1.0f);
+                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.nonhuman, 1.0f);
+                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.sorcerer, 1.0f);
+                    deedMultiplierRecord.DeedMultiplierRecord.Add(HeaderType.monster, 1.0f);
                     
                     // TryAdd keeps the first record for a deed name. A deed that appears under
                     // several headers then accumulates into one row instead of throwing on a

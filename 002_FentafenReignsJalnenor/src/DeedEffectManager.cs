@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using MonsterLove.Data;
-using Fentafen.ReignsCore.Modding;
-using Fentafen.Scaffold;
+using Scaffold;
 using ReignsCore.DoD;
 using UnityEngine;
 using Context = ReignsCore.DoD.Context;
@@ -337,8 +336,8 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
 
-            ShowHeaderValues(HeaderType.GOLD);
-            ShowHeaderValues(HeaderType.POWER);
+            ShowHeaderValues(HeaderType.sorcerer);
+            ShowHeaderValues(HeaderType.monster);
         }
 
         /// <summary>
@@ -387,9 +386,9 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
             
-            bool blockHumans = m_GameModel.Ref.CurrentContext.GetCustomVar(CustomType.CI_Block_The_Human_Response).value > 0;
-            bool blockMageYesStat = m_GameModel.Ref.CurrentContext.GetCustomVar(CustomType.CI_Block_The_Mage_Yes_Response).value > 0;
-            bool blockMageNoStat = m_GameModel.Ref.CurrentContext.GetCustomVar(CustomType.CI_Block_The_Mage_No_Response).value > 0;
+            bool blockHumans = m_GameModel.Ref.CurrentContext.GetCustomVar(CustomType.blocked_response_human_no).value > 0;
+            bool blockMageYesStat = m_GameModel.Ref.CurrentContext.GetCustomVar(CustomType.blocked_response_mage_yes).value > 0;
+            bool blockMageNoStat = m_GameModel.Ref.CurrentContext.GetCustomVar(CustomType.blocked_response_mage_no).value > 0;
             
             //check deed active overrides
             ObjectiveType killerCaughtObjectiveType = 0;
@@ -400,7 +399,7 @@ namespace Fentafen.Reigns.Jalnenor
                 for (int i = 0, count = m_ObjectiveSelectionVM.Ref.Selection.Length; i < count; i++)
                 {
                     ObjectiveType objectiveID = (ObjectiveType)m_ObjectiveSelectionVM.Ref.Selection[i].index;
-                    if (objectiveID == ObjectiveType.SerialKillerCaught)
+                    if (objectiveID == ObjectiveType.deed_serialkillercaught)
                     {
                         killerCaughtObjectiveType = objectiveID;
                         blockHumans = true;
@@ -501,10 +500,10 @@ namespace Fentafen.Reigns.Jalnenor
             m_UniqueDeedEffects.Clear();
             // Works on a copy so the deeds never change the caller's HeaderState.
             HeaderState state = new HeaderState();
-            state.Values[HeaderType.LAW] = headerState.Values[HeaderType.LAW];
-            state.Values[HeaderType.CHURCH] = headerState.Values[HeaderType.CHURCH];
-            state.Values[HeaderType.GOLD] = headerState.Values[HeaderType.GOLD];
-            state.Values[HeaderType.POWER] = headerState.Values[HeaderType.POWER];
+            state.Values[HeaderType.human] = headerState.Values[HeaderType.human];
+            state.Values[HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman];
+            state.Values[HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer];
+            state.Values[HeaderType.monster] = headerState.Values[HeaderType.monster];
             for (int i = 0; i < ActiveEffects.Length; i++) {
                 if (!ActiveEffects[i] || !Has(i, out DeedEffectModel deedEffect)) continue;
                 HeaderState result = deedEffect.ProcessUniqueDeedEffects(state);
@@ -536,10 +535,10 @@ namespace Fentafen.Reigns.Jalnenor
             m_NormaliseDeedEffects.Clear();
             m_HeaderAdjustmentContributors.Clear();
             HeaderState state = new HeaderState();
-            state.Values[HeaderType.LAW] = headerState.Values[HeaderType.LAW];
-            state.Values[HeaderType.CHURCH] = headerState.Values[HeaderType.CHURCH];
-            state.Values[HeaderType.GOLD] = headerState.Values[HeaderType.GOLD];
-            state.Values[HeaderType.POWER] = headerState.Values[HeaderType.POWER];
+            state.Values[HeaderType.human] = headerState.Values[HeaderType.human];
+            state.Values[HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman];
+            state.Values[HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer];
+            state.Values[HeaderType.monster] = headerState.Values[HeaderType.monster];
             for (int i = 0; i < ActiveEffects.Length; i++) {
                 if (!ActiveEffects[i] || !Has(i, out DeedEffectModel deedEffect)) continue;
                 HeaderState result = deedEffect.ProcessNormaliseDeedEffects(state);
@@ -607,10 +606,10 @@ namespace Fentafen.Reigns.Jalnenor
                 {
                     Values =
                     {
-                        [HeaderType.LAW] = header.Values[HeaderType.LAW],
-                        [HeaderType.CHURCH] = header.Values[HeaderType.CHURCH],
-                        [HeaderType.GOLD] = header.Values[HeaderType.GOLD],
-                        [HeaderType.POWER] = header.Values[HeaderType.POWER]
+                        [HeaderType.human] = header.Values[HeaderType.human],
+                        [HeaderType.nonhuman] = header.Values[HeaderType.nonhuman],
+                        [HeaderType.sorcerer] = header.Values[HeaderType.sorcerer],
+                        [HeaderType.monster] = header.Values[HeaderType.monster]
                     }
                 }
             };
@@ -646,7 +645,7 @@ namespace Fentafen.Reigns.Jalnenor
             int nodeIndex = m_GameModel.Ref.CurrentNodeIndex;
             foreach (DataElement element in m_NodeManager.Ref.nodeData.load[nodeIndex].values)
             {
-                if (element.type == DataElementType.Custom && element.uid == (int)exemptionType)
+                if (element.type == DataElementType.custom && element.uid == (int)exemptionType)
                 {
                     return true;
                 }
@@ -682,10 +681,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.LAW] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.LAW),
-                    [HeaderType.CHURCH] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.CHURCH),
-                    [HeaderType.GOLD] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.GOLD),
-                    [HeaderType.POWER] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.POWER)
+                    [HeaderType.human] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.human),
+                    [HeaderType.nonhuman] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.nonhuman),
+                    [HeaderType.sorcerer] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.sorcerer),
+                    [HeaderType.monster] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.monster)
                 }
             };
             
@@ -694,10 +693,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.LAW] = defaultChanges.Values[HeaderType.LAW],
-                    [HeaderType.CHURCH] = defaultChanges.Values[HeaderType.CHURCH],
-                    [HeaderType.GOLD] = defaultChanges.Values[HeaderType.GOLD],
-                    [HeaderType.POWER] = defaultChanges.Values[HeaderType.POWER]
+                    [HeaderType.human] = defaultChanges.Values[HeaderType.human],
+                    [HeaderType.nonhuman] = defaultChanges.Values[HeaderType.nonhuman],
+                    [HeaderType.sorcerer] = defaultChanges.Values[HeaderType.sorcerer],
+                    [HeaderType.monster] = defaultChanges.Values[HeaderType.monster]
                 }
             };
             var recordCardChange = GenerateRecord(defaultChanges, HeaderChangeType.FromCard, "Card");
@@ -705,13 +704,13 @@ namespace Fentafen.Reigns.Jalnenor
 
             // Nodes marked as excluded from deeds skip every stage, and the card delta becomes the
             // final change.
-            if (CheckExemption(CustomType.CI_Exclude_From_Deeds))
+            if (CheckExemption(CustomType.deedeffect_exemption))
             {
                 var finalChange = new HeaderStateChange{ChangeType = HeaderChangeType.Final, ChangeDescription = "Final"};
-                finalChange.Header.Values[HeaderType.LAW] = workingHeader.Values[HeaderType.LAW];
-                finalChange.Header.Values[HeaderType.CHURCH] = workingHeader.Values[HeaderType.CHURCH];
-                finalChange.Header.Values[HeaderType.GOLD] = workingHeader.Values[HeaderType.GOLD];
-                finalChange.Header.Values[HeaderType.POWER] = workingHeader.Values[HeaderType.POWER];
+                finalChange.Header.Values[HeaderType.human] = workingHeader.Values[HeaderType.human];
+                finalChange.Header.Values[HeaderType.nonhuman] = workingHeader.Values[HeaderType.nonhuman];
+                finalChange.Header.Values[HeaderType.sorcerer] = workingHeader.Values[HeaderType.sorcerer];
+                finalChange.Header.Values[HeaderType.monster] = workingHeader.Values[HeaderType.monster];
                 m_HeaderStateChanges.Add(finalChange);
                 return;
             }
@@ -721,20 +720,20 @@ namespace Fentafen.Reigns.Jalnenor
             ProcessAllUniqueDeedEffects(workingHeader);
             foreach (HeaderStateChange uniqueChange in m_UniqueDeedEffects)
             {
-                workingHeader.Values[HeaderType.LAW] = uniqueChange.Header.Values[HeaderType.LAW];
-                workingHeader.Values[HeaderType.CHURCH] = uniqueChange.Header.Values[HeaderType.CHURCH];
-                workingHeader.Values[HeaderType.GOLD] = uniqueChange.Header.Values[HeaderType.GOLD];
-                workingHeader.Values[HeaderType.POWER] = uniqueChange.Header.Values[HeaderType.POWER];
+                workingHeader.Values[HeaderType.human] = uniqueChange.Header.Values[HeaderType.human];
+                workingHeader.Values[HeaderType.nonhuman] = uniqueChange.Header.Values[HeaderType.nonhuman];
+                workingHeader.Values[HeaderType.sorcerer] = uniqueChange.Header.Values[HeaderType.sorcerer];
+                workingHeader.Values[HeaderType.monster] = uniqueChange.Header.Values[HeaderType.monster];
             }
             m_HeaderStateChanges.Add(GenerateRecord(workingHeader, HeaderChangeType.UniqueEffects, "UniqueEffects"));
 
             ProcessAllNormaliseEffects(workingHeader);
             foreach (HeaderStateChange normaliseChange in m_NormaliseDeedEffects)
             {
-                workingHeader.Values[HeaderType.LAW] = normaliseChange.Header.Values[HeaderType.LAW];
-                workingHeader.Values[HeaderType.CHURCH] = normaliseChange.Header.Values[HeaderType.CHURCH];
-                workingHeader.Values[HeaderType.GOLD] = normaliseChange.Header.Values[HeaderType.GOLD];
-                workingHeader.Values[HeaderType.POWER] = normaliseChange.Header.Values[HeaderType.POWER];
+                workingHeader.Values[HeaderType.human] = normaliseChange.Header.Values[HeaderType.human];
+                workingHeader.Values[HeaderType.nonhuman] = normaliseChange.Header.Values[HeaderType.nonhuman];
+                workingHeader.Values[HeaderType.sorcerer] = normaliseChange.Header.Values[HeaderType.sorcerer];
+                workingHeader.Values[HeaderType.monster] = normaliseChange.Header.Values[HeaderType.monster];
             }
             m_HeaderStateChanges.Add(GenerateRecord(workingHeader, HeaderChangeType.Normalisers, "Normalisers"));
 
@@ -747,72 +746,72 @@ namespace Fentafen.Reigns.Jalnenor
             }
             m_HeaderStateChanges.Add(GenerateRecord(workingHeader, HeaderChangeType.Multipliers, "Multipliers"));
 
-            bool secondLifeActive = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.CI_Second_Life_Upgrade_Active) > 0;
+            bool secondLifeActive = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.second_life_active) > 0;
             float multiplier = DeedEffectParameters.DeedAntigoneParameters.secondLifeMultiplier;
             // Second life scales all four deltas after the multipliers. Example: delta -20 with
             // multiplier 0.5 gives -10.
             if (secondLifeActive)
             {
-                int tempHeader = Mathf.RoundToInt(workingHeader.Values[HeaderType.LAW] * multiplier);
-                workingHeader.Values[HeaderType.LAW] = tempHeader;
+                int tempHeader = Mathf.RoundToInt(workingHeader.Values[HeaderType.human] * multiplier);
+                workingHeader.Values[HeaderType.human] = tempHeader;
                 
-                int tempHeader2 = Mathf.RoundToInt(workingHeader.Values[HeaderType.CHURCH] * multiplier);
-                workingHeader.Values[HeaderType.CHURCH] = tempHeader2;
+                int tempHeader2 = Mathf.RoundToInt(workingHeader.Values[HeaderType.nonhuman] * multiplier);
+                workingHeader.Values[HeaderType.nonhuman] = tempHeader2;
                 
-                int tempHeader3 = Mathf.RoundToInt(workingHeader.Values[HeaderType.GOLD] * multiplier);
-                workingHeader.Values[HeaderType.GOLD] = tempHeader3;
+                int tempHeader3 = Mathf.RoundToInt(workingHeader.Values[HeaderType.sorcerer] * multiplier);
+                workingHeader.Values[HeaderType.sorcerer] = tempHeader3;
                 
-                int tempHeader4 = Mathf.RoundToInt(workingHeader.Values[HeaderType.POWER] * multiplier);
-                workingHeader.Values[HeaderType.POWER] = tempHeader4;
+                int tempHeader4 = Mathf.RoundToInt(workingHeader.Values[HeaderType.monster] * multiplier);
+                workingHeader.Values[HeaderType.monster] = tempHeader4;
                 
                 m_HeaderStateChanges.Add(GenerateRecord(workingHeader, HeaderChangeType.SecondLife, "SecondLife"));
             }
 
             //modify the change in case of immunity
-            int potentialLawValue = ResolveImmunity(HeaderType.LAW, workingHeader.Values[HeaderType.LAW]);
-            int potentialChurchValue = ResolveImmunity(HeaderType.CHURCH, workingHeader.Values[HeaderType.CHURCH]);
-            int potentialGoldValue = ResolveImmunity(HeaderType.GOLD, workingHeader.Values[HeaderType.GOLD]);
-            int potentialPowerValue = ResolveImmunity(HeaderType.POWER, workingHeader.Values[HeaderType.POWER]);
-            if (workingHeader.Values[HeaderType.LAW] != potentialLawValue ||
-                workingHeader.Values[HeaderType.CHURCH] != potentialChurchValue ||
-                workingHeader.Values[HeaderType.GOLD] != potentialGoldValue ||
-                workingHeader.Values[HeaderType.POWER] != potentialPowerValue)
+            int potentialLawValue = ResolveImmunity(HeaderType.human, workingHeader.Values[HeaderType.human]);
+            int potentialChurchValue = ResolveImmunity(HeaderType.nonhuman, workingHeader.Values[HeaderType.nonhuman]);
+            int potentialGoldValue = ResolveImmunity(HeaderType.sorcerer, workingHeader.Values[HeaderType.sorcerer]);
+            int potentialPowerValue = ResolveImmunity(HeaderType.monster, workingHeader.Values[HeaderType.monster]);
+            if (workingHeader.Values[HeaderType.human] != potentialLawValue ||
+                workingHeader.Values[HeaderType.nonhuman] != potentialChurchValue ||
+                workingHeader.Values[HeaderType.sorcerer] != potentialGoldValue ||
+                workingHeader.Values[HeaderType.monster] != potentialPowerValue)
             {
-                workingHeader.Values[HeaderType.LAW] = potentialLawValue;
-                workingHeader.Values[HeaderType.CHURCH] = potentialChurchValue;
-                workingHeader.Values[HeaderType.GOLD] = potentialGoldValue;
-                workingHeader.Values[HeaderType.POWER] = potentialPowerValue;
+                workingHeader.Values[HeaderType.human] = potentialLawValue;
+                workingHeader.Values[HeaderType.nonhuman] = potentialChurchValue;
+                workingHeader.Values[HeaderType.sorcerer] = potentialGoldValue;
+                workingHeader.Values[HeaderType.monster] = potentialPowerValue;
                 m_HeaderStateChanges.Add(GenerateRecord(workingHeader, HeaderChangeType.Immunity, "Immunity"));
             }
 
             //modify the changes in case of header value overflow
-            int currentLawValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.LAW);
-            int currentChurchValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.CHURCH);
-            int currentGoldValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.GOLD);
-            int currentPowerValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.POWER);
+            int currentLawValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentChurchValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentGoldValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentPowerValue = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.monster);
             bool overFlowed = false;
             // Caps the value after the change at 100. Example: current 95 with +10 becomes +5.
             // Only overshoot above the cap is trimmed. Falling below zero is left to the safety
             // net.
             int headerCap = 100;
-            if (currentLawValue + workingHeader.Values[HeaderType.LAW] > headerCap)
+            if (currentLawValue + workingHeader.Values[HeaderType.human] > headerCap)
             {
-                workingHeader.Values[HeaderType.LAW] = headerCap - currentLawValue;
+                workingHeader.Values[HeaderType.human] = headerCap - currentLawValue;
                 overFlowed = true;
             }
-            if (currentChurchValue + workingHeader.Values[HeaderType.CHURCH] > headerCap)
+            if (currentChurchValue + workingHeader.Values[HeaderType.nonhuman] > headerCap)
             {
-                workingHeader.Values[HeaderType.CHURCH] = headerCap - currentChurchValue;
+                workingHeader.Values[HeaderType.nonhuman] = headerCap - currentChurchValue;
                 overFlowed = true;
             }
-            if (currentGoldValue + workingHeader.Values[HeaderType.GOLD] > headerCap)
+            if (currentGoldValue + workingHeader.Values[HeaderType.sorcerer] > headerCap)
             {
-                workingHeader.Values[HeaderType.GOLD] = headerCap - currentGoldValue;
+                workingHeader.Values[HeaderType.sorcerer] = headerCap - currentGoldValue;
                 overFlowed = true;
             }
-            if (currentPowerValue + workingHeader.Values[HeaderType.POWER] > headerCap)
+            if (currentPowerValue + workingHeader.Values[HeaderType.monster] > headerCap)
             {
-                workingHeader.Values[HeaderType.POWER] = headerCap - currentPowerValue;
+                workingHeader.Values[HeaderType.monster] = headerCap - currentPowerValue;
                 overFlowed = true;
             }
             if (overFlowed)
@@ -822,33 +821,33 @@ namespace Fentafen.Reigns.Jalnenor
 
             // Safety nets apply to LAW, CHURCH and GOLD only. POWER can still reach the game over
             // thresholds.
-            if (!CheckExemption(CustomType.CI_Exempt_From_Safety_Nets))
+            if (!CheckExemption(CustomType.safetynet_exemption))
             {
                 bool safetyNetTriggered = false;
 
-                int proposedLawValue = workingHeader.Values[HeaderType.LAW];
+                int proposedLawValue = workingHeader.Values[HeaderType.human];
                 // Applied after the cap, so a delta already trimmed to land on exactly 100 can
                 // still be pulled back by the net.
                 int lawValueAfterChanges = ApplySafetyNet(currentLawValue, proposedLawValue);
                 if (lawValueAfterChanges != proposedLawValue)
                 {
-                    workingHeader.Values[HeaderType.LAW] = lawValueAfterChanges;
+                    workingHeader.Values[HeaderType.human] = lawValueAfterChanges;
                     safetyNetTriggered = true;
                 }
 
-                int proposedChurchValue = workingHeader.Values[HeaderType.CHURCH];
+                int proposedChurchValue = workingHeader.Values[HeaderType.nonhuman];
                 int churchValueAfterChanges = ApplySafetyNet(currentChurchValue, proposedChurchValue);
                 if (churchValueAfterChanges != proposedChurchValue)
                 {
-                    workingHeader.Values[HeaderType.CHURCH] = churchValueAfterChanges;
+                    workingHeader.Values[HeaderType.nonhuman] = churchValueAfterChanges;
                     safetyNetTriggered = true;
                 }
 
-                int proposedGoldValue = workingHeader.Values[HeaderType.GOLD];
+                int proposedGoldValue = workingHeader.Values[HeaderType.sorcerer];
                 int goldValueAfterChanges = ApplySafetyNet(currentGoldValue, proposedGoldValue);
                 if (goldValueAfterChanges != proposedGoldValue)
                 {
-                    workingHeader.Values[HeaderType.GOLD] = goldValueAfterChanges;
+                    workingHeader.Values[HeaderType.sorcerer] = goldValueAfterChanges;
                     safetyNetTriggered = true;
                 }
 
@@ -861,10 +860,10 @@ namespace Fentafen.Reigns.Jalnenor
             // Final is the delta that ApplyDeedEffectsToHeaderValueChanges commits. Its absence
             // means no change is applied.
             var finalChange = new HeaderStateChange{ChangeType = HeaderChangeType.Final, ChangeDescription = "Final"};
-            finalChange.Header.Values[HeaderType.LAW] = workingHeader.Values[HeaderType.LAW];
-            finalChange.Header.Values[HeaderType.CHURCH] = workingHeader.Values[HeaderType.CHURCH];
-            finalChange.Header.Values[HeaderType.GOLD] = workingHeader.Values[HeaderType.GOLD];
-            finalChange.Header.Values[HeaderType.POWER] = workingHeader.Values[HeaderType.POWER];
+            finalChange.Header.Values[HeaderType.human] = workingHeader.Values[HeaderType.human];
+            finalChange.Header.Values[HeaderType.nonhuman] = workingHeader.Values[HeaderType.nonhuman];
+            finalChange.Header.Values[HeaderType.sorcerer] = workingHeader.Values[HeaderType.sorcerer];
+            finalChange.Header.Values[HeaderType.monster] = workingHeader.Values[HeaderType.monster];
             m_HeaderStateChanges.Add(finalChange);
         }
 
@@ -925,10 +924,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.LAW] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.LAW),
-                    [HeaderType.CHURCH] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.CHURCH),
-                    [HeaderType.GOLD] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.GOLD),
-                    [HeaderType.POWER] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.POWER)
+                    [HeaderType.human] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.human),
+                    [HeaderType.nonhuman] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.nonhuman),
+                    [HeaderType.sorcerer] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.sorcerer),
+                    [HeaderType.monster] = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.monster)
                 }
             };
             
@@ -948,10 +947,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.LAW] = previousHeaderState.Values[HeaderType.LAW] + finalView.Header.Values[HeaderType.LAW] - defaultChanges.Values[HeaderType.LAW],
-                    [HeaderType.CHURCH] = previousHeaderState.Values[HeaderType.CHURCH] + finalView.Header.Values[HeaderType.CHURCH] - defaultChanges.Values[HeaderType.CHURCH],
-                    [HeaderType.GOLD] = previousHeaderState.Values[HeaderType.GOLD] + finalView.Header.Values[HeaderType.GOLD] - defaultChanges.Values[HeaderType.GOLD],
-                    [HeaderType.POWER] = previousHeaderState.Values[HeaderType.POWER] + finalView.Header.Values[HeaderType.POWER] - defaultChanges.Values[HeaderType.POWER]
+                    [HeaderType.human] = previousHeaderState.Values[HeaderType.human] + finalView.Header.Values[HeaderType.human] - defaultChanges.Values[HeaderType.human],
+                    [HeaderType.nonhuman] = previousHeaderState.Values[HeaderType.nonhuman] + finalView.Header.Values[HeaderType.nonhuman] - defaultChanges.Values[HeaderType.nonhuman],
+                    [HeaderType.sorcerer] = previousHeaderState.Values[HeaderType.sorcerer] + finalView.Header.Values[HeaderType.sorcerer] - defaultChanges.Values[HeaderType.sorcerer],
+                    [HeaderType.monster] = previousHeaderState.Values[HeaderType.monster] + finalView.Header.Values[HeaderType.monster] - defaultChanges.Values[HeaderType.monster]
                 }
             };
             
@@ -963,18 +962,18 @@ namespace Fentafen.Reigns.Jalnenor
 
             // The four deedActivationEffect elements are shared and are overwritten on each call
             // before being integrated.
-            ConstantDataElements.deedActivationEffect[0].SetValue(change.Values[HeaderType.LAW]);
-            ConstantDataElements.deedActivationEffect[1].SetValue(change.Values[HeaderType.CHURCH]);
-            ConstantDataElements.deedActivationEffect[2].SetValue(change.Values[HeaderType.GOLD]);
-            ConstantDataElements.deedActivationEffect[3].SetValue(change.Values[HeaderType.POWER]);
+            ConstantDataElements.deedActivationEffect[0].SetValue(change.Values[HeaderType.human]);
+            ConstantDataElements.deedActivationEffect[1].SetValue(change.Values[HeaderType.nonhuman]);
+            ConstantDataElements.deedActivationEffect[2].SetValue(change.Values[HeaderType.sorcerer]);
+            ConstantDataElements.deedActivationEffect[3].SetValue(change.Values[HeaderType.monster]);
             m_GameModel.Ref.IntegrateOutcomes(ConstantDataElements.deedActivationEffect);
 
             // Turns the current state back into the state before the card, so post-change deeds
             // compare the true before-card and final values.
-            previousHeaderState.Values[HeaderType.LAW] -= defaultChanges.Values[HeaderType.LAW];
-            previousHeaderState.Values[HeaderType.CHURCH] -= defaultChanges.Values[HeaderType.CHURCH];
-            previousHeaderState.Values[HeaderType.GOLD] -= defaultChanges.Values[HeaderType.GOLD];
-            previousHeaderState.Values[HeaderType.POWER] -= defaultChanges.Values[HeaderType.POWER];
+            previousHeaderState.Values[HeaderType.human] -= defaultChanges.Values[HeaderType.human];
+            previousHeaderState.Values[HeaderType.nonhuman] -= defaultChanges.Values[HeaderType.nonhuman];
+            previousHeaderState.Values[HeaderType.sorcerer] -= defaultChanges.Values[HeaderType.sorcerer];
+            previousHeaderState.Values[HeaderType.monster] -= defaultChanges.Values[HeaderType.monster];
             // Must run after IntegrateOutcomes so deed callbacks see the committed values.
             ProcessPostHeaderChangeEffects(previousHeaderState, change);
             
@@ -1057,23 +1056,23 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
 
-            int previousLaw = m_PreviousHeaderState.Values[HeaderType.LAW];
-            int lawFromCard = previousLaw + card.Header.Values[HeaderType.LAW];
-            int lawFinal = previousLaw + final.Header.Values[HeaderType.LAW];
-            int previousChurch = m_PreviousHeaderState.Values[HeaderType.CHURCH];
-            int churchFromCard = previousChurch + card.Header.Values[HeaderType.CHURCH];
-            int churchFinal = previousChurch + final.Header.Values[HeaderType.CHURCH];
-            int previousGold = m_PreviousHeaderState.Values[HeaderType.GOLD];
-            int goldFromCard = previousGold + card.Header.Values[HeaderType.GOLD];
-            int goldFinal = previousGold + final.Header.Values[HeaderType.GOLD];
-            int previousPower = m_PreviousHeaderState.Values[HeaderType.POWER];
-            int powerFromCard = previousPower + card.Header.Values[HeaderType.POWER];
-            int powerFinal = previousPower + final.Header.Values[HeaderType.POWER];
+            int previousLaw = m_PreviousHeaderState.Values[HeaderType.human];
+            int lawFromCard = previousLaw + card.Header.Values[HeaderType.human];
+            int lawFinal = previousLaw + final.Header.Values[HeaderType.human];
+            int previousChurch = m_PreviousHeaderState.Values[HeaderType.nonhuman];
+            int churchFromCard = previousChurch + card.Header.Values[HeaderType.nonhuman];
+            int churchFinal = previousChurch + final.Header.Values[HeaderType.nonhuman];
+            int previousGold = m_PreviousHeaderState.Values[HeaderType.sorcerer];
+            int goldFromCard = previousGold + card.Header.Values[HeaderType.sorcerer];
+            int goldFinal = previousGold + final.Header.Values[HeaderType.sorcerer];
+            int previousPower = m_PreviousHeaderState.Values[HeaderType.monster];
+            int powerFromCard = previousPower + card.Header.Values[HeaderType.monster];
+            int powerFinal = previousPower + final.Header.Values[HeaderType.monster];
 
-            OnHeaderChanged?.Invoke((int)HeaderType.LAW, lawFromCard, lawFinal, false);
-            OnHeaderChanged?.Invoke((int)HeaderType.CHURCH, churchFromCard, churchFinal, false);
-            OnHeaderChanged?.Invoke((int)HeaderType.GOLD, goldFromCard, goldFinal, false);
-            OnHeaderChanged?.Invoke((int)HeaderType.POWER, powerFromCard, powerFinal, false);
+            OnHeaderChanged?.Invoke((int)HeaderType.human, lawFromCard, lawFinal, false);
+            OnHeaderChanged?.Invoke((int)HeaderType.nonhuman, churchFromCard, churchFinal, false);
+            OnHeaderChanged?.Invoke((int)HeaderType.sorcerer, goldFromCard, goldFinal, false);
+            OnHeaderChanged?.Invoke((int)HeaderType.monster, powerFromCard, powerFinal, false);
 
             foreach (DeedEffectModel contributor in m_HeaderAdjustmentContributors)
             {
@@ -1122,7 +1121,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 return true;
             }
-            if (m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.T_Negative_Any_Except_Power_Immunity) > 0 && value < 0 && header != HeaderType.POWER)
+            if (m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.T_Negative_Any_Except_Power_Immunity) > 0 && value < 0 && header != HeaderType.monster)
             {
                 return true;
             }
@@ -1242,7 +1241,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 switch (hueinElement.type)
                 {
-                    case DataElementType.Custom:
+                    case DataElementType.custom:
                         // SetValue's returned element is integrated, so the value written is the
                         // one it returns.
                         DataElement disabledElement = hueinElement.SetValue(0);
@@ -1318,12 +1317,12 @@ namespace Fentafen.Reigns.Jalnenor
         public HeaderState GetCardBasedHeaderChanges(bool isLeft)
         {
             var result = new HeaderState();
-            DataElement[] headerUpdates = Array.FindAll(m_GameModel.Ref.GetOutcomeValues(isLeft), ele => ele.type == DataElementType.HeaderStat);
+            DataElement[] headerUpdates = Array.FindAll(m_GameModel.Ref.GetOutcomeValues(isLeft), ele => ele.type == DataElementType.header);
             foreach (DataElement headerChange in headerUpdates)
             {
                 // NarrativeIndex values are signed indexes into the balance table. Example: -3
                 // gives -BalanceValues[3], and 0 reads index 0 as positive.
-                if (headerChange.op is ElementOp.NarrativeIndex)
+                if (headerChange.op is ElementOp.Soft)
                 {
                     int headerChangeSign = headerChange.value < 0 ? -1 : 1;
                     int headerChangeNumAbs = Mathf.Abs(headerChange.value);
@@ -1449,10 +1448,10 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void OnCombatCompleted()
         {
-            int law = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.LAW);
-            int church = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.CHURCH);
-            int gold = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.GOLD);
-            int power = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.POWER);
+            int law = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.human);
+            int church = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int gold = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int power = m_GameModel.Ref.CurrentContext.GetHeaderValue(HeaderType.monster);
             
             if (law <= 0)
             {
@@ -1622,7 +1621,7 @@ namespace Fentafen.Reigns.Jalnenor
                         if (m_GameModel.Ref.CurrentGame.ObjectiveRatings[selectionID] == 0)
                         {
                             // One star needs a run duration of at least one.
-                            if (m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.RunDuration) >= 1)
+                            if (m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.days) >= 1)
                             {
                                 m_GameModel.Ref.CurrentGame.ObjectiveRatings[selectionID] = 1;
                                 OnObjectiveStarsEarned?.Invoke((ObjectiveType)selectionID, 1);
@@ -1695,7 +1694,7 @@ namespace Fentafen.Reigns.Jalnenor
                     
                     case ConditionRatingType.RunLength:
                         int expectedRunLength = condition.Value;
-                        int actualRunLength = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.RunDuration);
+                        int actualRunLength = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.days);
                         
                         switch (condition.Op)
                         {
@@ -1723,7 +1722,7 @@ namespace Fentafen.Reigns.Jalnenor
                         break;
                 }
                 
-                if (condition.RatingStatus == ConditionRatingStatus.AllOf)
+                if (condition.RatingStatus == ConditionRatingStatus.Required)
                 {
                     if (!conditionMet)
                         return false; //if a condition that needs to be met has not been met then we don't give the rating
@@ -1798,7 +1797,7 @@ namespace Fentafen.Reigns.Jalnenor
                 {
                     if (gs.ObjectiveRatings[(int)objectiveType] == 0)
                     {
-                        if (c.GetTimeValue(TimeType.RunDuration) >= 1)
+                        if (c.GetTimeValue(TimeType.days) >= 1)
                         {
                             gs.ObjectiveRatings[(int)objectiveType] = 1;
                             OnObjectiveStarsEarned?.Invoke(objectiveType, 1);
@@ -1839,7 +1838,7 @@ namespace Fentafen.Reigns.Jalnenor
                 {
                     if (gs.ObjectiveRatings[(int)objectiveType] == 0)
                     {
-                        if (c.GetTimeValue(TimeType.RunDuration) >= 1)
+                        if (c.GetTimeValue(TimeType.days) >= 1)
                         {
                             gs.ObjectiveRatings[(int)objectiveType] = 1;
                             OnObjectiveStarsEarned?.Invoke(objectiveType, 1);

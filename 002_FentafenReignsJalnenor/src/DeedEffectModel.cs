@@ -116,7 +116,7 @@ namespace Fentafen.Reigns.Jalnenor
         }
 
         /// <summary>
-        /// Returns one value per matching multiplier, possibly none; HeaderType.All matches every
+        /// Returns one value per matching multiplier, possibly none; HeaderType.all matches every
         /// header.
         /// </summary>
         public List<float> CalculateMultipliers(KeyValuePair<HeaderType, int> element, float variableMultiplier)
@@ -124,7 +124,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<float> multipliers = new List<float>();
             foreach (HeaderValueMultiplier multiplier in Parameters.headerMultipliers)
             {
-                if (element.Key == multiplier.Header || multiplier.Header == HeaderType.All)
+                if (element.Key == multiplier.Header || multiplier.Header == HeaderType.all)
                 {
                     // A change of zero only matches multipliers whose delta is Both.
                     if (multiplier.Delta == MultiplierDelta.Positive && element.Value > 0 ||
@@ -196,7 +196,7 @@ namespace Fentafen.Reigns.Jalnenor
         protected RunRecordEntry GenerateDeedUnlockedRecord(int repAwarded,float repMultiplierAmount, ObjectiveType unlockedDeed, string unlockText)
         {
             // The unlock is expressed as a toggle outcome on the objective for the unlocked deed.
-            DataElement[] outcomes = new DataElement[] { new DataElement(DataElementType.Objective, (int)unlockedDeed, 1, ElementOp.Toggle) };
+            DataElement[] outcomes = new DataElement[] { new DataElement(DataElementType.objective, (int)unlockedDeed, 1, ElementOp.set) };
             string text = "";
             // The record is flagged with a lightbulb and carries the outcome, which makes
             // WorthShowing true.
@@ -259,7 +259,7 @@ namespace Fentafen.Reigns.Jalnenor
                         // Only Rep elements for the given type count; one element can count both
                         // ways only if both positive and negative counting are on and its value is
                         // nonzero, which cannot happen, so each element counts at most once.
-                        if (element.type == DataElementType.Rep && element.uid == (int)answerType)
+                        if (element.type == DataElementType.custom && element.uid == (int)answerType)
                         {
                             if (countPositiveOutcomes && element.value > 0)
                                 count++;
@@ -328,11 +328,11 @@ namespace Fentafen.Reigns.Jalnenor
                 if (!bearersTypes.Contains(bearerType))
                     bearersTypes.Add(bearerType);
             }
-            if (gameModel.CurrentContext.GetCustomVarValue(CustomType.UniqueBearerCount) < bearersTypes.Count)
+            if (gameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_unique_bearers_count) < bearersTypes.Count)
             {
                 OnEffectTriggered?.Invoke();
             }
-            gameModel.CurrentContext.SetCustomVarValue(CustomType.UniqueBearerCount, bearersTypes.Count);
+            gameModel.CurrentContext.SetCustomVarValue(CustomType.deedeffect_unique_bearers_count, bearersTypes.Count);
         }
 
         protected int GetCardCount()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Fentafen.Reigns.UnityScripts;
 using Scaffold.Designer;
 using UnityEngine;
 using UnityEngine.Serialization;

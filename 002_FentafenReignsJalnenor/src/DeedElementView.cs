@@ -130,8 +130,8 @@ namespace Fentafen.Reigns.Jalnenor
             //Nothing to display for nil
             switch (m_DeedID)
             {
-                case ObjectiveType.TargetBK:
-                case ObjectiveType.Nil:
+                case ObjectiveType.all:
+                case ObjectiveType.none:
                     break;
                 default:
                     var gameModel = ServiceLocator.GameModel;
@@ -161,8 +161,8 @@ namespace Fentafen.Reigns.Jalnenor
             //Nothing to display for null
             switch (m_DeedID)
             {
-                case ObjectiveType.TargetBK:
-                case ObjectiveType.Nil:
+                case ObjectiveType.all:
+                case ObjectiveType.none:
                     // Only the optional labels are hidden here. The name label keeps its earlier
                     // text.
                     m_ObjectiveLabel.Ref()?.gameObject.SetActive(false);
@@ -190,8 +190,8 @@ namespace Fentafen.Reigns.Jalnenor
             switch (m_DeedID)
             {
                 //Hide the stars for these
-                case ObjectiveType.TargetBK:
-                case ObjectiveType.Nil:
+                case ObjectiveType.all:
+                case ObjectiveType.none:
                     m_HiddenPanel.Ref()?.SetActive(true);
                     m_RevealedPanel.Ref()?.SetActive(false);
                     break;

@@ -1,6 +1,5 @@
 using Fentafen.Reigns.Jalnenor.Combat;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -5,7 +5,7 @@ namespace Fentafen.Reigns.Jalnenor
 {
     public class DeedEntrepreneur : DeedEffectModel {
         private DeedEntrepreneurParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedEntrepreneur;
+        public override ObjectiveType type => ObjectiveType.deed_entrepreneur;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;
@@ -42,10 +42,10 @@ namespace Fentafen.Reigns.Jalnenor
             
             // Builds an absolute outcome from current header values: health, money and population
             // each rise by moneyActionRepAwarded while military is passed through unchanged.
-            int v1 = GameModel.CurrentContext.GetHeaderValue(HeaderType.HEALTH);
-            int v2 = GameModel.CurrentContext.GetHeaderValue(HeaderType.MONEY);
-            int v3 = GameModel.CurrentContext.GetHeaderValue(HeaderType.POPULATION);
-            int v4 = GameModel.CurrentContext.GetHeaderValue(HeaderType.MILITARY);
+            int v1 = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int v2 = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int v3 = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int v4 = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
             v1 += deedEffectParameters.moneyActionRepAwarded;
             v2 += deedEffectParameters.moneyActionRepAwarded;

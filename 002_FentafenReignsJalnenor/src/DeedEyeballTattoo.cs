@@ -8,7 +8,7 @@ namespace Fentafen.Reigns.Jalnenor
     /// </summary>
     public class DeedEyeballTattoo : DeedEffectModel {
         private DeedEyeballTattooParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedEyeballTattoo;
+        public override ObjectiveType type => ObjectiveType.deed_eyeballtattoo;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;
@@ -23,7 +23,7 @@ namespace Fentafen.Reigns.Jalnenor
             
             // The tattoo reward is a flat amount, given once however high the eyeball counter
             // goes.
-            if(GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDeedEyeball) > 0) {
+            if(GameModel.CurrentContext.GetCustomVarValue(CustomType.eyeballtattoo) > 0) {
                 str = "";
                 var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, deedEffectParameters.tattooRepAwarded, Theme : (int)type);
                 records.Add(firstEntry);
@@ -31,7 +31,7 @@ namespace Fentafen.Reigns.Jalnenor
 
             // The squirrel entry is always added, even at zero, with a multiplier of counter times
             // proSquirrelRepMultiplier and no reputation.
-            var proSquirrelValue = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDeedProSquirrel);
+            var proSquirrelValue = GameModel.CurrentContext.GetCustomVarValue(CustomType.prosquirrel);
             str = "";
             var secondEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: 0, Mul: proSquirrelValue * deedEffectParameters.proSquirrelRepMultiplier, Theme : (int)type);
             records.Add(secondEntry);

@@ -1,5 +1,4 @@
 using System;
-using Scaffold.Designer;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
-using CardSelectionZones = Fentafen.Reigns.Jalnenor.NarrativeViewModel.CardSelectionZones;
 
 
 namespace Fentafen.Reigns.Jalnenor
@@ -9,7 +8,7 @@ namespace Fentafen.Reigns.Jalnenor
     public class DeedFishing : DeedEffectModel {
         
         private DeedFishingParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedFishing;
+        public override ObjectiveType type => ObjectiveType.deed_fishing;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;
@@ -32,18 +31,18 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState) {
 
-            var before1 = headerState.Values[HeaderType.MONEY];
-            var before2 = headerState.Values[HeaderType.POPULATION];
+            var before1 = headerState.Values[HeaderType.nonhuman];
+            var before2 = headerState.Values[HeaderType.sorcerer];
 
             // When neither header changes, an unchanged copy is returned rather than the input, so
             // callers always get a new state.
             if (before1 == 0 && before2 == 0) {
                 return new HeaderState {
                     Values = {
-                        [HeaderType.HEALTH] = headerState.Values[HeaderType.HEALTH],
-                        [HeaderType.MONEY] = headerState.Values[HeaderType.MONEY],
-                        [HeaderType.POPULATION] = headerState.Values[HeaderType.POPULATION],
-                        [HeaderType.MILITARY] = headerState.Values[HeaderType.MILITARY]
+                        [HeaderType.human] = headerState.Values[HeaderType.human],
+                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman],
+                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer],
+                        [HeaderType.monster] = headerState.Values[HeaderType.monster]
                     }
                 };
             }
@@ -52,10 +51,10 @@ namespace Fentafen.Reigns.Jalnenor
             
             return new HeaderState {
                 Values = {
-                    [HeaderType.HEALTH] = headerState.Values[HeaderType.HEALTH],
-                    [HeaderType.MONEY] = sum,
-                    [HeaderType.POPULATION] = sum,
-                    [HeaderType.MILITARY] = headerState.Values[HeaderType.MILITARY]
+                    [HeaderType.human] = headerState.Values[HeaderType.human],
+                    [HeaderType.nonhuman] = sum,
+                    [HeaderType.sorcerer] = sum,
+                    [HeaderType.monster] = headerState.Values[HeaderType.monster]
                 }
             };
         }

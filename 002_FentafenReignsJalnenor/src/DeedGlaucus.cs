@@ -4,7 +4,7 @@ namespace Fentafen.Reigns.Jalnenor {
     public class DeedGlaucus : DeedEffectModel {
 
         private DeedGlaucusParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedGlaucus;
+        public override ObjectiveType type => ObjectiveType.deed_glaucus;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;

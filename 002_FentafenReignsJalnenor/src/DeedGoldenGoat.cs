@@ -7,7 +7,7 @@ namespace Fentafen.Reigns.Jalnenor
 {
     public class DeedGoldenGoat : DeedEffectModel {
         private DeedGoldenGoatParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedGoldenGoat;
+        public override ObjectiveType type => ObjectiveType.deed_goldengoat;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;
@@ -23,7 +23,7 @@ namespace Fentafen.Reigns.Jalnenor
         public override List<RunRecordEntry> GetResults() {
 
             var records = new List<RunRecordEntry>();
-            var dragonFed = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDragonFed);
+            var dragonFed = GameModel.CurrentContext.GetCustomVarValue(CustomType.dragonfed);
             string str;
 
             if (dragonFed > 0) {

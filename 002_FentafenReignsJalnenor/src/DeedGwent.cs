@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -15,7 +15,7 @@ namespace Fentafen.Reigns.Jalnenor
         private DeedGwentParameters m_DeedEffectParameters;
 
         private ServiceRef<DesignerVarsComponent> m_DesignerVars;
-        public override ObjectiveType type => ObjectiveType.DeedGwent;
+        public override ObjectiveType type => ObjectiveType.deed_gwent;
         public override ObjectiveParameters Parameters => m_DeedEffectParameters;
         public override string PopUp => m_DeedEffectParameters.popUp;
         public override void Init() {
@@ -26,7 +26,7 @@ namespace Fentafen.Reigns.Jalnenor
         /// Resets the on-the-edge counter when the deed starts, so earlier values are not scored.
         /// </summary>
         public override void Apply() {
-            GameModel.CurrentContext.SetCustomVarValue(CustomType.CVGambleOnTheEdge, 0);
+            GameModel.CurrentContext.SetCustomVarValue(CustomType.deedeffect_lifeontheedge, 0);
         }
 
         /// <summary>
@@ -75,10 +75,10 @@ namespace Fentafen.Reigns.Jalnenor
 
             // The range test uses the live header values before the change, not the pending deltas
             // in headerState.
-            var before1 = GameModel.CurrentContext.GetHeaderValue(HeaderType.HEALTH);
-            var before2 = GameModel.CurrentContext.GetHeaderValue(HeaderType.MONEY);
-            var before3 = GameModel.CurrentContext.GetHeaderValue(HeaderType.POPULATION);
-            var before4 = GameModel.CurrentContext.GetHeaderValue(HeaderType.MILITARY);
+            var before1 = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            var before2 = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            var before3 = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            var before4 = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
             var wantsToDoubleNext = HeaderInLowRange(before1) || HeaderInLowRange(before2) || HeaderInLowRange(before3) || HeaderInLowRange(before4);
             var wantsToDoubleAfter = HeaderInHighRange(before1) || HeaderInHighRange(before2) || HeaderInHighRange(before3) || HeaderInHighRange(before4);
@@ -91,10 +91,10 @@ namespace Fentafen.Reigns.Jalnenor
                 
                 return new HeaderState {
                     Values = {
-                        [HeaderType.HEALTH] = Mathf.RoundToInt(headerState.Values[HeaderType.HEALTH] * m_DeedEffectParameters.baseMultiplier),
-                        [HeaderType.MONEY]  = Mathf.RoundToInt(headerState.Values[HeaderType.MONEY] * m_DeedEffectParameters.baseMultiplier),
-                        [HeaderType.POPULATION] = Mathf.RoundToInt(headerState.Values[HeaderType.POPULATION] * m_DeedEffectParameters.baseMultiplier),
-                        [HeaderType.MILITARY]   = Mathf.RoundToInt(headerState.Values[HeaderType.MILITARY] * m_DeedEffectParameters.baseMultiplier)
+                        [HeaderType.human] = Mathf.RoundToInt(headerState.Values[HeaderType.human] * m_DeedEffectParameters.baseMultiplier),
+                        [HeaderType.nonhuman]  = Mathf.RoundToInt(headerState.Values[HeaderType.nonhuman] * m_DeedEffectParameters.baseMultiplier),
+                        [HeaderType.sorcerer] = Mathf.RoundToInt(headerState.Values[HeaderType.sorcerer] * m_DeedEffectParameters.baseMultiplier),
+                        [HeaderType.monster]   = Mathf.RoundToInt(headerState.Values[HeaderType.monster] * m_DeedEffectParameters.baseMultiplier)
                     }
                 };
             }
@@ -104,14 +104,14 @@ namespace Fentafen.Reigns.Jalnenor
         }
 
         public override void ProcessPostHeaderChangeEffects(HeaderState before, HeaderState after, Dictionary<CustomType, int> postHeaderEffectChanges) {
-            var health   = CheckLifeOnTheEdge(before.Values[HeaderType.HEALTH], after.Values[HeaderType.HEALTH]);
-            var money    = CheckLifeOnTheEdge(before.Values[HeaderType.MONEY], after.Values[HeaderType.MONEY]);
-            var pop      = CheckLifeOnTheEdge(before.Values[HeaderType.POPULATION], after.Values[HeaderType.POPULATION]);
-            var military = CheckLifeOnTheEdge(before.Values[HeaderType.MILITARY], after.Values[HeaderType.MILITARY]);
+            var health   = CheckLifeOnTheEdge(before.Values[HeaderType.human], after.Values[HeaderType.human]);
+            var money    = CheckLifeOnTheEdge(before.Values[HeaderType.nonhuman], after.Values[HeaderType.nonhuman]);
+            var pop      = CheckLifeOnTheEdge(before.Values[HeaderType.sorcerer], after.Values[HeaderType.sorcerer]);
+            var military = CheckLifeOnTheEdge(before.Values[HeaderType.monster], after.Values[HeaderType.monster]);
 
             if (health || money || pop || military) {
                 // Records the flag as 1 per change in which any header crossed an edge.
-                postHeaderEffectChanges[CustomType.CVGambleOnTheEdge] = 1;
+                postHeaderEffectChanges[CustomType.deedeffect_lifeontheedge] = 1;
                 OnEffectTriggered?.Invoke();
             }
         }
@@ -124,7 +124,7 @@ namespace Fentafen.Reigns.Jalnenor
                 records.Add(GenerateMultiplierAwardedRecord(nRolledOnce, m_DeedEffectParameters.gambledRepMultiplier, "deed_gwent_reward_games_sg", "deed_gwent_reward_games_pl"));
             }
 
-            var nOnTheEdge = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVGambleOnTheEdge);
+            var nOnTheEdge = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_lifeontheedge);
             if (nOnTheEdge > 0) {
                 records.Add(GenerateRepAwardedRecord(nOnTheEdge, m_DeedEffectParameters.edgeRepAwarded, "deed_gwent_reward_ontheedge_sg", "deed_gwent_reward_ontheedge_pl"));
             }
@@ -136,7 +136,7 @@ namespace Fentafen.Reigns.Jalnenor
             var result = new List<RunRecordEntry>();
             
             var nRolledOnce = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVGamblingRolledOnce);
-            var nOnTheEdge = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVGambleOnTheEdge);
+            var nOnTheEdge = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_lifeontheedge);
             // The star count adds rounds gambled to edge crossings; zero falls back to the
             // objective text.
             var sumGambling = nRolledOnce + nOnTheEdge;

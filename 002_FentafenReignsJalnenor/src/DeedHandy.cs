@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Fentafen.Scaffold;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor {
 
     public class DeedHandy : DeedEffectModel {
 
         private DeedHandyParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedHandy;
+        public override ObjectiveType type => ObjectiveType.deed_handy;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;
@@ -30,18 +30,18 @@ namespace Fentafen.Reigns.Jalnenor {
         /// </summary>
         public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState) {
 
-            var before1 = headerState.Values[HeaderType.MONEY];
-            var before2 = headerState.Values[HeaderType.POPULATION];
+            var before1 = headerState.Values[HeaderType.nonhuman];
+            var before2 = headerState.Values[HeaderType.sorcerer];
 
             // When both are zero, an unchanged copy is returned so callers always receive a new
             // state.
             if (before1 == 0 && before2 == 0) {
                 return new HeaderState {
                     Values = {
-                        [HeaderType.HEALTH] = headerState.Values[HeaderType.HEALTH],
-                        [HeaderType.MONEY] = headerState.Values[HeaderType.MONEY],
-                        [HeaderType.POPULATION] = headerState.Values[HeaderType.POPULATION],
-                        [HeaderType.MILITARY] = headerState.Values[HeaderType.MILITARY]
+                        [HeaderType.human] = headerState.Values[HeaderType.human],
+                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman],
+                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer],
+                        [HeaderType.monster] = headerState.Values[HeaderType.monster]
                     }
                 };
             }
@@ -72,10 +72,10 @@ namespace Fentafen.Reigns.Jalnenor {
 
             return new HeaderState {
                 Values = {
-                    [HeaderType.HEALTH] = headerState.Values[HeaderType.HEALTH],
-                    [HeaderType.MONEY] = chosenVal,
-                    [HeaderType.POPULATION] = chosenVal,
-                    [HeaderType.MILITARY] = headerState.Values[HeaderType.MILITARY]
+                    [HeaderType.human] = headerState.Values[HeaderType.human],
+                    [HeaderType.nonhuman] = chosenVal,
+                    [HeaderType.sorcerer] = chosenVal,
+                    [HeaderType.monster] = headerState.Values[HeaderType.monster]
                 }
             };
         }

@@ -4,7 +4,7 @@ namespace Fentafen.Reigns.Jalnenor {
     public class DeedHat : DeedEffectModel {
 
         private DeedHatParameters deedEffectParameters;
-        public override ObjectiveType type => ObjectiveType.DeedHat;
+        public override ObjectiveType type => ObjectiveType.deed_hat;
         public override ObjectiveParameters Parameters => deedEffectParameters;
 
         public override string PopUp => deedEffectParameters.popUp;
@@ -62,7 +62,7 @@ namespace Fentafen.Reigns.Jalnenor {
             var currentHat = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVCatWearingHat);
 
             if (currentHat > 0) {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.CVDeedHatHatted, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_hat_card_count, 1);
                 OnEffectTriggered?.Invoke();
             }
         }
@@ -76,7 +76,7 @@ namespace Fentafen.Reigns.Jalnenor {
             var curNodeIndex = GameModel.CurrentNodeIndex;
             
             if (nodeManager.nodeData.bearerTrait[curNodeIndex] == TraitType.Halfling) {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.CVDeedHatHalflings, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_hat_halfling_count, 1);
                 OnEffectTriggered?.Invoke();
             }
         }
@@ -84,12 +84,12 @@ namespace Fentafen.Reigns.Jalnenor {
         public override List<RunRecordEntry> GetResults() {
             var records = new List<RunRecordEntry>();
 
-            var halflingsSpared = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDeedHatHalflings);
+            var halflingsSpared = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_hat_halfling_count);
             if (halflingsSpared > 0) {
                 records.Add(GenerateRepAwardedRecord(halflingsSpared, deedEffectParameters.halflingRepAwarded, "deed_hat_reward_halfling_sg", "deed_hat_reward_halfling_pl"));
             }
 
-            var deedHatHatted = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDeedHatHatted);
+            var deedHatHatted = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_hat_card_count);
             // Integer division: 12 hatted cards give 2 rounds, and under 5 give none.
             var rounds = deedHatHatted / 5; //Give bonus every five cards.
             if (rounds > 0) {
@@ -102,7 +102,7 @@ namespace Fentafen.Reigns.Jalnenor {
         public override List<RunRecordEntry> GenerateStarRatingRecords() {
             var result = new List<RunRecordEntry>();
             
-            var nHalflingsCarded = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDeedHatHalflings);
+            var nHalflingsCarded = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_hat_halfling_count);
             // Star text counts halflings only; zero falls back to the objective text.
             var hatText = nHalflingsCarded > 0 ? nHalflingsCarded.GetTextForReward("deed_hat_score_sg", "deed_hat_score_pl") : ObjectiveString;
             

@@ -1,8 +1,6 @@
 namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
-    using IGD;
-    using IGD.Cards.Effects.DoD;
 
     /// <summary>
     /// Deed that pays out once per witnessed combat win, counts drops in the MONSTER header from
@@ -14,7 +12,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_LEBIODA; }
+            get { return ObjectiveType.deed_lebioda; }
         }
 
         public override ObjectiveParameters Parameters
@@ -58,10 +56,10 @@ namespace Fentafen.Reigns.Jalnenor
                 this.GameModel.CurrentContext.SetCustomVarValue(CustomType.BOOL_LEBIODA_WITNESSED, 0);
                 this.OnEffectTriggered?.Invoke();
 
-                int church = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.CHURCH);
-                int people = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.PEOPLE);
-                int cults = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.CULTS);
-                int monster = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.MONSTER);
+                int church = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+                int people = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+                int cults = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+                int monster = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
                    
                 // Only CHURCH is changed; the other three headers are written back with their
                 // current values so they stay as they are.
@@ -83,12 +81,12 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void CountNegativeMonsterHeaderChanges(bool isLeft)
         {
-            HeaderStateChange change = this.DeedEffectManager.GetCardBasedHeaderChanges(isLeft);
+            HeaderState change = this.DeedEffectManager.GetCardBasedHeaderChanges(isLeft);
                    
-            int monsterIncrease = change.Values[HeaderType.MONSTER];
+            int monsterIncrease = change.Values[HeaderType.monster];
             if (monsterIncrease < 0)
             {
-                this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.INT_MONSTER_HEADER_DROP_COUNT);
+                this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_monster_header_down_count);
             }
         }
         
@@ -104,10 +102,10 @@ namespace Fentafen.Reigns.Jalnenor
                 ReignsCore.DoD.DataElement[] e = new[]
                 {
                     new ReignsCore.DoD.DataElement(
-                        DataElementType.OBJSTATE,
+                        DataElementType.objective,
                         (int)ObjectiveType.ARTIFACT_ARCHITECT_SEEING,
                         1,
-                        ReignsCore.DoD.ElementOp.SET,
+                        ReignsCore.DoD.ElementOp.set,
                         false,
                         "")
                 };
@@ -164,7 +162,7 @@ namespace Fentafen.Reigns.Jalnenor
                 results.Add(res);
             }
 
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_MONSTER_HEADER_DROP_COUNT);
+            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_monster_header_down_count);
             if (num > 0)
             {
                 results.Add(GenerateRepAwardedRecord(num, this.deedEffectParameters.monsterHeaderMinusAwarded, "deed_cultists_score_sg", "deed_cultists_score_pl"));

@@ -13,7 +13,7 @@ namespace Fentafen.Reigns.Jalnenor
                 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_LONG_LIFE; }
+            get { return ObjectiveType.deed_longlife; }
         }
 
         public override ObjectiveParameters Parameters

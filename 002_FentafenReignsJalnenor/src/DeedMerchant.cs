@@ -2,8 +2,6 @@ namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
     using System.Linq;
-    using IGD;
-    using IGD.UI;
     using Scaffold;
 
     /// <summary>
@@ -16,7 +14,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.TRADE_MERCHANT; }
+            get { return ObjectiveType.deed_merchant; }
         }
 
         public override ObjectiveParameters Parameters
@@ -39,7 +37,7 @@ namespace Fentafen.Reigns.Jalnenor
             Scaffold.Services.Get<INarrativeViewModel>().SwipeDirectionSet += this.CountNonHumans;
         
             // Header values stay visible for as long as the deed is applied; Remove hides them.
-            this.DeedEffectManager.ShowHeaderValues(HeaderType.CHURCH);
+            this.DeedEffectManager.ShowHeaderValues(HeaderType.human);
         }
 
         public override void Remove()
@@ -58,7 +56,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
             
             // Tilts only when the pending final change would move CHURCH.
-            return lastChange.Header.Values[HeaderType.CHURCH] != 0;
+            return lastChange.Header.Values[HeaderType.human] != 0;
         }
         
         /// <summary>
@@ -67,10 +65,10 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void CountNonHumans(CardSelectionZones inputState)
         {
-            int people = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.PEOPLE);
+            int people = this.GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
             if (people >= this.deedEffectParameters.nonHumanRepThreshold)
             {
-                this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.INT_NONHUMAN_COUNT_MERCHANT);
+                this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_merchant_nonhumans);
                 this.OnEffectTriggered?.Invoke();
             }
         }
@@ -87,7 +85,7 @@ namespace Fentafen.Reigns.Jalnenor
                 results.Add(GenerateMultiplierAwardedRecord(num, this.deedEffectParameters.fakeMonsterRepMultiplier, "deed_merchant_reward_fake_sg", "deed_merchant_reward_fake_pl"));
             }
 
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_NONHUMAN_COUNT_MERCHANT);
+            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_merchant_nonhumans);
             if (num > 0)
             {
                 results.Add(GenerateRepAwardedRecord(num, this.deedEffectParameters.nonHumanRepAwarded, "deed_merchant_reward_nonhumans_sg", "deed_merchant_reward_nonhumans_pl"));

@@ -1,7 +1,6 @@
 namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
-    using IGD;
 
     /// <summary>
     /// Deed rewarding duel wins with a reputation multiplier.
@@ -12,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_MINIGAMES; }
+            get { return ObjectiveType.deed_minigames; }
         }
 
         public override ObjectiveParameters Parameters
@@ -56,7 +55,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> results = new List<RunRecordEntry>();
                         
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_DUEL_WINS);
+            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_minigamewin);
             if (num > 0)
             {
                 // The reward is a multiplier per win; nothing is added when no duel was won.
@@ -71,7 +70,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
                         
             // With no wins all three star ranks fall back to the objective text.
-            int numDuels = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_DUEL_WINS);
+            int numDuels = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_minigamewin);
             string starPopUpText = numDuels > 0 ? TextUtil.GetTextForReward(numDuels, "deed_minigames_score_sg", "deed_minigames_score_pl") : this.ObjectiveString;
 
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));

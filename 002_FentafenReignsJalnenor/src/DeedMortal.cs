@@ -13,7 +13,7 @@ namespace Fentafen.Reigns.Jalnenor
                 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_MORTAL; }
+            get { return ObjectiveType.deed_mortal; }
         }
 
         public override ObjectiveParameters Parameters
@@ -50,7 +50,7 @@ namespace Fentafen.Reigns.Jalnenor
         
         public void CountDays()
         {
-            int days = this.GameModel.CurrentContext.GetTimeValue(TimeType.DAYS);
+            int days = this.GameModel.CurrentContext.GetTimeValue(TimeType.days);
             // Keeps the highest day seen; the effect fires only when the day number rises, never
             // on repeated or lower values.
             if (days > this.m_DaysCount)

@@ -1,7 +1,6 @@
 namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
-    using IGD;
 
     /// <summary>
     /// Deed whose multiplier rises by a fixed step every everyXCards cards seen.
@@ -15,7 +14,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_NOBLEDEATHS; }
+            get { return ObjectiveType.deed_nobledeaths; }
         }
 
         public override ObjectiveParameters Parameters

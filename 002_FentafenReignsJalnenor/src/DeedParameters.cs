@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fentafen.CosmosCore;
 using DG.Tweening;
 
 namespace Fentafen.Reigns.Jalnenor

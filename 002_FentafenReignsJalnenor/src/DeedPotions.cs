@@ -1,7 +1,6 @@
 namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
-    using IGD.UI;
 
     /// <summary>
     /// Deed that, after a potion is gained, boosts values for potionTurnCount choices.
@@ -12,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_POTION; }
+            get { return ObjectiveType.deed_potions; }
         }
 
         public override ObjectiveParameters Parameters
@@ -37,17 +36,17 @@ namespace Fentafen.Reigns.Jalnenor
             
             // Restores the overlay when the deed is applied while a timer is still running, such
             // as on a resumed run.
-            bool isEffectActive = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_POTION_TIMER) > 0;
+            bool isEffectActive = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_potion_timer) > 0;
             if (isEffectActive)
             {
-                UI.EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<UI.EffectOverlayViewModel>();
-                effectOverlayViewModel?.AddDeedEffectVFX(UI.EffectOverlayViewModel.DeedEffectVFX.DeedPotions);
+                EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<EffectOverlayViewModel>();
+                effectOverlayViewModel?.AddDeedEffectVFX(EffectOverlayViewModel.DeedEffectVFX.DeedPotions);
             }
         }
 
         public override float GetVariableMultiplier()
         {
-            bool isEffectActive = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_POTION_TIMER) > 0;
+            bool isEffectActive = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_potion_timer) > 0;
             // Returns only the extra part: a multiplier of 1.5 yields 0.5, and 0 when no potion
             // timer runs.
             return isEffectActive ? this.deedEffectParameters.potionValueMultiplier - 1 : 0;
@@ -58,8 +57,8 @@ namespace Fentafen.Reigns.Jalnenor
             this.GameModel.OnCustomValueSet -= this.EffectTriggered;
             Scaffold.Services.Get<INarrativeViewModel>().ChoiceMade -= this.DecrementPotionTimer;
                         
-            UI.EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<UI.EffectOverlayViewModel>();
-            effectOverlayViewModel?.RemoveDeedEffectVFX(UI.EffectOverlayViewModel.DeedEffectVFX.DeedPotions);
+            EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<EffectOverlayViewModel>();
+            effectOverlayViewModel?.RemoveDeedEffectVFX(EffectOverlayViewModel.DeedEffectVFX.DeedPotions);
         }
 
         public void EffectTriggered(CustomType uid, int valueBefore, int valueAfter)
@@ -73,9 +72,9 @@ namespace Fentafen.Reigns.Jalnenor
             // even if the count went down.
             if (valueAfter > 0)
             {
-                this.GameModel.CurrentContext.SetCustomVarValue(CustomType.DEED_POTION_TIMER, this.deedEffectParameters.potionTurnCount);
-                UI.EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<UI.EffectOverlayViewModel>();
-                effectOverlayViewModel?.AddDeedEffectVFX(UI.EffectOverlayViewModel.DeedEffectVFX.DeedPotions);
+                this.GameModel.CurrentContext.SetCustomVarValue(CustomType.deedeffect_potion_timer, this.deedEffectParameters.potionTurnCount);
+                EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<EffectOverlayViewModel>();
+                effectOverlayViewModel?.AddDeedEffectVFX(EffectOverlayViewModel.DeedEffectVFX.DeedPotions);
                 this.OnEffectTriggered?.Invoke();
             }
         }
@@ -84,11 +83,11 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Decrements on every choice, so the timer can go below zero once expired; the == 0
             // check makes the overlay removal happen only once.
-            this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.DEED_POTION_TIMER, -1);
-            if (this.GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_POTION_TIMER) == 0)
+            this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_potion_timer, -1);
+            if (this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_potion_timer) == 0)
             {
-                UI.EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<UI.EffectOverlayViewModel>();
-                effectOverlayViewModel?.RemoveDeedEffectVFX(UI.EffectOverlayViewModel.DeedEffectVFX.DeedPotions);            
+                EffectOverlayViewModel effectOverlayViewModel = Scaffold.Services.Get<EffectOverlayViewModel>();
+                effectOverlayViewModel?.RemoveDeedEffectVFX(EffectOverlayViewModel.DeedEffectVFX.DeedPotions);            
             }
         }
         

@@ -11,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_RAT; }
+            get { return ObjectiveType.deed_rats; }
         }
 
         public override ObjectiveParameters Parameters

@@ -1,8 +1,6 @@
 namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
-    using IGD;
-    using Scaffold;
 
     /// <summary>
     /// Deed that blocks fights for a number of turns after every combat win.
@@ -13,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DEED_HALFLING; }
+            get { return ObjectiveType.deed_richhalfling; }
         }
 
         public override ObjectiveParameters Parameters
@@ -45,7 +43,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Every win triggers, whatever its kind, renewing the immunity on
             // HALFLING_FIGHT_AVOID_TURNS.
-            this.AddImmunity(CustomType.HALFLING_FIGHT_AVOID_TURNS, this.deedEffectParameters.turnsBlocked, true);
+            this.AddImmunity(CustomType.immunity_richhalfling, this.deedEffectParameters.turnsBlocked, true);
             this.OnEffectTriggered?.Invoke();
         }
         

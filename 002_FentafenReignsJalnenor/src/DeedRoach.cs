@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ReignsCore.DoD;
-using Fentafen.Scaffold;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor
 {
@@ -14,7 +14,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedRoach; }
+            get { return ObjectiveType.deed_roach; }
         }
 
         public override ObjectiveParameters Parameters
@@ -58,7 +58,7 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         protected override bool ShowTiltFeedback()
         {
-            return GameModel.CurrentContext.GetCustomVarValue(CustomType.BloodEyeActivated) > 0;
+            return GameModel.CurrentContext.GetCustomVarValue(CustomType.immunity_roach) > 0;
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 // Grants two units of BloodEyeActivated immunity on every change that leaves
                 // RoachRescued above zero, including changes that lower it.
-                AddImmunity(CustomType.BloodEyeActivated, 2, false);
+                AddImmunity(CustomType.immunity_roach, 2, false);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // The shake only plays while BloodEyeActivated is above zero; the swipe zone itself is
             // ignored.
-            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.BloodEyeActivated) > 0)
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.immunity_roach) > 0)
             {
                 OnEffectTriggered?.Invoke();
             }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Fentafen.Scaffold;
+using Scaffold;
 using ReignsCore.DoD;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -14,7 +14,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedRomance; }
+            get { return ObjectiveType.deed_romance; }
         }
 
         public override ObjectiveParameters Parameters
@@ -56,7 +56,7 @@ namespace Fentafen.Reigns.Jalnenor
             // value dropped.
             if (valueAfter > 0)
             {
-                AddImmunity(CustomType.TheJalnenorActivated, 1);
+                AddImmunity(CustomType.immunity_romance, 1);
                 
             }
         }

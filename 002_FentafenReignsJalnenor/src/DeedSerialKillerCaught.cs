@@ -12,7 +12,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedSerialKillerCaught; }
+            get { return ObjectiveType.deed_serialkillercaught; }
         }
 
         public override ObjectiveParameters Parameters
@@ -37,9 +37,9 @@ namespace Fentafen.Reigns.Jalnenor
 
             // The caught reward is paid only while the DeedSerialKillerTricked objective is still
             // zero, and the same outcome sets it to 1, so this record is produced at most once.
-            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.KillerCaught) > 0 && GameModel.CurrentGame.ObjectivesState[(int) ObjectiveType.DeedSerialKillerTricked] == 0)
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.serialkillercaught) > 0 && GameModel.CurrentGame.ObjectivesState[(int) ObjectiveType.deed_serialkillertricked] == 0)
             {
-                var outcomes = new[] { new DataElement(DataElementType.Objective, (int)ObjectiveType.DeedSerialKillerTricked, 1, ElementOp.Set, false) };
+                var outcomes = new[] { new DataElement(DataElementType.objective, (int)ObjectiveType.deed_serialkillertricked, 1, ElementOp.set, false) };
                 description = "";
                 RunRecordEntry recordCaught = new RunRecordEntry(RunRecordType.Deed, description, deedEffectParameters.repAwarded, 0f, 0, true, outcomes, (int)type);
                 records.Add(recordCaught);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
 using ReignsCore.DoD;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -20,7 +19,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedSerialKillerTricked; }
+            get { return ObjectiveType.deed_serialkillertricked; }
         }
 
         public override ObjectiveParameters Parameters
@@ -61,7 +60,7 @@ namespace Fentafen.Reigns.Jalnenor
             // card.
             if (m_HeadersHidden)
             {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.SwipeCardBlind, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_blindswipe, 1);
             }
 
             m_HeadersHidden = false;
@@ -89,7 +88,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             var records = new List<RunRecordEntry>();
             
-            int swiped = GameModel.CurrentContext.GetCustomVarValue(CustomType.SwipeCardBlind);
+            int swiped = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_blindswipe);
 
             if (swiped > 0)
             {
@@ -97,7 +96,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             // Killer caught
-            int caught = GameModel.CurrentContext.GetCustomVarValue(CustomType.KillerCaught);
+            int caught = GameModel.CurrentContext.GetCustomVarValue(CustomType.serialkillercaught);
 
             if (caught > 0)
             {
@@ -107,7 +106,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
             
             // Killer pursued and tricked
-            int tricked = GameModel.CurrentContext.GetCustomVarValue(CustomType.KillerPursuedTricked);
+            int tricked = GameModel.CurrentContext.GetCustomVarValue(CustomType.serialkillertricked);
 
             if (tricked > 0)
             {

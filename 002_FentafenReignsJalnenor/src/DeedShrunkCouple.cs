@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Fentafen.Scaffold;
+using Scaffold;
 using ReignsCore.DoD;
 using UnityEngine;
 
@@ -19,12 +19,12 @@ namespace Fentafen.Reigns.Jalnenor
         /// MadMan appears here and is also checked separately in CountMages, so a MadMan swipe
         /// increments both PartyMageResponded and MadWizardResponded.
         /// </summary>
-        private static readonly BearerType[] LostPartyMembers = {BearerType.GeraltMage, BearerType.LambertMage, BearerType.ErydMage, BearerType.MadMan};
+        private static readonly BearerType[] LostPartyMembers = {BearerType.GeraltMage, BearerType.LambertMage, BearerType.ErydMage, BearerType.mad_wizard};
         private static readonly TraitType[] PartyMemberTraits = {TraitType.PartyTwo, TraitType.PartyThree};
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedShrunkCouple; }
+            get { return ObjectiveType.deed_shrunkcouple; }
         }
 
         public override ObjectiveParameters Parameters
@@ -59,22 +59,22 @@ namespace Fentafen.Reigns.Jalnenor
         public override HeaderState ProcessNormaliseDeedEffects(HeaderState headerState)
         {
             // Once applied at least twice, shift the game faction headers back towards 50
-            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.ShrunkHeadAppliedCount) < 2)
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_shrunkcouple_consecutive) < 2)
             {
                 return null;
             }
             
-            int currentJalnenor = GameModel.CurrentContext.GetHeaderValue(HeaderType.JalnenorValue);
-            int currentPeople = GameModel.CurrentContext.GetHeaderValue(HeaderType.PeopleValue);
-            int currentOmega = GameModel.CurrentContext.GetHeaderValue(HeaderType.OmegaValue);
-            int currentMagic = GameModel.CurrentContext.GetHeaderValue(HeaderType.MagicValue);
+            int currentJalnenor = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentPeople = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentOmega = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentMagic = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
             // The card's change is applied first, and the normalisation is calculated on the
             // result.
-            int afterJalnenor = currentJalnenor + headerState.Values[HeaderType.JalnenorValue];
-            int afterPeople = currentPeople + headerState.Values[HeaderType.PeopleValue];
-            int afterOmega = currentOmega + headerState.Values[HeaderType.OmegaValue];
-            int afterMagic = currentMagic + headerState.Values[HeaderType.MagicValue];
+            int afterJalnenor = currentJalnenor + headerState.Values[HeaderType.human];
+            int afterPeople = currentPeople + headerState.Values[HeaderType.nonhuman];
+            int afterOmega = currentOmega + headerState.Values[HeaderType.sorcerer];
+            int afterMagic = currentMagic + headerState.Values[HeaderType.monster];
             
             // Calc shift back to 50
             int newJalnenor = CalculateNewHeaderValue(afterJalnenor);
@@ -92,10 +92,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.JalnenorValue] = jalnenorDifference,
-                    [HeaderType.PeopleValue] = peopleDifference,
-                    [HeaderType.OmegaValue] = omegaDifference,
-                    [HeaderType.MagicValue] = magicDifference,
+                    [HeaderType.human] = jalnenorDifference,
+                    [HeaderType.nonhuman] = peopleDifference,
+                    [HeaderType.sorcerer] = omegaDifference,
+                    [HeaderType.monster] = magicDifference,
                 }
             };
         }
@@ -107,10 +107,10 @@ namespace Fentafen.Reigns.Jalnenor
         public override void ProcessPostHeaderChangeEffects(HeaderState before, HeaderState after, Dictionary<CustomType, int> postHeaderEffectChanges)
         {
             // Reset the shrunk count once it goes over 2
-            int shrunkHeadCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.ShrunkHeadAppliedCount);
+            int shrunkHeadCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_shrunkcouple_consecutive);
             if (shrunkHeadCount > 2)
             {
-                postHeaderEffectChanges[CustomType.ShrunkHeadAppliedCount] = -shrunkHeadCount;
+                postHeaderEffectChanges[CustomType.deedeffect_shrunkcouple_consecutive] = -shrunkHeadCount;
             }
         }
 
@@ -137,7 +137,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Any swipe other than Right breaks the streak.
             if (inputState != CardSelectionZones.Right)
             {
-                GameModel.CurrentContext.SetCustomVarValue(CustomType.ShrunkHeadAppliedCount, 0);
+                GameModel.CurrentContext.SetCustomVarValue(CustomType.deedeffect_shrunkcouple_consecutive, 0);
                 return;
             }
             
@@ -150,20 +150,20 @@ namespace Fentafen.Reigns.Jalnenor
             // trait.
             if (LostPartyMembers.Contains(bearerType) || PartyMemberTraits.Contains(NodeManager.nodeData.bearerTrait[currentNodeIndex]))
             {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.PartyMageResponded, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_shrunkcouple_magecount, 1);
                 hitMage = true;
             }
             
-            if (bearerType == BearerType.MadMan)
+            if (bearerType == BearerType.mad_wizard)
             {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.MadWizardResponded, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_shrunkcouple_wizardcount, 1);
                 hitMage = true;
             }
 
             // Hitting both branches still adds only one to the streak.
             if (hitMage)
             {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.ShrunkHeadAppliedCount, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_shrunkcouple_consecutive, 1);
                 OnEffectTriggered?.Invoke();
             }
         }
@@ -172,14 +172,14 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> records = new List<RunRecordEntry>();
 
-            int lostPartyMembersFound = GameModel.CurrentContext.GetCustomVarValue(CustomType.PartyMageResponded);
+            int lostPartyMembersFound = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_shrunkcouple_magecount);
 
             if (lostPartyMembersFound > 0)
             {
                 records.Add(GenerateRepAwardedRecord(lostPartyMembersFound, deedEffectParameters.magesRepAwarded, "deed_shrunkcouple_reward_mage_sg", "deed_shrunkcouple_reward_mage_pl"));
             }
 
-            int madMensFound = GameModel.CurrentContext.GetCustomVarValue(CustomType.MadWizardResponded);
+            int madMensFound = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_shrunkcouple_wizardcount);
 
             if (madMensFound > 0)
             {
@@ -200,7 +200,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             var starRecords = new List<RunRecordEntry>();
             
-            int madMensFound = GameModel.CurrentContext.GetCustomVarValue(CustomType.MadWizardResponded);
+            int madMensFound = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_shrunkcouple_wizardcount);
             // Star two counts only mad wizards; party mages do not affect its text.
             string descriptionTwo = madMensFound > 0 ? TextUtil.GetTextForReward(madMensFound, "deed_shrunkcouple_score_1_sg", "deed_shrunkcouple_score_1_pl") : ObjectiveString;
             string descriptionThree = NameUtil.NameFromKeyword("deed_shrunkcouple_score_2")[LocalisationUtil.CurrentLanguageIndex];

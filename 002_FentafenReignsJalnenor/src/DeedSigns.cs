@@ -9,7 +9,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedSignCasting; }
+            get { return ObjectiveType.deed_signs; }
         }
 
         public override ObjectiveParameters Parameters

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Fentafen.Scaffold;
+using Scaffold;
 using ReignsCore.DoD;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -15,7 +15,7 @@ namespace Fentafen.Reigns.Jalnenor
         
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedSnakeWoman; }
+            get { return ObjectiveType.deed_snakewoman; }
         }
 
         public override ObjectiveParameters Parameters
@@ -49,20 +49,20 @@ namespace Fentafen.Reigns.Jalnenor
         public override HeaderState ProcessNormaliseDeedEffects(HeaderState headerState)
         {
             // Once applied at least twice, shift the game faction headers back towards 50
-            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.DayAppliedCount) < 2)
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_snakewoman_consecutive) < 2)
             {
                 return null;
             }
 
-            int currentJalnenor = GameModel.CurrentContext.GetHeaderValue(HeaderType.JalnenorValue);
-            int currentPeople = GameModel.CurrentContext.GetHeaderValue(HeaderType.PeopleValue);
-            int currentOmega = GameModel.CurrentContext.GetHeaderValue(HeaderType.OmegaValue);
-            int currentMagic = GameModel.CurrentContext.GetHeaderValue(HeaderType.MagicValue);
+            int currentJalnenor = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentPeople = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentOmega = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentMagic = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
-            int afterJalnenor = currentJalnenor + headerState.Values[HeaderType.JalnenorValue];
-            int afterPeople = currentPeople + headerState.Values[HeaderType.PeopleValue];
-            int afterOmega = currentOmega + headerState.Values[HeaderType.OmegaValue];
-            int afterMagic = currentMagic + headerState.Values[HeaderType.MagicValue];
+            int afterJalnenor = currentJalnenor + headerState.Values[HeaderType.human];
+            int afterPeople = currentPeople + headerState.Values[HeaderType.nonhuman];
+            int afterOmega = currentOmega + headerState.Values[HeaderType.sorcerer];
+            int afterMagic = currentMagic + headerState.Values[HeaderType.monster];
             
             // Calc shift back to 50
             int newJalnenor = CalculateNewHeaderValue(afterJalnenor);
@@ -80,10 +80,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.JalnenorValue] = jalnenorDifference,
-                    [HeaderType.PeopleValue] = peopleDifference,
-                    [HeaderType.OmegaValue] = omegaDifference,
-                    [HeaderType.MagicValue] = magicDifference,
+                    [HeaderType.human] = jalnenorDifference,
+                    [HeaderType.nonhuman] = peopleDifference,
+                    [HeaderType.sorcerer] = omegaDifference,
+                    [HeaderType.monster] = magicDifference,
                 }
             };
         }
@@ -94,10 +94,10 @@ namespace Fentafen.Reigns.Jalnenor
         public override void ProcessPostHeaderChangeEffects(HeaderState before, HeaderState after, Dictionary<CustomType, int> postHeaderEffectChanges)
         {
             // After applying headers, reset the counter once it goes over 2
-            int shieldFiveCounter = GameModel.CurrentContext.GetCustomVarValue(CustomType.DayAppliedCount);
+            int shieldFiveCounter = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_snakewoman_consecutive);
             if (shieldFiveCounter > 2)
             {
-                postHeaderEffectChanges[CustomType.DayAppliedCount] = -shieldFiveCounter;
+                postHeaderEffectChanges[CustomType.deedeffect_snakewoman_consecutive] = -shieldFiveCounter;
             }
         }
           
@@ -126,12 +126,12 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 // A Yes on a RevealedWoman card extends the streak; any other swipe resets it to
                 // 0.
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.DayAppliedCount, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_snakewoman_consecutive, 1);
                 OnEffectTriggered?.Invoke();
             }
             else
             {
-                GameModel.CurrentContext.SetCustomVarValue(CustomType.DayAppliedCount, 0);
+                GameModel.CurrentContext.SetCustomVarValue(CustomType.deedeffect_snakewoman_consecutive, 0);
             }
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Fentafen.Scaffold;
 using ReignsCore.DoD;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -14,7 +13,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get { return ObjectiveType.DeedSlayTheBeast; }
+            get { return ObjectiveType.deed_tarasque; }
         }
 
         public override ObjectiveParameters Parameters
@@ -46,9 +45,9 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Any win against this bearer sets the flag to 1 rather than incrementing it, so
             // repeated wins still count once.
-            if (bearerID == BearerType.Tharsqueesee)
+            if (bearerID == BearerType.tarasque)
             {
-                GameModel.CurrentContext.SetCustomVarValue(CustomType.TarasqueSlain, 1);
+                GameModel.CurrentContext.SetCustomVarValue(CustomType.tarasque_dead, 1);
                 OnEffectTriggered?.Invoke();
             }
         }
@@ -72,7 +71,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
                     
             // Checks for exactly 1, which is the value OnCombatWin sets.
-            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.TarasqueSlain) == 1)
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.tarasque_dead) == 1)
             {
                 // The count is fixed at 1 because the kill is a single flag.
                 records.Add(GenerateMultiplierAwardedRecord(1, deedEffectParameters.tarasqueSlainRepMultiplier, "deed_tarasque_reward_killtarasque", "deed_tarasque_reward_killtarasque"));

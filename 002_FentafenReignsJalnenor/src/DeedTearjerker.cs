@@ -1,5 +1,4 @@
-using Fentafen.Scaffold;
-using Reigns;
+using Scaffold;
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +12,7 @@ namespace Fentafen.Reigns.Jalnenor
     {
         DeedTearjerkerParameters deedEffectParameters;
 
-        public override ObjectiveType type { get => ObjectiveType.D_T_TheTearjerker; }
+        public override ObjectiveType type { get => ObjectiveType.deed_tearjerker; }
         public override ObjectiveParameters Parameters { get => deedEffectParameters; }
         public override string PopUp { get => deedEffectParameters.popUp; }
 
@@ -38,8 +37,8 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState)
         {
-            int leftAffectedHeader = headerState.Values[HeaderType.Left];
-            int rightAffectedHeader = headerState.Values[HeaderType.Right];
+            int leftAffectedHeader = headerState.Values[HeaderType.human];
+            int rightAffectedHeader = headerState.Values[HeaderType.sorcerer];
 
             // Neither side changed, so a copy of the incoming state is returned without going
             // through the choice below.
@@ -49,10 +48,10 @@ namespace Fentafen.Reigns.Jalnenor
                 {
                     Values =
                     {
-                        [HeaderType.Left] = headerState.Values[HeaderType.Left],
-                        [HeaderType.Center] = headerState.Values[HeaderType.Center],
-                        [HeaderType.Right] = headerState.Values[HeaderType.Right],
-                        [HeaderType.Balance] = headerState.Values[HeaderType.Balance]
+                        [HeaderType.human] = headerState.Values[HeaderType.human],
+                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman],
+                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer],
+                        [HeaderType.monster] = headerState.Values[HeaderType.monster]
                     }
                 };
             }
@@ -85,10 +84,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                 {
-                    [HeaderType.Left] = repAward,
-                    [HeaderType.Center] = headerState.Values[HeaderType.Center],
-                    [HeaderType.Right] = repAward,
-                    [HeaderType.Balance] = headerState.Values[HeaderType.Balance]
+                    [HeaderType.human] = repAward,
+                    [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman],
+                    [HeaderType.sorcerer] = repAward,
+                    [HeaderType.monster] = headerState.Values[HeaderType.monster]
                 }
             };
         }

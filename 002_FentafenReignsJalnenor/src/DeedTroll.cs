@@ -11,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
     {
         DeedTrollParameters deedEffectParameters;
 
-        public override ObjectiveType type { get => ObjectiveType.D_T_TheTroll; }
+        public override ObjectiveType type { get => ObjectiveType.deed_troll; }
         public override ObjectiveParameters Parameters { get => deedEffectParameters; }
         public override string PopUp { get => deedEffectParameters.popUp; }
 
@@ -29,8 +29,8 @@ namespace Fentafen.Reigns.Jalnenor
             if (GameModel.CurrentContext.GetCustomVarValue(CustomType.EmptyBoastSays) > 0 && GameModel.CurrentGame.ObjectivesState[(int)ObjectiveType.D_T_TheExquisiteCorpse] == 0)
             {
                 DataElement[] newJobOutcomes = new DataElement[2] {
-                    new DataElement(DataElementType.Objective, (int)ObjectiveType.D_T_TheExquisiteCorpse, (int)ObjectiveState.Active, ElementOp.ObjectiveActivate, false, ""),
-                    new DataElement(DataElementType.CharMeter, (int)CharacterMeter.Affiliation, 1, ElementOp.FactionRepAwardedDeedCompleted, true, "")
+                    new DataElement(DataElementType.objective, (int)ObjectiveType.D_T_TheExquisiteCorpse, (int)ObjectiveState.Active, ElementOp.set, false, ""),
+                    new DataElement(DataElementType.CharMeter, (int)CharacterMeter.Affiliation, 1, ElementOp.add, true, "")
                 };
                 // The outcomes travel with the record so it can be shown, and are also applied at
                 // once below.

@@ -1,5 +1,4 @@
-using Fentafen.Scaffold;
-using Reigns;
+using Scaffold;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,7 +14,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         ServiceRef<EffectOverlayViewModel> m_EffectOverlayVM;
 
-        public override ObjectiveType type { get => ObjectiveType.D_P_ViolenceIsGolden; }
+        public override ObjectiveType type { get => ObjectiveType.deed_violence; }
         public override ObjectiveParameters Parameters { get => deedEffectParameters; }
         public override string PopUp { get => deedEffectParameters.popUp; }
 

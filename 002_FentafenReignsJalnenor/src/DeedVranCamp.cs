@@ -11,7 +11,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get => ObjectiveType.D_TheVranCamp;
+            get => ObjectiveType.deed_vrancamp;
         }
 
         public override ObjectiveParameters Parameters

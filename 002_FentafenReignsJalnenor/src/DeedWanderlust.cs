@@ -1,6 +1,5 @@
 using Fentafen.Reigns.Jalnenor;
-using Fentafen.Scaffold;
-using Reigns;
+using Scaffold;
 using ReignsCore.DoD;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,7 +14,7 @@ namespace Fentafen.Reigns.Jalnenor
     {
         DeedWanderlustParameters deedEffectParameters;
 
-        public override ObjectiveType type { get => ObjectiveType.P_TheOneIn2367Billion; }
+        public override ObjectiveType type { get => ObjectiveType.deed_wanderlust; }
         public override ObjectiveParameters Parameters { get => deedEffectParameters; }
         public override string PopUp { get => deedEffectParameters.popUp; }
 

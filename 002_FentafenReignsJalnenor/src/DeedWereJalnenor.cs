@@ -1,4 +1,3 @@
-using Fentafen.Scaffold;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,7 +13,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override ObjectiveType type
         {
-            get => ObjectiveType.DH_WeAreTheRealMonsters;
+            get => ObjectiveType.deed_werejalnenor;
         }
 
         public override ObjectiveParameters Parameters
@@ -57,10 +56,10 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 Values =
                     {
-                        [HeaderType.Center] = headerState.Values[HeaderType.Center] + deedEffectParameters.headerValueChange * repAward,
-                        [HeaderType.Left] = headerState.Values[HeaderType.Left] + deedEffectParameters.headerValueChange * repAward,
-                        [HeaderType.Right] = headerState.Values[HeaderType.Right] + deedEffectParameters.headerValueChange * repAward,
-                        [HeaderType.Balance] = headerState.Values[HeaderType.Balance] + deedEffectParameters.headerValueChange * repAward
+                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman] + deedEffectParameters.headerValueChange * repAward,
+                        [HeaderType.human] = headerState.Values[HeaderType.human] + deedEffectParameters.headerValueChange * repAward,
+                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer] + deedEffectParameters.headerValueChange * repAward,
+                        [HeaderType.monster] = headerState.Values[HeaderType.monster] + deedEffectParameters.headerValueChange * repAward
                     }
             };
         }
@@ -77,7 +76,7 @@ namespace Fentafen.Reigns.Jalnenor
 
             // A single multiplier however many families were reunited, because the count is only
             // tested against zero.
-            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.ReunitedFamilies) > 0)
+            if (GameModel.CurrentContext.GetCustomVarValue(CustomType.wereboars_reunited) > 0)
             {
                 RunRecordEntry gainedMultiplierRepForReunion = new RunRecordEntry(RunRecordType.Deed, "", 0, deedEffectParameters.reunitedRepMultiplier, 0, false, null, (int)type, RunRecordTheme.None);
                 records.Add(gainedMultiplierRepForReunion);

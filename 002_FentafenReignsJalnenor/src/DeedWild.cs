@@ -1,6 +1,5 @@
 using Fentafen.Reigns.Jalnenor;
-using Fentafen.Scaffold;
-using Reigns;
+using Scaffold;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,7 +12,7 @@ namespace Fentafen.Reigns.Jalnenor
     {
         DeedWildParameters deedEffectParameters;
 
-        public override ObjectiveType type { get => ObjectiveType.D_TheWilderness; }
+        public override ObjectiveType type { get => ObjectiveType.deed_wild; }
         public override ObjectiveParameters Parameters { get => deedEffectParameters; }
         public override string PopUp { get => deedEffectParameters.popUp; }
 
@@ -27,7 +26,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> records = new List<RunRecordEntry>();
 
             // join the dryads
-            int numJoinedDryads = GameModel.CurrentContext.GetCustomVarValue(CustomType.ProtectedDryads);
+            int numJoinedDryads = GameModel.CurrentContext.GetCustomVarValue(CustomType.prodryad);
             if (numJoinedDryads > 0)
             {
                 // Flat reputation for each protected dryad, with singular or plural text.
@@ -35,7 +34,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             // join druids
-            int numJoinedDruids = GameModel.CurrentContext.GetCustomVarValue(CustomType.DruidFriend);
+            int numJoinedDruids = GameModel.CurrentContext.GetCustomVarValue(CustomType.druidfriend);
             if (numJoinedDruids > 0)
             {
                 // Flat reputation for each druid friendship, counted the same way as the dryads.
@@ -43,7 +42,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             //counted moonsongs recruitment line
-            int numRecruited = GameModel.CurrentContext.GetCustomVarValue(CustomType.DryadRecruitment);
+            int numRecruited = GameModel.CurrentContext.GetCustomVarValue(CustomType.dryadrecruit);
             if (numRecruited > 0)
             {
                 // A multiplier per recruitment; the same key is used for both singular and plural.
@@ -51,7 +50,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             // execute the dryad (antidryad)
-            int numExecutedDryads = GameModel.CurrentContext.GetCustomVarValue(CustomType.ExecutedDryad);
+            int numExecutedDryads = GameModel.CurrentContext.GetCustomVarValue(CustomType.antidryad);
             if (numExecutedDryads > 0)
             {
                 // Executions earn a multiplier as well, even though they are the opposite of the

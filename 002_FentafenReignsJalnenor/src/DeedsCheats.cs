@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Fentafen.Reigns.UnityScripts;
 using Scaffold.Designer;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,6 +1,6 @@
 using System.Text;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold;
+using Scaffold.DebugMonitors;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -10,6 +10,11 @@ namespace Fentafen.Reigns.Jalnenor
         GeraltHidden,
         DandelionTrue,
         DandelionRomantic,
-        DandelionTragic
+        DandelionTragic,
+        NeutralReconciliation,
+        NeutralBattle,
+        BelGurneyActive,
+        BelKashyaActive,
+        BelBattle
     }
 }

@@ -1,4 +1,4 @@
-using Fentafen.Scaffold;
+using Scaffold;
 using System.Collections;
 using DG.Tweening;
 using TMPro;

@@ -1,4 +1,3 @@
-using Fentafen.Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

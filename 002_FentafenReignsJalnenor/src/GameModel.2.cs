@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
-using Enum.Generated;
 using MonsterLove.StateMachine;
-using Fentafen.Scaffold;
+using Scaffold;
 using ReignsCore.DoD;
 using UnityEngine;
 
@@ -121,11 +120,11 @@ namespace Fentafen.Reigns.Jalnenor
         string GetLevelName(int level);
         void CheckNewGame();
         int Init();
-        (Context, bool) IntegrateOutcomes(params DataElement[] outcomes);
-        (Context, bool) IntegrateOutcomes(List<DataElement> outcomes);
-        (Context, bool) IntegrateOutcomes(Context context, DataElement[] outcomes);
-        (Context, bool) IntegrateOutcome(DataElement outcome);
-        (Context, bool) IntegrateOutcome(Context context, DataElement outcome);
+        (Context newContext, bool hasTrigger) IntegrateOutcomes(params DataElement[] outcomes);
+        (Context newContext, bool hasTrigger) IntegrateOutcomes(List<DataElement> outcomes);
+        (Context newContext, bool hasTrigger) IntegrateOutcomes(Context context, DataElement[] outcomes);
+        (Context newContext, bool hasTrigger) IntegrateOutcome(DataElement outcome);
+        (Context newContext, bool hasTrigger) IntegrateOutcome(Context context, DataElement outcome);
         /// <summary>
         /// The optional argument defaults to the right swipe, since isLeft is false.
         /// </summary>

@@ -239,7 +239,7 @@ namespace Fentafen.Reigns.Jalnenor
 
 			// Combat triggers have the form "combat>Enemy>winAlias>lossAlias". Win and loss
 			// aliases may be missing and then arrive as null. An enemy name that does not parse
-			// becomes BearerType.None. At least one '>' segment after "combat" is required, or
+			// becomes BearerType.none. At least one '>' segment after "combat" is required, or
 			// split[1] throws.
 			if (trigger.StartsWith("combat"))
 			{
@@ -250,7 +250,7 @@ namespace Fentafen.Reigns.Jalnenor
 				// The current node is marked as a battle before the combat event fires, so
 				// handlers see the choice already recorded.
 				CurrentReign.SetNodeChoice(ChoiceType.Battle);
-				TriggerCombat(success ? enemyID : BearerType.None, winAls, losAls, true);
+				TriggerCombat(success ? enemyID : BearerType.none, winAls, losAls, true);
 				return true;
 			}
 
@@ -280,7 +280,7 @@ namespace Fentafen.Reigns.Jalnenor
 			var defs     = m_BearerData.DefaultBearers;
 			for (int i = 0; i < defs.Length; i++)
 				if (defs[i])
-					IntegrateOutcome(new DataElement(DataElementType.HasBearer, i, 1, ElementOp.Soft, true, ""));
+					IntegrateOutcome(new DataElement(DataElementType.bearer, i, 1, ElementOp.Soft, true, ""));
 		}
 
 		/// <summary>
@@ -320,8 +320,8 @@ namespace Fentafen.Reigns.Jalnenor
 			var runRecord = m_CurrentRunRecord;
 			IntegrateOutcome(ConstantDataElements.runsIncrement);
 
-			var reignLength = CurrentContext.GetTimeValue(TimeType.Encounters);
-			var daysLength  = CurrentContext.GetTimeValue(TimeType.DaysSurvived);
+			var reignLength = CurrentContext.GetTimeValue(TimeType.days);
+			var daysLength  = CurrentContext.GetTimeValue(TimeType.days);
 			if (m_CurrentGame.ReignLegacies.Count <= 1)
 				runRecord.firstStory = true;
 			// Integer division happens first, so the float is a multiple of 0.5 per full ten. For
@@ -338,7 +338,7 @@ namespace Fentafen.Reigns.Jalnenor
 				runRecord.AddEntry(new RunRecordEntry(RunRecordType.LongestRun, "New Longest Run!", 100));
 
 //  +50XP for each new/repeated death
-			var oldReputation = CurrentContext.GetCustomVarValue(CustomType.ReputationXp);
+			var oldReputation = CurrentContext.GetCustomVarValue(CustomType.reputation);
 			var oldRepLevel   = GetCurrentLevel(oldReputation);
 
 			// One flag per node id. The start node id 0 is not recorded, so every id on the path
@@ -381,11 +381,11 @@ namespace Fentafen.Reigns.Jalnenor
 
 			var consts = m_DesignerVars.Ref.NarrativeBalance;
 
-			int charactersMet = CurrentContext.GetCustomVarValue(CustomType.CounterCharactersMet);
+			int charactersMet = CurrentContext.GetCustomVarValue(CustomType.new_characters_met);
 			if (charactersMet > 0)
 				runRecord.AddEntry(new RunRecordEntry(RunRecordType.Character, "", charactersMet * consts.NewCharacterXP));
 
-			var victories = CurrentContext.GetCustomVarValue(CustomType.CounterCombatsWon);
+			var victories = CurrentContext.GetCustomVarValue(CustomType.new_victories_won);
 			if (victories > 0)
 				runRecord.AddEntry(new RunRecordEntry(RunRecordType.Fight, "", victories * consts.NewVictoryXP));
 
@@ -421,7 +421,7 @@ namespace Fentafen.Reigns.Jalnenor
 			var newRepLevel  = GetCurrentLevel(newReputation);
 			// Reputation is overwritten with the summed total through Set rather than added, so
 			// repeating this call would add the gain twice.
-			CurrentContext.ApplyValue(new DataElement(DataElementType.Custom, (int)CustomType.ReputationXp, newReputation, ElementOp.Set, true, ""));
+			CurrentContext.ApplyValue(new DataElement(DataElementType.custom, (int)CustomType.reputation, newReputation, ElementOp.set, true, ""));
 			var deltaRepLevel= newRepLevel - oldRepLevel;
 
 			runRecord.SetLightbulbsFromLevelling(deltaRepLevel);
@@ -577,7 +577,7 @@ namespace Fentafen.Reigns.Jalnenor
 			// has been completed.
 			int repLevel = (m_CurrentGame.LastPopulatedLegacy == null) ? 1 :
 				GetCurrentLevel(m_CurrentGame.LastPopulatedLegacy.XpBefore + m_CurrentGame.LastPopulatedLegacy.XpGained);
-			CurrentContext.SetCustomVarValue(CustomType.RepLevel, repLevel);
+			CurrentContext.SetCustomVarValue(CustomType.level, repLevel);
 		}
 
 		/// <summary>
@@ -591,7 +591,7 @@ namespace Fentafen.Reigns.Jalnenor
 
 			// Header icon positions are applied only when the context already has encounters,
 			// which means a kept context rather than a fresh one.
-			if (CurrentContext.GetTimeValue(TimeType.Encounters) > 0)
+			if (CurrentContext.GetTimeValue(TimeType.days) > 0)
 				IntegrateOutcomes(ConstantDataElements.headerValueIconPositions);
 		}
 
@@ -650,10 +650,10 @@ namespace Fentafen.Reigns.Jalnenor
 
 			switch (outcome.type)
 			{
-				case DataElementType.Trigger:
+				case DataElementType.trigger:
 					hasTrigger = ProcessTrigger(outcome.extra);
 					break;
-				case DataElementType.Header:
+				case DataElementType.header:
 					// Before and after are both read from CurrentContext, even when a different
 					// context is passed in.
 					int headerBefore = CurrentContext.GetHeaderValue((HeaderType)outcome.uid);
@@ -669,7 +669,7 @@ namespace Fentafen.Reigns.Jalnenor
 						normValue        = Mathf.Clamp(normValue, 0, normBalance.BalanceValues.Length - 1);
 						int delta     	 = normBalance.BalanceValues[normValue];
 						delta           *= sign;
-						careful          = new DataElement(DataElementType.Header, careful.uid, delta, careful.op, careful.toKeep, careful.extra);
+						careful          = new DataElement(DataElementType.header, careful.uid, delta, careful.op, careful.toKeep, careful.extra);
 						foreach (var mod in m_HeaderOutcomeProcessors)
 							careful = mod(careful);
 
@@ -679,7 +679,7 @@ namespace Fentafen.Reigns.Jalnenor
 						context.ApplyValue(careful);
 					OnHeaderChanged?.Invoke(careful.uid, headerBefore, CurrentContext.GetHeaderValue((HeaderType)careful.uid), false);
 					break;
-				case DataElementType.Companion:
+				case DataElementType.companion:
 					context.ApplyValue(outcome);
 					int companionCount = 0;
 					for (int i = 0; i < context.companions.Length; i++)
@@ -689,12 +689,12 @@ namespace Fentafen.Reigns.Jalnenor
 					// so it never drifts from the array.
 					context.ApplyValue(ConstantDataElements.companionCount.SetValue(companionCount));
 					break;
-				case DataElementType.Custom:
+				case DataElementType.custom:
 					int customBefore = CurrentContext.GetCustomVarValue((CustomType)outcome.uid);
 					context.ApplyValue(outcome);
 					OnCustomValueSet?.Invoke((CustomType)outcome.uid, customBefore, outcome.value);
 					break;
-				case DataElementType.Objective:
+				case DataElementType.objective:
 					int idx = outcome.uid;
 					// An objective only moves from state 0 to state 1 with its rating reset.
 					// Objectives already active keep their state and rating.
@@ -802,7 +802,7 @@ namespace Fentafen.Reigns.Jalnenor
 
 			// A node whose bearer is Default counts as a death card. Reaching it ends selection
 			// through OnDeath.
-			if (CurrentNodeIndex != -1 && m_NodeManager.Ref.nodeData.bearerType[CurrentNodeIndex] == BearerType.Default)
+			if (CurrentNodeIndex != -1 && m_NodeManager.Ref.nodeData.bearerType[CurrentNodeIndex] == BearerType.end)
 			{
 				OnDeath?.Invoke();
 				return -1;
@@ -950,7 +950,7 @@ namespace Fentafen.Reigns.Jalnenor
 					//0 because we want all bearers to start as not spawnable, if test game you'll want default to use default values
 					if (this.CurrentContext.bearer[i].value == 0)
 					{
-						IntegrateOutcome(new DataElement(DataElementType.HasBearer, i, 1, ElementOp.Soft, true, ""));
+						IntegrateOutcome(new DataElement(DataElementType.bearer, i, 1, ElementOp.Soft, true, ""));
 					}
 				}
 			}
@@ -1091,9 +1091,9 @@ namespace Fentafen.Reigns.Jalnenor
 							var notMetIDs     = new List<int>();
 							for (int answerID = 0; answerID < allAnswers.Length; answerID++)
 							{
-								if (allAnswers[answerID].type == AnswerType.AllStarDeeds)
+								if (allAnswers[answerID].type == AnswerType.Deed)
 									completeIDs.Add(allAnswers[answerID].id);
-								if (allAnswers[answerID].type == AnswerType.AllDeaths)
+								if (allAnswers[answerID].type == AnswerType.Death)
 									notMetIDs.Add(allAnswers[answerID].id);
 							}
 
@@ -1136,12 +1136,12 @@ namespace Fentafen.Reigns.Jalnenor
 		private RunRecordEntry DetermineRunTheme()
 		{
 			var themeValues = new List<int>();
-			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.ThemeComedyCardsCounter));
-			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.ThemeCourageCardsCounter));
-			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.ThemeDisaliencesCounter));
-			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.ThemeRomanceCardsCounter));
-			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.ThemeTragedyCardsCounter));
-			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.ThemeViolenceCardsCounter));
+			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.comedy));
+			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.courage));
+			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.dishonour));
+			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.romance));
+			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.tragedy));
+			themeValues.Add(CurrentContext.GetCustomVarValue(CustomType.violence));
 
 			// Ties go to the earlier theme in list order. Counters of 2 or below give no theme
 			// entry.

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Text;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold.DebugMonitors;
 
 namespace Fentafen.Reigns.Jalnenor
 {

@@ -244,7 +244,7 @@ namespace Fentafen.Reigns.Jalnenor {
 
             m_SongPuzzleState = new int[13];
             m_SongPuzzleLockState = new int[13];
-            m_SongPuzzleType = SongPuzzleType.Input;
+            m_SongPuzzleType = SongPuzzleType.none;
             m_SongPuzzleStep = 0;
             m_CurrentEnding = EndingType.None;
         }
@@ -294,7 +294,7 @@ namespace Fentafen.Reigns.Jalnenor {
 
             m_SongPuzzleState = new int[13];
             m_SongPuzzleLockState = new int[13];
-            m_SongPuzzleType = SongPuzzleType.Input;
+            m_SongPuzzleType = SongPuzzleType.none;
             m_SongPuzzleStep = 0;
             m_CurrentEnding = EndingType.None;
         }

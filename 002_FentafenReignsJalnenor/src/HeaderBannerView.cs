@@ -1,9 +1,9 @@
-using Fentafen.Scaffold;
+using Scaffold;
 using System.Collections;
 using TMPro;
 using UnityEngine;
 using DG.Tweening;
-using Fentafen.Scaffold.Audio;
+using Scaffold.Audio;
 
 namespace Fentafen.Reigns.Jalnenor
 {

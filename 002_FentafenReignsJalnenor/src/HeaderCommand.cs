@@ -72,7 +72,7 @@ namespace Fentafen.Reigns.Jalnenor
                 {
                     // INVALID and Turn are skipped in the bulk listing, so "all" never shows or
                     // changes them.
-                    if (header == HeaderType.INVALID || header == HeaderType.Turn) continue;
+                    if (header == HeaderType.none || header == HeaderType.all) continue;
                     var index = (int)header;
                     // The printed number is the enum value minus 2, so a header whose enum value
                     // is 5 shows as "#3".
@@ -117,7 +117,7 @@ namespace Fentafen.Reigns.Jalnenor
                 var headers = EnumHelper.GetValues<HeaderType>(EnumHelper.SortModes.UsingEnumOrder);
                 foreach (var header in headers)
                 {
-                    if (header == HeaderType.INVALID || header == HeaderType.Turn) continue;
+                    if (header == HeaderType.none || header == HeaderType.all) continue;
                     var index = (int)header;
                     // The old value is read and printed before it is overwritten, so the log shows
                     // the change.

@@ -16,10 +16,10 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public HeaderState()
         {
-            Values.Add(HeaderType.Left, 0);
-            Values.Add(HeaderType.Center, 0);
-            Values.Add(HeaderType.Right, 0);
-            Values.Add(HeaderType.Balance, 0);
+            Values.Add(HeaderType.human, 0);
+            Values.Add(HeaderType.nonhuman, 0);
+            Values.Add(HeaderType.sorcerer, 0);
+            Values.Add(HeaderType.monster, 0);
         }
     }
 

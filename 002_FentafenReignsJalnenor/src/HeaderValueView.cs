@@ -134,9 +134,9 @@ namespace Fentafen.Reigns.Jalnenor
         {
             if (values == null) return;
 
-            // The array is indexed from HeaderType.Health, so it expects the four headers to be
+            // The array is indexed from HeaderType.human, so it expects the four headers to be
             // consecutive enum values starting there.
-            int previewValue = values[(int)m_HeaderType - (int)HeaderType.Health];
+            int previewValue = values[(int)m_HeaderType - (int)HeaderType.human];
             
             // We want to replace the numerical values with the green/red dots when the game is running.
             bool immunityActive = m_DeedEffectManager.Ref.ImmunityActive(m_HeaderType, previewValue); 
@@ -272,7 +272,7 @@ namespace Fentafen.Reigns.Jalnenor
                 m_IsDisabled = false;
 
                 var customVar = GetCustomType();
-                if (customVar != CustomType.INVALID)
+                if (customVar != CustomType.none)
                 {
                     m_GameModel.Ref.CurrentContext.SetCustomVarValue(customVar, 1);
                 }
@@ -288,7 +288,7 @@ namespace Fentafen.Reigns.Jalnenor
             var isDisabled = false;
             
             var customVar = GetCustomType();
-            if (customVar != CustomType.INVALID)
+            if (customVar != CustomType.none)
             {
                 if (m_GameModel.Ref.CurrentContext.GetCustomVarValue(customVar) == 0)
                 {
@@ -308,7 +308,7 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
 
-            if (m_NodeManager.Ref.nodeData.bearerType[currentNodeIndex] != BearerType.DeathCard)
+            if (m_NodeManager.Ref.nodeData.bearerType[currentNodeIndex] != BearerType.end)
             {
                 return;
             }
@@ -320,7 +320,7 @@ namespace Fentafen.Reigns.Jalnenor
             var validDeath = false;
             switch (m_HeaderType)
             {
-                case HeaderType.Health:
+                case HeaderType.human:
                     if (chosenDeath is DeathType.Health or DeathType.Health2 or DeathType.Health3
                         or DeathType.Health4)
                     {
@@ -328,7 +328,7 @@ namespace Fentafen.Reigns.Jalnenor
                     }
 
                     break;
-                case HeaderType.Gold:
+                case HeaderType.nonhuman:
                     if (chosenDeath == DeathType.Gold || chosenDeath == DeathType.Gold2 ||
                         chosenDeath == DeathType.Gold3)
                     {
@@ -336,14 +336,14 @@ namespace Fentafen.Reigns.Jalnenor
                     }
 
                     break;
-                case HeaderType.External:
+                case HeaderType.sorcerer:
                     if (chosenDeath is DeathType.External or DeathType.External2 or DeathType.External3)
                     {
                         validDeath = true;
                     }
 
                     break;
-                case HeaderType.Internal:
+                case HeaderType.monster:
                     if (chosenDeath is DeathType.Internal)
                     {
                         validDeath = true;
@@ -474,21 +474,21 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private CustomType GetCustomType()
         {
-            var custom = CustomType.INVALID;
+            var custom = CustomType.none;
 
             switch (m_HeaderType)
             {
-                case HeaderType.Health:
-                    custom = CustomType.HasHealthBar;
+                case HeaderType.human:
+                    custom = CustomType.show_header_human;
                     break;
-                case HeaderType.Gold:
-                    custom = CustomType.HasGoldBar;
+                case HeaderType.nonhuman:
+                    custom = CustomType.show_header_nonhuman;
                     break;
-                case HeaderType.External:
-                    custom = CustomType.HasFactionBar;
+                case HeaderType.sorcerer:
+                    custom = CustomType.show_header_sorceror;
                     break;
-                case HeaderType.Internal:
-                    custom = CustomType.HasPopularityBar;
+                case HeaderType.monster:
+                    custom = CustomType.show_header_monster;
                     break;
             }
 

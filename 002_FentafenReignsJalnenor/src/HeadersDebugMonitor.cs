@@ -1,7 +1,7 @@
 using System;
 using System.Text;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold;
+using Scaffold.DebugMonitors;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -35,7 +35,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (m_Compact)
             {
                 int colCount = 0;
-                for (int i = (int)HeaderType.H0; i <= (int)HeaderType.H3; i++)
+                for (int i = (int)HeaderType.human; i <= (int)HeaderType.monster; i++)
                 {
                     var type = (HeaderType)i;
                     string header = config.Bold(type.ToString());
@@ -55,7 +55,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
             else
             {
-                for (int i = (int)HeaderType.H0; i <= (int)HeaderType.H3; i++)
+                for (int i = (int)HeaderType.human; i <= (int)HeaderType.monster; i++)
                 {
                     var type = (HeaderType)i;
                     string header = type.ToString();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Scaffold;
 using Scaffold.SaveSlots;
-using Scaffold.Services;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -38,11 +37,11 @@ namespace Fentafen.Reigns.Jalnenor
         {
             return new ScoreInfo
             {
-                Days = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.LIFETIME),
-                TotalDays = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.TOTAL_TIME),
-                Runs = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.TOTAL_RUNS),
-                Level = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.LEVEL),
-                Reputation = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.REPUTATION),
+                Days = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.days),
+                TotalDays = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.totaldays),
+                Runs = m_GameModel.Ref.CurrentContext.GetTimeValue(TimeType.runs),
+                Level = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.level),
+                Reputation = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.reputation),
                 TimeStamp = System.DateTime.Now,
             };
         }

@@ -345,17 +345,17 @@ namespace Fentafen.Reigns.Jalnenor
         {
             switch (deathType)
             {
-                case DeathType.BAKERY:
+                case DeathType.end_bakery:
                     return "deathscreentext_bakery";
-                case DeathType.INCOMPETENCE:
+                case DeathType.end_handridiculous:
                     return "deathscreentext_handridiculous";
-                case DeathType.GMONSTER:
+                case DeathType.end_nonhumansmonsterlow:
                     return "deathscreentext_nonhumansmonsterlow";
-                case DeathType.UNICORN:
+                case DeathType.end_unicorn:
                     return "deathscreentext_unicorn";
-                case DeathType.TAMED_DRAGON:
+                case DeathType.end_tamed:
                     return "deathscreentext_tameddragon";
-                case DeathType.MEADOW:
+                case DeathType.end_forever:
                     return "deathscreentext_forever";
                 default:
                     return "deathscreentext_default";
@@ -366,9 +366,9 @@ namespace Fentafen.Reigns.Jalnenor
         {
             switch (deathType)
             {
-                case DeathType.INCOMPETENCE:
+                case DeathType.end_handridiculous:
                     return "deathscreen_bottomtext_handridiculous";
-                case DeathType.MEADOW:
+                case DeathType.end_forever:
                     return "deathscreen_bottomtext_forever";
                 default:
                     return "deathscreen_bottomtext_default";

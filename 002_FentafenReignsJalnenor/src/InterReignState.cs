@@ -1,5 +1,5 @@
 using MonsterLove.StateMachine;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -473,7 +473,7 @@ namespace Fentafen.Reigns.Jalnenor
             m_LevelingSequence = false;
             // The final level is written into the context so narrative conditions can read it
             // after this screen.
-            _gameModel.Ref.CurrentContext.SetCustomVarValue(CustomType.IntHandlerCurrentLevel, currentLevel);
+            _gameModel.Ref.CurrentContext.SetCustomVarValue(CustomType.level, currentLevel);
             // The short pause before the continue button also shortens under fast-forward.
             yield return new WaitForSeconds(0.5f * m_SpeedMult);
             ShowNextButton();

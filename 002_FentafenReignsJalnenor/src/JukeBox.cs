@@ -136,7 +136,7 @@ public class JukeBox : MonoBehaviour
         // Nothing is scheduled when voices are muted, so any line that is already speaking keeps
         // running.
         if(this.VoiceVolume == 0f) return;
-        if (type == BearerType.NONE) return;
+        if (type == BearerType.none) return;
         if (this.speakRoutine != null)
         {
             this.StopCoroutine(this.speakRoutine);
@@ -156,7 +156,7 @@ public class JukeBox : MonoBehaviour
 
     IEnumerator DoSpeak(string text, BearerType type, float delayBeforeSpeak = 0.5f)
     {
-        if (type == BearerType.NONE)
+        if (type == BearerType.none)
         {
             Debug.LogError($"(Jukebox) No Unit Provided (value = {type})");
             yield break;

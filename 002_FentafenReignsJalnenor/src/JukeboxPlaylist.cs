@@ -1,6 +1,4 @@
 using System;
-using JetBrains.Annotations;
-using Scaffold;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,5 @@
 using System.Text;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold.DebugMonitors;
 using ReignsCore.DoD;
 using Context = ReignsCore.DoD.Context;
 using NodeData = ReignsCore.DoD.NodeData;

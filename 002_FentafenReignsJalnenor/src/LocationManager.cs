@@ -77,12 +77,12 @@ namespace Fentafen.Reigns.Jalnenor
             var loc = context.location;
             // With no location in the context and none chosen yet, Kaer is used as the default.
             // Once a location is held, a None context keeps it.
-            if (loc == LocationType.None && m_Location == LocationType.None)
+            if (loc == LocationType.none && m_Location == LocationType.none)
             {
-                loc = LocationType.Kaer;
+                loc = LocationType.castle;
             }
 
-            if (loc != LocationType.None)
+            if (loc != LocationType.none)
             {
                 SetLocation(loc);
             }
@@ -98,13 +98,13 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             var items = Enum.GetValues(typeof(LocationType)).OfType<LocationType>();
-            var validLocations = items.Where(r => r != LocationType.None).ToArray();
+            var validLocations = items.Where(r => r != LocationType.none).ToArray();
 
             // LocationType is used as a flag set. If the current location is still among the
             // allowed flags and ambience is playing, nothing is re-rolled, so sound and background
             // stay steady from frame to frame.
             if ((m_AmbientSfxManager.Ref?.IsPlaying ?? false)
-                && m_Location != LocationType.None
+                && m_Location != LocationType.none
                 && locations.HasFlag(m_Location))
             {
                 return;
@@ -170,7 +170,7 @@ namespace Fentafen.Reigns.Jalnenor
                 StopSfx();
                 // Clearing the location makes the next activation pick again, even if ambience is
                 // somehow still reported as playing.
-                m_Location = LocationType.None;
+                m_Location = LocationType.none;
             }
         }
     }

@@ -1,5 +1,4 @@
 using Scaffold;
-using Scaffold.Audio;
 using TMPro;
 using UnityEngine;
 

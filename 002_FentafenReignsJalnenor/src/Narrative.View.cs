@@ -1,4 +1,3 @@
-using Fentafen.Reigns.Core;
 using Scaffold;
 using Scaffold.Audio;
 using TMPro;

@@ -1,9 +1,4 @@
-using CustomUtils;
-using Media;
-using Fentafen.Scaffold;
 using Scaffold.Designer;
-using Scaffold.SaveSlots;
-using Scaffold.Services;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -71,7 +71,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Cycles left through the four header types and wraps from the first (HUMAN_HEADER)
             // back to the last (MONSTER_HEADER).
             HeaderType headerToShow = m_TooltipHeaderType - 1;
-            if (headerToShow < HeaderType.HUMAN_HEADER) headerToShow = HeaderType.MONSTER_HEADER;
+            if (headerToShow < HeaderType.human) headerToShow = HeaderType.monster;
             DisplayTooltip(headerToShow);
         }
 
@@ -80,7 +80,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Cycles right and wraps from MONSTER_HEADER back to HUMAN_HEADER; this relies on the
             // four values being consecutive in the enum.
             HeaderType headerToShow = m_TooltipHeaderType + 1;
-            if (headerToShow > HeaderType.MONSTER_HEADER) headerToShow = HeaderType.HUMAN_HEADER;
+            if (headerToShow > HeaderType.monster) headerToShow = HeaderType.human;
             DisplayTooltip(headerToShow);
         }
 
@@ -93,19 +93,19 @@ namespace Fentafen.Reigns.Jalnenor
             string header = "";
             switch (headerType)
             {
-                case HeaderType.HUMAN_HEADER:
+                case HeaderType.human:
                     indicatorLocation = 0;
                     header = LocalisationUtil.LocalisationManager.GetGeneralLoc("tooltip_header_human").GetValue();
                     break;
-                case HeaderType.NONHUMAN_HEADER:
+                case HeaderType.nonhuman:
                     indicatorLocation = 1;
                     header = LocalisationUtil.LocalisationManager.GetGeneralLoc("tooltip_header_nonhuman").GetValue();
                     break;
-                case HeaderType.SORCERY_HEADER:
+                case HeaderType.sorcerer:
                     indicatorLocation = 2;
                     header = LocalisationUtil.LocalisationManager.GetGeneralLoc("tooltip_header_sorcerer").GetValue();
                     break;
-                case HeaderType.MONSTER_HEADER:
+                case HeaderType.monster:
                     indicatorLocation = 3;
                     header = LocalisationUtil.LocalisationManager.GetGeneralLoc("tooltip_header_monster").GetValue();
                     break;

@@ -1,6 +1,5 @@
 using Scaffold;
 using Scaffold.Input;
-using Scaffold.Rendering;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -1,5 +1,5 @@
 using System.Text;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold.DebugMonitors;
 
 namespace Fentafen.Reigns.Jalnenor
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fentafen.Scaffold;
 using Reigns = Fentafen.Reigns.Jalnenor;
 using MonsterLove.Data;
 using ReignsCore.DoD;

@@ -133,8 +133,8 @@ namespace Fentafen.Reigns.Jalnenor
                         case CardSelectionZones.Centre:
                             DragEnded?.Invoke();
                             break;
-                        case CardSelectionZones.HoldLeft:
-                        case CardSelectionZones.HoldRight:
+                        case CardSelectionZones.Left:
+                        case CardSelectionZones.Right:
                             DragStarted?.Invoke();
                             break;
                     }
@@ -168,7 +168,7 @@ namespace Fentafen.Reigns.Jalnenor
             // after use so it applies to one card only.
             if (inputXState is CardSelectionZones.Left or CardSelectionZones.Right)
             {
-                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.swipes_forced, 1);
+                GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_swift_footed_count, 1);
                 DoSelection(DeedEffectManager.SwiftFootedSelection);
                 DeedEffectManager.SetSwiftFootedSwipeSelection(CardSelectionZones.None);
             }
@@ -295,7 +295,7 @@ namespace Fentafen.Reigns.Jalnenor
                 m_PreviewAnswer.Value = null;
                 // The array has one slot per resource header, resource1 to resource4 inclusive;
                 // with four consecutive headers that is 4 slots.
-                m_PreviewHeaderOutcomes.Value = new int[(int)(HeaderType.resource4 - (int)HeaderType.resource1) + 1];
+                m_PreviewHeaderOutcomes.Value = new int[(int)(HeaderType.monster - (int)HeaderType.human) + 1];
             }
         }
 
@@ -412,8 +412,8 @@ namespace Fentafen.Reigns.Jalnenor
             // CurrentGame.Snapshot.
             GameModel.NotifyBearerChanged(nodeIndex, bearerInfo);
 
-            CurrentDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.age);
-            CurrentTotalDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.days_total);
+            CurrentDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.days);
+            CurrentTotalDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.totaldays);
 
             bool isDeath = bearerInfo.bearer == BearerType.end;
 
@@ -461,7 +461,7 @@ namespace Fentafen.Reigns.Jalnenor
             GameModel.ClearRefreshFromLoad();
             GameModel.NotifyHeaderRefreshed();
 
-            for (int i = (int)HeaderType.resource1; i <= (int)HeaderType.resource4; i++)
+            for (int i = (int)HeaderType.human; i <= (int)HeaderType.monster; i++)
             {
                 ContextElement header = GameModel.CurrentContext.GetHeader((HeaderType)i);
                 GameModel.NotifyHeaderChanged(i, header.value, header.value, true);
@@ -480,8 +480,8 @@ namespace Fentafen.Reigns.Jalnenor
                 BearerChanged?.Invoke(visual.SpriteVariation[currentBearer.spriteIndex], visual.EyeVariation[currentBearer.spriteIndex], visual.BlinkVariation[currentBearer.spriteIndex]);
             }
 
-            CurrentDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.age);
-            CurrentTotalDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.days_total);
+            CurrentDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.days);
+            CurrentTotalDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.totaldays);
 
             bool isDeath = currentBearer.bearer == BearerType.end;
 
@@ -816,7 +816,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (value == CardSelectionZones.Centre || value == CardSelectionZones.None)
             { // Neither selected
                 m_PreviewAnswer.Value = null;
-                m_PreviewHeaderOutcomes.Value = new int[(int)(HeaderType.resource4 - (int)HeaderType.resource1) + 1];
+                m_PreviewHeaderOutcomes.Value = new int[(int)(HeaderType.monster - (int)HeaderType.human) + 1];
             }
             else
             { // One of two hold zones
@@ -838,11 +838,11 @@ namespace Fentafen.Reigns.Jalnenor
 
                 var outcomes = Array.FindAll(GameModel.GetOutcomeValues(value == CardSelectionZones.Left), (ele) => ele.type == DataElementType.header);
 
-                int[] outcomeValues = new int[(int)(HeaderType.resource4 - (int)HeaderType.resource1) + 1];
+                int[] outcomeValues = new int[(int)(HeaderType.monster - (int)HeaderType.human) + 1];
 
                 foreach (var element in outcomes)
                 {
-                    if (element.op == ElementOp.INCREMENT)
+                    if (element.op == ElementOp.Soft)
                     {
                         // INCREMENT values are indexes into the balance table, with the sign as
                         // direction; for example -2 shows the negated value of BalanceValues[2].
@@ -852,11 +852,11 @@ namespace Fentafen.Reigns.Jalnenor
                         var balanceValue = DesignerVars.NarrativeBalance.BalanceValues[balIndex] * clampDirection;
                         // The header uid is made relative to resource1 to pick its slot in the
                         // preview array.
-                        outcomeValues[element.uid - (int)HeaderType.resource1] = balanceValue;
+                        outcomeValues[element.uid - (int)HeaderType.human] = balanceValue;
                     }
                     else
                     {
-                        outcomeValues[element.uid - (int)HeaderType.resource1] = element.value;
+                        outcomeValues[element.uid - (int)HeaderType.human] = element.value;
                     }
                 }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold.DebugMonitors;
 using ReignsCore.DoD;
 using UnityEngine;
 using Context = ReignsCore.DoD.Context;

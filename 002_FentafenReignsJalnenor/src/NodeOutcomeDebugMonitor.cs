@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold;
+using Scaffold.DebugMonitors;
 using ReignsCore.DoD;
 using UnityEngine;
 
@@ -49,7 +49,7 @@ namespace Fentafen.Reigns.Jalnenor
             void OutputOutcomes(IEnumerable<DataElement> elements)
             {
                 foreach (var element in elements) {
-                    if (element.type == DataElementType.LINK) {
+                    if (element.type == DataElementType.link) {
                         m_Output.Append(config.Bold("link: "));
                         m_Output.Append(config.Blue($"{element.uid}"));
                         m_Output.Append(" (");
@@ -58,7 +58,7 @@ namespace Fentafen.Reigns.Jalnenor
                         m_Output.AppendLine();
                         continue;
                     }
-                    if (element.type == DataElementType.TRIGGER) {
+                    if (element.type == DataElementType.trigger) {
                         m_Output.Append(config.Bold("trigger: "));
                         m_Output.Append(config.Blue($"{element.extra}"));
                         m_Output.AppendLine();
@@ -66,14 +66,14 @@ namespace Fentafen.Reigns.Jalnenor
                     }
                     string op;
                     switch (element.op) {
-                        case ElementOp.SET:
+                        case ElementOp.set:
                             op = config.Blue("=" + element.UIDtoString(element.type, element.uid));
                             break;
                         // An ADD of exactly zero falls through to "???" along with any unknown op.
-                        case ElementOp.ADD when element.value < 0:
+                        case ElementOp.add when element.value < 0:
                             op = config.Red("-" + element.UIDtoString(element.type, element.uid));
                             break;
-                        case ElementOp.ADD when element.value > 0:
+                        case ElementOp.add when element.value > 0:
                             op = config.Green("+" + element.UIDtoString(element.type, element.uid));
                             break;
                         default:
@@ -175,13 +175,13 @@ namespace Fentafen.Reigns.Jalnenor
             // m_Outcome always being Load, Yes or No.
             foreach (var element in elements) {
                 var data = element;
-                if (data.type != DataElementType.HEADER || data.uid != (int)header) {
+                if (data.type != DataElementType.header || data.uid != (int)header) {
                     continue;
                 }
                 return data.op switch {
-                    ElementOp.SET => " [" + config.Blue("=" + Mathf.Abs(data.value)) + "]",
-                    ElementOp.ADD when data.value < 0 => " [" + config.Red("-" + Mathf.Abs(data.value)) + "]",
-                    ElementOp.ADD when data.value > 0 => " [" + config.Green("+" + data.value) + "]",
+                    ElementOp.set => " [" + config.Blue("=" + Mathf.Abs(data.value)) + "]",
+                    ElementOp.add when data.value < 0 => " [" + config.Red("-" + Mathf.Abs(data.value)) + "]",
+                    ElementOp.add when data.value > 0 => " [" + config.Green("+" + data.value) + "]",
                     _ => " [" + config.Error("???") + "]"
                 };
             }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using Fentafen.Reigns.Core;
 using Scaffold;
 using Unity.VectorGraphics;
 using UnityEngine;

@@ -208,7 +208,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 DataElement _UnlockReceived = runRecord.UnlocksReceived[i];
                 // Only deed unlocks become cards; other unlock types in the record are skipped.
-                if (_UnlockReceived.type != DataElementType.Deed)
+                if (_UnlockReceived.type != DataElementType.objective)
                     continue;
 
                 var _UnlockCardView = Instantiate (m_UnlockCardViewPrefab, m_ObjectivesParent);

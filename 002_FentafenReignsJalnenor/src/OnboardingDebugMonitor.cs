@@ -1,5 +1,5 @@
 using System.Text;
-using Fentafen.Scaffold;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor
 {
@@ -19,7 +19,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (context == null) {
                 return config.Red("No Context");
             }
-            var value = context.GetCustomVarValue(CustomType.ONBOARDING);
+            var value = context.GetCustomVarValue(CustomType.onboarding_step);
             // Zero and negative both mean the first run; anything from 3 up reads as complete.
             var text = value switch {
                 <= 0 => "first run",

@@ -1,7 +1,7 @@
 using System;
 using DG.Tweening;
 using MonsterLove.StateMachine;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Playables;

@@ -64,7 +64,7 @@ namespace Fentafen.Reigns.Jalnenor
             switch (m_BearerID)
             {
                 // None and Twin_1 clear both sprites and show only the hidden panel.
-                case BearerType.None:
+                case BearerType.none:
                 case BearerType.Twin_1:
                     m_Body.sprite = null;
                     m_Eyes.sprite = null;
@@ -101,7 +101,7 @@ namespace Fentafen.Reigns.Jalnenor
             //Nothing to display for nil
             switch (m_BearerID)
             {
-                case BearerType.None:
+                case BearerType.none:
                 case BearerType.Twin_1:
                     break;
                 default:
@@ -116,7 +116,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             switch (m_BearerID)
             {
-                case BearerType.None:
+                case BearerType.none:
                 case BearerType.Twin_1:
                     m_HiddenPanel.Ref()?.SetActive(true);
                     m_RevealedPanel.Ref()?.SetActive(false);

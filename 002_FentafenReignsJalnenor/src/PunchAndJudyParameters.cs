@@ -1,6 +1,4 @@
 using System;
-using Media;
-using Fentafen.Scaffold;
 using Scaffold.SaveSlots;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ namespace Fentafen.Reigns.Jalnenor
 	using ReignsCore.DoD;
 	using System;
 	using Scaffold;
-	using Scaffold.Collections;
 	using Fentafen.Reigns.Jalnenor.Automation;
 	
 	/// <summary>

@@ -1,5 +1,5 @@
 using System.Text;
-using Fentafen.Scaffold;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor
 {
@@ -21,11 +21,11 @@ namespace Fentafen.Reigns.Jalnenor
                 return config.Red("No Context");
             }
             m_Output.Append("Level: ");
-            m_Output.Append(config.Bold($"{context.GetCustomVarValue(CustomType.PLAYER_LEVEL)}"));
+            m_Output.Append(config.Bold($"{context.GetCustomVarValue(CustomType.level)}"));
             m_Output.AppendLine();
 
             m_Output.Append("Reputation: ");
-            m_Output.Append(config.Bold($"{context.GetCustomVarValue(CustomType.PLAYER_REP)}"));
+            m_Output.Append(config.Bold($"{context.GetCustomVarValue(CustomType.reputation)}"));
             m_Output.AppendLine();
 
             return $"{m_Output.TrimEnd()}";

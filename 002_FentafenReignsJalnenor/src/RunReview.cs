@@ -8,7 +8,6 @@ using Scaffold.UI;
 using System.Collections;
 using System.Collections.Generic;
 using Scaffold.Audio;
-using Scaffold.UI.Footers;
 using System.Linq;
 using UnityEngine.UI;
 

@@ -318,8 +318,8 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Reputation shown in the slot picker comes from the Rulers custom variable of the
             // active reign.
-            var rep = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.Rulers);
-            var lvl = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.Level);
+            var rep = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.reputation);
+            var lvl = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.level);
 
             return new SlotMetadata()
             {

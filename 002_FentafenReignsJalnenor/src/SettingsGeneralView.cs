@@ -1,6 +1,5 @@
 using Scaffold;
 using Scaffold.Bindings;
-using Scaffold.UI;
 using Scaffold.UI.CVarControls;
 using TMPro;
 using UnityEngine;

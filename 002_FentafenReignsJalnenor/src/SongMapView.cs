@@ -1,19 +1,14 @@
-using Fentafen.Core.Game;
-using Fentafen.Reigns.Lod;
-using Fentafen.Scaffold;
 using Scaffold;
 using Scaffold.Audio;
 using Scaffold.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Fentafen.Reigns.Hud;
 using TMPro;
 using Unity.VectorGraphics;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using DG.Tweening.Core;
-using Fentafen.Reigns.Fmod;
 using UnityEngine.Events;
 using RectTransform = UnityEngine.RectTransform;
 

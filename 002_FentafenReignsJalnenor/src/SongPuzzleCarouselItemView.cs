@@ -1,5 +1,4 @@
 using Scaffold;
-using Scaffold.Bindings;
 using Scaffold.UI;
 using UnityEngine;
 

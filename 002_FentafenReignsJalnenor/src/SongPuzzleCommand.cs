@@ -74,7 +74,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             foreach (var songs in m_GameModel.Ref.SongPuzzleData.type.Distinct().ToArray())
             {
-                if (songs != SongPuzzleType.INVALID && (int)songs != 0)
+                if (songs != SongPuzzleType.all && (int)songs != 0)
                 {
                     console.Print($"{songs.ToString()} - ({(int)songs})");
                 }
@@ -124,10 +124,10 @@ namespace Fentafen.Reigns.Jalnenor
                 // unchanged for that puzzle.
                 switch (e.type)
                 {
-                    case AnswerType.Deaths:
+                    case AnswerType.Death:
                         m_GameModel.Ref.CurrentGame.DeathsMet[e.id] = true;
                         break;
-                    case AnswerType.Objects:
+                    case AnswerType.Deed:
                         m_GameModel.Ref.CurrentGame.ObjectivesState[e.id] = 1;
                         break;
                 }
@@ -166,10 +166,10 @@ namespace Fentafen.Reigns.Jalnenor
 
                 switch (e.type)
                 {
-                    case AnswerType.Deaths:
+                    case AnswerType.Death:
                         m_GameModel.Ref.CurrentGame.DeathsMet[e.id] = true;
                         break;
-                    case AnswerType.Objects:
+                    case AnswerType.Deed:
                         m_GameModel.Ref.CurrentGame.ObjectivesState[e.id] = 1;
                         break;
                 }

@@ -148,7 +148,7 @@ namespace Fentafen.Reigns.Jalnenor {
 			//vo override
 			if (bearerType == BearerType.Burrwitch) {
 				m_MagicDoor.Play(null);
-			} else if (bearerType != BearerType.None) {
+			} else if (bearerType != BearerType.none) {
 				m_SpeechManager.Ref.Speak(dialogue, bearerType);
 			}
 			yield return null;

@@ -269,22 +269,22 @@ namespace Fentafen.Reigns.Jalnenor
 					// Lyrics for the two secret deaths needed
 					return m_GameModel.Ref.DeathData.GetDeathLyrics((DeathType)m_CarouselItems[m_SelectedItemIndex].Index);
 
-				case SongPuzzleStepType.Step1:
+				case SongPuzzleStepType.tourney_question2_good:
 					// Major 1 true
 					return "lyrics_true_1".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
-				case SongPuzzleStepType.Step3:
+				case SongPuzzleStepType.tourney_question3_good:
 					// Major 2 true
 					return "lyrics_true_2".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
-				case SongPuzzleStepType.Step5:
+				case SongPuzzleStepType.tourney_question4_good:
 					// Major 3 true
 					return "lyrics_true_3".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
-				case SongPuzzleStepType.Step2:
+				case SongPuzzleStepType.tourney_question2_hidden:
 					// Major 1 secret
 					return "lyrics_secret_1".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
-				case SongPuzzleStepType.Step4:
+				case SongPuzzleStepType.tourney_question3_hidden:
 					// Major 2 secret
 					return "lyrics_secret_2".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
-				case SongPuzzleStepType.Step6:
+				case SongPuzzleStepType.tourney_question4_hidden:
 					// Major 3 secret
 					return "lyrics_secret_3".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
 
@@ -299,10 +299,10 @@ namespace Fentafen.Reigns.Jalnenor
 			var step = (SongPuzzleStepType)m_SongPuzzleVM.Ref.SongPuzzleStep;
 			switch (step)
 			{
-				case SongPuzzleStepType.Step7:
+				case SongPuzzleStepType.tourney_success_good:
 					// Minor 1 true
 					return "lyrics_true_4".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
-				case SongPuzzleStepType.Step8:
+				case SongPuzzleStepType.tourney_success_hidden:
 					// Minor 1 secret
 					return "lyrics_secret_4".NameFromKeyword()[LocalisationUtil.CurrentLanguageIndex];
 				default:
@@ -1042,8 +1042,8 @@ namespace Fentafen.Reigns.Jalnenor
 			var geraltHiddenPathAccessible = CanAccessGeraltHiddenPath();
 
 			//Special case for Geralt and Let the Museum Decide, if the player can access the golden ending
-			if (m_CarouselType == CarouselType.Deeds && m_SongPuzzleVM.Ref.CurrentSongPuzzle == SongPuzzleType.LetTheMuseumDecide
-				&& m_SongPuzzleVM.Ref.SongPuzzleStep == (int)SongPuzzleStepType.Step0
+			if (m_CarouselType == CarouselType.Deeds && m_SongPuzzleVM.Ref.CurrentSongPuzzle == SongPuzzleType.tourney
+				&& m_SongPuzzleVM.Ref.SongPuzzleStep == (int)SongPuzzleStepType.tourney_question1
 				&& !geraltHiddenPathAccessible)
 			{
 				// the first precedence answer is Eskel's

@@ -129,7 +129,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Steps outside the configured bearer list fall back to Geralt.
             if (SongPuzzleStep < 0 || SongPuzzleStep >= m_LuteHeaderBearers.Count)
             {
-                return BearerType.Geralt;
+                return BearerType.geralt;
             }
 
             return m_LuteHeaderBearers[SongPuzzleStep];
@@ -314,7 +314,7 @@ namespace Fentafen.Reigns.Jalnenor
                         // BeyondBelief leads to an ending.
                         m_GameModel.Ref.IntegrateOutcomes(m_GameModel.Ref.SongPuzzleData.outcome[SongPuzzleStep].values);
 
-                        if (CurrentSongPuzzle == SongPuzzleType.BeyondBelief)
+                        if (CurrentSongPuzzle == SongPuzzleType.tourney)
                         {
                             EndingTriggered();
                         }
@@ -361,7 +361,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // This special branch in BeyondBelief jumps from step 88 to step 90 when item 33 is
             // picked, instead of following the success table.
-            if (m_GameModel.Ref.SongPuzzleData.type[SongPuzzleStep] == SongPuzzleType.BeyondBelief
+            if (m_GameModel.Ref.SongPuzzleData.type[SongPuzzleStep] == SongPuzzleType.tourney
                 && SelectedCarouselItemIndex == 33
                 && SongPuzzleStep == 88)
             {
@@ -379,7 +379,7 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         void UpdatePuzzleCompletionState(Action onComplete)
         {
-            if (m_GameModel.Ref.CurrentGame.SongPuzzleState[(int)SongPuzzleType.BeyondBelief] == (int)SongPuzzleProgress.Complete)
+            if (m_GameModel.Ref.CurrentGame.SongPuzzleState[(int)SongPuzzleType.tourney] == (int)SongPuzzleProgress.Complete)
             {
                 m_GameModel.Ref.CurrentContext.SetCustomVarValue(CustomType.narrative_condition_common_folk_lute, 1);
             }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Audio;
+using Scaffold;
+using Scaffold.Audio;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -65,7 +65,7 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
 
-            if (type == BearerType.None)
+            if (type == BearerType.none)
             {
                 return;
             }
@@ -89,7 +89,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         private IEnumerator DoSpeak_Coroutine(string text, BearerType type, float delayBeforeSpeak = 0.5f)
         {
-            if (type == BearerType.None)
+            if (type == BearerType.none)
             {
                 Debug.LogError($"(SpeechManager) No Unit Provided (value = {type})");
                 yield break;

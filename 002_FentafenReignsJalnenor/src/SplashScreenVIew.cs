@@ -1,5 +1,5 @@
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.UI;
+using Scaffold;
+using Scaffold.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

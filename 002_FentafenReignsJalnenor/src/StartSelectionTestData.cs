@@ -1,4 +1,3 @@
-using Scaffold;
 using Scaffold.UI;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using System.Text;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor
@@ -29,7 +29,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (m_Compact) {
                 var count = 0;
                 foreach (var timeType in EnumHelper.GetValues<TimeType>(EnumHelper.SortModes.Alphabetical)) {
-                    if (timeType == TimeType.NONE || timeType == TimeType.MAX) {
+                    if (timeType == TimeType.none || timeType == TimeType.all) {
                         continue;
                     }
                     var value = context.GetTimeValue(timeType);
@@ -44,7 +44,7 @@ namespace Fentafen.Reigns.Jalnenor
                 }
             } else {
                 foreach (var timeType in EnumHelper.GetValues<TimeType>(EnumHelper.SortModes.Alphabetical)) {
-                    if (timeType == TimeType.NONE || timeType == TimeType.MAX) {
+                    if (timeType == TimeType.none || timeType == TimeType.all) {
                         continue;
                     }
 

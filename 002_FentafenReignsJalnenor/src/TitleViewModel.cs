@@ -6,7 +6,6 @@ using MonsterLove.Data;
 using UnityEngine;
 
 using Scaffold;
-using Scaffold.Constants;
 
 
 namespace Fentafen.Reigns.Jalnenor

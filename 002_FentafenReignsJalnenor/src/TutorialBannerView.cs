@@ -1,5 +1,5 @@
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Audio;
+using Scaffold;
+using Scaffold.Audio;
 using System.Collections;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Scaffold;
-using Scaffold.Audio;
 using System.Collections;
 using TMPro;
 using UnityEngine;

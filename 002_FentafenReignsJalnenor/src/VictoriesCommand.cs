@@ -144,7 +144,7 @@ namespace Fentafen.Reigns.Jalnenor
         {
             foreach (var combatType in EnumHelper.GetValues<BearerType>(EnumHelper.SortModes.UsingEnumOrder))
             {
-                if (combatType == BearerType.INVALID || combatType == BearerType.Player) continue;
+                if (combatType == BearerType.none || combatType == BearerType.all) continue;
                 yield return combatType;
             }
         }

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Text;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.DebugMonitors;
+using Scaffold;
+using Scaffold.DebugMonitors;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

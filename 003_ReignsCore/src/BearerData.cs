@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Scaffold;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Reigns/New Bearer Data")]

@@ -1,4 +1,3 @@
-using Scaffold;
 
 public static class BearerTypeHelper
 {
@@ -6,7 +5,7 @@ public static class BearerTypeHelper
     /// Maps variant bearers to one bearer sharing a portrait; for example BADREK_GREY gives BADREK.
     /// Unlisted IDs are returned unchanged.
     /// </summary>
-    public static BearerType CollapseForPortraits(BearerType bearerID)
+    public static BearerType CollapseForPortraits(this BearerType bearerID)
     {
         return bearerID switch
         {
@@ -27,7 +26,7 @@ public static class BearerTypeHelper
     /// <summary>
     /// Merges chibi variants with their base bearer so victories are counted together.
     /// </summary>
-    public static BearerType CollapseForVictories(BearerType bearerID)
+    public static BearerType CollapseForVictories(this BearerType bearerID)
     {
         BearerType result;
         switch (bearerID)

@@ -18,4 +18,9 @@ public enum DataElementType
 	musing,
 	bearermet,
 	death,
+	// Appended for element types the game code names that have no counterpart above.
+	customString,
+	bufferValue,
+	CharMeter,
+	DeedJournalContext,
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using ReignsCore.DoD;
-using Scaffold;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Reigns/New Death Data")]

@@ -1,5 +1,4 @@
 using System;
-using Scaffold;
 using UnityEngine;
 
 /// <summary>

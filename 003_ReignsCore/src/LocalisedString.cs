@@ -1,4 +1,3 @@
-using Scaffold;
 using UnityEngine;
 
 [System.Serializable]

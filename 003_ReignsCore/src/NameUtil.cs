@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Scaffold;
-using ReignsCore.Structure;
 
 public static class NameUtil
 {
@@ -73,7 +72,7 @@ public static class NameUtil
         return value;
     }
 
-    public static string[] NameFromKeyword(string keyword)
+    public static string[] NameFromKeyword(this string keyword)
     {
         GeneralLoc[] locArray = LocalisationUtil.LocalisationManager.GetGeneralByKeyword(keyword).ToArray();
         if (locArray.Length == 0)

@@ -42,7 +42,7 @@ public class NodeManager : MonoBehaviour
     /// Up to five passes are made when no node survives the conditions; after that OnNoNodes fires
     /// and the result has selectedNode -1.
     /// </summary>
-    public SelectionResult Select(Context context, int[] nodeLocks, BearerType currentBearer = BearerType.None)
+    public SelectionResult Select(Context context, int[] nodeLocks, BearerType currentBearer = BearerType.none)
     {
         // Override copies the availableNodes array reference, so both results share one array and
         // Reset below also clears the previous result's flags.
@@ -60,7 +60,7 @@ public class NodeManager : MonoBehaviour
             //check availability
             selectionResults.incrementTime = true;
 
-            int currentLocationIndex = context.GetCustomVarValue(CustomType.Location);
+            int currentLocationIndex = context.GetCustomVarValue(CustomType.location);
             bool[] bearerFilterArray = new bool[ReignsConstants.nodeCount];
 
             // Location 0 turns the bearer filter off; location 1 lets every node through.
@@ -77,7 +77,7 @@ public class NodeManager : MonoBehaviour
                         int bearerType = (int)nodeData.bearerType[i];
                         // Nodes with no fixed bearer pass if any bearer with their trait has value
                         // 1 in the context.
-                        if (bearerType == (int)BearerType.None)
+                        if (bearerType == (int)BearerType.none)
                         {
                             int bearerTrait = (int)nodeData.bearerTrait[i];
                             foreach (BearerType type in bearerData.GetBearersByTrait((TraitType)bearerTrait))
@@ -154,7 +154,7 @@ public class NodeManager : MonoBehaviour
         int index = GetRandomWeightedNodeIndex(selectionWeightResults, nodeData.bearerType, currentBearer);
         if(index == -1)
         {
-            index = GetRandomWeightedNodeIndex(selectionWeightResults, nodeData.bearerType, BearerType.None);
+            index = GetRandomWeightedNodeIndex(selectionWeightResults, nodeData.bearerType, BearerType.none);
         }
 
         if (index == -1)
@@ -296,11 +296,11 @@ public class NodeManager : MonoBehaviour
     /// A weight of -1 marks a special node returned before any random draw; otherwise it returns an
     /// index with chance weight/total, or -1 when all weights are zero.
     /// </summary>
-    int GetRandomWeightedNodeIndex(int[] nodeWeights, BearerType[] nodeBearers, BearerType bearerToRemove = BearerType.None)
+    int GetRandomWeightedNodeIndex(int[] nodeWeights, BearerType[] nodeBearers, BearerType bearerToRemove = BearerType.none)
     {
         // The in-place zeroing changes the caller's array, which is why the fallback draw in
         // Select cannot bring removed nodes back.
-        if (bearerToRemove != BearerType.None)
+        if (bearerToRemove != BearerType.none)
         {
             int count = 0;
             int dynCount = 0;

@@ -40,7 +40,7 @@ public class Objective : ISheetParseable
             // missing or invalid.
             if (this.objectiveLoc == null || !this.objectiveLoc.IsValid())
             {
-                objectiveLoc = LocalisationManager.GetObjectiveLoc(id);
+                objectiveLoc = LocalisationUtil.LocalisationManager.GetObjectiveLoc(id);
             }
 
             return objectiveLoc;

@@ -1,4 +1,3 @@
-using Scaffold;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -222,7 +221,7 @@ public class RosettaPebble
         value = TextUtil.RemoveUnusedBrackets(value, languageIndex);
         value = ApplyPostLanguageFixProcess(value, languageIndex);
 
-        if (languageIndex != (int)SupportedLanguages.zh)
+        if (languageIndex != (int)SupportedLanguages.sc)
         {
             value = TextUtil.ReplaceChineseEllipsis(value);
         }

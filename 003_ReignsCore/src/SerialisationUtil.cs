@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ReignsCore.DoD;
-using ReignsCore.Structure;
 using Scaffold;
 using System;
 

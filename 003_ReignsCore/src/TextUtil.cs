@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Enum.Runtime.Generated;
 using UnityEngine;
 
 public static class TextUtil
@@ -210,7 +209,7 @@ public static class TextUtil
 		return value.Replace("…", "...");
 	}
 
-	public static string GetTextForReward(int count, string singleKeyword, string pluralKeyword)
+	public static string GetTextForReward(this int count, string singleKeyword, string pluralKeyword)
 	{
 		// Zero and negative counts also take the singular wording. If no name is found for the
 		// keyword, the keyword itself is shown.

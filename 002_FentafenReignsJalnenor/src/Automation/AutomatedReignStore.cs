@@ -121,7 +121,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             List<string> allBearers = new List<string>();
             for (int a = 0; a < Scaffold.Constants.Node.MAX_NODES; a++)
             {
-                if (nodeManager.nodeData.bearerType[a] == BearerType.Random)
+                if (nodeManager.nodeData.bearerType[a] == BearerType.anyone)
                     allBearers.Add(nodeManager.nodeData.bearerVariation[a]);
             }
             // Compares distinct death IDs seen against distinct variations of Random-bearer nodes,

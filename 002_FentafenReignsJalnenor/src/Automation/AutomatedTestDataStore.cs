@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MonsterLove.StateMachine;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Fentafen.Reigns.Jalnenor.Level;
 using ReignsCore.DoD;
 using Scaffold;
 using Scaffold.Csv;
@@ -199,7 +198,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             
             //Deaths
             var allDeaths = EnumHelper.GetValues<DeathType>(EnumHelper.SortModes.AsGroup)
-                .Where(deathID => deathID != DeathType.NoDeath && deathID != DeathType.Known)
+                .Where(deathID => deathID != DeathType.none && deathID != DeathType.all)
                 .Select(deathID => deathID.ToString())
                 .OrderBy(deathID => deathID)
                 .ToArray();

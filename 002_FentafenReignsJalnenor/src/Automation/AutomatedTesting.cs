@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Fentafen.Reigns.Jalnenor.Cards;
 using Fentafen.Reigns.Jalnenor.Combat;
-using Fentafen.Reigns.Jalnenor.Songs.UI.StateMachine;
 using ReignsCore;
 using ReignsCore.DoD;
 using Scaffold;
@@ -273,7 +271,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             }
             else if(m_UntilTotalDays > 0)
             {
-                if(GameModel.CurrentContext.GetTimeValue(TimeType.TotalTime) < m_UntilTotalDays)
+                if(GameModel.CurrentContext.GetTimeValue(TimeType.totaldays) < m_UntilTotalDays)
                 {
                     return false;
                 }
@@ -529,7 +527,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
                 {
                     availableCountData = "";
                     var yesLinkElements = Array.FindAll(NodeManager.nodeData.yes[GameModel.CurrentNodeIndex].values,
-                        (e) => e.type == DataElementType.Link);
+                        (e) => e.type == DataElementType.link);
                     if (yesLinkElements.Length > 0)
                     {
                         Log.Warning($"yesLinkElements: {yesLinkElements.Length}");
@@ -541,7 +539,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
                     }
 
                     var noLinkElements = Array.FindAll(NodeManager.nodeData.no[GameModel.CurrentNodeIndex].values,
-                        (e) => e.type == DataElementType.Link);
+                        (e) => e.type == DataElementType.link);
                     if (noLinkElements.Length > 0)
                     {
                         Log.Warning($"noLinkElements: {noLinkElements.Length}");
@@ -567,7 +565,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
             // Cards with no bearer of their own are credited to the snapshot's bearer, when one is
             // set.
-            if (bearerType == BearerType.None && GameModel.CurrentGame.Snapshot != null && GameModel.CurrentGame.Snapshot.bearer != BearerType.None)
+            if (bearerType == BearerType.none && GameModel.CurrentGame.Snapshot != null && GameModel.CurrentGame.Snapshot.bearer != BearerType.none)
             {
                 bearerType = GameModel.CurrentGame.Snapshot.bearer;
             }
@@ -579,7 +577,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
             m_DataStore.LogNodeID(curNode);
             // When there is no bearer type, the bearer trait is recorded in its place.
-            m_DataStore.LogNodeBearer(bearerType == BearerType.None ? NodeManager.nodeData.bearerTrait[curNode].ToString() : bearerType.ToString());
+            m_DataStore.LogNodeBearer(bearerType == BearerType.none ? NodeManager.nodeData.bearerTrait[curNode].ToString() : bearerType.ToString());
             m_PreviousDecision[curNode] = pickYes ? 1 : -1;
             m_DecisionsMade++;
             GameModel.GetNextNode(pickYes);

@@ -1,5 +1,4 @@
 using System.Linq;
-using Fentafen.Reigns.Narrative;
 using ReignsCore.DoD;
 using UnityEngine;
 
@@ -78,11 +77,11 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             m_IsLeft = false;
 
             m_HasBearer = false;
-            m_BearerID = BearerType.NullOrNone;
+            m_BearerID = BearerType.none;
             m_BearerVariation = null;
 
             m_HasDeath = false;
-            m_DeathID = DeathType.None;
+            m_DeathID = DeathType.none;
 
             m_HasHeader = false;
             m_HeaderHuman = -1;
@@ -91,9 +90,9 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             m_HeaderMonster = -1;
 
             m_HasDeeds = false;
-            m_Deed1 = ObjectiveType.ObjectiveNone;
-            m_Deed2 = ObjectiveType.ObjectiveNone;
-            m_Deed3 = ObjectiveType.ObjectiveNone;
+            m_Deed1 = ObjectiveType.none;
+            m_Deed2 = ObjectiveType.none;
+            m_Deed3 = ObjectiveType.none;
 
             m_HasDeedRatings = false;
             m_Deed1Rating = -1;
@@ -562,10 +561,10 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
             // Headers
             m_HasHeader = true;
-            m_HeaderHuman = context.GetHeaderValue(HeaderType.HeaderHuman);
-            m_HeaderNonHuman = context.GetHeaderValue(HeaderType.HeaderNonHuman);
-            m_HeaderSorcerer = context.GetHeaderValue(HeaderType.HeaderSorcerer);
-            m_HeaderMonster = context.GetHeaderValue(HeaderType.HeaderMonster);
+            m_HeaderHuman = context.GetHeaderValue(HeaderType.human);
+            m_HeaderNonHuman = context.GetHeaderValue(HeaderType.nonhuman);
+            m_HeaderSorcerer = context.GetHeaderValue(HeaderType.sorcerer);
+            m_HeaderMonster = context.GetHeaderValue(HeaderType.monster);
 
             // Deeds
             m_HasDeeds = true;
@@ -613,7 +612,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
         /// </summary>
         private string LocaliseDeath(DeathType deathID)
         {
-            if (deathID == DeathType.None)
+            if (deathID == DeathType.none)
             {
                 return "none";
             }
@@ -623,7 +622,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
         private string LocaliseDeed(ObjectiveType deedID)
         {
-            if (deedID == ObjectiveType.ObjectiveNone)
+            if (deedID == ObjectiveType.none)
             {
                 return "none";
             }

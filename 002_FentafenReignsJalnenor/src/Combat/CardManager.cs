@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using Scaffold;
-using Scaffold.Utils;
-using Scaffold.Audio;
 using Scaffold.Debug;
 using Scaffold.UI;
 using System;

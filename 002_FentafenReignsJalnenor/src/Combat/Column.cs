@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Scaffold;
 using Scaffold.Audio;
-using Scaffold.AI;
 using System;
 
 

@@ -1,7 +1,6 @@
 #nullable enable
 using Scaffold;
 using Scaffold.UI;
-using Scaffold.UI.UGUI;
 using Scaffold.Audio;
 using UnityEngine;
 using Unity.VectorGraphics;

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,5 +1,6 @@
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
+using Scaffold;
 using System.Linq;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 using DG.Tweening;
-using Scaffold.UI;
 using Scaffold;
 using TMPro;
 

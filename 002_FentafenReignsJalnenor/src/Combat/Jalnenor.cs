@@ -1,7 +1,6 @@
 using System.Collections;
 using DG.Tweening;
 using Fentafen.Reigns.Jalnenor.Combat.VFX;
-using ReignsCore.Runtime.Services.Initialization;
 using Scaffold;
 using Scaffold.Audio;
 using Unity.VectorGraphics;
@@ -349,7 +348,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
       // On Easy, at 1 health the hero gets a 1000-charge Quen. This check runs before the hit
       // below, so the incoming hit is absorbed by it.
-      if (MinigameManager.Settings.Difficulty == GameDifficulty.Easy && CurrentHealth == 1)
+      if (MinigameManager.Settings.Difficulty == MinigameDifficulty.Easy && CurrentHealth == 1)
       {
         m_QuenCount = 1000;
         m_HasQuen = true;

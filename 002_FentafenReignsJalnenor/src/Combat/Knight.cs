@@ -1,7 +1,7 @@
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
-using Fentafen.Scaffold.Audio;
-using Fentafen.Scaffold;
+using Scaffold.Audio;
+using Scaffold;
 using DG.Tweening;
 
 namespace Fentafen.Reigns.Jalnenor.Combat

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using Fentafen.Scaffold;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor.Combat
 {

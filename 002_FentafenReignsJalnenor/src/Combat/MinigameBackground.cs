@@ -1,6 +1,6 @@
 using DG.Tweening;
 using MonsterLove.StateMachine;
-using Fentafen.Scaffold;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor.Combat

@@ -1,10 +1,8 @@
 using Scaffold;
 using UnityEngine;
 using DG.Tweening;
-using Scaffold.Audio;
 using System.Collections;
 using UnityEngine.UI;
-using Fentafen.Reigns.Jalnenor.Common;
 
 namespace Fentafen.Reigns.Jalnenor.Combat
 {

@@ -1,10 +1,9 @@
 using DG.Tweening;
 using Fentafen.Reigns.Jalnenor.Automation;
-using Fentafen.Reigns.Jalnenor.Input;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Audio;
-using Fentafen.Scaffold.Console;
-using Fentafen.Scaffold.Input;
+using Scaffold;
+using Scaffold.Audio;
+using Scaffold.Console;
+using Scaffold.Input;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;

@@ -1,6 +1,6 @@
 using DG.Tweening;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Input;
+using Scaffold;
+using Scaffold.Input;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -125,7 +125,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
 		private void ShowBanner(string locID)
 		{
-			LocalisedString loc = (global::LocalisationUtil.LocalisationManager.GetGeneralLoc(locID));
+			GeneralLoc loc = (global::LocalisationUtil.LocalisationManager.GetGeneralLoc(locID));
 			string message = loc.GetValue();
 			m_BannerManager.Ref?.RequestHeaderBanner(message, false);
 		}

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Fentafen.Scaffold;
+using Scaffold;
 using System;
 using System.Collections.Generic;
 using System.Linq;

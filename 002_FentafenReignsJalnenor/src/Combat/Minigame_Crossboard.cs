@@ -1,9 +1,7 @@
 using DG.Tweening;
 using MonsterLove.StateMachine;
 using UnityEngine;
-using Fentafen.Scaffold;
-using Fentafen.Scaffold.Components;
-using Fentafen.Scaffold.DependencyInjection;
+using Scaffold;
 using Sequence = DG.Tweening.Sequence;
 
 namespace Fentafen.Reigns.Jalnenor.Combat

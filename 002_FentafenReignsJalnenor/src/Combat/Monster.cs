@@ -80,7 +80,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
         {
             get
             {
-                return MinigameManager.Settings.Difficulty >= EDificulty.NightReaver;
+                return MinigameManager.Settings.Difficulty >= MinigameDifficulty.NightReaver;
             }
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fentafen.Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor.Combat
 {

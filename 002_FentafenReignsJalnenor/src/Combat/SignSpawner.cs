@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Fentafen.Reigns.Jalnenor.Combat;
 using DG.Tweening;
-using Fentafen.Scaffold;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor.Combat
 {

@@ -1,4 +1,3 @@
-using Scaffold;
 using UnityEngine;
 using DG.Tweening;
 using Scaffold.Audio;

@@ -1,7 +1,5 @@
-using Scaffold;
 using UnityEngine;
 using DG.Tweening;
-using ReignsCore.Runtime.Unity;
 
 namespace Fentafen.Reigns.Jalnenor.Combat
 {

@@ -1,4 +1,3 @@
-using Fentafen.Scaffold;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

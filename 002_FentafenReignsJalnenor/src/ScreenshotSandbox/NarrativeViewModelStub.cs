@@ -95,7 +95,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 
 			// The bearer ID indexes the serialized trait table directly, so every bearer value
 			// must have an entry there.
-			return m_BearerData.Traits[bearerID].Traits.Contains(TraitType.MALE);
+			return m_BearerData.Traits[bearerID].Traits.Contains(TraitType.male);
 		}
 		#endregion
 
@@ -158,7 +158,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 			var bearerNodeType = nodeData.bearerType[nodeID];
 
 			// Are they a companion?
-			if (bearerNodeType == BearerType.COMPANION)
+			if (bearerNodeType == BearerType.companion)
 			{
 				// YES - so select a companion that is in the game and available
 				var companionIDs = new List<int>(1);
@@ -187,7 +187,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 				else
 				{
 					// Never occur, just in case
-					bearerNodeType = BearerType.UNSELECTED;
+					bearerNodeType = BearerType.none;
 					Debug.LogError("Bearer companion failure: No companions present");
 				}
 
@@ -211,7 +211,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 				bearerNodeType = (BearerType)intersection[bearerIndex];
 			}
 
-			bool isDeathBearer = bearerNodeType == BearerType.DEATH;
+			bool isDeathBearer = bearerNodeType == BearerType.end;
 
 			var bearer = GameModel.BearerData.BearerVisuals[(int)bearerNodeType];
 
@@ -221,7 +221,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 			bool useGeneratedBearer = false;
 			// Uses the node's declared type, not the resolved one, so a companion or trait swap
 			// does not stop variation caching; death nodes are never cached.
-			bool useVariation = !string.IsNullOrEmpty(nodeData.bearerVariation[nodeID]) && (nodeData.bearerType[nodeID] != BearerType.DEATH);
+			bool useVariation = !string.IsNullOrEmpty(nodeData.bearerVariation[nodeID]) && (nodeData.bearerType[nodeID] != BearerType.end);
 
 			// Cache key is the declared type and variation, e.g. "COMPANION>scarred", so every
 			// node sharing that pair reuses the first bearer generated for it.
@@ -266,7 +266,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 					// Try and find a variation
 					Sprite[] spriteVariations = Array.FindAll(bearer.SpriteVariation, ele => ele.name.RemoveSuffix("Sprite").Split('-').Contains(variation));
 
-					if (spriteVariations.Length == 0 && bearerNodeType == BearerType.DEATH)
+					if (spriteVariations.Length == 0 && bearerNodeType == BearerType.end)
 					{
 						// Try just death
 						spriteVariations = Array.FindAll(bearer.SpriteVariation, ele => ele.name.RemoveSuffix("Sprite").Split('_', StringSplitOptions.RemoveEmptyEntries).Last().Contains(variation));
@@ -314,7 +314,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 
 		public void Preview(CardSelectionZones value)
 		{
-			if (value == CardSelectionZones.Centre || value == CardSelectionZones.Unknown)
+			if (value == CardSelectionZones.Centre || value == CardSelectionZones.None)
 			{
 				PreviewAnswer.Value = default;
 				// Four zeroed outcomes clear the header preview while the card is centred.
@@ -433,10 +433,10 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 				BearerChanged?.Invoke(bearer.SpriteVariation[bearerData.spriteIndex], bearer.EyeVariation[bearerData.spriteIndex], bearer.BlinkVariation[bearerData.spriteIndex]);
 			}
 
-			CurrentDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.DAYS);
-			CurrentTotalDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.REIGN);
+			CurrentDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.days);
+			CurrentTotalDays.Value = GameModel.CurrentContext.GetTimeValue(TimeType.totaldays);
 
-			bool isDeathBearer = bearerData.bearer == BearerType.DEATH;
+			bool isDeathBearer = bearerData.bearer == BearerType.end;
 
 			CurrentBearerName.Value = isDeathBearer ? "" : bearerData.currentName[LocalisationUtil.CurrentLanguageIndex];
 			CurrentBearerTitle.Value = isDeathBearer ? "" : LocalisationManager.GetBearerLoc((int)bearerData.bearer).GetTitle();

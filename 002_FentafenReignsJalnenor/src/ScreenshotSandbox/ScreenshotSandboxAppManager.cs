@@ -109,7 +109,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 					m_GameModel.Ref.Init();
 
 					// Set Day
-					m_GameModel.Ref.CurrentContext.SetTimeValue(TimeType.DAYS, nodeID - 1);
+					m_GameModel.Ref.CurrentContext.SetTimeValue(TimeType.days, nodeID - 1);
 
 					m_GameModel.Ref.SelectNode(nodeID);
 					m_NarrativeVM.Ref.Refresh();

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using Scaffold;
 using Unity.VectorGraphics;
 using UnityEngine.UI;
 

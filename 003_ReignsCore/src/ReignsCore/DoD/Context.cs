@@ -68,26 +68,26 @@ namespace ReignsCore.DoD
             m_Time = new ContextElement[System.Enum.GetNames(typeof(TimeType)).Length];
             for (int i = 0; i < names.Length; i++) m_Time[i] = new ContextElement();
 
-            m_CustomVars = new ContextElement[(int)CustomType._Length];
+            m_CustomVars = new ContextElement[System.Enum.GetNames(typeof(CustomType)).Length];
             for (int i = 0; i < m_CustomVars.Length; i++) m_CustomVars[i] = new ContextElement();
 
-            bearer = new ContextElement[(int)BearerType._Length];
+            bearer = new ContextElement[System.Enum.GetNames(typeof(BearerType)).Length];
             for (int i = 0; i < bearer.Length; i++) bearer[i] = new ContextElement();
 
-            death = new ContextElement[(int)DeathType._Length];
+            death = new ContextElement[System.Enum.GetNames(typeof(DeathType)).Length];
             for (int i = 0; i < death.Length; i++) death[i] = new ContextElement();
             
             names = System.Enum.GetNames(typeof(CompanionType));
             companions = new ContextElement[System.Enum.GetNames(typeof(CompanionType)).Length];
             for (int i = 0; i < names.Length; i++) companions[i] = new ContextElement();
 
-            location = LocationType.Castle;
+            location = LocationType.castle;
             linkTarget = new List<int>(8);
             linkTicks = new List<int>(8);
             tints = new int[System.Enum.GetNames(typeof(TintType)).Length];
-            m_BearersMet = new bool[(int) BearerType._Length];
-            m_CombatsWon = new bool[(int) BearerType._Length];
-            m_CombatsLost = new bool[(int) BearerType._Length];
+            m_BearersMet = new bool[System.Enum.GetNames(typeof(BearerType)).Length];
+            m_CombatsWon = new bool[System.Enum.GetNames(typeof(BearerType)).Length];
+            m_CombatsLost = new bool[System.Enum.GetNames(typeof(BearerType)).Length];
         }
         public Context(ContextElement[] header, ContextElement[] time, ContextElement[] custom, ContextElement[] bearer, ContextElement[] companions, ContextElement[] death, int[] tints, bool[] bearersMet, bool[] combatWon, bool[] combatsLost, LocationType location, int region, int regionCity, int regionTown, int regionVillage, int regionRiver)
         {
@@ -196,14 +196,14 @@ namespace ReignsCore.DoD
             // the save. Added slots are default: null for elements, false for bools, 0 for ints.
             System.Array.Resize<ContextElement>(ref m_Header, System.Enum.GetNames(typeof(HeaderType)).Length);
             System.Array.Resize<ContextElement>(ref m_Time, System.Enum.GetNames(typeof(TimeType)).Length);
-            System.Array.Resize<ContextElement>(ref m_CustomVars, (int)CustomType._Length);
-            System.Array.Resize<ContextElement>(ref bearer, (int)BearerType._Length);
-            System.Array.Resize<ContextElement>(ref companions, (int)CompanionType._Length);
-            System.Array.Resize<ContextElement>(ref death, (int)DeathType._Length);
+            System.Array.Resize<ContextElement>(ref m_CustomVars, System.Enum.GetNames(typeof(CustomType)).Length);
+            System.Array.Resize<ContextElement>(ref bearer, System.Enum.GetNames(typeof(BearerType)).Length);
+            System.Array.Resize<ContextElement>(ref companions, System.Enum.GetNames(typeof(CompanionType)).Length);
+            System.Array.Resize<ContextElement>(ref death, System.Enum.GetNames(typeof(DeathType)).Length);
             System.Array.Resize<int>(ref tints, System.Enum.GetNames(typeof(TintType)).Length);
-            System.Array.Resize<bool>(ref m_BearersMet, (int)BearerType._Length);
-            System.Array.Resize<bool>(ref m_CombatsWon, (int)BearerType._Length);
-            System.Array.Resize<bool>(ref m_CombatsLost, (int)BearerType._Length);
+            System.Array.Resize<bool>(ref m_BearersMet, System.Enum.GetNames(typeof(BearerType)).Length);
+            System.Array.Resize<bool>(ref m_CombatsWon, System.Enum.GetNames(typeof(BearerType)).Length);
+            System.Array.Resize<bool>(ref m_CombatsLost, System.Enum.GetNames(typeof(BearerType)).Length);
 
             return success;
         }
@@ -378,8 +378,8 @@ namespace ReignsCore.DoD
 
             var thisTints = this.tints;
             for (int i = 0; i < thisTints.Length; i++) thisTints[i] = -1; // Reset tints for new context
-            var combatsWon = new bool[(int)BearerType._Length];
-            var combatsLost = new bool[(int)BearerType._Length];
+            var combatsWon = new bool[System.Enum.GetNames(typeof(BearerType)).Length];
+            var combatsLost = new bool[System.Enum.GetNames(typeof(BearerType)).Length];
 
             return new Context(header, time, custom, bearer, companion, death, thisTints, m_BearersMet, combatsWon, combatsLost, this.location, this.region, this.regionCity, this.regionTown, this.regionVillage, this.regionRiver);
         }
@@ -482,12 +482,12 @@ namespace ReignsCore.DoD
         }
 
         /// <summary>
-        /// The reign is lost when any header from happy up to, but not including, popular reaches 0
+        /// The reign is lost when any header from human up to and including monster reaches 0
         /// or 100. For example, 0 or 100 loses, while 1 to 99 survives.
         /// </summary>
         public bool CheckLossCondition()
         {
-            for (int i = (int)HeaderType.happy; i < (int)HeaderType.popular; i++)
+            for (int i = (int)HeaderType.human; i <= (int)HeaderType.monster; i++)
             {
                 var headerValue = m_Header[i].value;
                 if (headerValue <= 0 || headerValue >= 100)

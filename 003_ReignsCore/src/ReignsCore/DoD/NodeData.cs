@@ -1,6 +1,5 @@
 namespace ReignsCore.DoD
 {
-    using Scaffold;
     using UnityEngine;
 
     [CreateAssetMenu(menuName = "Reigns/New Node Data")]

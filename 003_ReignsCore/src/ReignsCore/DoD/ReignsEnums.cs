@@ -4,5 +4,9 @@ namespace ReignsCore.DoD
     /// Used by Context.MatchValue, where "not" tests for zero.
     /// </summary>
     public enum CondOp { none, above, below, equal, not, notequal };
-    public enum ElementOp { none, set, add };
+    /// <summary>
+    /// Soft (appended last): the value is a signed index into NarrativeBalance.BalanceValues, read
+    /// by GameModel, DeedEffectManager and the header preview; other code treats it like add.
+    /// </summary>
+    public enum ElementOp { none, set, add, Soft };
 }
