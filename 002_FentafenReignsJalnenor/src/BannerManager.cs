@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentafen.Reigns.Jalnenor.Combat;
+using Scaffold.Audio;
 using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -38,7 +38,7 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 m_Output.AppendLine(config.Error("No Minigame Manager"));
             }
-            else if (minigameManager.State == MinigameManager.CombatStates.NotStarted)
+            else if (minigameManager.State == MinigameManager.CombatStates.None)
             {
                 m_Output.AppendLine(config.Grey("No combat running"));
             }
@@ -154,7 +154,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
             else
             {
-                m_Output.Append("Attack: " + m_CardManager.Ref.CurrentAttack.GetName());
+                m_Output.Append("Attack: " + m_CardManager.Ref.CurrentAttack.name);
                 // The fallbacks only apply if the reference turns null between reads; the attack
                 // name above has already dereferenced it without a check.
                 m_Output.Append($" {m_CardManager.Ref?.AttackPatternID ?? -1}");

@@ -2,10 +2,12 @@ namespace Fentafen.Reigns.Jalnenor
 {
 	using System;
 	using System.Collections.Generic;
+	using Scaffold.UIScreens;
 	using TMPro;
 	using UnityEngine;
 	using UnityEngine.Serialization;
 	using Scaffold;
+	using Scaffold.UI;
 
 	/// <summary>
 	/// Arranges up to three active deed cards and shows the details of the chosen one.

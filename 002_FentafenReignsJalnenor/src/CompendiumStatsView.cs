@@ -1,6 +1,7 @@
 using Scaffold;
 using System.Linq;
 using System;
+using Scaffold.UI;
 using UnityEngine.UI;
 using UnityEngine;
 

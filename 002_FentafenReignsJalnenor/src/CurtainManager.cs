@@ -1,4 +1,5 @@
 using Scaffold;
+using Scaffold.Audio;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

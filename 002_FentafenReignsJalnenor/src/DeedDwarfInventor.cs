@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Scaffold;
 using Fentafen.Reigns.Jalnenor.Combat;
 using UnityEngine;
 

@@ -706,12 +706,12 @@ namespace Fentafen.Reigns.Jalnenor
             // final change.
             if (CheckExemption(CustomType.deedeffect_exemption))
             {
-                var finalChange = new HeaderStateChange{ChangeType = HeaderChangeType.Final, ChangeDescription = "Final"};
-                finalChange.Header.Values[HeaderType.human] = workingHeader.Values[HeaderType.human];
-                finalChange.Header.Values[HeaderType.nonhuman] = workingHeader.Values[HeaderType.nonhuman];
-                finalChange.Header.Values[HeaderType.sorcerer] = workingHeader.Values[HeaderType.sorcerer];
-                finalChange.Header.Values[HeaderType.monster] = workingHeader.Values[HeaderType.monster];
-                m_HeaderStateChanges.Add(finalChange);
+                var exemptChange = new HeaderStateChange{ChangeType = HeaderChangeType.Final, ChangeDescription = "Final"};
+                exemptChange.Header.Values[HeaderType.human] = workingHeader.Values[HeaderType.human];
+                exemptChange.Header.Values[HeaderType.nonhuman] = workingHeader.Values[HeaderType.nonhuman];
+                exemptChange.Header.Values[HeaderType.sorcerer] = workingHeader.Values[HeaderType.sorcerer];
+                exemptChange.Header.Values[HeaderType.monster] = workingHeader.Values[HeaderType.monster];
+                m_HeaderStateChanges.Add(exemptChange);
                 return;
             }
 

@@ -240,7 +240,7 @@ namespace Fentafen.Reigns.Jalnenor
         /// NodePath and ChoicesMade are indexed together, so they must have matching length;
         /// choices other than Yes and No are ignored.
         /// </summary>
-        protected int CountAnswers(CustomType answerType, bool countYesSwipes, bool countNoSwipes, bool countPositiveOutcomes, bool countNegativeOutcomes)
+        protected int CountAnswers(CustomType answerType, bool countYesSwipes = true, bool countNoSwipes = true, bool countPositiveOutcomes = true, bool countNegativeOutcomes = false)
         {
             int count = 0;
             var gameModel = Services.Get<IGameModel>(false);
@@ -272,7 +272,7 @@ namespace Fentafen.Reigns.Jalnenor
             return count;
         }
 
-        protected int CountAnswers(TraitType traitType, bool countYesSwipes, bool countNoSwipes)
+        protected int CountAnswers(TraitType traitType, bool countYesSwipes = true, bool countNoSwipes = true)
         {
             int count = 0;
             var gameModel = Services.Get<IGameModel>(false);
@@ -340,13 +340,13 @@ namespace Fentafen.Reigns.Jalnenor
             return GameModel.CurrentReign.NodePath.Count;
         }
 
-        protected void AddImmunity(CustomType customType, int numTurns, bool immediate)
+        protected void AddImmunity(CustomType customType, int numTurns, bool immediate = false)
         {
             var deedEffectManager = Services.Get<DeedEffectManager>(false);
             deedEffectManager?.RegisterImmunity(customType, numTurns, immediate);
         }
 
-        protected bool CheckLastAnswerCustomVar(CustomType customVar, bool checkYes, bool checkNo, bool checkLoad)
+        protected bool CheckLastAnswerCustomVar(CustomType customVar, bool checkYes, bool checkNo, bool checkLoad = false)
         {
             var narrativeView = Services.Get<INarrativeViewModel>(false);
             var cardDirection = narrativeView.CardZone;

@@ -98,12 +98,12 @@ namespace Fentafen.Reigns.Jalnenor
         /// The flags are stored directly and not through their properties, so the entry syncs once
         /// instead of once per setter.
         /// </summary>
-        public void Setup(ObjectiveType deedID, bool isRevealed, bool showObjective, bool showLyrics, bool showEffect)
+        public void Setup(ObjectiveType deedID, bool isRevealed, bool showCounter, bool showLyrics, bool showEffect)
         {
             m_DeedID = deedID;
             m_IsRevealed = isRevealed;
 
-            m_ShowObjective = showObjective;
+            m_ShowObjective = showCounter;
             m_ShowLyrics = showLyrics;
             m_ShowEffect = showEffect;
 

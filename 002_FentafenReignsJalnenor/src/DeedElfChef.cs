@@ -1,5 +1,6 @@
 using Fentafen.Reigns.Jalnenor.Combat;
 using System.Collections.Generic;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

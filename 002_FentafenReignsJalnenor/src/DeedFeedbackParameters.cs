@@ -1,4 +1,5 @@
 using System;
+using Scaffold.Designer;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

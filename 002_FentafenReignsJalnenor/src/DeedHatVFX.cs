@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Fentafen.Reigns.Jalnenor;
 using Scaffold;
+using Scaffold.Audio;
 using UnityEngine;
 
 public class DeedHatVFX : MonoBehaviour

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Fentafen.Reigns.Jalnenor;
 using Scaffold;
+using Scaffold.Audio;
 using Scaffold.UI;
 using UnityEngine;
 using UnityEngine.UI;

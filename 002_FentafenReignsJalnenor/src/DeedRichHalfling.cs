@@ -1,6 +1,7 @@
 namespace Fentafen.Reigns.Jalnenor
 {
     using System.Collections.Generic;
+    using Scaffold;
 
     /// <summary>
     /// Deed that blocks fights for a number of turns after every combat win.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Scaffold;
 using ReignsCore.DoD;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Scaffold;
 using ReignsCore.DoD;
 
 namespace Fentafen.Reigns.Jalnenor

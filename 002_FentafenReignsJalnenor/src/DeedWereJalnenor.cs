@@ -1,3 +1,4 @@
+using Scaffold;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

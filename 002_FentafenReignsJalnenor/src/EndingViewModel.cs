@@ -21,11 +21,18 @@ namespace Fentafen.Reigns.Jalnenor
 
         public readonly PropertyStore<bool> active = new PropertyStore<bool>(@default: false);
 
+        private ServiceRef<IGameModel> m_GameModel;
+
         /// <summary>
-        /// Setting it directly (cheats, console) changes what is played without raising
-        /// EndingTriggered.
+        /// Kept in the current game, so the ending is saved with it and a game loaded in the
+        /// ending state plays the same ending. Setting it directly (cheats, console) changes what
+        /// is played without raising EndingTriggered.
         /// </summary>
-        public EndingType CurrentEnding { get; set; }
+        public EndingType CurrentEnding
+        {
+            get { return m_GameModel.Ref.CurrentGame.CurrentEnding; }
+            set { m_GameModel.Ref.CurrentGame.CurrentEnding = value; }
+        }
 
 
 

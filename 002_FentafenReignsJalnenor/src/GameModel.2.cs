@@ -148,7 +148,7 @@ namespace Fentafen.Reigns.Jalnenor
         void ApplySelectionOutcomes();
         void DetermineAvailableSongPuzzles();
         void RemoveAllActiveDeedEffects();
-        void TriggerCombat(BearerType combatID, string winID, string lossID, bool isNarrative);
+        void TriggerCombat(BearerType combatID, string winID = "", string lossID = "", bool isNarrative = false);
         void CombatComplete(BearerType combatID, bool isWin, bool isNarrative, bool wasAutoWon, string nodeAlias);
         void NotifyHeaderRefreshed();
         /// <summary>

@@ -306,7 +306,7 @@ namespace Fentafen.Reigns.Jalnenor
 				return;
 
 			var payload = m_LastUnlockApplied.values[0].GetTypeAndTitle();
-			OnProgressionUnlock?.Invoke(payload.type, payload.title);
+			OnProgressionUnlock?.Invoke(payload.type, payload.name);
 		}
 
 		/// <summary>

@@ -33,7 +33,7 @@ namespace Fentafen.Reigns.Jalnenor
 		/// here. endAge is stored as the reign length.
 		/// </summary>
 		public void Populate(int endYear, int endAge, DeathType deathType, bool[] completedObjectives, bool[] seenNodes,
-			(int, ChoiceType)[] summaryChoices, int xpBefore, int xpGained, int currentLevel)
+			(int, ChoiceType)[] summaryChoices = null, int xpBefore = 0, int xpGained = 0, int currentLevel = 0)
 		{
 			m_ReignLength = endAge;
 			m_EndYear = endYear;

@@ -1,4 +1,5 @@
 using Scaffold;
+using Scaffold.Audio;
 using TMPro;
 using UnityEngine;
 

@@ -1,4 +1,6 @@
+using Scaffold;
 using Scaffold.Designer;
+using Scaffold.SaveSlots;
 using UnityEngine;
 using UnityEngine.Serialization;
 

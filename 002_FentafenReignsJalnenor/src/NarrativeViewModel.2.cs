@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Scaffold;
 using Reigns = Fentafen.Reigns.Jalnenor;
 using MonsterLove.Data;
 using ReignsCore.DoD;

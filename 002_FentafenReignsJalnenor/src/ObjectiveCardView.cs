@@ -70,7 +70,7 @@ namespace Fentafen.Reigns.Jalnenor
 			m_FrameImage.sprite = m_DeedEffectManager.Ref.GetFrameSprite(m_FrameType);
 		}
 
-		public void ShowStarRating(bool visible)
+		public void ShowStarRating(bool visible = true)
 		{
 			m_RatingParent.gameObject.SetActive(visible);
 		}
@@ -99,7 +99,7 @@ namespace Fentafen.Reigns.Jalnenor
 			SetRating(rating, true);
 		}
 
-		public void ShowFrame(bool visible)
+		public void ShowFrame(bool visible = true)
 		{
 			m_FrameImage.SetEnabled(visible);
 		}

@@ -1,5 +1,6 @@
 using System;
 using Scaffold.SaveSlots;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -25,20 +25,22 @@ namespace Fentafen.Reigns.Jalnenor
                 }
             }
 
-            // Created on first use, so the label keeps its own font and alignment until then.
-            if (m_RosettaPebble == null)
+            LocalisationManager localisationManager = LocalisationUtil.LocalisationManager;
+            if (localisationManager != null && !string.IsNullOrEmpty(text) && localisationManager.GetGeneralLoc(text) != null)
             {
-                m_RosettaPebble = new RosettaPebble(m_Label);
-            }
+                // Created on the first key, so the label keeps its own font and alignment until
+                // then.
+                if (m_RosettaPebble == null)
+                {
+                    m_RosettaPebble = new RosettaPebble(m_Label);
+                }
 
-            if (!string.IsNullOrEmpty(text) && LocalisationUtil.LocalisationManager?.GetGeneralLoc(text) != null)
-            {
                 m_RosettaPebble.SetTo(text);
                 return;
             }
 
             // An empty key makes the pebble stop rewriting the text on language changes.
-            m_RosettaPebble.SetTo(string.Empty);
+            m_RosettaPebble?.SetTo(string.Empty);
             m_Label.text = text ?? "";
         }
     }

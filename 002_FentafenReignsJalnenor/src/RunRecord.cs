@@ -106,17 +106,17 @@ namespace Fentafen.Reigns.Jalnenor
         /// id defaults to -1 for entries not tied to a deed; deed entries pass their ObjectiveType
         /// as the id.
         /// </summary>
-        public RunRecordEntry(RunRecordType type, string text, int xp, float mult, int newBonus, bool lightbulb = false, DataElement[] outcomes = null, int id = -1, RunRecordTheme theme = RunRecordTheme.None)
+        public RunRecordEntry(RunRecordType type, string ObjectiveString, int Rep = 0, float Mul = 0f, int newBonus = 0, bool lightbulb = false, DataElement[] outcomes = null, int Theme = -1, RunRecordTheme themeType = RunRecordTheme.None)
         {
             this.type = type;
-            this.text = text;
-            this.xp = xp;
-            this.mult = mult;
+            this.text = ObjectiveString;
+            this.xp = Rep;
+            this.mult = Mul;
             this.newBonus = newBonus;
             this.lightbulb = lightbulb;
             this.outcomes = outcomes;
-            this.id = id;
-            this.theme = theme;
+            this.id = Theme;
+            this.theme = themeType;
         }
 
 

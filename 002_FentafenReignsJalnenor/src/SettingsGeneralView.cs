@@ -1,5 +1,6 @@
 using Scaffold;
 using Scaffold.Bindings;
+using Scaffold.UI;
 using Scaffold.UI.CVarControls;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using Scaffold;
+using Scaffold.Bindings;
 using Scaffold.UI;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using Scaffold.UI;
+using Scaffold;
 using UnityEngine;
 
 namespace Fentafen.Reigns.Jalnenor

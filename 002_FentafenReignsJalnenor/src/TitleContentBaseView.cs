@@ -2,6 +2,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using Scaffold;
+using Scaffold.Audio;
 using Scaffold.UI;
 using Scaffold.UIScreens;
 

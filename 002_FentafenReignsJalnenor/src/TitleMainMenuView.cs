@@ -1,6 +1,8 @@
 using UnityEngine;
 using Scaffold;
+using Scaffold.Audio;
 using Scaffold.UI;
+using Scaffold.UIScreens;
 using Scaffold.Platform;
 
 namespace Fentafen.Reigns.Jalnenor

@@ -6,6 +6,7 @@ using MonsterLove.Data;
 using UnityEngine;
 
 using Scaffold;
+using Scaffold.Constants;
 
 
 namespace Fentafen.Reigns.Jalnenor

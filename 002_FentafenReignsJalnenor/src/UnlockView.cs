@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Scaffold;
+using Scaffold.Audio;
 using System.Collections;
 using TMPro;
 using UnityEngine;

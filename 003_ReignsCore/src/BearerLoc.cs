@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Scaffold;
 
 /// <summary>
 /// One spreadsheet row holding a bearer ID plus a title per language.

@@ -1,3 +1,4 @@
+using Scaffold;
 
 public static class BearerTypeHelper
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Scaffold;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Reigns/New Credit Data")]

@@ -1,5 +1,6 @@
 using System.Linq;
 using ReignsCore.DoD;
+using Scaffold;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Reigns/New Death Data")]

@@ -1,4 +1,5 @@
 using System;
+using Scaffold;
 using UnityEngine;
 
 /// <summary>

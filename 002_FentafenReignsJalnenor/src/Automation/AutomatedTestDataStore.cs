@@ -44,7 +44,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
         }
 
-        public void CloseCurrentReign(string outcome, bool includeFinalState)
+        public void CloseCurrentReign(string outcome, bool includeFinalState = true)
         {
            
             // This closes only the newest reign. A new reign is not opened here, so StartNewReign
@@ -72,7 +72,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             CurrentReign.AddPoolIDs(pool);
         }
 
-        public string ToStepsCsv(bool onlyDeathsAndInterReigns)
+        public string ToStepsCsv(bool onlyDeathsAndInterReigns = false)
         {
             var csv = new CsvWriter();
 

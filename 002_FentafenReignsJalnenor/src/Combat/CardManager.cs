@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using Scaffold;
-using Scaffold.Debug;
 using Scaffold.UI;
+using Scaffold.Debug;
+using Scaffold.Audio;
 using System;
 
 namespace Fentafen.Reigns.Jalnenor.Combat {

@@ -47,7 +47,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
                 Continue();
         }
 
-        public void Show(bool isVictory, CombatUpgrade? upgrade)
+        public void Show(bool isVictory, CombatUpgrade? upgrade = null)
         {
             m_IsVictory = isVictory;
             

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 using DG.Tweening;
+using Scaffold.UI;
 using Scaffold;
 using TMPro;
 

@@ -248,7 +248,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
       if (m_RootedTicks > 0)
       {
         m_RootedTicks--;
-        StartCoroutine(Hurt_Coroutine(restartIfAlreadyPlaying: true));
+        StartCoroutine(Hurt_Coroutine(true));
       }
 
       m_Column = newColumn;

@@ -1,6 +1,7 @@
 using Scaffold;
 using UnityEngine;
 using DG.Tweening;
+using Scaffold.Audio;
 using System.Collections;
 using UnityEngine.UI;
 

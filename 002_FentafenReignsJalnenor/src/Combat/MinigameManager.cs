@@ -1,9 +1,9 @@
 using DG.Tweening;
 using Fentafen.Reigns.Jalnenor.Automation;
+using Scaffold.Input;
 using Scaffold;
 using Scaffold.Audio;
 using Scaffold.Console;
-using Scaffold.Input;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
@@ -245,7 +245,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 		/// Zero or negative input gives zero. Both conversions use the interval from the latest
 		/// Update, which is zero before the first running frame.
 		/// </summary>
-		public float FractionOfTickToSeconds(float fractionOfTick)
+		public float FractionOfTickToSeconds(float fractionOfTick = 1f)
 		{
 			if (fractionOfTick <= 0)
 			{
@@ -338,7 +338,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 			}
 		}
 
-		public void ExitMinigame(bool isWin)
+		public void ExitMinigame(bool isWin = true)
 		{
 			m_CombatView.Ref?.Hide(false);
 			m_CombatEndView.Ref?.Hide(false);

@@ -13,8 +13,8 @@ namespace Fentafen.Reigns.Jalnenor.Combat
         /// </summary>
         public string Description = null!;
         public BearerType Id = default;
-        public MinigameBoardBackground BoardBackground = null!;
-        public MinigameBackground Background = null!;
+        public MinigameBoardBackground BoardBackground = default;
+        public MinigameBackground Background = default;
         public Jalnenor Jalnenor = null!;
         public int MaxJalnenorHealth = default;
         public Monster Monster = null!;

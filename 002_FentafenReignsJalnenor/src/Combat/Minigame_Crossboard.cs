@@ -24,6 +24,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
         Easy,
         Medium,
         Hard,
-        VeryHard
+        VeryHard,
+        NightReaver
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Scaffold;
 
 namespace Fentafen.Reigns.Jalnenor.Combat
 {

@@ -1,3 +1,4 @@
+using Scaffold;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using Scaffold;
 using Unity.VectorGraphics;
 using UnityEngine.UI;
 

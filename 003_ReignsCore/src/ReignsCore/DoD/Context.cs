@@ -270,7 +270,7 @@ namespace ReignsCore.DoD
             m_CustomVars[(int)customID].value = value;
         }
 
-        public int IncrementCustomVarValue(CustomType customID, int increment)
+        public int IncrementCustomVarValue(CustomType customID, int increment = 1)
         {
             m_CustomVars[(int)customID].value += increment;
             return m_CustomVars[(int)customID].value;

@@ -1,5 +1,6 @@
 namespace ReignsCore.DoD
 {
+    using Scaffold;
     using UnityEngine;
 
     [CreateAssetMenu(menuName = "Reigns/New Node Data")]
@@ -29,5 +30,7 @@ namespace ReignsCore.DoD
         public BearerType[] bearerType = new BearerType[(int)PortraitType._Length];
         public TraitType[] bearerTrait = new TraitType[(int)PortraitType._Length];
         public string[] bearerVariation = new string[(int)PortraitType._Length];
+
+        public int numNodes => valid.Length;
     }
 }
