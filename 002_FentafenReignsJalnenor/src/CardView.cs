@@ -33,19 +33,24 @@ namespace Fentafen.Reigns.Jalnenor
 
 		private INarrativeViewModel NarrativeVM => m_NarrativeVM.Ref;
 
-		// Awake / Start / OnDestroy ------------------------------------------------------------
+		// OnEnable / OnDisable / OnDestroy -----------------------------------------------------
 
-		protected void Start()
+		// The card listens while it is shown: the narrative view shows it just before the resume.
+		protected void OnEnable()
 		{
 			NarrativeVM.NarrativeResumed += NarrativeVM_NarrativeResumed;
 		}
 
-		protected void OnDestroy()
+		protected void OnDisable()
 		{
 			if (m_NarrativeVM.HasRef)
 			{
 				NarrativeVM.NarrativeResumed -= NarrativeVM_NarrativeResumed;
 			}
+		}
+
+		protected void OnDestroy()
+		{
 
 			if (s_FlippingCard == this)
 			{

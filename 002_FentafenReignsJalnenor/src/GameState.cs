@@ -212,7 +212,7 @@ namespace Fentafen.Reigns.Jalnenor {
             m_ObjectivesState = new int[53];
             m_ObjectiveRatings = new int[53];
 
-            m_DeathsMet = new bool[48];
+            m_DeathsMet = new bool[Enum.GetNames(typeof(DeathType)).Length];
             m_CombatEncounters = new bool[134];
             m_CombatWins = new bool[134];
             m_CombatTutorialCompleted = false;
@@ -649,7 +649,7 @@ namespace Fentafen.Reigns.Jalnenor {
             Array.Resize(ref m_VisitedNodesIds, 1277);
             Array.Resize(ref m_ObjectivesState, 53);
             Array.Resize(ref m_ObjectiveRatings, 53);
-            Array.Resize(ref m_DeathsMet, 48);
+            Array.Resize(ref m_DeathsMet, Enum.GetNames(typeof(DeathType)).Length);
             Array.Resize(ref m_CombatEncounters, 134);
             Array.Resize(ref m_CombatWins, 134);
             // Active effects are always cut to length 0 here, so whatever was loaded into

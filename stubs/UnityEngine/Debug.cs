@@ -30,6 +30,7 @@ namespace UnityEngine
             string prefix = type == LogType.Log ? "" : type + ": ";
             string where = Object.IsNull(context) ? "" : $" ({context.name})";
             Console.Out.WriteLine(prefix + text + where);
+            if (type == LogType.Exception && stackTrace.Length > 0) Console.Out.WriteLine(stackTrace);
             Application.RaiseLog(text, stackTrace, type);
         }
     }

@@ -47,6 +47,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)Engine.AddComponent(this, typeof(T));
+        public Component AddComponent(System.Type componentType) => Engine.AddComponent(this, componentType);
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 

@@ -63,7 +63,16 @@ namespace UnityEngine
             if (depth > MaxClassDepth) return;
             foreach (var f in SerializedFields(target.GetType()))
             {
-                if (f.FieldType.IsValueType || f.IsDefined(typeof(SerializeReference), false)) continue;
+                if (f.IsDefined(typeof(SerializeReference), false)) continue;
+                if (f.FieldType.IsValueType)
+                {
+                    // a [Serializable] struct of the project's holds fields to fill as well
+                    if (f.FieldType.IsPrimitive || f.FieldType.IsEnum || Engine.IsEngineType(f.FieldType) || IsSystemType(f.FieldType)) continue;
+                    var boxed = f.GetValue(target);
+                    FillSerializedFields(boxed, owner, depth + 1);
+                    f.SetValue(target, boxed);
+                    continue;
+                }
                 if (f.GetValue(target) != null) continue;
                 var v = Placeholder(f.FieldType, f.Name, target, owner, depth);
                 if (v == null) continue;

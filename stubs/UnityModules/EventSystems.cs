@@ -1,4 +1,5 @@
 // Stand-in for the engine's UI event system (UnityEngine.EventSystems: EventSystem, event data, handler interfaces, ExecuteEvents), written from this project's callers.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -123,7 +124,15 @@ namespace UnityEngine.EventSystems
 
             foreach (var handler in handlers)
             {
-                function(handler, eventData);
+                // as the engine does, a handler's exception is logged and the event goes on
+                try
+                {
+                    function(handler, eventData);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
 
             return handlers.Count > 0;

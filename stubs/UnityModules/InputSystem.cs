@@ -87,11 +87,27 @@ namespace UnityEngine.InputSystem
             {
                 m_PressedFrame = InputFrame;
                 m_Phase = InputActionPhase.Started;
-                started?.Invoke(new CallbackContext(this, InputActionPhase.Started, value));
+                Raise(started, new CallbackContext(this, InputActionPhase.Started, value));
             }
 
             m_Phase = InputActionPhase.Performed;
-            performed?.Invoke(new CallbackContext(this, InputActionPhase.Performed, value));
+            Raise(performed, new CallbackContext(this, InputActionPhase.Performed, value));
+        }
+
+        // As the engine does, a callback's exception is logged and the other callbacks still run.
+        private static void Raise(Action<CallbackContext> callbacks, CallbackContext context)
+        {
+            foreach (var callback in callbacks?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                try
+                {
+                    ((Action<CallbackContext>)callback)(context);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         private void Release(object value)
@@ -104,7 +120,7 @@ namespace UnityEngine.InputSystem
 
             m_ReleasedFrame = InputFrame;
             m_Phase = InputActionPhase.Canceled;
-            canceled?.Invoke(new CallbackContext(this, InputActionPhase.Canceled, value));
+            Raise(canceled, new CallbackContext(this, InputActionPhase.Canceled, value));
             m_Phase = InputActionPhase.Waiting;
         }
 

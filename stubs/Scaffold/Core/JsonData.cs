@@ -43,7 +43,7 @@ namespace Scaffold
 
         public void WriteFloatArray(string key, float[] values) => m_Object[key] = new JArray(values.Cast<object>().ToArray());
 
-        public void WriteStringArray(string key, string[] values) => m_Object[key] = new JArray(values.Cast<object>().ToArray());
+        public void WriteStringArray(string key, string[] values) => m_Object[key] = values == null ? JValue.CreateNull() : new JArray(values.Cast<object>().ToArray());
 
         public void WriteEnumArray<TEnum>(string key, IEnumerable<TEnum> values) where TEnum : struct, Enum
             => m_Object[key] = new JArray(values.Select(value => (object)EnumName(value)).ToArray());
@@ -185,7 +185,7 @@ namespace Scaffold
 
         bool TryReadArray<T>(string key, JTokenType elementType, Func<JToken, T> read, out T[] values)
         {
-            if (Get(key, JTokenType.Array) is JArray array && array.All(token => token.Type == elementType))
+            if (Get(key, JTokenType.Array) is JArray array && array.All(token => token.Type == elementType || (elementType == JTokenType.String && token.Type == JTokenType.Null)))
             {
                 values = array.Select(read).ToArray();
                 return true;

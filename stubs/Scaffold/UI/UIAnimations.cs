@@ -7,8 +7,8 @@ namespace Scaffold.UI
 {
     /// <summary>
     /// Plays named actions ("Show", "Start", ...). The stand-in has no keyframes: an action lasts the set duration
-    /// (unscaled time), then its completion callback runs. An instant action, or one started while the element is
-    /// inactive, completes at once.
+    /// (unscaled time) while the element is active, then its completion callback runs. An instant action completes at
+    /// once.
     /// </summary>
     public class UIAnimations : MonoBehaviour
     {
@@ -28,7 +28,7 @@ namespace Scaffold.UI
             // A new run of an action replaces the one still playing; the replaced one does not complete.
             m_Playing.RemoveAll(p => p.Action == actionName);
 
-            if (instant || m_Duration <= 0f || !isActiveAndEnabled)
+            if (instant || m_Duration <= 0f)
             {
                 onComplete?.Invoke();
                 return;
