@@ -64,20 +64,63 @@ namespace Host
         {
             var made = new Dictionary<string, GameObject>();
             var roots = new List<GameObject>();
+            var components = new List<Component>();
             foreach (var entry in Objects)
             {
                 var parts = entry.Split(':');
                 var go = Path(parts[0].Trim(), made, roots);
                 foreach (var name in parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries))
                 {
-                    HandContent(go.AddComponent(Type(name)));
+                    var component = go.AddComponent(Type(name));
+                    HandContent(component);
+                    components.Add(component);
                 }
             }
 
-            var components = made.Values.SelectMany(go => go.GetComponents<Component>()).ToList();
             foreach (var component in components)
             {
                 Link(component, components);
+            }
+
+            // The between-reigns onboarding: one step, its character and its captions.
+            var interReign = made["UI/InterReign"].GetComponent<Fentafen.Reigns.Jalnenor.InterReignMainView>();
+            var character = new GameObject("OnboardingCharacter");
+            character.transform.SetParent(interReign.transform, false);
+            Set(interReign, "m_OnboardingSteps", new List<Fentafen.Reigns.Jalnenor.InterReignMainView.OnboardingStepInfo>
+            {
+                new Fentafen.Reigns.Jalnenor.InterReignMainView.OnboardingStepInfo
+                {
+                    CharacterParent = character.transform,
+                    CharacterImage = character.AddComponent<Unity.VectorGraphics.SVGImage>(),
+                    Captions = new List<string> { "onboarding_caption_1", "onboarding_caption_2" },
+                    ShowCrowd = true,
+                },
+            });
+
+            // The deed frames' art, one blank sprite for each frame.
+            Set(made["Game/Deeds"].GetComponent<Fentafen.Reigns.Jalnenor.DeedEffectManager>(), "m_FrameSprites",
+                Enum.GetValues(typeof(ObjectiveFrame)).Cast<object>().Select(_ => Resources.Load<Sprite>("Frame")).ToList());
+
+            // The banners' art, one blank sprite for each kind of banner.
+            Set(made["UI/Banners"].GetComponent<Fentafen.Reigns.Jalnenor.AchievementBannerView>(), "m_BannerImages",
+                Enum.GetValues(typeof(Fentafen.Reigns.Jalnenor.BannerManager.BannerType)).Cast<object>().Select(_ => Resources.Load<Sprite>("Frame")).ToList());
+
+            // The run review card's three unlock lines (characters, victories, deaths).
+            var reviewCard = (Component)Get(made["UI/InterReign"].GetComponent<Fentafen.Reigns.Jalnenor.RunReview>(), "m_RunReviewCardPrefab");
+            Set(reviewCard, "m_UnlocksTMP", Enumerable.Range(1, 3).Select(i =>
+            {
+                var line = new GameObject($"Unlock{i}");
+                line.transform.SetParent(reviewCard.transform, false);
+                return line.AddComponent<TMPro.TextMeshProUGUI>();
+            }).ToList());
+
+            // A localised label's object carries the text it fills.
+            foreach (var label in roots.SelectMany(root => root.GetComponentsInChildren<RosettaPebbleComponent>(true)))
+            {
+                if (label.GetComponent<TMPro.TextMeshProUGUI>() == null)
+                {
+                    label.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+                }
             }
 
             made["Main Camera"].tag = "MainCamera";
@@ -95,6 +138,12 @@ namespace Host
                 UnityEngine.Object.DestroyImmediate(go);
             }
         }
+
+        static object Get(Component component, string field) =>
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component);
+
+        static void Set(Component component, string field, object value) =>
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
 
         static GameObject Path(string path, Dictionary<string, GameObject> made, List<GameObject> roots)
         {
