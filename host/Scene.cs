@@ -114,6 +114,32 @@ namespace Host
                 return line.AddComponent<TMPro.TextMeshProUGUI>();
             }).ToList());
 
+            // The deed selection's three cards, and the places they are dealt to.
+            var selectionView = made["UI/ObjectiveSelection"].GetComponent<Fentafen.Reigns.Jalnenor.ObjectiveSelectionView>();
+            Set(selectionView, "m_ObjectiveViews", Enumerable.Range(1, 3).Select(i =>
+            {
+                var card = new GameObject($"DeedCard{i}");
+                card.transform.SetParent(selectionView.transform, false);
+                var view = card.AddComponent<Fentafen.Reigns.Jalnenor.RerollableObjectiveView>();
+                Set(view, "_selectButton", card.AddComponent<Scaffold.UI.UIComponent>());
+                return view;
+            }).ToList());
+            foreach (var (field, count) in new[] { ("m_OneDeedTargets", 1), ("m_TwoDeedTargets", 2), ("m_ThreeDeedTargets", 3) })
+            {
+                Set(selectionView, field, Enumerable.Range(1, count).Select(i =>
+                {
+                    var spot = new GameObject($"{field}{i}");
+                    spot.transform.SetParent(selectionView.transform, false);
+                    return spot.transform;
+                }).ToList());
+            }
+
+            // One continue prompt, shared by the between-reigns views.
+            var nubbin = Get(interReign, "m_ContinueNubbin");
+            Set(made["UI/InterReign"].GetComponent<Fentafen.Reigns.Jalnenor.InterReignSummaryView>(), "m_ContinueNubbin", nubbin);
+            Set(made["UI/InterReign"].GetComponent<Fentafen.Reigns.Jalnenor.RunReview>(), "m_ContinueNubbin", nubbin);
+            Set(made["UI/InterReign"].GetComponent<Fentafen.Reigns.Jalnenor.ObjectiveUnlocks>(), "m_ContinueNubbin", nubbin);
+
             // A localised label's object carries the text it fills.
             foreach (var label in roots.SelectMany(root => root.GetComponentsInChildren<RosettaPebbleComponent>(true)))
             {

@@ -213,8 +213,8 @@ namespace Fentafen.Reigns.Jalnenor {
             m_ObjectiveRatings = new int[53];
 
             m_DeathsMet = new bool[Enum.GetNames(typeof(DeathType)).Length];
-            m_CombatEncounters = new bool[134];
-            m_CombatWins = new bool[134];
+            m_CombatEncounters = new bool[Enum.GetNames(typeof(BearerType)).Length];
+            m_CombatWins = new bool[Enum.GetNames(typeof(BearerType)).Length];
             m_CombatTutorialCompleted = false;
             m_Onboarding_FirstThreeStarDeed = false;
             m_Onboarding_FirstActiveDeedRun = false;
@@ -262,7 +262,7 @@ namespace Fentafen.Reigns.Jalnenor {
             m_VisitedNodesIds = new bool[1277];
             m_ObjectivesState = new int[53];
             m_ObjectiveRatings = new int[53];
-            m_CombatEncounters = new bool[134]; // must be set to zero, otherwise minigame node will lock then
+            m_CombatEncounters = new bool[Enum.GetNames(typeof(BearerType)).Length]; // must be set to zero, otherwise minigame node will lock then
 
             m_CombatTutorialCompleted = false;
 
@@ -650,8 +650,8 @@ namespace Fentafen.Reigns.Jalnenor {
             Array.Resize(ref m_ObjectivesState, 53);
             Array.Resize(ref m_ObjectiveRatings, 53);
             Array.Resize(ref m_DeathsMet, Enum.GetNames(typeof(DeathType)).Length);
-            Array.Resize(ref m_CombatEncounters, 134);
-            Array.Resize(ref m_CombatWins, 134);
+            Array.Resize(ref m_CombatEncounters, Enum.GetNames(typeof(BearerType)).Length);
+            Array.Resize(ref m_CombatWins, Enum.GetNames(typeof(BearerType)).Length);
             // Active effects are always cut to length 0 here, so whatever was loaded into
             // m_ActiveEffects is dropped.
             Array.Resize(ref m_ActiveEffects, 0);

@@ -73,7 +73,14 @@ namespace UnityEngine
                     f.SetValue(target, boxed);
                     continue;
                 }
-                if (f.GetValue(target) != null) continue;
+                var current = f.GetValue(target);
+                if (current != null)
+                {
+                    // a [Serializable] class already made by an initialiser is filled inside as well
+                    if (!(current is Object) && !(current is string) && !(current is IEnumerable) && !Engine.IsEngineType(current.GetType()) && IsSerializableType(current.GetType(), false))
+                        FillSerializedFields(current, owner, depth + 1);
+                    continue;
+                }
                 var v = Placeholder(f.FieldType, f.Name, target, owner, depth);
                 if (v == null) continue;
                 f.SetValue(target, v);

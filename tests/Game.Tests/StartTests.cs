@@ -20,6 +20,8 @@ public sealed class Session : IDisposable
 		Console.SetOut(m_Out);
 		HeadlessHost.PersistentDataPath = saves;
 		HeadlessHost.QuitRequested = false;
+		UnityEngine.Random.InitState(7);
+		HeadlessHost.SendApplicationFocus(true);
 		m_Terminal = new Terminal(m_Out);
 		Scene.Build();
 		m_Terminal.Settle();
@@ -116,6 +118,30 @@ public class StartTests
 			Assert.NotEqual(node, game.Game.CurrentNodeIndex);
 			Assert.Contains("m_QuestionLabel] " + LocalisationUtil.LocalisationManager.GetNodeLoc(game.Game.CurrentNodeIndex).GetQuestion(), shown);
 		}
+	}
+
+	[Fact]
+	public void AHeaderAtItsBoundBringsItsDeathAndTheNextReignFollowsTheBetweenReignsScreens()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		game.Type("header set human -50");
+		game.Answer("right");
+
+		var death = game.Game.CurrentNodeIndex;
+		Assert.Equal(BearerType.end, Nodes.bearerType[death]);
+		game.Answer("right");
+		Assert.Equal(AppStates.InterReign, game.State);
+
+		game.ContinueThrough(AppStates.InterReign);
+		Assert.Equal(AppStates.StartSelection, game.State);
+		Assert.Contains("m_AcceptButton", game.Type("wait 5"));
+
+		Assert.DoesNotContain("nothing to click", game.Type("click m_AcceptButton"));
+		var shown = game.Type("wait 3");
+		Assert.Equal(AppStates.Narrative, game.State);
+		Assert.Contains("m_QuestionLabel] " + LocalisationUtil.LocalisationManager.GetNodeLoc(game.Game.CurrentNodeIndex).GetQuestion(), shown);
+		Assert.Equal(50, game.Game.CurrentContext.GetHeaderValue(HeaderType.human));
 	}
 
 	[Fact]
