@@ -43,10 +43,10 @@ namespace Host
             switch (words[0])
             {
                 case "left":
-                    Press("DigitalPosition", -1f);
+                    Press("DigitalPosition", -1f, "Horizontal");
                     break;
                 case "right":
-                    Press("DigitalPosition", 1f);
+                    Press("DigitalPosition", 1f, "Horizontal");
                     break;
                 case "confirm":
                     Press("Confirm", 1f);
@@ -105,14 +105,16 @@ namespace Host
         }
 
         // A press and its release, a frame apart, as a key or button gives them.
-        void Press(string action, float value)
+        // A side also turns the combat hero, which reads its own action.
+        void Press(string action, float value, string also = null)
         {
-            if (InputAction.Trigger(action, value) == 0)
+            if (InputAction.Trigger(action, value) + (also == null ? 0 : InputAction.Trigger(also, value)) == 0)
             {
                 m_Out.WriteLine($"? no input action {action} in the scene");
             }
             HeadlessHost.RunFrame(FrameTime);
             InputAction.Trigger(action, 0f);
+            if (also != null) InputAction.Trigger(also, 0f);
         }
 
         void Click(string name)

@@ -173,9 +173,9 @@ namespace Fentafen.Reigns.Jalnenor
             IGameModel gameModel = m_GameModel.Ref;
             bool[] oldDeedEffects = gameModel.CurrentGame.ActiveDeedEffects;
             // The array is replaced with an empty one so TryAdd can re-apply each saved effect,
-            // which rebuilds the effects from scratch. Indices past 53 in an old save would be
-            // replayed into a 53-slot array.
-            gameModel.CurrentGame.ActiveDeedEffects = new bool[53];
+            // which rebuilds the effects from scratch. Indices past the deed count in an old save
+            // would be replayed into an array of that count.
+            gameModel.CurrentGame.ActiveDeedEffects = new bool[System.Enum.GetNames(typeof(ObjectiveType)).Length];
 
             for (int i = 0; i < oldDeedEffects.Length; i++)
             {

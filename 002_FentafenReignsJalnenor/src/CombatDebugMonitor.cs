@@ -154,9 +154,9 @@ namespace Fentafen.Reigns.Jalnenor
             }
             else
             {
-                m_Output.Append("Attack: " + m_CardManager.Ref.CurrentAttack.name);
-                // The fallbacks only apply if the reference turns null between reads; the attack
-                // name above has already dereferenced it without a check.
+                // Between attacks there is no current attack, and its name is left blank.
+                m_Output.Append("Attack: " + m_CardManager.Ref.CurrentAttack?.name);
+                // The fallbacks only apply if the reference turns null between reads.
                 m_Output.Append($" {m_CardManager.Ref?.AttackPatternID ?? -1}");
                 m_Output.Append($" (Row {m_CardManager.Ref?.PatternRow ?? 0}/{m_CardManager.Ref?.NumPatternRows ?? 0})");
                 m_Output.AppendLine();

@@ -23,7 +23,7 @@ namespace Fentafen.Reigns.Jalnenor {
         private bool m_CombatTutorialCompleted;
         private int m_CombatTotalWins;
         private bool[] m_ActiveEffects = new bool[] { }; // both frequently accessed => arrays are faster
-        private bool[] m_ActiveDeedEffects = new bool[53]; // both frequently accessed => arrays are faster
+        private bool[] m_ActiveDeedEffects = new bool[Enum.GetNames(typeof(ObjectiveType)).Length]; // both frequently accessed => arrays are faster
 
         private bool m_Onboarding_FirstThreeStarDeed = false;
         private bool m_Onboarding_FirstActiveDeedRun = false;
@@ -209,8 +209,8 @@ namespace Fentafen.Reigns.Jalnenor {
             m_ReignLegacies = new List<Legacy>(16);
             m_NodeLocks = new int[1277];
             m_VisitedNodesIds = new bool[1277];
-            m_ObjectivesState = new int[53];
-            m_ObjectiveRatings = new int[53];
+            m_ObjectivesState = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
+            m_ObjectiveRatings = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
 
             m_DeathsMet = new bool[Enum.GetNames(typeof(DeathType)).Length];
             m_CombatEncounters = new bool[Enum.GetNames(typeof(BearerType)).Length];
@@ -225,7 +225,7 @@ namespace Fentafen.Reigns.Jalnenor {
             m_Onboarding_FirstSongPuzzleCompletion = false;
 
             m_ActiveEffects = new bool[] { };
-            m_ActiveDeedEffects = new bool[53];
+            m_ActiveDeedEffects = new bool[Enum.GetNames(typeof(ObjectiveType)).Length];
             m_Snapshot = new ViewSnapshot();
 
             m_Bucket0 = new List<int>();
@@ -260,8 +260,8 @@ namespace Fentafen.Reigns.Jalnenor {
             m_ReignLegacies = new List<Legacy>(16);
             m_NodeLocks = new int[1277];
             m_VisitedNodesIds = new bool[1277];
-            m_ObjectivesState = new int[53];
-            m_ObjectiveRatings = new int[53];
+            m_ObjectivesState = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
+            m_ObjectiveRatings = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
             m_CombatEncounters = new bool[Enum.GetNames(typeof(BearerType)).Length]; // must be set to zero, otherwise minigame node will lock then
 
             m_CombatTutorialCompleted = false;
@@ -275,7 +275,7 @@ namespace Fentafen.Reigns.Jalnenor {
             m_Onboarding_FirstSongPuzzleCompletion = false;
 
             m_ActiveEffects = new bool[] { };
-            m_ActiveDeedEffects = new bool[53];
+            m_ActiveDeedEffects = new bool[Enum.GetNames(typeof(ObjectiveType)).Length];
             m_Snapshot = new ViewSnapshot();
 
             m_Bucket0 = new List<int>();
@@ -647,15 +647,15 @@ namespace Fentafen.Reigns.Jalnenor {
             //if any of the containers are wrong size, resize and allow the load to carry on...
             Array.Resize(ref m_NodeLocks, 1277);
             Array.Resize(ref m_VisitedNodesIds, 1277);
-            Array.Resize(ref m_ObjectivesState, 53);
-            Array.Resize(ref m_ObjectiveRatings, 53);
+            Array.Resize(ref m_ObjectivesState, Enum.GetNames(typeof(ObjectiveType)).Length);
+            Array.Resize(ref m_ObjectiveRatings, Enum.GetNames(typeof(ObjectiveType)).Length);
             Array.Resize(ref m_DeathsMet, Enum.GetNames(typeof(DeathType)).Length);
             Array.Resize(ref m_CombatEncounters, Enum.GetNames(typeof(BearerType)).Length);
             Array.Resize(ref m_CombatWins, Enum.GetNames(typeof(BearerType)).Length);
             // Active effects are always cut to length 0 here, so whatever was loaded into
             // m_ActiveEffects is dropped.
             Array.Resize(ref m_ActiveEffects, 0);
-            Array.Resize(ref m_ActiveDeedEffects, 53);
+            Array.Resize(ref m_ActiveDeedEffects, Enum.GetNames(typeof(ObjectiveType)).Length);
             Array.Resize(ref m_SongPuzzleState, 13);
             Array.Resize(ref m_SongPuzzleLockState, 13);
 

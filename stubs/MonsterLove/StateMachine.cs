@@ -58,6 +58,13 @@ namespace MonsterLove.StateMachine
 
         public void ChangeState(T newState)
         {
+            // A change to the state it is already in runs no Exit or Enter; only LastState takes that state.
+            if (m_HasState && EqualityComparer<T>.Default.Equals(State, newState))
+            {
+                LastState = newState;
+                return;
+            }
+
             if (m_HasState)
             {
                 Call(State + "_Exit");

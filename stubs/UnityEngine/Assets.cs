@@ -24,7 +24,7 @@ namespace UnityEngine
         readonly string _text;
 
         internal TextAsset() : this("") { }
-        internal TextAsset(string text) { _text = text ?? ""; }
+        public TextAsset(string text) { _text = text ?? ""; }
 
         public string text => _text;
     }

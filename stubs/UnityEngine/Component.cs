@@ -73,6 +73,8 @@ namespace UnityEngine
             so.name = "";
             FieldSerialization.FillSerializedFields(so, null, 0);
             fill?.Invoke(so);
+            // what the written values left empty is filled as the engine fills it
+            if (fill != null) FieldSerialization.FillSerializedFields(so, null, 0);
             Engine.Invoke(so, "Awake");
             Engine.Invoke(so, "OnEnable");
             return so;

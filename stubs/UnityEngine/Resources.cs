@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -12,7 +14,8 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
         // ScriptableObject: <path>.json written over a new instance's serialized fields.
-        // TextAsset: the text of <path>.txt/.json/.csv. Other assets: a blank asset named after the file when a file <path>.* exists.
+        // TextAsset: the text of <path>.txt/.json/.csv. A component or GameObject: a prefab, <path>.json naming its components
+        // with their serialized values ({"Troll": {...}}), built outside the scene. Other assets: a blank asset named after the file when a file <path>.* exists.
         // The same path and type give the same asset again; a missing file gives null.
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -43,13 +46,27 @@ namespace UnityEngine
                         return new TextAsset(File.ReadAllText(basePath + ext)) { name = name };
                 return null;
             }
-            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+            if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+                return File.Exists(basePath + ".json") ? ReadPrefab(basePath + ".json", name, type) : null;
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract)
                 return null;
             string dir = Path.GetDirectoryName(basePath);
             if (!Directory.Exists(dir) || Directory.GetFiles(dir, name + ".*").Length == 0) return null;
             var blank = (Object)Activator.CreateInstance(type, true);
             blank.name = name;
             return blank;
+        }
+
+        static Object ReadPrefab(string file, string name, Type type)
+        {
+            var go = new GameObject(name) { isAsset = true };
+            foreach (var component in JObject.Parse(File.ReadAllText(file)))
+            {
+                var componentType = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                    .First(t => t.Name == component.Key && typeof(Component).IsAssignableFrom(t));
+                AssetJson.Overwrite(Engine.AddComponent(go, componentType), component.Value.ToString(), file);
+            }
+            return type == typeof(GameObject) ? go : go.GetComponent(type);
         }
 
         // Unloading only frees memory in the engine; a headless asset holds nothing worth freeing, and reloading must give the same object.

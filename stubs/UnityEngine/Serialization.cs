@@ -79,6 +79,12 @@ namespace UnityEngine
                     // a [Serializable] class already made by an initialiser is filled inside as well
                     if (!(current is Object) && !(current is string) && !(current is IEnumerable) && !Engine.IsEngineType(current.GetType()) && IsSerializableType(current.GetType(), false))
                         FillSerializedFields(current, owner, depth + 1);
+                    // nor is an element of an array or list of [Serializable] classes ever null: each is made and filled
+                    else if (current is IList list && (f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type e
+                        && !e.IsValueType && e != typeof(string) && !typeof(Object).IsAssignableFrom(e) && !Engine.IsEngineType(e) && IsSerializableType(e, false))
+                        for (int i = 0; i < list.Count; i++)
+                            if (list[i] == null) list[i] = Placeholder(e, f.Name, target, owner, depth);
+                            else FillSerializedFields(list[i], owner, depth + 1);
                     continue;
                 }
                 var v = Placeholder(f.FieldType, f.Name, target, owner, depth);

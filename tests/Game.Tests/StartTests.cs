@@ -15,15 +15,19 @@ public sealed class Session : IDisposable
 	readonly TextWriter m_Console = Console.Out;
 	readonly Terminal m_Terminal;
 
-	public Session(string saves)
+	public Session(string saves, Action build = null)
 	{
 		Console.SetOut(m_Out);
 		HeadlessHost.PersistentDataPath = saves;
 		HeadlessHost.QuitRequested = false;
 		UnityEngine.Random.InitState(7);
 		HeadlessHost.SendApplicationFocus(true);
+		// The scenes of earlier tests stay subscribed to language changes (the game never leaves its scene): each scene
+		// starts in English with only itself listening.
+		typeof(LocalisationUtil).GetField("LanguageChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		LocalisationUtil.SetLanguageIndex(0);
 		m_Terminal = new Terminal(m_Out);
-		Scene.Build();
+		(build ?? Scene.Build)();
 		m_Terminal.Settle();
 	}
 
@@ -43,8 +47,18 @@ public sealed class Session : IDisposable
 		return m_Out.ToString().Substring(start);
 	}
 
-	/// <summary>Answers the current card on that side, as a player presses twice.</summary>
-	public string Answer(string side) => Type(side) + Type(side);
+	/// <summary>Answers the current card on that side, as a player presses twice (again if the idle card swayed).</summary>
+	public string Answer(string side)
+	{
+		var node = Game.CurrentNodeIndex;
+		var state = State;
+		var shown = "";
+		for (int i = 0; i < 4 && Game.CurrentNodeIndex == node && State == state; i++)
+		{
+			shown += Type(side);
+		}
+		return shown;
+	}
 
 	/// <summary>Waits for the continue prompt and continues, until the app leaves the state.</summary>
 	public void ContinueThrough(AppStates state)

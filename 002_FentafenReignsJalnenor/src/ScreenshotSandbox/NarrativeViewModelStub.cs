@@ -193,7 +193,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 
             }
 
-			if (nodeData.bearerTrait[nodeID] != TraitType.UNSELECTED)
+			if ((int)nodeData.bearerTrait[nodeID] != 0)
 			{
 				var currentBearers = GetBearersInContext();
 				var matchingBearers = GetBearersWithTrait(nodeData.bearerTrait[nodeID]);

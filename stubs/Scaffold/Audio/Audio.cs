@@ -100,10 +100,16 @@ namespace Scaffold.Audio
     /// <summary>
     /// The sound effect service with no audio device: it keeps the voices that are playing. A voice ends when its
     /// clip's length has passed (a looping one when stopped); a stop with a fade ends it after the fade.
-    /// Registers itself as <see cref="ISfxManager"/> in Awake.
+    /// Registers itself as <see cref="ISfxManager"/> in Awake. It holds the mixer's channel volumes (linear, 0 to 1,
+    /// -3 dB by default), each a console variable <c>volume_&lt;channel&gt;</c>.
     /// </summary>
     public class SfxManager : MonoBehaviour, ISfxManager
     {
+        static readonly string[] k_Channels = { "master", "music", "sfx", "ambient", "voice", "ui" };
+
+        /// <summary>The channels' volumes, by channel name.</summary>
+        public readonly Dictionary<string, float> Volumes = new Dictionary<string, float>();
+
         sealed class Voice
         {
             public SoundEffect Sfx;
@@ -127,7 +133,21 @@ namespace Scaffold.Audio
 
         void Awake() => Services.Register<ISfxManager>(this);
 
-        void OnDestroy() => Services.Unregister<ISfxManager>(this);
+        void Start()
+        {
+            foreach (var channel in k_Channels)
+            {
+                Volumes[channel] = 0.7079458f;
+                Services.Get<Console.ICVarManager>(false)?.Register(new Console.FloatCVar("volume_" + channel, this, $"Volume of the {channel} channel",
+                    () => Volumes[channel], value => Volumes[channel] = value, new FloatRange(0f, 1f)));
+            }
+        }
+
+        void OnDestroy()
+        {
+            Services.Unregister<ISfxManager>(this);
+            Services.Get<Console.ICVarManager>(false)?.UnregisterAll(this);
+        }
 
         void Update()
         {

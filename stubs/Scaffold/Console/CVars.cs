@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace Scaffold.Console
 {
@@ -39,6 +41,9 @@ namespace Scaffold.Console
 
         /// <summary>Sets the value from typed text; false (with the reason) when the text is not a valid value.</summary>
         public abstract bool TrySetValueText(string text, out string error);
+
+        /// <summary>Raised after each set, so the manager keeps the value.</summary>
+        internal Action<CVar> Changed;
     }
 
     public class BoolCVar : CVar
@@ -56,7 +61,11 @@ namespace Scaffold.Console
         public bool Value
         {
             get => m_Get();
-            set => m_Set(value);
+            set
+            {
+                m_Set(value);
+                Changed?.Invoke(this);
+            }
         }
 
         public override string ValueText => Value ? "true" : "false";
@@ -100,7 +109,11 @@ namespace Scaffold.Console
         public float Value
         {
             get => m_Get();
-            set => m_Set(Range != null ? Range.Clamp(value) : value);
+            set
+            {
+                m_Set(Range != null ? Range.Clamp(value) : value);
+                Changed?.Invoke(this);
+            }
         }
 
         public override string ValueText => Value.ToString(CultureInfo.InvariantCulture);
@@ -146,6 +159,7 @@ namespace Scaffold.Console
                 }
 
                 m_Set(value);
+                Changed?.Invoke(this);
             }
         }
 
@@ -166,10 +180,16 @@ namespace Scaffold.Console
         }
     }
 
-    /// <summary>The console variables of a console.</summary>
+    /// <summary>
+    /// The console variables of a console. The values set are kept in <c>persistentDataPath/cvars.json</c>, and a
+    /// variable registered later (in this run or the next) starts from its kept value.
+    /// </summary>
     internal sealed class CVarManager : ICVarManager
     {
         readonly List<CVar> m_CVars = new List<CVar>();
+        Dictionary<string, string> m_Kept;
+
+        static string FilePath => Path.Combine(UnityEngine.Application.persistentDataPath, "cvars.json");
 
         public IEnumerable<CVar> All => m_CVars;
 
@@ -183,6 +203,20 @@ namespace Scaffold.Console
             // A variable registered again under the same id replaces the older one.
             m_CVars.RemoveAll(existing => string.Equals(existing.Id, cvar.Id, StringComparison.OrdinalIgnoreCase));
             m_CVars.Add(cvar);
+
+            m_Kept ??= File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
+            if (m_Kept.TryGetValue(cvar.Id, out var kept))
+            {
+                cvar.TrySetValueText(kept, out _);
+            }
+            cvar.Changed = Keep;
+        }
+
+        void Keep(CVar cvar)
+        {
+            m_Kept[cvar.Id] = cvar.ValueText;
+            Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(m_Kept));
         }
 
         public void UnregisterAll(object owner) => m_CVars.RemoveAll(cvar => ReferenceEquals(cvar.Owner, owner));

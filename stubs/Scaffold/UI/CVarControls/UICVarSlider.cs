@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Scaffold.UI.CVarControls
 {
-    /// <summary>A slider over a float console variable (its range, when it has one); moving it sets the variable.</summary>
+    /// <summary>A slider over a float console variable (its range, when it has one), showing its value; moving it sets the variable.</summary>
     public class UICVarSlider : UICVarControl
     {
         private UISlider m_BoundSlider;
@@ -32,6 +32,12 @@ namespace Scaffold.UI.CVarControls
 
             if (cvar.Range != null) slider.SetRange(cvar.Range.Min, cvar.Range.Max);
             slider.SetValue(cvar.Value, false);
+        }
+
+        // The slider follows the variable when it is set elsewhere (the console, a reset).
+        private void Update()
+        {
+            ReadCVar();
         }
 
         private void Slider_ValueChanged(UISlider slider, float value)

@@ -1,0 +1,64 @@
+// The automated play-tester's start: its run and its report.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Fentafen.Reigns.Jalnenor;
+using Host;
+using ReignsCore.DoD;
+using Scaffold;
+using Xunit;
+
+public class AutomationTests
+{
+	static readonly HeaderType[] Headers = { HeaderType.human, HeaderType.nonhuman, HeaderType.sorcerer, HeaderType.monster };
+
+	// Runs the start's self-playing scene until its work is done, then lets what it left moving come to rest.
+	static void RunToTheEnd(Session session)
+	{
+		for (int i = 0; i < 300 && Scene.Busy(); i++)
+		{
+			session.Type("wait 1");
+		}
+		Assert.False(Scene.Busy());
+		session.Type("wait 10");
+	}
+
+	[Fact]
+	public void AnAutomatedRunPlaysItsReignsTakesTheDirectedAnswersAndReportsEveryCardWithItsHeaders()
+	{
+		var saves = Session.NewSaves();
+		Directory.CreateDirectory(saves);
+		var directives = Path.Combine(saves, "directives.txt");
+		File.WriteAllText(directives, "2+\n3-\n");
+		var shown = new HashSet<string>();
+
+		using (var run = new Session(saves, () =>
+		{
+			Scene.BuildAutomatedTest(new[] { directives });
+			var model = Services.Get<IGameModel>();
+			model.OnNodeIndexChanged += node => shown.Add(node + "," + string.Join(",", Headers.Select(h => model.CurrentContext.GetHeaderValue(h))));
+		}))
+		{
+			RunToTheEnd(run);
+		}
+
+		var report = Directory.GetDirectories(Path.Combine(saves, "Tests")).Single();
+		var names = new[] { "Steps", "DeathSteps", "Stats", "Nodes", "Bearers", "Deeds", "Combats", "CustomVars" };
+		Assert.Equal(names.Select(n => $"Game_1_Test_session_complete_{n}.csv").OrderBy(n => n), Directory.GetFiles(report).Select(Path.GetFileName).OrderBy(n => n));
+
+		var steps = File.ReadAllLines(Path.Combine(report, "Game_1_Test_session_complete_Steps.csv")).Skip(1).Select(l => l.Split(',')).ToList();
+		var cards = steps.Where(s => s[0] == "Node").ToList();
+		// Three reigns, each ended by the death card answered last.
+		var deaths = steps.Select((s, i) => (s, i)).Where(x => x.s[0] == "Death").ToList();
+		Assert.Equal(3, deaths.Count);
+		Assert.Equal(3, steps.Count(s => s[0] == "InterReign"));
+		Assert.All(deaths, d => Assert.Equal(("Node", "end"), (steps[d.i - 1][0], steps[d.i - 1][2])));
+		// Every card answered shows the headers the card was shown with, and the directed cards their directed side.
+		Assert.All(cards, c => Assert.Contains(string.Join(",", c.Skip(1).Take(1).Concat(c.Skip(7).Take(4))), shown));
+		Assert.All(cards.Where(c => c[1] == "2"), c => Assert.Equal("L", c[6]));
+		Assert.All(cards.Where(c => c[1] == "3"), c => Assert.Equal("R", c[6]));
+		var seen = File.ReadAllLines(Path.Combine(report, "Game_1_Test_session_complete_Nodes.csv")).Skip(1).Sum(l => int.Parse(l.Split(',')[2]));
+		Assert.Equal(cards.Count, seen);
+	}
+}

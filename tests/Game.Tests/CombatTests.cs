@@ -1,0 +1,145 @@
+// The combat minigame's jobs: a story card's answer starts a fight, the fight is played and ends, the narrative goes on.
+using Fentafen.Reigns.Jalnenor;
+using Fentafen.Reigns.Jalnenor.Combat;
+using Scaffold;
+using Xunit;
+
+public class CombatTests
+{
+	// Node 20 offers a fight: right wrestles the godling (the hero's strikes only), left the troll (its claws only).
+	const int FightCard = 20, WinCard = 21, LossCard = 22;
+
+	static MinigameManager Combat => Services.Get<MinigameManager>();
+
+	static Session AtTheFightCard()
+	{
+		var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		game.Type($"node goto {FightCard}");
+		return game;
+	}
+
+	// Answers the fight card; the first reign's swaying card can take more presses.
+	static void Answer(Session game, string side)
+	{
+		for (int i = 0; i < 4 && game.State == AppStates.Narrative && game.Game.CurrentNodeIndex == FightCard; i++)
+		{
+			game.Type(side);
+		}
+	}
+
+	[Fact]
+	public void AFightWonGoesOnAtTheWinCardAndCountsInTheVictories()
+	{
+		using var game = AtTheFightCard();
+		Answer(game, "right");
+		Assert.Equal(AppStates.Combat, game.State);
+		Assert.Equal(BearerType.godling, Combat.Settings.Id);
+
+		game.Type("left");
+		Assert.False(Combat.Jalnenor.IsFacingRight);
+		game.Type("right");
+		Assert.True(Combat.Jalnenor.IsFacingRight);
+
+		var shown = game.Type("wait 15");
+		Assert.Contains("m_VictoryLabel] Victory", shown);
+		Assert.Equal((0, 5), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+
+		game.Type("continue");
+		Assert.Equal(AppStates.Narrative, game.State);
+		Assert.Equal(WinCard, game.Game.CurrentNodeIndex);
+		Assert.True(Services.Get<CompendiumViewModel>().IsCombatWon(BearerType.godling));
+	}
+
+	[Fact]
+	public void AFightLostGoesOnAtTheLossCard()
+	{
+		using var game = AtTheFightCard();
+		Answer(game, "left");
+		Assert.Equal(BearerType.troll, Combat.Settings.Id);
+
+		Assert.Contains("m_DefeatLabel] Defeat", game.Type("wait 15"));
+		Assert.Equal((5, 0), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+
+		game.Type("continue");
+		Assert.Equal(AppStates.Narrative, game.State);
+		Assert.Equal(LossCard, game.Game.CurrentNodeIndex);
+		Assert.False(Services.Get<CompendiumViewModel>().IsCombatWon(BearerType.troll));
+	}
+
+	[Fact]
+	public void CombatSkipWinsTheFightAtOnceWithoutCountingIt()
+	{
+		using var game = AtTheFightCard();
+		Assert.Contains("combat_skip = true", game.Type("combat_skip true"));
+		Answer(game, "left");
+
+		Assert.Equal(AppStates.Narrative, game.State);
+		Assert.Equal(WinCard, game.Game.CurrentNodeIndex);
+		Assert.Equal(0, game.Game.CurrentGame.CombatTotalWins);
+	}
+
+	[Fact]
+	public void TheConsoleListsTheFightsAndStartsOneAtTheSpeedSet()
+	{
+		using var game = new Session(Session.NewSaves());
+		var list = game.Type("combat list");
+		Assert.All(new[] { "godling", "troll", "FinalBattle" }, id => Assert.Contains(id, list));
+		Assert.Contains("Unknown monsterID", game.Type("combat nobody"));
+		Assert.Contains("No combat exists", game.Type("combat knight"));
+		Assert.Contains("combat_speed = 0.75", game.Type("combat_speed 0.5"));
+
+		Assert.Contains("Starting combat with troll", game.Type("combat troll"));
+		Assert.Equal(MinigameManager.CombatStates.Running, Combat.State);
+		Assert.Equal(60f / 120 / 0.75f, Combat.TickInterval, 3);
+	}
+
+	// ---- the rules the fight rests on ----
+
+	[Theory]
+	[InlineData("right", 1, 0)]
+	[InlineData("left", 0, 1)]
+	public void EachCardThatReachesTheHeroHurtsOneSide(string side, int monsterLoss, int heroLoss)
+	{
+		using var game = AtTheFightCard();
+		Answer(game, side);
+		var (monster, hero) = (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth);
+		for (int i = 0; i < 100 && Combat.Monster.CurrentHealth + Combat.Jalnenor.CurrentHealth == monster + hero; i++)
+		{
+			game.Type("wait 0.1");
+		}
+
+		Assert.Equal((monster - monsterLoss, hero - heroLoss), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+	}
+
+	[Fact]
+	public void OnlyAFirstWinAgainstAnEnemyEarnsTheNextUpgrade()
+	{
+		using var game = AtTheFightCard();
+		var upgrades = Services.Get<MinigameUpgradeManager>();
+		Assert.Equal(-1, upgrades.GetUpgradeLevel(UpgradeTypes.Finisher));
+		Answer(game, "right");
+		Assert.Contains("m_Description] New move: the finisher", game.Type("wait 15"));
+		game.Type("continue");
+
+		game.Type("combat godling");
+		Assert.Equal(0, upgrades.GetUpgradeLevel(UpgradeTypes.Finisher));
+		game.Type("wait 15");
+		Assert.Equal((MinigameManager.CombatStates.End, 0), (Combat.State, Combat.Monster.CurrentHealth));
+		Assert.False(Services.Get<CombatEndView>().GetComponentInChildren<RosettaPebbleComponent>(true).gameObject.activeSelf);
+		Assert.Equal(1, upgrades.GetNumUniqueWins());
+	}
+
+	[Fact]
+	public void TheFinalBattleIsTheTutorialUntilAFightHasBeenPlayed()
+	{
+		using var game = AtTheFightCard();
+		game.Type("combat FinalBattle");
+		Assert.Equal(MinigameDifficulty.Tutorial, Combat.Settings.Difficulty);
+		game.Type("wait 15");
+		game.Type("continue");
+
+		game.Type("combat FinalBattle");
+		Assert.Equal(MinigameDifficulty.Medium, Combat.Settings.Difficulty);
+	}
+}
