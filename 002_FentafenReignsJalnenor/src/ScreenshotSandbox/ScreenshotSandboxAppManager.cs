@@ -93,14 +93,14 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 			Time.timeScale = 32f;
 
 			int minNodeID = 2;
-			int maxNodeID = System.Array.LastIndexOf(Services.Get<NodeManager>().nodeData.valid, true) + 1;
+			int maxNodeID = 1277;
 
 			foreach (SupportedLanguages languageID in EnumHelper.GetValues<SupportedLanguages>())
 			{
 				LocalisationUtil.SetLanguageIndex((int)languageID);
 				yield return null;
 
-				// Covers node IDs 2 up to the content's last valid node; the upper bound is exclusive.
+				// Covers node IDs 2 to 1276; the upper bound is exclusive.
 				for (int nodeID = minNodeID; nodeID < maxNodeID; nodeID++)
 				{
 					// A new reign for each node keeps state from earlier nodes from affecting the
