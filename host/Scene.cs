@@ -338,7 +338,8 @@ namespace Host
         /// <summary>Destroys every object of the scene, as leaving it would.</summary>
         public static void Unload()
         {
-            foreach (var go in HeadlessHost.AllGameObjects.Where(g => g != null && g.transform.parent == null))
+            // The last made goes first, so the services outlive the views that let go of them.
+            foreach (var go in HeadlessHost.AllGameObjects.Where(g => g != null && g.transform.parent == null).Reverse())
             {
                 UnityEngine.Object.DestroyImmediate(go);
             }

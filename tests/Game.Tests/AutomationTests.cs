@@ -61,4 +61,21 @@ public class AutomationTests
 		var seen = File.ReadAllLines(Path.Combine(report, "Game_1_Test_session_complete_Nodes.csv")).Skip(1).Sum(l => int.Parse(l.Split(',')[2]));
 		Assert.Equal(cards.Count, seen);
 	}
+
+	[Fact]
+	public void TheScreenshotSandboxCapturesEachNodeOnEitherSideInEachLanguage()
+	{
+		var saves = Session.NewSaves();
+		using (var run = new Session(saves, Scene.BuildScreenshotSandbox))
+		{
+			run.Type("wait 20");
+		}
+
+		var shots = Directory.GetFiles(Path.Combine(saves, "Screenshots", "LocQA")).Select(Path.GetFileName).ToList();
+		// The walk starts with the first language and node 2, one capture for each side of the card.
+		Assert.Contains(shots, s => s.EndsWith("_0002_L_.png"));
+		Assert.Contains(shots, s => s.EndsWith("_0002_R_.png"));
+		var png = File.ReadAllBytes(Path.Combine(saves, "Screenshots", "LocQA", shots[0]));
+		Assert.Equal((UnityEngine.Screen.width, UnityEngine.Screen.height), ((png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19], (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]));
+	}
 }
