@@ -58,7 +58,8 @@ public class CombatTests
 		Answer(game, "left");
 		Assert.Equal(BearerType.troll, Combat.Settings.Id);
 
-		Assert.Contains("m_DefeatLabel] Defeat", game.Type("wait 15"));
+		game.Type("wait 15");
+		Assert.Contains("m_DefeatLabel] Defeat", game.Output);
 		Assert.Equal((5, 0), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
 
 		game.Type("continue");
@@ -119,7 +120,8 @@ public class CombatTests
 		var upgrades = Services.Get<MinigameUpgradeManager>();
 		Assert.Equal(-1, upgrades.GetUpgradeLevel(UpgradeTypes.Finisher));
 		Answer(game, "right");
-		Assert.Contains("m_Description] New move: the finisher", game.Type("wait 15"));
+		game.Type("wait 15");
+		Assert.Contains("m_Description] New move: the finisher", game.Output);
 		game.Type("continue");
 
 		game.Type("combat godling");

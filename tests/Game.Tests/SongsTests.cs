@@ -107,8 +107,7 @@ public class SongsTests
 		Pick(game, OpenTourney(game), "deed_bearers");
 		Assert.Equal(48, Services.Get<SongPuzzleViewModel>().SelectedCarouselItemIndex);
 
-		game.Type("click m_ConfirmButton");
-		Assert.Contains("m_Label] The crowd boos you off the stage.", game.Type("wait 8"));
+		Assert.Contains("m_Label] The crowd boos you off the stage.", game.Type("click m_ConfirmButton") + game.Type("wait 8"));
 		Continue(game, 3);
 		Assert.Equal(2, game.Game.CurrentGame.SongPuzzleLockState[Tourney]);
 		Assert.Equal(1, game.Game.CurrentGame.SongPuzzleState[Tourney]);

@@ -149,7 +149,8 @@ public class StartTests
 
 		game.ContinueThrough(AppStates.InterReign);
 		Assert.Equal(AppStates.StartSelection, game.State);
-		Assert.Contains("m_AcceptButton", game.Type("wait 5"));
+		game.Type("wait 5");
+		Assert.Contains("m_AcceptButton", game.Output);
 
 		Assert.DoesNotContain("nothing to click", game.Type("click m_AcceptButton"));
 		var shown = game.Type("wait 3");
