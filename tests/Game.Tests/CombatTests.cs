@@ -3,6 +3,8 @@ using Fentafen.Reigns.Jalnenor;
 using Fentafen.Reigns.Jalnenor.Combat;
 using Scaffold;
 using Xunit;
+using Host;
+using UnityEngine;
 
 public class CombatTests
 {
@@ -143,5 +145,19 @@ public class CombatTests
 
 		game.Type("combat FinalBattle");
 		Assert.Equal(MinigameDifficulty.Medium, Combat.Settings.Difficulty);
+	}
+
+	[Fact]
+	public void TheCombatSandboxPlaysOneFightToItsEndAndQuitsOnContinue()
+	{
+		using var game = new Session(Session.NewSaves(), Scene.BuildCombatSandbox);
+		for (int i = 0; i < 30 && Scene.Busy(); i++)
+		{
+			game.Type("wait 1");
+		}
+
+		Assert.Contains("m_VictoryLabel] Victory", game.Output);
+		game.Type("continue");
+		Assert.True(HeadlessHost.QuitRequested);
 	}
 }
