@@ -426,23 +426,33 @@ namespace Host
             return go;
         }
 
-        static Type Type(string name) =>
-            Assemblies.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
-            ?? throw new ArgumentException($"No component named {name}");
+        static readonly Dictionary<string, Type> ComponentTypes = Assemblies.SelectMany(a => a.GetTypes())
+            .Where(t => typeof(Component).IsAssignableFrom(t)).GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
 
-        // A field of a component type that the scene holds refers to the scene's one, not to a blank stand-in of its own.
-        static void Link(Component component, List<Component> scene)
+        static Type Type(string name) =>
+            ComponentTypes.TryGetValue(name, out var type) ? type : throw new ArgumentException($"No component named {name}");
+
+        // The fields a component declares, its base classes' included, down to the engine's behaviour.
+        static IEnumerable<FieldInfo> Fields(Component component)
         {
             for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var held = field.GetValue(component) as Component;
-                    var real = scene.FirstOrDefault(c => c.GetType() == field.FieldType && c != component);
-                    if (typeof(Component).IsAssignableFrom(field.FieldType) && real != null && !scene.Contains(held))
-                    {
-                        field.SetValue(component, real);
-                    }
+                    yield return field;
+                }
+            }
+        }
+
+        // A field of a component type that the scene holds refers to the scene's one, not to a blank stand-in of its own.
+        static void Link(Component component, List<Component> scene)
+        {
+            foreach (var field in Fields(component).Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
+            {
+                var real = scene.FirstOrDefault(c => c.GetType() == field.FieldType && c != component);
+                if (real != null && !scene.Contains(field.GetValue(component) as Component))
+                {
+                    field.SetValue(component, real);
                 }
             }
         }
@@ -452,33 +462,30 @@ namespace Host
         // reads the action "Confirm").
         static void HandContent(Component component)
         {
-            for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (var field in Fields(component))
             {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
                 {
-                    if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
+                    var asset = Resources.Load(field.Name.Replace("m_", ""), field.FieldType) ?? Resources.Load(field.FieldType.Name, field.FieldType);
+                    if (asset != null)
                     {
-                        var asset = Resources.Load(field.Name.Replace("m_", ""), field.FieldType) ?? Resources.Load(field.FieldType.Name, field.FieldType);
-                        if (asset != null)
-                        {
-                            field.SetValue(component, asset);
-                        }
+                        field.SetValue(component, asset);
                     }
-                    else if (field.FieldType.IsArray && typeof(ScriptableObject).IsAssignableFrom(field.FieldType.GetElementType()))
+                }
+                else if (field.FieldType.IsArray && typeof(ScriptableObject).IsAssignableFrom(field.FieldType.GetElementType()))
+                {
+                    var asset = Resources.Load(field.FieldType.GetElementType().Name, field.FieldType.GetElementType());
+                    if (asset != null)
                     {
-                        var asset = Resources.Load(field.FieldType.GetElementType().Name, field.FieldType.GetElementType());
-                        if (asset != null)
-                        {
-                            var one = Array.CreateInstance(field.FieldType.GetElementType(), 1);
-                            one.SetValue(asset, 0);
-                            field.SetValue(component, one);
-                        }
+                        var one = Array.CreateInstance(field.FieldType.GetElementType(), 1);
+                        one.SetValue(asset, 0);
+                        field.SetValue(component, one);
                     }
-                    else if (field.FieldType == typeof(InputActionRef))
-                    {
-                        var name = field.Name.Replace("m_", "").Replace("Action", "");
-                        field.SetValue(component, new InputActionRef(name));
-                    }
+                }
+                else if (field.FieldType == typeof(InputActionRef))
+                {
+                    var name = field.Name.Replace("m_", "").Replace("Action", "");
+                    field.SetValue(component, new InputActionRef(name));
                 }
             }
         }

@@ -21,20 +21,11 @@ public class CombatTests
 		return game;
 	}
 
-	// Answers the fight card; the first reign's swaying card can take more presses.
-	static void Answer(Session game, string side)
-	{
-		for (int i = 0; i < 4 && game.State == AppStates.Narrative && game.Game.CurrentNodeIndex == FightCard; i++)
-		{
-			game.Type(side);
-		}
-	}
-
 	[Fact]
 	public void AFightWonGoesOnAtTheWinCardAndCountsInTheVictories()
 	{
 		using var game = AtTheFightCard();
-		Answer(game, "right");
+		game.Answer("right");
 		Assert.Equal(AppStates.Combat, game.State);
 		Assert.Equal(BearerType.godling, Combat.Settings.Id);
 
@@ -57,7 +48,7 @@ public class CombatTests
 	public void AFightLostGoesOnAtTheLossCard()
 	{
 		using var game = AtTheFightCard();
-		Answer(game, "left");
+		game.Answer("left");
 		Assert.Equal(BearerType.troll, Combat.Settings.Id);
 
 		game.Type("wait 15");
@@ -75,7 +66,7 @@ public class CombatTests
 	{
 		using var game = AtTheFightCard();
 		Assert.Contains("combat_skip = true", game.Type("combat_skip true"));
-		Answer(game, "left");
+		game.Answer("left");
 
 		Assert.Equal(AppStates.Narrative, game.State);
 		Assert.Equal(WinCard, game.Game.CurrentNodeIndex);
@@ -105,7 +96,7 @@ public class CombatTests
 	public void EachCardThatReachesTheHeroHurtsOneSide(string side, int monsterLoss, int heroLoss)
 	{
 		using var game = AtTheFightCard();
-		Answer(game, side);
+		game.Answer(side);
 		var (monster, hero) = (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth);
 		for (int i = 0; i < 100 && Combat.Monster.CurrentHealth + Combat.Jalnenor.CurrentHealth == monster + hero; i++)
 		{
@@ -121,7 +112,7 @@ public class CombatTests
 		using var game = AtTheFightCard();
 		var upgrades = Services.Get<MinigameUpgradeManager>();
 		Assert.Equal(-1, upgrades.GetUpgradeLevel(UpgradeTypes.Finisher));
-		Answer(game, "right");
+		game.Answer("right");
 		game.Type("wait 15");
 		Assert.Contains("m_Description] New move: the finisher", game.Output);
 		game.Type("continue");
