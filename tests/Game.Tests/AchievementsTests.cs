@@ -13,12 +13,7 @@ public class AchievementsTests
 		Services.Get<IAchievementsManager>().IsComplete(Resources.Load<Achievement>(id));
 
 	// Brings the current reign to its death card and answers it; returns what was shown.
-	static string Die(Session game)
-	{
-		game.Type("header set human -50");
-		var shown = game.Answer("right");
-		return shown + game.Answer("right") + game.Type("wait 3");
-	}
+	static string Die(Session game) => game.Die() + game.Type("wait 3");
 
 	// From the between-reigns screens to the next reign's first card.
 	static void NextReign(Session game)

@@ -16,9 +16,7 @@ public class CompendiumTests
 	{
 		var game = new Session(Session.NewSaves());
 		game.Type("click m_NewGameButton");
-		game.Type("header set human -50");
-		game.Answer("right");
-		game.Answer("right");
+		game.Die();
 		game.ContinueThrough(AppStates.InterReign);
 		game.Type("wait 5");
 		game.Type("click m_AcceptButton");

@@ -23,9 +23,7 @@ public class DeedsTests
 	// The reign ends by the mob, and the between-reigns screens (and the inn, when a song waits) lead to the deed selection.
 	static void EndReignToSelection(Session game)
 	{
-		game.Type("header set human -50");
-		game.Answer("right");
-		game.Answer("right");
+		game.Die();
 		game.ContinueThrough(AppStates.InterReign);
 		if (game.State == AppStates.Orientation)
 		{

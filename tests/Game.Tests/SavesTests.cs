@@ -29,9 +29,7 @@ public class SavesTests
 	{
 		var game = new Session(saves);
 		game.Type("click m_NewGameButton");
-		game.Type("header set human -50");
-		game.Answer("right");
-		game.Answer("right");
+		game.Die();
 		return game;
 	}
 

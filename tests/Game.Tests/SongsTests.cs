@@ -23,9 +23,7 @@ public class SongsTests
 	// The human header at its bound: the angry mob's death card, answered, ends the reign; its screens are continued through.
 	static void EndReign(Session game, bool continueThrough = true)
 	{
-		game.Type("header set human -50");
-		game.Answer("right");
-		game.Answer("right");
+		game.Die();
 		if (continueThrough) game.ContinueThrough(AppStates.InterReign);
 	}
 

@@ -60,6 +60,13 @@ public sealed class Session : IDisposable
 		return shown;
 	}
 
+	/// <summary>Brings the reign to the human header's death card (the angry mob) and answers it; returns what the answers showed.</summary>
+	public string Die()
+	{
+		Type("header set human -50");
+		return Answer("right") + Answer("right");
+	}
+
 	/// <summary>Waits for the continue prompt and continues, until the app leaves the state.</summary>
 	public void ContinueThrough(AppStates state)
 	{
