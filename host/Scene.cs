@@ -203,6 +203,8 @@ namespace Host
             {
                 ((Component)Get(dialog, field)).transform.SetParent(modal.transform, false);
             }
+            // Its items' labels are localisation keys.
+            ((Component)Get(dialog, "m_ItemTemplate")).gameObject.AddComponent<Fentafen.Reigns.Jalnenor.RosettaPebbleTextView>();
 
             // One continue prompt, shared by the between-reigns views.
             var nubbin = Get(interReign, "m_ContinueNubbin");
@@ -360,7 +362,10 @@ namespace Host
             go.SetActive(false);
             var automation = go.AddComponent<Fentafen.Reigns.Jalnenor.Automation.AutomatedTesting>();
             Set(automation, "m_UntilDeathCount", 3);
-            Set(automation, "m_RawDirectives", directiveFiles.Select(file =>
+            // A directive file that is not there is named and left out; the run goes on with the others.
+            var missing = directiveFiles.Where(file => !System.IO.File.Exists(file)).ToList();
+            missing.ForEach(file => Console.WriteLine($"? no directive file {file}"));
+            Set(automation, "m_RawDirectives", directiveFiles.Except(missing).Select(file =>
                 new TextAsset(System.IO.File.ReadAllText(file)) { name = System.IO.Path.GetFileNameWithoutExtension(file) }).ToList());
             go.SetActive(true);
             Busy = () => !System.IO.Directory.Exists((string)Get(automation, "m_FolderName") ?? "");

@@ -44,9 +44,11 @@ namespace Host
             {
                 case "left":
                     Press("DigitalPosition", -1f, "Horizontal");
+                    UIEvents?.NavigateLeft();
                     break;
                 case "right":
                     Press("DigitalPosition", 1f, "Horizontal");
+                    UIEvents?.NavigateRight();
                     break;
                 case "confirm":
                     Press("Confirm", 1f);
@@ -116,6 +118,9 @@ namespace Host
             InputAction.Trigger(action, 0f);
             if (also != null) InputAction.Trigger(also, 0f);
         }
+
+        // A side is also a keyboard's arrow: it navigates the selected UI element.
+        static UIEventManager UIEvents => Services.Get<IUIEventManager>(false) as UIEventManager;
 
         void Click(string name)
         {

@@ -514,6 +514,13 @@ namespace Fentafen.Reigns.Jalnenor
         {
             INarrativeViewModel narrativeViewModel = m_NarrativeViewModel.Ref;
 
+            // A skipped fight completes while the narrative is still on; it is left first, so that
+            // entering it again shows the win card, as after a fight that was played.
+            if (CurrentState == AppStates.Narrative)
+            {
+                m_StateMachine.ChangeState(AppStates.None);
+            }
+
             m_StateMachine.ChangeState(AppStates.Narrative);
         }
 

@@ -8,13 +8,13 @@ namespace Fentafen.Reigns.Jalnenor
     /// through a RosettaPebble and follows language changes. A string that is not a key is shown
     /// as it is.
     /// </summary>
-    public class RosettaPebbleTextView : MonoBehaviour
+    public class RosettaPebbleTextView : Scaffold.Bindings.TextView
     {
         [SerializeField] private TextMeshProUGUI m_Label;
 
         private RosettaPebble m_RosettaPebble;
 
-        public void SetText(string text)
+        public override void SetText(string text)
         {
             if (m_Label == null)
             {

@@ -69,6 +69,8 @@ public class AutomationTests
 		using (var run = new Session(saves, Scene.BuildScreenshotSandbox))
 		{
 			run.Type("wait 20");
+			// Each capture has its card's question on screen.
+			Assert.Contains("m_QuestionLabel] " + LocalisationUtil.LocalisationManager.GetNodeLoc(2).GetQuestion(), run.Output);
 		}
 
 		var shots = Directory.GetFiles(Path.Combine(saves, "Screenshots", "LocQA")).Select(Path.GetFileName).ToList();

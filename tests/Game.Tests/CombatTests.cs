@@ -66,11 +66,15 @@ public class CombatTests
 	{
 		using var game = AtTheFightCard();
 		Assert.Contains("combat_skip = true", game.Type("combat_skip true"));
-		game.Answer("left");
+		int days = game.Game.CurrentContext.GetTimeValue(TimeType.days);
+		var shown = game.Answer("left");
 
 		Assert.Equal(AppStates.Narrative, game.State);
 		Assert.Equal(WinCard, game.Game.CurrentNodeIndex);
 		Assert.Equal(0, game.Game.CurrentGame.CombatTotalWins);
+		// The win card is shown, and the day counts on, as after a fight that was played.
+		Assert.Contains("m_QuestionLabel] " + LocalisationUtil.LocalisationManager.GetNodeLoc(WinCard).GetQuestion(), shown);
+		Assert.Equal(days + 1, game.Game.CurrentContext.GetTimeValue(TimeType.days));
 	}
 
 	[Fact]

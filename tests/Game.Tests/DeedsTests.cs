@@ -83,6 +83,22 @@ public class DeedsTests
 	}
 
 	[Fact]
+	public void LeftAndRightMoveBetweenTheDealtDeedsAsTheArrowsDo()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		EndReignToSelection(game);
+		var selected = Services.Get<ObjectiveSelectionViewModel>().selected;
+		int first = selected.Value;
+
+		var shown = game.Type("right");
+		Assert.Equal(first + 1, selected.Value);
+		Assert.Contains("m_DeedTitleTMP] " + LocalisationUtil.LocalisationManager.GetObjectiveLoc(Offered[first + 1]).GetTitle(), shown);
+		game.Type("left");
+		Assert.Equal(first, selected.Value);
+	}
+
+	[Fact]
 	public void TheChosenDeedsActOnTheNextReignsAnswers()
 	{
 		using var game = SecondReign();

@@ -465,6 +465,8 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 
 			NodeLoc nodeLoc = LocalisationManager.GetNodeLoc(nodeID);
 			ProcessQuestion(nodeLoc);
+
+			Refreshed?.Invoke();
 		}
 
 		private IEnumerable<int> GetBearersInContext()

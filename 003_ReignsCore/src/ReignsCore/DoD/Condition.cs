@@ -10,6 +10,8 @@ namespace ReignsCore.DoD
         public DataElement conditionElement;
         public CondOp condOp;
 
+        public override string ToString() => Stringify();
+
         public string Stringify()
         {
             var (value, cellID, type) = conditionElement.StringifyForCondition();

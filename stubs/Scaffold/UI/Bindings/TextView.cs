@@ -7,7 +7,7 @@ namespace Scaffold.Bindings
     /// <summary>Shows a string in the text component on its GameObject (one is added if there is none).</summary>
     public class TextView : MonoBehaviour
     {
-        public void SetText(string text)
+        public virtual void SetText(string text)
         {
             var tmp = GetTMP();
             if (tmp != null) tmp.text = text;
