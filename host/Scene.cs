@@ -281,6 +281,23 @@ namespace Host
                 }
             }
 
+            // The credits screens, in the title and in the compendium, hold the credits view: it lists the credits data's
+            // lines in its holder, as tall as those lines, which its scroller moves.
+            foreach (var screen in new[] { "UI/Title/title.credits", "UI/Compendium/compendium.credits" })
+            {
+                var credits = made[screen].AddComponent<Fentafen.Reigns.Jalnenor.SettingsCreditsScreenView>();
+                HandContent(credits);
+                var holder = (RectTransform)Get(credits, "m_CreditsHolder");
+                Set((Component)Get(credits, "m_Scroller"), "m_Content", holder);
+                var data = (CreditsData)Get(credits, "m_CreditsData");
+                holder.sizeDelta = new Vector2(holder.sizeDelta.x, 40f * Enumerable.Range(0, data.NumItems).Sum(i => data.TryGetCredit(i, out _, out var names) ? 1 + names.Length : 0));
+            }
+
+            // The achievements service knows every achievement the monitor can complete.
+            var achievements = made["Game/Achievements"].GetComponent<Fentafen.Reigns.Jalnenor.AchievementsMonitor>();
+            Set(made["Framework"].GetComponent<Scaffold.Achievements.AchievementsManager>(), "m_Achievements", Fields(achievements)
+                .Where(f => f.FieldType == typeof(Scaffold.Achievements.Achievement)).Select(f => (Scaffold.Achievements.Achievement)f.GetValue(achievements)).ToList());
+
             // The song map's one node, the tourney, a button of its own; the song puzzle's lute header has one string,
             // and its carousel's cards are buttons of their own.
             var songMap = made["UI/SongMap"].GetComponent<Fentafen.Reigns.Jalnenor.SongMapView>();

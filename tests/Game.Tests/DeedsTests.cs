@@ -62,6 +62,7 @@ public class DeedsTests
 		// Rerolls open once the starter deeds (Sign Caster, Killer's Trail, Long Bath) have three stars.
 		using var game = SecondReign();
 		PlayFiveCards(game);
+		game.Type("node goto 2"); // the mob follows a story card, not the troll's fight that a draw may bring
 		EndReignToSelection(game);
 		Assert.Equal(AppStates.StartSelection, game.State);
 		Assert.Contains($"m_RerollButtonTMP] {Loc("redraw_text")} (3)", game.Output);
@@ -98,6 +99,20 @@ public class DeedsTests
 		game.Answer("right");
 		Assert.Equal(50 + Mathf.RoundToInt(card[HeaderType.human] * 0.5f), Header(game, HeaderType.human));
 		Assert.Equal(50 + card[HeaderType.monster], Header(game, HeaderType.monster));
+	}
+
+	[Fact]
+	public void TheHumanBlockLetsANoToTheMageAndTheElfBeAnswered()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		game.Type("custom blocked_response_human_no 1");
+		foreach (var node in new[] { 4, 5 })
+		{
+			game.Type($"node goto {node}");
+			Assert.DoesNotContain(Loc("blocked_response_human_no"), game.Answer("left"));
+			Assert.NotEqual(node, game.Game.CurrentNodeIndex);
+		}
 	}
 
 	[Fact]

@@ -99,6 +99,22 @@ public class SongsTests
 	}
 
 	[Fact]
+	public void EveryThemeEndingShowsItsTextThenTheTitleWhoseContinueStartsAReign()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		foreach (var (ending, key) in new[] { (3, "ending_text_true"), (4, "ending_text_romantic"), (5, "ending_text_tragic"), (0, "") })
+		{
+			var shown = game.Type($"ending {ending}") + game.Type("wait 5");
+			Assert.Contains("m_ThemeEndingTMP] " + LocalisationUtil.LocalisationManager.GetGeneralLoc(key).GetValue(), shown);
+			game.ContinueThrough(AppStates.Ending);
+			Assert.Equal(AppStates.Title, game.State);
+			game.Type("click m_ContinueButton");
+			Assert.Equal(AppStates.Narrative, game.State);
+		}
+	}
+
+	[Fact]
 	public void AWrongAnswerFailsTheTourneyAndLocksItOut()
 	{
 		using var game = TourneyAvailable();

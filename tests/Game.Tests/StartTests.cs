@@ -142,6 +142,23 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AwayFromTheFirstLocationTheNextCardComesFromTheBearersThatLocationAllows()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		game.Type("custom location 2");
+		var allowed = Services.Get<NodeManager>().locationData.bearerFilter[2].bearers;
+
+		for (int i = 0; i < 2; i++)
+		{
+			var node = game.Game.CurrentNodeIndex;
+			game.Answer("right");
+			Assert.NotEqual(node, game.Game.CurrentNodeIndex);
+			Assert.True(allowed[(int)Nodes.bearerType[game.Game.CurrentNodeIndex]]);
+		}
+	}
+
+	[Fact]
 	public void AHeaderAtItsBoundBringsItsDeathAndTheNextReignFollowsTheBetweenReignsScreens()
 	{
 		using var game = new Session(Session.NewSaves());
