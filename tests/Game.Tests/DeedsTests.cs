@@ -156,4 +156,58 @@ public class DeedsTests
 		Assert.All(deeds, i => Assert.Contains($"Removed deed effect: #{i}: {data.uid[i]}", game.Type($"deedeffect remove {i}")));
 		Assert.DoesNotContain(true, game.Game.CurrentGame.ActiveDeedEffects);
 	}
+
+	// Issue 24: every deed of the content set unlocked; each reign's three are then marked three-starred, so the next selection deals three others.
+	[Fact]
+	public void EveryDeedIsDealtAtTheSelectionThenPlaysAndIsReviewedWithItsStars()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("click m_NewGameButton");
+		var state = game.Game.CurrentGame;
+		var deeds = Enumerable.Range(0, 53).Where(i => game.Game.ObjectiveData.valid[i]).ToArray();
+		foreach (var i in deeds)
+		{
+			state.ObjectivesState[i] = 1;
+		}
+		var reviewed = new List<int>();
+		EndReignToSelection(game);
+		while (reviewed.Count < deeds.Length)
+		{
+			var dealt = Offered;
+			Assert.Empty(dealt.Intersect(reviewed));
+			reviewed.AddRange(dealt);
+			game.Type("click m_AcceptButton");
+			game.Type("wait 3");
+			foreach (var i in dealt)
+			{
+				state.ObjectiveRatings[i] = 3;
+			}
+			int start = game.Output.Length;
+			game.Type("node goto 2");
+			EndReignToSelection(game);
+			Assert.All(dealt, i => Assert.Contains("m_CardTitleTMP] " + LocalisationUtil.LocalisationManager.GetObjectiveLoc(i).GetTitle(), game.Output.Substring(start)));
+		}
+		Assert.Equal(deeds, reviewed.Order());
+		Assert.DoesNotContain("Exception", game.Output);
+	}
+
+	// Issue 21: the compendium's deeds page lists every deed, revealing the unlocked ones, and an unlocked one opens its details.
+	[Fact]
+	public void TheCompendiumListsEveryDeedAndShowsAnUnlockedOnesDetails()
+	{
+		using var game = SecondReign();
+		var compendium = Services.Get<CompendiumViewModel>();
+		var loc = LocalisationUtil.LocalisationManager;
+		game.Type("click m_CompendiumButton");
+		var list = game.Type("click m_DeedsButton");
+		Assert.All(compendium.GetDeeds(), d => Assert.Contains($"Deed #{(int)d}: {d}/m_NameLabel] {loc.GetObjectiveLoc((int)d).GetTitle()}", list));
+		var items = HeadlessHost.AllGameObjects.Select(g => g.GetComponent<DeedElementView>()).Where(v => v != null && v.gameObject.activeInHierarchy);
+		Assert.Equal(compendium.GetDeedsUnlocked(), items.Where(v => v.IsRevealed).Select(v => v.DeedID));
+
+		// The first item, the Sign Caster (unlocked by the first reign), opens its details page.
+		var details = game.Type("click m_UIComponent");
+		Assert.Equal(CompendiumViewModel.CompendiumState.DeedDetails, compendium.CurrentState);
+		Assert.Contains("compendium.deed.details/m_Item/m_NameLabel] " + loc.GetObjectiveLoc(2).GetTitle(), details);
+		Assert.Contains("compendium.deed.details/m_Item/m_EffectLabel] " + loc.GetObjectiveLoc(2).GetEffect(), details);
+	}
 }
