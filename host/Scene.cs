@@ -79,9 +79,10 @@ namespace Host
             "UI/Compendium/compendium.deed.details: UIScreenView CompendiumDeedDetailsView",
             "UI/Compendium/compendium.credits: UIScreenView CompendiumCreditsView",
             "UI/ConfirmationDialog: ConfirmationDialogViewModel ConfirmationDialogView",
-            "Combat/Board: UIShowable CombatView",
+            // The combat tutorial sits on the board, so the board's hiding at a fight's end disables it and lifts its spawn blocks.
+            "Combat/Board: UIShowable CombatView MinigameTutorialManager",
             "Combat/End: UIShowable CombatEndView",
-            "Combat: MinigameManager CardManager CombatInputs MinigameCardsEventManager MinigameTutorialManager MinigameUpgradeManager SignSpawner",
+            "Combat: MinigameManager CardManager CombatInputs MinigameCardsEventManager MinigameUpgradeManager SignSpawner",
             "Console: AppStateCommand BearersCommand CombatCommand CustomCommand DeathsCommand DeedEffectCommand EndingCommand GotoNodeCommand HeaderCommand SongPuzzleCommand VictoriesCommand",
             "Monitors: AchievementsDebugMonitor AppDebugMonitor BearersDebugMonitor CombatDebugMonitor CustomVariablesDebugMonitor DeedEffectDebugMonitor DeedsDebugMonitor GameModelDebugMonitor HeadersDebugMonitor LinksDebugMonitor NarrativeInputsDebugMonitor NodeInfoDebugMonitor NodeOutcomeDebugMonitor OnboardingDebugMonitor RegionDebugMonitor ReputationDebugMonitor SongPuzzlesDebugMonitor TimeDebugMonitor TintsDebugMonitor VictoriesDebugMonitor ViewModelDebugMonitor",
             "Monitors/Answers: NodeOutcomeDebugMonitor NodeOutcomeDebugMonitor",
@@ -311,19 +312,20 @@ namespace Host
                 }
             }
 
-            // The combat board: five columns of five cells, a footer cell under each, and the end screen's two labels.
+            // The combat board: five columns of five cells, a footer cell under each, a hundred units apart (what flies down a
+            // column passes the hero only in his own), and the end screen's two labels.
             var board = made["Combat/Board"].GetComponent<Fentafen.Reigns.Jalnenor.Combat.CombatView>();
-            var columns = Enumerable.Range(0, 5).Select(i => Child<Fentafen.Reigns.Jalnenor.Combat.Column>(board, $"Column{i}")).ToList();
+            var columns = Enumerable.Range(0, 5).Select(i => At(Child<Fentafen.Reigns.Jalnenor.Combat.Column>(board, $"Column{i}"), 100 * i, 0)).ToList();
             foreach (var column in columns)
             {
                 int i = columns.IndexOf(column);
                 Set(column, "m_Index", i);
                 Set(column, "m_PreviousColumn", columns.ElementAtOrDefault(i - 1));
                 Set(column, "m_NextColumn", columns.ElementAtOrDefault(i + 1));
-                Set(column, "m_Cells", Enumerable.Range(0, 5).Select(r => Child<Fentafen.Reigns.Jalnenor.Combat.Cell>(column, $"Cell{r}")).ToList());
+                Set(column, "m_Cells", Enumerable.Range(0, 5).Select(r => At(Child<Fentafen.Reigns.Jalnenor.Combat.Cell>(column, $"Cell{r}"), 0, -100 * r)).ToList());
             }
             Set(board, "m_Columns", columns);
-            Set(board, "m_FooterCells", columns.Select(c => Child<Transform>(board, "Footer")).ToList());
+            Set(board, "m_FooterCells", columns.Select(c => At(Child<Transform>(board, "Footer"), c.transform.localPosition.x, -500)).ToList());
             var end = made["Combat/End"].GetComponent<Fentafen.Reigns.Jalnenor.Combat.CombatEndView>();
             ((GameObject)Get(end, "m_VictoryLabel")).AddComponent<TMPro.TextMeshProUGUI>().text = "Victory";
             ((GameObject)Get(end, "m_DefeatLabel")).AddComponent<TMPro.TextMeshProUGUI>().text = "Defeat";
@@ -395,6 +397,12 @@ namespace Host
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        static T At<T>(T component, float x, float y) where T : Component
+        {
+            component.transform.localPosition = new Vector3(x, y, 0);
+            return component;
         }
 
         static object Get(Component component, string field) =>

@@ -137,16 +137,12 @@ namespace Fentafen.Reigns.Jalnenor
         }
 
         /// <summary>
-        /// Yields bearers in enum order, leaving out INVALID and Player, so "all" never touches
-        /// those two slots.
+        /// The fights that exist, as the compendium lists their victories, so "all" touches only
+        /// those slots.
         /// </summary>
         private IEnumerable<BearerType> GetCombats()
         {
-            foreach (var combatType in EnumHelper.GetValues<BearerType>(EnumHelper.SortModes.UsingEnumOrder))
-            {
-                if (combatType == BearerType.none || combatType == BearerType.all) continue;
-                yield return combatType;
-            }
+            return m_CompendiumVM.Ref.GetCombats();
         }
 
         private void PrintVictory(IConsoleManager console, BearerType bearerID)

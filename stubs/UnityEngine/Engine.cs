@@ -19,7 +19,7 @@ namespace UnityEngine
         internal static FramePhase phase = FramePhase.Idle;
 
         // Placeholder objects made for a component's empty fields; the ones the host has replaced before the
-        // component first wakes are destroyed then, so they never run.
+        // component first wakes (a prefab's, once its file is read) are destroyed then, so they never run.
         sealed class Placeholder
         {
             internal object target;
@@ -42,7 +42,7 @@ namespace UnityEngine
             list.Add(new Placeholder { target = target, field = field, value = value, created = created });
         }
 
-        static void DropReplacedPlaceholders(Component c)
+        internal static void DropReplacedPlaceholders(Component c)
         {
             if (!placeholders.Remove(c, out var list)) return;
             foreach (var p in list)

@@ -64,7 +64,10 @@ namespace UnityEngine
             {
                 var componentType = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
                     .First(t => t.Name == component.Key && typeof(Component).IsAssignableFrom(t));
-                AssetJson.Overwrite(Engine.AddComponent(go, componentType), component.Value.ToString(), file);
+                var added = Engine.AddComponent(go, componentType);
+                AssetJson.Overwrite(added, component.Value.ToString(), file);
+                // The placeholders that the file's values replaced go at once, so that no copy of the prefab carries them.
+                Engine.DropReplacedPlaceholders(added);
             }
             return type == typeof(GameObject) ? go : go.GetComponent(type);
         }

@@ -1,4 +1,5 @@
 // The combat minigame's jobs: a story card's answer starts a fight, the fight is played and ends, the narrative goes on.
+using System.Linq;
 using Fentafen.Reigns.Jalnenor;
 using Fentafen.Reigns.Jalnenor.Combat;
 using Scaffold;
@@ -8,10 +9,22 @@ using UnityEngine;
 
 public class CombatTests
 {
-	// Node 20 offers a fight: right wrestles the godling (the hero's strikes only), left the troll (its claws only).
+	// Node 20 offers a fight: right wrestles the godling (Easy: the hero cannot lose it), left the troll (Hard: its claws come in
+	// zigzags that a hero who never turns cannot slip through).
 	const int FightCard = 20, WinCard = 21, LossCard = 22;
 
 	static MinigameManager Combat => Services.Get<MinigameManager>();
+
+	// Lets the fight play out (sixty waits of a second at most) and returns what it showed.
+	static string FightOut(Session game)
+	{
+		var shown = "";
+		for (int i = 0; i < 60 && Combat.State == MinigameManager.CombatStates.Running; i++)
+		{
+			shown += game.Type("wait 1");
+		}
+		return shown;
+	}
 
 	static Session AtTheFightCard()
 	{
@@ -34,9 +47,9 @@ public class CombatTests
 		game.Type("right");
 		Assert.True(Combat.Jalnenor.IsFacingRight);
 
-		var shown = game.Type("wait 15");
-		Assert.Contains("m_VictoryLabel] Victory", shown);
-		Assert.Equal((0, 5), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+		Assert.Contains("m_VictoryLabel] Victory", FightOut(game));
+		Assert.Equal(0, Combat.Monster.CurrentHealth);
+		Assert.True(Combat.Jalnenor.CurrentHealth > 0);
 
 		game.Type("continue");
 		Assert.Equal(AppStates.Narrative, game.State);
@@ -51,9 +64,9 @@ public class CombatTests
 		game.Answer("left");
 		Assert.Equal(BearerType.troll, Combat.Settings.Id);
 
-		game.Type("wait 15");
-		Assert.Contains("m_DefeatLabel] Defeat", game.Output);
-		Assert.Equal((5, 0), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+		Assert.Contains("m_DefeatLabel] Defeat", FightOut(game));
+		Assert.Equal(0, Combat.Jalnenor.CurrentHealth);
+		Assert.True(Combat.Monster.CurrentHealth > 0);
 
 		game.Type("continue");
 		Assert.Equal(AppStates.Narrative, game.State);
@@ -80,7 +93,7 @@ public class CombatTests
 		var list = game.Type("combat list");
 		Assert.All(new[] { "godling", "troll", "FinalBattle" }, id => Assert.Contains(id, list));
 		Assert.Contains("Unknown monsterID", game.Type("combat nobody"));
-		Assert.Contains("No combat exists", game.Type("combat knight"));
+		Assert.Contains("No combat exists", game.Type("combat cow"));
 		Assert.Contains("combat_speed = 0.75", game.Type("combat_speed 0.5"));
 
 		Assert.Contains("Starting combat with troll", game.Type("combat troll"));
@@ -91,19 +104,47 @@ public class CombatTests
 	// ---- the rules the fight rests on ----
 
 	[Theory]
-	[InlineData("right", 1, 0)]
-	[InlineData("left", 0, 1)]
-	public void EachCardThatReachesTheHeroHurtsOneSide(string side, int monsterLoss, int heroLoss)
+	[InlineData("right")]
+	[InlineData("left")]
+	public void EachCardThatReachesTheHeroHurtsOneSide(string side)
 	{
 		using var game = AtTheFightCard();
 		game.Answer(side);
 		var (monster, hero) = (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth);
-		for (int i = 0; i < 100 && Combat.Monster.CurrentHealth + Combat.Jalnenor.CurrentHealth == monster + hero; i++)
-		{
-			game.Type("wait 0.1");
-		}
+		var first = (0, 0);
+		// Read at each beat, so the first landing is seen alone.
+		Combat.Ticked += () => first = first != (0, 0) ? first : (monster - Combat.Monster.CurrentHealth, hero - Combat.Jalnenor.CurrentHealth);
+		game.Type("wait 15");
 
-		Assert.Equal((monster - monsterLoss, hero - heroLoss), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+		Assert.Contains(first, new[] { (1, 0), (0, 1) });
+	}
+
+	// A monster card on the last row lands at the next beat, once the hero has taken his step the way he faces: it hurts him
+	// only if he steps into its column.
+	[Theory]
+	[InlineData(true, 1)]
+	[InlineData(false, 0)]
+	public void AClawHurtsTheHeroOnlyIfHeStepsIntoItsColumn(bool intoIt, int damage)
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("combat fishperson");
+		bool Landing(int column) => Combat.View.GetColumn((column + 5) % 5).Cells.Last().Card is MonsterCard;
+		int beats = -1, health = 0, taken = -1;
+		Combat.Ticked += () =>
+		{
+			int hero = Combat.View.JalnenorColumn.Index;
+			if (beats < 0 && Landing(hero + 1) != Landing(hero - 1))
+			{
+				Combat.Jalnenor.IsFacingRight = Landing(hero + 1) == intoIt;
+				(beats, health) = (0, Combat.Jalnenor.CurrentHealth);
+			}
+			else if (beats >= 0 && ++beats == 2)
+			{
+				taken = health - Combat.Jalnenor.CurrentHealth;
+			}
+		};
+		game.Type("wait 20");
+		Assert.Equal(damage, taken);
 	}
 
 	[Fact]
@@ -113,13 +154,12 @@ public class CombatTests
 		var upgrades = Services.Get<MinigameUpgradeManager>();
 		Assert.Equal(-1, upgrades.GetUpgradeLevel(UpgradeTypes.Finisher));
 		game.Answer("right");
-		game.Type("wait 15");
-		Assert.Contains("m_Description] New move: the finisher", game.Output);
+		Assert.Contains("m_Description] New move: the finisher", FightOut(game));
 		game.Type("continue");
 
 		game.Type("combat godling");
 		Assert.Equal(0, upgrades.GetUpgradeLevel(UpgradeTypes.Finisher));
-		game.Type("wait 15");
+		FightOut(game);
 		Assert.Equal((MinigameManager.CombatStates.End, 0), (Combat.State, Combat.Monster.CurrentHealth));
 		Assert.False(Services.Get<CombatEndView>().GetComponentInChildren<RosettaPebbleComponent>(true).gameObject.activeSelf);
 		Assert.Equal(1, upgrades.GetNumUniqueWins());
