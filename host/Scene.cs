@@ -44,9 +44,10 @@ namespace Host
             "UI/Title/title.settings/Settings/Accessibility: SettingsAccessibilityView",
             "UI/Title/title.settings/Settings/Extra: SettingsExtraView",
             "UI/Title/title.credits: UIScreenView TitleCreditsMenuView",
-            "UI/Narrative: NarrativeViewModel NarrativeView NarrativeDeathView NarrativeHeaderView",
+            "UI/Narrative: NarrativeViewModel NarrativeView NarrativeDeathView",
             "UI/Narrative/Card: CardView NodeView",
             "UI/Narrative/Footer: FooterView",
+            "UI/Narrative/Header: NarrativeHeaderView",
             "UI/Narrative/Inputs: NarrativeInputs",
             "UI/Narrative/Tutorial: NarrativeInputsTutorial",
             "UI/Continue: ContinueInputs",
@@ -172,6 +173,41 @@ namespace Host
             foreach (var (field, count) in new[] { ("OneDeedTarget", 1), ("TwoDeedsTargets", 2), ("ThreeDeedsTargets", 3) })
             {
                 Set(footer, field, Enumerable.Range(1, count).Select(i => Child<Transform>(footer, $"{field}{i}")).ToList());
+            }
+
+            // The narrative header: its button, its tooltip holding the tooltip's text, and under it the four header gauges (each
+            // its own button, the number of a change on its numeric panel), the places the tooltip's indicator moves to.
+            var header = made["UI/Narrative/Header"].GetComponent<Fentafen.Reigns.Jalnenor.NarrativeHeaderView>();
+            ((Component)Get(header, "m_TooltipText")).transform.SetParent(((Component)Get(header, "m_Tooltip")).transform, false);
+            Set(header, "m_HeaderIndicatorParents", new[] { HeaderType.human, HeaderType.nonhuman, HeaderType.sorcerer, HeaderType.monster }.Select(type =>
+            {
+                var gauge = Child<Fentafen.Reigns.Jalnenor.HeaderValueView>(header, $"Header: {type}");
+                Set(gauge, "m_HeaderType", type);
+                Set(gauge, "m_Button", gauge.gameObject.AddComponent<Scaffold.UI.UIComponent>());
+                ((Component)Get(gauge, "m_DecisionValue")).transform.SetParent(((Component)Get(gauge, "m_NumericalRect")).transform, false);
+                return gauge.transform;
+            }).ToList());
+
+            // The compendium's active deeds page: three deed cards, each its own toggle in one group, the places they take
+            // for one, two or three deeds, and the chosen deed's texts on its details panel.
+            var activeDeeds = made["UI/Compendium/compendium/ActiveDeeds"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumActiveDeedsView>();
+            var deedGroup = activeDeeds.gameObject.AddComponent<Scaffold.UI.UIToggleGroup>();
+            Set(activeDeeds, "m_DeedViews", Enumerable.Range(1, 3).Select(i =>
+            {
+                var view = Child<Fentafen.Reigns.Jalnenor.ActiveDeedView>(activeDeeds, $"ActiveDeed{i}");
+                var button = view.gameObject.AddComponent<Scaffold.UI.UIComponent>();
+                Set(view, "m_UIComponent", button);
+                button.Toggleable.Group = deedGroup;
+                view.gameObject.AddComponent<Scaffold.UI.UIClickable>();
+                return view;
+            }).ToList());
+            foreach (var (field, count) in new[] { ("m_OneDeedLayout", 1), ("m_TwoDeedLayout", 2), ("m_ThreeDeedLayout", 3) })
+            {
+                Set(activeDeeds, field, Enumerable.Range(1, count).Select(i => Child<Transform>(activeDeeds, $"{field}{i}")).ToList());
+            }
+            foreach (var label in new[] { "m_TitleLabel", "m_EffectLabel", "m_ObjectiveLabel" })
+            {
+                ((Component)Get(activeDeeds, label)).transform.SetParent(((GameObject)Get(activeDeeds, "m_DetailsPanel")).transform, false);
             }
 
             // The deed selection's three cards, and the places they are dealt to.

@@ -42,11 +42,14 @@ namespace Host
             string rest = words.Length > 1 ? words[1].Trim() : "";
             switch (words[0])
             {
+                // A side also moves the selected element, as the UI's navigation does.
                 case "left":
                     Press("DigitalPosition", -1f, "Horizontal");
+                    (Services.Get<IUIEventManager>(false) as UIEventManager)?.NavigateLeft();
                     break;
                 case "right":
                     Press("DigitalPosition", 1f, "Horizontal");
+                    (Services.Get<IUIEventManager>(false) as UIEventManager)?.NavigateRight();
                     break;
                 case "confirm":
                     Press("Confirm", 1f);

@@ -36,6 +36,32 @@ namespace Fentafen.Reigns.Jalnenor
             m_Tooltip.Ref()?.gameObject.SetActive(false);
         }
 
+        protected void Start()
+        {
+            m_HeaderButton.Ref()?.Clicked.AddListener(HeaderButton_Clicked);
+            // The narrative view model may be absent (a sandbox runs its own stand-in for it).
+            if (m_NarrativeVM.HasRef)
+            {
+                m_NarrativeVM.Ref.NarrativeResumed += NarrativeVM_NarrativeResumed;
+                m_NarrativeVM.Ref.NarrativeExited += NarrativeVM_NarrativeExited;
+            }
+            m_Tooltip.Navigable.LeftNavigated += Tooltip_LeftNavigated;
+            m_Tooltip.Navigable.RightNavigated += Tooltip_RightNavigated;
+        }
+
+        protected void OnDestroy()
+        {
+            m_HeaderButton.Ref()?.Clicked.RemoveListener(HeaderButton_Clicked);
+            // The view model service may already be gone when this is destroyed.
+            if (m_NarrativeVM.HasRef)
+            {
+                m_NarrativeVM.Ref.NarrativeResumed -= NarrativeVM_NarrativeResumed;
+                m_NarrativeVM.Ref.NarrativeExited -= NarrativeVM_NarrativeExited;
+            }
+            m_Tooltip.Navigable.LeftNavigated -= Tooltip_LeftNavigated;
+            m_Tooltip.Navigable.RightNavigated -= Tooltip_RightNavigated;
+        }
+
         private void OnDisable()
         {
             m_Tooltip.gameObject.SetActive(false);

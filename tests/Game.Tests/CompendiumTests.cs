@@ -25,12 +25,18 @@ public class CompendiumTests
 	}
 
 	[Fact]
-	public void TheCompendiumOpensDuringAReignAndCountsThePlay()
+	public void TheCompendiumOpensDuringAReignAndCountsThePlayFromItsFirstOpen()
 	{
 		using var game = SecondReign();
 		Assert.Equal(AppStates.Narrative, game.State);
-		game.Type("click m_CompendiumButton");
+		var stats = game.Type("click m_CompendiumButton");
 		Assert.Equal(State.Stats, Compendium.CurrentState);
+		Assert.Contains($"Deaths 1/{Compendium.GetDeaths().Count()}", stats);
+		Assert.Contains($"Characters {Compendium.GetBearersMet().Count()}/{Compendium.GetBearers().Count()}", stats);
+		Assert.Contains($"Deeds {Compendium.GetDeedsUnlocked().Count()}/{Compendium.GetDeeds().Count()}", stats);
+		Assert.Contains($"Victories {Compendium.GetCombatsWon().Count()}/{Compendium.GetCombats().Count()}", stats);
+		var best = Services.Get<HighScoreManager>().HighScores.First();
+		Assert.Contains($"HighScore1/m_NameLabel] {best.Days} days", stats);
 
 		game.Type("click m_DeathsButton");
 		Assert.Equal(State.Deaths, Compendium.CurrentState);
@@ -43,20 +49,36 @@ public class CompendiumTests
 		Assert.Contains("compendium.death.details/m_Item/m_NameLabel] " + LocalisationUtil.LocalisationManager.GetDeathLoc((int)met).GetTitle(), details);
 
 		game.Type("click m_BackButton");
-		var stats = game.Type("click m_BackButton");
+		game.Type("click m_BackButton");
 		Assert.Equal(State.Stats, Compendium.CurrentState);
-		Assert.Contains($"Deaths 1/{Compendium.GetDeaths().Count()}", stats);
-		Assert.Contains($"Characters {Compendium.GetBearersMet().Count()}/{Compendium.GetBearers().Count()}", stats);
-		Assert.Contains($"Deeds {Compendium.GetDeedsUnlocked().Count()}/{Compendium.GetDeeds().Count()}", stats);
-		Assert.Contains($"Victories {Compendium.GetCombatsWon().Count()}/{Compendium.GetCombats().Count()}", stats);
-		var best = Services.Get<HighScoreManager>().HighScores.First();
-		Assert.Contains($"HighScore1/m_NameLabel] {best.Days} days", game.Output);
 
 		game.Type("click m_CloseButton");
 		Assert.False(Compendium.IsOpen);
 		var node = game.Game.CurrentNodeIndex;
 		game.Answer("right");
 		Assert.NotEqual(node, game.Game.CurrentNodeIndex);
+	}
+
+	[Fact]
+	public void TheActiveDeedsPageListsTheReignsDeedsAndShowsTheChosenOne()
+	{
+		using var game = SecondReign();
+		var deeds = Services.Get<ObjectiveSelectionViewModel>().Selection;
+		Assert.Equal(3, deeds.Length);
+		game.Type("click m_CompendiumButton");
+		Assert.Contains("m_TitleLabel] " + deeds[0].title, game.Type("click Tab #1: ActiveDeeds"));
+		Assert.Equal(State.ActiveDeeds, Compendium.CurrentState);
+		var chosen = game.Type("click ActiveDeed3");
+		Assert.Contains("m_EffectLabel] " + deeds[2].effect, chosen);
+		Assert.Contains("m_ObjectiveLabel] " + deeds[2].objective, chosen);
+	}
+
+	[Fact]
+	public void TheNarrativeHeadersButtonOpensTheCompendiumInTheNextReignToo()
+	{
+		using var game = SecondReign();
+		game.Type("click m_HeaderButton");
+		Assert.Equal(State.Stats, Compendium.CurrentState);
 	}
 
 	[Fact]

@@ -7,7 +7,9 @@ namespace Scaffold.UI
 {
     /// <summary>
     /// Tabs with their panels: one tab is selected at a time; its toggle is on and its panels are active, the other
-    /// tabs are off and their panels inactive. Toggling a tab on (a click) selects it.
+    /// tabs are off and their panels inactive. Toggling a tab on (a click) selects it. A panel that has not been shown yet is
+    /// hidden only once its content has woken and started (with its screen's first show), so that content's Start comes
+    /// before its first activation by a tab, as the content expects.
     /// </summary>
     public class UITabPanel : MonoBehaviour
     {
@@ -19,6 +21,7 @@ namespace Scaffold.UI
         }
 
         private readonly List<Tab> m_Tabs = new List<Tab>();
+        private readonly HashSet<GameObject> m_Started = new HashSet<GameObject>();
         private int m_SelectedID = -1;
         private bool m_Applying;
 
@@ -75,11 +78,23 @@ namespace Scaffold.UI
             }
         }
 
-        private static void SetPanelsActive(Tab tab, bool active)
+        private void SetPanelsActive(Tab tab, bool active)
         {
             foreach (var panel in tab.Panels)
             {
-                if (panel != null) panel.SetActive(active);
+                if (panel != null && (active || m_Started.Contains(panel))) panel.SetActive(active);
+            }
+        }
+
+        // Runs after the Start of what woke since the last frame: a panel seen shown for the first time has started.
+        private void Update()
+        {
+            for (int i = 0; i < m_Tabs.Count; ++i)
+            {
+                foreach (var panel in m_Tabs[i].Panels)
+                {
+                    if (panel != null && panel.activeInHierarchy && m_Started.Add(panel) && i != m_SelectedID) panel.SetActive(false);
+                }
             }
         }
     }

@@ -14,7 +14,9 @@ namespace Scaffold.UIScreens
     /// A screen that the screen manager shows, focuses, unfocuses and hides. Its ID is its GameObject's name. It
     /// joins the screen manager's list when it wakes, and then hides itself (GameObject inactive) until opened:
     /// showing activates the GameObject and raises <see cref="Showing"/>; hiding raises <see cref="Hidden"/> and
-    /// deactivates it. The top screen of the manager's stack is the focused one.
+    /// deactivates it. The top screen of the manager's stack is the focused one. The content of a screen wakes at its
+    /// first show and starts before the next Update, so that first show (and focus) is raised then, after the content's
+    /// Start, as the content expects.
     /// </summary>
     public class UIScreenView : MonoBehaviour, IUIScreenView
     {
@@ -31,6 +33,8 @@ namespace Scaffold.UIScreens
 
         internal string ID => name;
 
+        private bool m_ContentStarted;
+
         /// <summary>The live screen with this ID, or null.</summary>
         internal static UIScreenView Find(string id)
         {
@@ -44,14 +48,14 @@ namespace Scaffold.UIScreens
             IsShown = true;
             // Activating first wakes the screen's content, so the views on it are subscribed before Showing.
             gameObject.SetActive(true);
-            Showing?.Invoke(this);
+            if (m_ContentStarted) Showing?.Invoke(this);
         }
 
         internal void Focus()
         {
             if (IsFocused) return;
             IsFocused = true;
-            Focused?.Invoke(this);
+            if (m_ContentStarted) Focused?.Invoke(this);
         }
 
         internal void Unfocus()
@@ -76,6 +80,14 @@ namespace Scaffold.UIScreens
 
             // Screens start closed; the screen manager opens them.
             if (!IsShown) gameObject.SetActive(false);
+        }
+
+        private void Update()
+        {
+            if (m_ContentStarted) return;
+            m_ContentStarted = true;
+            if (IsShown) Showing?.Invoke(this);
+            if (IsFocused) Focused?.Invoke(this);
         }
 
         private void OnDestroy()
