@@ -42,13 +42,14 @@ namespace Host
             string rest = words.Length > 1 ? words[1].Trim() : "";
             switch (words[0])
             {
+                // A side also moves the selected element, as the UI's navigation does.
                 case "left":
                     Press("DigitalPosition", -1f, "Horizontal");
-                    UIEvents?.NavigateLeft();
+                    (Services.Get<IUIEventManager>(false) as UIEventManager)?.NavigateLeft();
                     break;
                 case "right":
                     Press("DigitalPosition", 1f, "Horizontal");
-                    UIEvents?.NavigateRight();
+                    (Services.Get<IUIEventManager>(false) as UIEventManager)?.NavigateRight();
                     break;
                 case "confirm":
                     Press("Confirm", 1f);
@@ -118,9 +119,6 @@ namespace Host
             InputAction.Trigger(action, 0f);
             if (also != null) InputAction.Trigger(also, 0f);
         }
-
-        // A side is also a keyboard's arrow: it navigates the selected UI element.
-        static UIEventManager UIEvents => Services.Get<IUIEventManager>(false) as UIEventManager;
 
         void Click(string name)
         {
