@@ -280,7 +280,7 @@ namespace Host
             }
 
             // The compendium: its three tabs' pages, the stats page's buttons (each its own button, its count in its
-            // label) and three high score rows, and list entries that are their own buttons (a death's texts on its revealed panel).
+            // label) and three high score rows, and list entries that are their own buttons (a death's and a deed's texts on its revealed panel).
             Set(made["UI/Compendium/Header"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumHeaderView>(), "m_Panels",
                 new[] { "Stats", "ActiveDeeds", "Settings" }.Select(page => made["UI/Compendium/compendium/" + page]).ToArray());
             var stats = made["UI/Compendium/compendium/Stats"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumStatsView>();
@@ -296,15 +296,18 @@ namespace Host
                 row.transform.SetParent(stats.transform, false);
                 return row.AddComponent<Fentafen.Reigns.Jalnenor.HighScoreElementView>();
             }).ToArray());
-            foreach (var list in new Component[] { made["UI/Compendium/compendium.deaths"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumDeathsView>(), made["UI/Compendium/compendium.bearers"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumPortraitView>() })
+            var deeds = made["UI/Compendium/compendium.deeds"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumDeedsListView>();
+            foreach (var list in new Component[] { made["UI/Compendium/compendium.deaths"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumDeathsView>(), made["UI/Compendium/compendium.bearers"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumPortraitView>(), deeds })
             {
                 var item = (Component)Get(list, "m_ItemTemplate");
                 Set(item, "m_UIComponent", item.gameObject.AddComponent<Scaffold.UI.UIComponent>());
             }
             var death = (Component)Get(made["UI/Compendium/compendium.deaths"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumDeathsView>(), "m_ItemTemplate");
-            foreach (var label in new[] { "m_NameLabel", "m_SummaryLabel", "m_DescriptionLabel" })
+            var deed = (Component)Get(deeds, "m_ItemTemplate");
+            foreach (var (item, label) in new[] { "m_NameLabel", "m_SummaryLabel", "m_DescriptionLabel" }.Select(l => (death, l))
+                .Concat(new[] { "m_NameLabel", "m_ObjectiveLabel", "m_EffectLabel", "m_LyricsLabel" }.Select(l => (deed, l))))
             {
-                ((Component)Get(death, label)).transform.SetParent(((GameObject)Get(death, "m_RevealedPanel")).transform, false);
+                ((Component)Get(item, label)).transform.SetParent(((GameObject)Get(item, "m_RevealedPanel")).transform, false);
             }
 
             // The settings panels, in the title and in the compendium: their controls are bound to their console variables.

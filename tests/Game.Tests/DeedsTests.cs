@@ -231,12 +231,14 @@ public class DeedsTests
 		var loc = LocalisationUtil.LocalisationManager;
 		game.Type("click m_CompendiumButton");
 		var list = game.Type("click m_DeedsButton");
-		Assert.All(compendium.GetDeeds(), d => Assert.Contains($"Deed #{(int)d}: {d}/m_NameLabel] {loc.GetObjectiveLoc((int)d).GetTitle()}", list));
-		var items = HeadlessHost.AllGameObjects.Select(g => g.GetComponent<DeedElementView>()).Where(v => v != null && v.gameObject.activeInHierarchy);
-		Assert.Equal(compendium.GetDeedsUnlocked(), items.Where(v => v.IsRevealed).Select(v => v.DeedID));
+		var items = HeadlessHost.AllGameObjects.Select(g => g.GetComponent<DeedElementView>()).Where(v => v != null && v.gameObject.activeInHierarchy).ToList();
+		Assert.Equal(compendium.GetDeeds(), items.Select(v => v.DeedID));
+		// Every deed is listed; the locked ones hide their texts.
+		Assert.All(compendium.GetDeeds(), d => Assert.Equal(compendium.IsDeedUnlocked(d),
+			list.Contains($"Deed #{(int)d}: {d}/m_RevealedPanel/m_NameLabel] {loc.GetObjectiveLoc((int)d).GetTitle()}")));
 
-		// The first item, the Sign Caster (unlocked by the first reign), opens its details page.
-		var details = game.Type("click m_UIComponent");
+		// The Sign Caster (unlocked by the first reign) opens its details page.
+		var details = game.Type("click Deed #2: deed_signs");
 		Assert.Equal(CompendiumViewModel.CompendiumState.DeedDetails, compendium.CurrentState);
 		Assert.Contains("compendium.deed.details/m_Item/m_NameLabel] " + loc.GetObjectiveLoc(2).GetTitle(), details);
 		Assert.Contains("compendium.deed.details/m_Item/m_EffectLabel] " + loc.GetObjectiveLoc(2).GetEffect(), details);
