@@ -206,10 +206,7 @@ namespace Host
             {
                 Set(activeDeeds, field, Enumerable.Range(1, count).Select(i => Child<Transform>(activeDeeds, $"{field}{i}")).ToList());
             }
-            foreach (var label in new[] { "m_TitleLabel", "m_EffectLabel", "m_ObjectiveLabel" })
-            {
-                ((Component)Get(activeDeeds, label)).transform.SetParent(((GameObject)Get(activeDeeds, "m_DetailsPanel")).transform, false);
-            }
+            PutOn(activeDeeds, "m_DetailsPanel", "m_TitleLabel", "m_EffectLabel", "m_ObjectiveLabel");
 
             // The deed selection's three cards, and the places they are dealt to.
             var selectionView = made["UI/ObjectiveSelection"].GetComponent<Fentafen.Reigns.Jalnenor.ObjectiveSelectionView>();
@@ -264,10 +261,7 @@ namespace Host
                 var delete = (Scaffold.UI.UIComponent)Get(view, "m_DeleteButton");
                 delete.name = $"DeleteButton: {i}";
                 delete.Clicked.AddListener(Handler(view, "DeleteButton_Clicked"));
-                foreach (var label in new[] { "m_LevelLabel", "m_HighScoreLabel", "m_TimestampLabel" })
-                {
-                    ((Component)Get(view, label)).transform.SetParent(((GameObject)Get(view, "m_DetailsPanel")).transform, false);
-                }
+                PutOn(view, "m_DetailsPanel", "m_LevelLabel", "m_HighScoreLabel", "m_TimestampLabel");
                 ((GameObject)Get(view, "m_EmptyPanel")).AddComponent<RosettaPebbleComponent>().locKey = "saveslots_empty";
                 return view;
             }).ToArray());
@@ -302,13 +296,9 @@ namespace Host
                 var item = (Component)Get(list, "m_ItemTemplate");
                 Set(item, "m_UIComponent", item.gameObject.AddComponent<Scaffold.UI.UIComponent>());
             }
-            var death = (Component)Get(made["UI/Compendium/compendium.deaths"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumDeathsView>(), "m_ItemTemplate");
-            var deed = (Component)Get(deeds, "m_ItemTemplate");
-            foreach (var (item, label) in new[] { "m_NameLabel", "m_SummaryLabel", "m_DescriptionLabel" }.Select(l => (death, l))
-                .Concat(new[] { "m_NameLabel", "m_ObjectiveLabel", "m_EffectLabel", "m_LyricsLabel" }.Select(l => (deed, l))))
-            {
-                ((Component)Get(item, label)).transform.SetParent(((GameObject)Get(item, "m_RevealedPanel")).transform, false);
-            }
+            PutOn((Component)Get(made["UI/Compendium/compendium.deaths"].GetComponent<Fentafen.Reigns.Jalnenor.CompendiumDeathsView>(), "m_ItemTemplate"),
+                "m_RevealedPanel", "m_NameLabel", "m_SummaryLabel", "m_DescriptionLabel");
+            PutOn((Component)Get(deeds, "m_ItemTemplate"), "m_RevealedPanel", "m_NameLabel", "m_ObjectiveLabel", "m_EffectLabel", "m_LyricsLabel");
 
             // The settings panels, in the title and in the compendium: their controls are bound to their console variables.
             foreach (var settings in new[] { "UI/Title/title.settings/Settings/", "UI/Compendium/compendium/Settings/" })
@@ -464,6 +454,15 @@ namespace Host
         {
             component.transform.localPosition = new Vector3(x, y, 0);
             return component;
+        }
+
+        // The objects of the component's named fields go under its panel (a GameObject field), as the scene nests them.
+        static void PutOn(Component component, string panel, params string[] fields)
+        {
+            foreach (var field in fields)
+            {
+                ((Component)Get(component, field)).transform.SetParent(((GameObject)Get(component, panel)).transform, false);
+            }
         }
 
         static object Get(Component component, string field) =>
