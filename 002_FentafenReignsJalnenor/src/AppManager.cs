@@ -238,6 +238,13 @@ namespace Fentafen.Reigns.Jalnenor
         {
             m_SavesManager.Ref.CloseSlot();
 
+            // Once the splash objects were destroyed, the splash cannot be shown again.
+            if (m_SplashScreenViewModel.Ref == null)
+            {
+                GoToTitle();
+                return;
+            }
+
             m_StateMachine.ChangeState(AppStates.Splash);
         }
 
@@ -278,7 +285,7 @@ namespace Fentafen.Reigns.Jalnenor
             splashScreenVM.Hide();
 
             // The splash screen is shown once per run; both the view model and the view are
-            // destroyed here. Reboot enters Splash again afterwards.
+            // destroyed here. Reboot goes straight to the title afterwards.
             Destroy(splashScreenVM.gameObject);
             Destroy(splashScreen.gameObject);
         }
