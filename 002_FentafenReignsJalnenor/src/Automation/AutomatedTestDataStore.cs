@@ -191,7 +191,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             var interReigns = reigns.Where(step => step.TypeAsEnum == DataStep.Types.InterReign).ToArray();
             
             //Reigns
-            var runLength = deaths.GroupBy(deathID => deathID).Select(group => group.Count()).ToArray();
+            var runLength = interReigns.Select(step => int.Parse(step.RunLength)).ToArray();
             var minRun = runLength.Length > 0 ? runLength.Min() : 0;
             var maxRun = runLength.Length > 0 ? runLength.Max() : 0;
             var averageRun = runLength.Length > 0 ? runLength.Average() : 0.0d;
