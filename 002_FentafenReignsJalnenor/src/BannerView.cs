@@ -30,8 +30,7 @@ namespace Fentafen.Reigns.Jalnenor
         private void Awake()
         {
             Services.Register(this);
-            // Starts hidden; ShowBasicBanner never reactivates this object, so it only appears
-            // after a call that goes through Show.
+            // Starts hidden; it appears once Show or ShowBasicBanner activates it.
             banner.gameObject.SetActive(false);
         }
 
@@ -127,6 +126,7 @@ namespace Fentafen.Reigns.Jalnenor
                 subtitleTMP.text = description;
             }
 
+            banner.gameObject.SetActive(true);
             showRoutine = StartCoroutine(DisplayBasicBannerRoutine());
         }
 
