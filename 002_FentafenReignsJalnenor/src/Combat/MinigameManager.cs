@@ -215,7 +215,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 		/// <summary>
 		/// A positive cheat rhythm wins over the serialized override.
 		/// </summary>
-		public int OverridenRhythm => Cheats.OverrideRhythm > 0 ? Cheats.OverrideRhythm : m_OverridenRhythm;
+		public int OverridenRhythm => (Cheats?.OverrideRhythm ?? 0) > 0 ? Cheats.OverrideRhythm : m_OverridenRhythm;
 		public bool IsRhythmOverriden => OverridenRhythm > 0f;
 		public float TickInterval => m_TickInterval;
 		public float NextTickAt => m_NextTickAt;
@@ -351,7 +351,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
 		/// <summary>
 		/// When autoWin is set or no settings match, the fight is skipped and reported as a win at
-		/// once. m_Settings may then be null when ExitMinigame reads its Id.
+		/// once. m_Settings may then be null, in which case completion is reported with the bearer id.
 		/// </summary>
 		private void GameModel_CombatTriggered(BearerType bearerID, string winAlias, string lossAlias, bool isNarrative, bool autoWin)
 		{
@@ -387,7 +387,14 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 			else
 			{
 				m_Settings = toPlay;
-				ExitMinigame(true);
+				if (toPlay != null)
+				{
+					ExitMinigame(true);
+				}
+				else
+				{
+					m_GameModel.Ref?.CombatComplete(bearerID, true, m_IsNarrative, IsToBeSkipped(bearerID), m_WinAlias);
+				}
 			}
 		}
 
