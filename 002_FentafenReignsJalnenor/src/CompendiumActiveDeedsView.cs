@@ -118,8 +118,9 @@ namespace Fentafen.Reigns.Jalnenor
 					i++;
 				}
 
-				// Restores the saved choice, which must be below the number of cards shown.
-				SelectDeed(CompendiumVM?.SelectedActiveDeedID ?? 0);
+				// Restores the saved choice, limited to the last card shown.
+				int savedIndex = CompendiumVM?.SelectedActiveDeedID ?? 0;
+				SelectDeed(Mathf.Min(savedIndex, count - 1));
 			}
 
 			// Also runs when nothing is selected, so m_DeedViews needs at least one entry even
