@@ -90,12 +90,11 @@ namespace Fentafen.Reigns.Jalnenor
             for (int i = 0; i < GameModel.CurrentReign.NodePath.Count; i++)
             {
                 var nodeIndex = GameModel.CurrentReign.NodePath.ElementAt(i);
-                // This sums peasant-bearer nodes, while the live counter tracks commoner; the two
-                // traits are read separately.
-                if (trs.nodeData.bearerTrait[nodeIndex] == TraitType.peasant)
+                // This sums commoner-bearer nodes, the same trait the live counter tracks.
+                if (trs.nodeData.bearerTrait[nodeIndex] == TraitType.commoner)
                 {
                     // Adds the number of yes values on the node, not one per node: for example,
-                    // two peasant nodes with 3 and 2 yes values give 5, times
+                    // two commoner nodes with 3 and 2 yes values give 5, times
                     // repPerCommonerYesSwipe.
                     pureYesswipes += trs.nodeData.yes[nodeIndex].values.Length;
                 }
