@@ -77,7 +77,7 @@ public class DeedCosyVFX : MonoBehaviour
         // Scale, sinking and fade run one after another; the rotation tween runs alongside them
         // and is not part of the sequence.
         splatSequence.Append(splat.transform.DOScale(Random.Range(2.0f, 4.0f), Random.Range(0.25f, 0.5f)).SetEase(Ease.InOutSine));
-        splatSequence.Append(splat.transform.DOMoveY(fallDist, rotTime).SetEase(Ease.InSine));
+        splatSequence.Append(splat.transform.DOLocalMoveY(splat.transform.localPosition.y - fallDist, rotTime).SetEase(Ease.InSine));
         splatSequence.Append(splatImage.DOColor(c, Random.Range(1.0f, 2.0f)));
         splatSequence.OnComplete(() =>
             {
