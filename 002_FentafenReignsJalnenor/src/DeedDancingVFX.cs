@@ -71,6 +71,7 @@ namespace Fentafen.Reigns.Jalnenor
                 m_Hand = null;
             }
             m_NarrativeInputs.Ref.FallbackPosition = new Vector2(0, 0);
+            m_DeedEffectManager.SuspendTimedSwipe(false);
             m_DeedEffectManager.SetSwipeLockout(false);
             m_DeedEffectManager.SetSwiftFootedSwipeSelection(CardSelectionZones.None);
         }
