@@ -23,8 +23,7 @@ namespace Fentafen.Reigns.Jalnenor
                 }
             }
 
-            // Starting ID for the first record; after that each record takes the previous record's
-            // year as its ID.
+            // Tracks the previous record's year; records take the chosen monster node as their ID.
             int nodeID = 603;
             List<Legacy> dummyData = new();
             for (int loop = 0; loop < count; loop++)
@@ -43,7 +42,7 @@ namespace Fentafen.Reigns.Jalnenor
 
                 Debug.LogWarning("DUMMY DATA INCOMPLETE - AUDIENCE DATA NOT IMPL PROPERLY");
                 
-                legacy.Populate(nodeID, year, default(DeathType), audience, feedback);
+                legacy.Populate(node, year, default(DeathType), audience, feedback);
                 dummyData.Add(legacy);
                 nodeID = year;
             }
