@@ -130,7 +130,7 @@ namespace Fentafen.Reigns.Jalnenor
 		public int                 GetBloodiedCount()       => this.CurrentContext.forms.Count(e => e.value > 0 && System.Enum.GetValues(typeof(BearerType)).Cast<BearerType>().ElementAt(Array.IndexOf(this.CurrentContext.forms, e)).IsBloodiedForm());
 		public int                 GetPrettifiedCount()     => this.CurrentContext.forms.Count(e => e.value > 0 && System.Enum.GetValues(typeof(BearerType)).Cast<BearerType>().ElementAt(Array.IndexOf(this.CurrentContext.forms, e)).IsPrettifiedForm());
 		public int                 GetBlackenedCount()      => this.CurrentContext.forms.Count(e => e.value > 0 && System.Enum.GetValues(typeof(BearerType)).Cast<BearerType>().ElementAt(Array.IndexOf(this.CurrentContext.forms, e)).IsBlackenedForm());
-		public int                 GetRuinedCount()         => this.CurrentContext.bearer.Count(e => e.value > 0 && Approximate.Enum<BearerType, int>(e => e.IsRuinedForm()).Count(bearer => CurrentContext.bearer[(int)bearer].value > 0) > 0);
+		public int                 GetRuinedCount()         => this.CurrentContext.forms.Count(e => e.value > 0 && System.Enum.GetValues(typeof(BearerType)).Cast<BearerType>().ElementAt(Array.IndexOf(this.CurrentContext.forms, e)).IsRuinedForm());
 
 		// ---------------------
 	}
