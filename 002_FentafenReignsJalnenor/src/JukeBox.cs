@@ -72,6 +72,7 @@ public class JukeBox : MonoBehaviour
             {
                 // The volume is captured before fading so the source goes back to its level once
                 // stopped, ready for the next clip.
+                source.DOKill(true);
                 var srcVol = source.volume;
 
                 if (source.isPlaying)
@@ -246,6 +247,7 @@ public class JukeBox : MonoBehaviour
             var source = sources[i];
             var clip = source.clip;
 
+            source.DOKill(true);
             source.clip = clipsToPlay[i];
             source.Play();
 
