@@ -67,6 +67,7 @@ namespace Fentafen.Reigns.Jalnenor
         private void OnDestroy()
         {
             Services.Unregister<INarrativeViewModel>(this);
+            LocalisationUtil.LanguageChanged -= RefreshLanguage;
             if (DeedEffectManager != null)
             {
                 DeedEffectManager.OnSwipeBlocked -= RegisterBlockedSwipe;
@@ -363,7 +364,7 @@ namespace Fentafen.Reigns.Jalnenor
             NodeLoc nodeLoc = LocalisationManager.GetNodeLoc(GameModel.CurrentNodeIndex);
             ProcessQuestion(nodeLoc);
 
-            ViewSnapshot bearerInfo = GetBearer(nd, nodeIndex);
+            ViewSnapshot bearerInfo = GameModel.CurrentGame.Snapshot ?? GetBearer(nd, nodeIndex);
 
             bool isDeath = bearerInfo.bearer == BearerType.end;
 
@@ -568,14 +569,16 @@ namespace Fentafen.Reigns.Jalnenor
                 IEnumerable<int> traitCandidates = GetBearersWithTrait(nd.bearerTrait[nodeIndex]);
                 // Get intersection of results
                 var candidateList = presentCandidates.Intersect(traitCandidates).ToList();
-                // An empty candidate list is only logged; Range(0, 0) returns 0 and the indexing
-                // that follows then throws.
+                // An empty candidate list is logged and the bearer chosen so far is kept.
                 if (candidateList.Count == 0)
                 {
                     Log.Error($"No viable bearers with Trait: {nd.bearerTrait[nodeIndex]} - NODE ID:{nodeIndex}");
                 }
-                int randomOffset = UnityEngine.Random.Range(0, candidateList.Count());
-                bearerType = candidateList[randomOffset];
+                else
+                {
+                    int randomOffset = UnityEngine.Random.Range(0, candidateList.Count());
+                    bearerType = candidateList[randomOffset];
+                }
                 
             }
 
