@@ -200,6 +200,7 @@ namespace Fentafen.Reigns.Jalnenor
 			m_ActiveContext = new Context(reignState.m_ActiveContext);
 			if (!withoutContextHistory)
 			{
+				m_ContextHistory.Clear();
 				foreach (var ctx in reignState.m_ContextHistory)
 				{
 					m_ContextHistory.Add(new Context(ctx));
