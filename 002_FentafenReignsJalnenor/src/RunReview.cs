@@ -877,7 +877,7 @@ namespace Fentafen.Reigns.Jalnenor
                 yield return new WaitForSeconds(ApplySpeedUp(m_Feel.ScoreIncrementInterval));
                 if (m_DisplayedScore < m_TotalScore)
                 {
-                    m_DisplayedScore += m_Feel.ScoreIncrementStep;
+                    m_DisplayedScore = Mathf.Min(m_DisplayedScore + m_Feel.ScoreIncrementStep, m_TotalScore);
                     SetScoreText();
                 }
                 else
