@@ -277,21 +277,29 @@ namespace Fentafen.Reigns.Jalnenor
                     data.TryReadFloatArray("masterControl", out var masterControl);
             // Enabled is restored as true when the stored flag is above 0.5, matching the 1/0
             // written by Serialise.
-            m_MasterControl.Set(masterControl[0] > 0.5f, masterControl[1]);
+            if (masterControl != null)
+                m_MasterControl.Set(masterControl[0] > 0.5f, masterControl[1]);
 
             var result8 = result & data.TryReadFloatArray("musicControl", out var musicControl);
-            m_MusicControl.Set(musicControl[0] > 0.5f, musicControl[1]);
-            // Ambient shares music's stored setting.
-            m_AmbientControl.Set(musicControl[0] > 0.5f, musicControl[1]);
+            if (musicControl != null)
+            {
+                m_MusicControl.Set(musicControl[0] > 0.5f, musicControl[1]);
+                // Ambient shares music's stored setting.
+                m_AmbientControl.Set(musicControl[0] > 0.5f, musicControl[1]);
+            }
             var result6 = result8 &
             data.TryReadFloatArray("sfxControl", out var sfxControl);
-            m_SfxControl.Set(sfxControl[0] > 0.5f, sfxControl[1]);
-            // UI shares sfx's stored setting.
-            m_UIControl.Set(sfxControl[0] > 0.5f, sfxControl[1]);
+            if (sfxControl != null)
+            {
+                m_SfxControl.Set(sfxControl[0] > 0.5f, sfxControl[1]);
+                // UI shares sfx's stored setting.
+                m_UIControl.Set(sfxControl[0] > 0.5f, sfxControl[1]);
+            }
 
             var result9 = result6 &
             data.TryReadFloatArray("voiceControl", out var voiceControl);
-            m_VoiceControl.Set(voiceControl[0] > 0.5f, voiceControl[1]);
+            if (voiceControl != null)
+                m_VoiceControl.Set(voiceControl[0] > 0.5f, voiceControl[1]);
             return result9;
         }
 
