@@ -49,6 +49,7 @@ namespace Fentafen.Reigns.Jalnenor {
 		private float m_CurrentSpeed;
 		private float m_NavigationSpeed;
 		private bool m_IsNavigating = false;
+		private UnityEngine.InputSystem.InputAction m_LastNavigateAction;
 
 
 		/// <summary>
@@ -86,6 +87,13 @@ namespace Fentafen.Reigns.Jalnenor {
 			//if our time hasn't hit, don't move
 			if (Time.time < m_PauseUntil) {
 				desiredSpeed = 0f;
+			}
+			// A released stick is reported as canceled rather than performed, so stop navigating once
+			// the action is no longer actuated.
+			if (m_IsNavigating && m_LastNavigateAction != null
+				&& m_LastNavigateAction.phase != UnityEngine.InputSystem.InputActionPhase.Performed
+				&& m_LastNavigateAction.phase != UnityEngine.InputSystem.InputActionPhase.Started) {
+				m_IsNavigating = false;
 			}
 			//if we navigate, override and go faster - and reset the pause
 			if (m_IsNavigating) {
@@ -160,6 +168,7 @@ namespace Fentafen.Reigns.Jalnenor {
 			if (!context.performed) {
 				return;
 			}
+			m_LastNavigateAction = context.action;
 #pragma warning disable CA1062 // Validate arguments of public methods
 			// The stick value is negated so that pushing up moves the content in the expected
 			// direction on screen.

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace UnityEngine.InputSystem
 {
-    internal enum InputActionPhase
+    public enum InputActionPhase
     {
         Waiting,
         Started,
@@ -34,6 +34,8 @@ namespace UnityEngine.InputSystem
         public string name { get; }
 
         private InputActionPhase m_Phase = InputActionPhase.Waiting;
+
+        public InputActionPhase phase => m_Phase;
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -183,6 +185,8 @@ namespace UnityEngine.InputSystem
 
             /// <summary>True for the performed callback.</summary>
             public bool performed => m_Phase == InputActionPhase.Performed;
+
+            public InputAction action => m_Action;
 
             public T ReadValue<T>() => ConvertValue<T>(m_Value, m_Action);
         }
