@@ -144,6 +144,10 @@ namespace Fentafen.Reigns.Jalnenor
             // cannot overwrite the new text.
             if (m_TextSeq != null)
             {
+                if (m_TextSeq.IsActive())
+                {
+                    m_SfxManager.Ref?.Stop(m_TextAppearingVoice);
+                }
                 m_TextSeq.Kill(false);
                 TMP.text = "";
             }

@@ -103,6 +103,8 @@ namespace DG.Tweening
 
         public bool IsPlaying() => active && playing && !completed;
 
+        public bool IsActive() => active;
+
         internal void Begin()
         {
             if (started) return;
