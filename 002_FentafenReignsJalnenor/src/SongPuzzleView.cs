@@ -1084,6 +1084,7 @@ namespace Fentafen.Reigns.Jalnenor
 					availableChoiceIDs.Insert(0, answerIndex);
 				}
 			}
+			availableChoiceIDs = availableChoiceIDs.OrderBy(id => answerIndices.Contains(id) ? 0 : 1).ToList();
 			availableChoiceIDs.RemoveRange(answersCount, availableChoiceIDs.Count - answersCount);
 			// Reshuffle so the re-inserted answers don't always sit at the front of the carousel.
 			availableChoiceIDs.Shuffle();
