@@ -46,10 +46,11 @@ public class GeneralLoc
     
     public string GetValue(int languageID)
     {
-        // Logs an out-of-range index, but the next line still indexes and throws.
+        // Logs an out-of-range index and returns the index-0 text.
         if (languageID >= m_Values.Length)
         {
             Log.Error(" '" + m_Key + "' has a problem");
+            return m_Values[0];
         }
         string text = m_Values[languageID];
         // Empty or missing translations fall back to the index-0 text.
