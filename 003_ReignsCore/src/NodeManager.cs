@@ -151,7 +151,7 @@ public class NodeManager : MonoBehaviour
 
         // The first draw excludes the current bearer so the same character does not appear twice
         // in a row; if that leaves nothing, the draw is made again with nothing excluded.
-        int index = GetRandomWeightedNodeIndex(selectionWeightResults, nodeData.bearerType, currentBearer);
+        int index = GetRandomWeightedNodeIndex((int[])selectionWeightResults.Clone(), nodeData.bearerType, currentBearer);
         if(index == -1)
         {
             index = GetRandomWeightedNodeIndex(selectionWeightResults, nodeData.bearerType, BearerType.none);
@@ -298,8 +298,8 @@ public class NodeManager : MonoBehaviour
     /// </summary>
     int GetRandomWeightedNodeIndex(int[] nodeWeights, BearerType[] nodeBearers, BearerType bearerToRemove = BearerType.none)
     {
-        // The in-place zeroing changes the caller's array, which is why the fallback draw in
-        // Select cannot bring removed nodes back.
+        // The in-place zeroing changes the caller's array, which is why Select passes a copy to
+        // the first draw so the fallback draw can bring removed nodes back.
         if (bearerToRemove != BearerType.none)
         {
             int count = 0;
