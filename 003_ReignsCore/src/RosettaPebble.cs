@@ -28,7 +28,7 @@ public class RosettaPebble
     #region Constructor
     public RosettaPebble(string key)
     {
-        // GetData throws if the key is missing, because GetGeneralLoc returns null.
+        // GetData returns null if the key is missing, because GetGeneralLoc returns null.
         GetData(key);
         currentKey = key;
     }
@@ -276,9 +276,9 @@ public class RosettaPebble
     }
 
     /// <summary>
-    /// Throws a NullReferenceException when the key is not found.
+    /// Returns null when the key is not found.
     /// </summary>
-    string[] GetData(string locKey) => LocalisationUtil.LocalisationManager.GetGeneralLoc(locKey).Values;
+    string[] GetData(string locKey) => LocalisationUtil.LocalisationManager.GetGeneralLoc(locKey)?.Values;
     #endregion Get
 
     #region UpdateLanguage
