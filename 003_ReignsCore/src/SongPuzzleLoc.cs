@@ -58,9 +58,8 @@ public class SongPuzzleLoc : ISheetParseable
                 // The text is parsed as SongPuzzleStepType, while SongPuzzleID casts to
                 // SongPuzzleType. Both go through the int id.
                 case "id":
-                    // An unknown name gives the enum default, not -1.
-                    Enum.TryParse(text, out SongPuzzleStepType deedID);
-                    id = (int)deedID;
+                    // An unknown name sets the id to -1.
+                    id = Enum.TryParse(text, out SongPuzzleStepType deedID) ? (int)deedID : -1;
                     break;
                 case "question":
                     if (string.IsNullOrEmpty(text))
