@@ -92,10 +92,8 @@ public class DeathLoc : ISheetParseable
 			{
 			case "name":
 			{
-				// A name that fails to parse becomes the default DeathType, not -1, so IsValid
-				// still returns true.
-				Enum.TryParse<DeathType>(text2, out var result);
-				m_ID = (int)result;
+				// An unknown name sets the id to -1.
+				m_ID = Enum.TryParse<DeathType>(text2, out var result) ? (int)result : -1;
 				break;
 			}
 			case "title":
