@@ -64,10 +64,8 @@ public class BearerLoc : ISheetParseable
 			{
 			case "bearer":
 			{
-				// An unparsed bearer name leaves the default enum value, so the row still counts
-				// as valid.
-				Enum.TryParse<BearerType>(text2, out var result);
-				m_ID = (int)result;
+				// An unknown bearer name sets the id to -1.
+				m_ID = Enum.TryParse<BearerType>(text2, out var result) ? (int)result : -1;
 				break;
 			}
 			case "title":
