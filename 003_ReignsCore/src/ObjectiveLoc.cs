@@ -103,10 +103,8 @@ public class ObjectiveLoc : ISheetParseable
             switch (colName)
             {
                 case "name":
-                    // A name that does not parse leaves deedID at its default, so id becomes that
-                    // value and not -1. IsValid then passes for it.
-                    Enum.TryParse(text, out ObjectiveType deedID);
-                    id = (int)deedID;
+                    // An unknown name sets the id to -1.
+                    id = Enum.TryParse(text, out ObjectiveType deedID) ? (int)deedID : -1;
                     break;
                 case "title":
                     if (string.IsNullOrEmpty(text))
