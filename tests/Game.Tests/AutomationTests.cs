@@ -60,6 +60,31 @@ public class AutomationTests
 		Assert.All(cards.Where(c => c[1] == "3"), c => Assert.Equal("R", c[6]));
 		var seen = File.ReadAllLines(Path.Combine(report, "Game_1_Test_session_complete_Nodes.csv")).Skip(1).Sum(l => int.Parse(l.Split(',')[2]));
 		Assert.Equal(cards.Count, seen);
+		// The summary's reign lengths are the days each reign lasted.
+		var days = steps.Where(s => s[0] == "InterReign").Select(s => int.Parse(s[20])).ToList();
+		var stats = File.ReadAllLines(Path.Combine(report, "Game_1_Test_session_complete_Stats.csv"));
+		Assert.Contains($",Shortest Reign Length:,{days.Min()}", stats);
+		Assert.Contains($",Longest Reign Length:,{days.Max()}", stats);
+	}
+
+	[Fact]
+	public void ASecondGameRebootsToTheTitleAndIsPlayedAndReportedToo()
+	{
+		var saves = Session.NewSaves();
+		using (var run = new Session(saves, () =>
+		{
+			Scene.BuildAutomatedTest(new string[0]);
+			var automation = UnityEngine.HeadlessHost.AllGameObjects.Select(g => g.GetComponent<Fentafen.Reigns.Jalnenor.Automation.AutomatedTesting>()).First(a => a != null);
+			typeof(Fentafen.Reigns.Jalnenor.Automation.AutomatedTesting).GetField("m_NumGamesToPlay", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(automation, 2);
+			Scene.Busy = () => !Directory.Exists(Path.Combine(saves, "Tests")) || Directory.GetFiles(Path.Combine(saves, "Tests"), "Game_2_*_CustomVars.csv", SearchOption.AllDirectories).Length == 0;
+		}))
+		{
+			RunToTheEnd(run);
+		}
+
+		// The second game's report holds the cards it played.
+		var second = Directory.GetFiles(Path.Combine(saves, "Tests"), "Game_2_*_Steps.csv", SearchOption.AllDirectories).Single();
+		Assert.Contains(File.ReadAllLines(second), l => l.StartsWith("Node,"));
 	}
 
 	[Fact]

@@ -81,6 +81,24 @@ public class ReignsCoreTests
 	}
 
 	[Fact]
+	public void TheCurrentBearerIsDrawnAgainOnlyWhenNoOtherBearersNodeIsLeft()
+	{
+		var data = Nodes((3, 10, new Condition[0]), (5, 10, new Condition[0]));
+		data.bearerType[3] = BearerType.knight;
+		data.bearerType[5] = BearerType.troll;
+		var manager = Manager(data);
+		var context = new Context();
+		var locks = new int[ReignsConstants.nodeCount];
+		for (int i = 0; i < 20; i++)
+		{
+			Assert.Equal(5, manager.Select(context, locks, BearerType.knight).selectedNode);
+		}
+
+		locks[5] = 1;
+		Assert.Equal(3, manager.Select(context, locks, BearerType.knight).selectedNode);
+	}
+
+	[Fact]
 	public void OutcomesSetOrAddAndOnlyKeptValuesCrossIntoTheNextReign()
 	{
 		var context = new Context();
