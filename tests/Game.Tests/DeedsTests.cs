@@ -1,4 +1,4 @@
-// Issue 11's jobs: the deeds chosen between reigns, their effects on the headers, their stars, and the console's deed effects.
+// The deeds chosen between reigns, their effects on the headers, their stars, and the console's deed effects.
 using System.Collections.Generic;
 using System.Linq;
 using Fentafen.Reigns.Jalnenor;
@@ -188,7 +188,7 @@ public class DeedsTests
 		Assert.DoesNotContain(true, game.Game.CurrentGame.ActiveDeedEffects);
 	}
 
-	// Issue 24: every deed of the content set unlocked; each reign's three are then marked three-starred, so the next selection deals three others.
+	// Every deed of the content set unlocked; each reign's three are then marked three-starred, so the next selection deals three others.
 	[Fact]
 	public void EveryDeedIsDealtAtTheSelectionThenPlaysAndIsReviewedWithItsStars()
 	{
@@ -222,7 +222,7 @@ public class DeedsTests
 		Assert.DoesNotContain("Exception", game.Output);
 	}
 
-	// Issue 21: the compendium's deeds page lists every deed, revealing the unlocked ones, and an unlocked one opens its details.
+	// The compendium's deeds page lists every deed, revealing the unlocked ones, and an unlocked one opens its details.
 	[Fact]
 	public void TheCompendiumListsEveryDeedAndShowsAnUnlockedOnesDetails()
 	{

@@ -1,4 +1,4 @@
-// Issue 13's jobs: after a reign, orientation and the song map, the tourney song puzzle, its ending, and the rules they rest on.
+// After a reign, orientation and the song map, the tourney song puzzle, its ending, and the rules they rest on.
 using System.Linq;
 using Fentafen.Reigns.Jalnenor;
 using Scaffold;
