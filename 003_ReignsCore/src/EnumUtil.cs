@@ -44,8 +44,8 @@ public static class EnumUtil
     public static bool IsFlagSet<T>(this T value, T flag) where T : struct
     {
         CheckIsEnum<T>(true);
-        long num = Convert.ToInt64(value);
-        long num2 = Convert.ToInt64(flag);
-        return (num & num2) != 0;
+        long valueBits = Convert.ToInt64(value);
+        long flagBits = Convert.ToInt64(flag);
+        return (valueBits & flagBits) != 0;
     }
 }

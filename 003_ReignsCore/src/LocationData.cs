@@ -40,10 +40,9 @@ public struct BearerFilter
     public BearerFilter(int[] bearers, int length)
     {
         this.bearers = new bool[length];
-        int[] array = bearers;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < bearers.Length; i++)
         {
-            this.bearers[array[i]] = true;
+            this.bearers[bearers[i]] = true;
         }
     }
 }

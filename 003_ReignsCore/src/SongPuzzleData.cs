@@ -33,9 +33,9 @@ public class SongPuzzleData : ScriptableObject
         success = new int[count];
         fail = new int[count];
         outcome = new DataGroup<DataElement>[count];
-        for (int i2 = 0; i2 < count; i2++)
+        for (int i = 0; i < count; i++)
         {
-            outcome[i2] = new DataGroup<DataElement>();
+            outcome[i] = new DataGroup<DataElement>();
         }
         icon = new string[count];
     }
