@@ -45,34 +45,34 @@ public class BearerLoc : ISheetParseable
 		m_Title = new string[LocalisationUtil.LanguageCount];
 		for (int i = 0; i < colHeaders.Length; i++)
 		{
-			string text = string.Empty;
-			string text2 = cellValues[i].Trim();
-			string text3 = colHeaders[i].ToLower().Trim();
-			if (text3.Contains("_"))
+			string languageCode = string.Empty;
+			string cellText = cellValues[i].Trim();
+			string columnName = colHeaders[i].ToLower().Trim();
+			if (columnName.Contains("_"))
 			{
-				string[] array = text3.Split(new char[1] { '_' });
-				text = array[0];
-				text3 = array[1];
+				string[] headerParts = columnName.Split(new char[1] { '_' });
+				languageCode = headerParts[0];
+				columnName = headerParts[1];
 			}
-			LocalisationUtil.TryParseToLanguage(text, out var language);
-			int num = (int)language;
-			if (string.IsNullOrEmpty(text3))
+			LocalisationUtil.TryParseToLanguage(languageCode, out var language);
+			int languageIndex = (int)language;
+			if (string.IsNullOrEmpty(columnName))
 			{
 				continue;
 			}
-			switch (text3)
+			switch (columnName)
 			{
 			case "bearer":
 			{
 				// An unknown bearer name sets the id to -1.
-				m_ID = Enum.TryParse<BearerType>(text2, out var result) ? (int)result : -1;
+				m_ID = Enum.TryParse<BearerType>(cellText, out var bearerType) ? (int)bearerType : -1;
 				break;
 			}
 			case "title":
 				// Empty cells leave the title slot null rather than setting an empty string.
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(cellText))
 				{
-					m_Title[num] = text2;
+					m_Title[languageIndex] = cellText;
 				}
 				break;
 			}

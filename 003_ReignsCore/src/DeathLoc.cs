@@ -73,46 +73,46 @@ public class DeathLoc : ISheetParseable
 		m_Summary = new string[LocalisationUtil.LanguageCount];
 		for (int i = 0; i < columnHeaders.Length; i++)
 		{
-			string text = string.Empty;
-			string text2 = cellValues[i].Trim();
-			string text3 = columnHeaders[i].ToLower().Trim();
-			if (text3.Contains("_"))
+			string languageCode = string.Empty;
+			string cellText = cellValues[i].Trim();
+			string columnName = columnHeaders[i].ToLower().Trim();
+			if (columnName.Contains("_"))
 			{
-				string[] array = text3.Split(new char[1] { '_' });
-				text = array[0];
-				text3 = array[1];
+				string[] headerParts = columnName.Split(new char[1] { '_' });
+				languageCode = headerParts[0];
+				columnName = headerParts[1];
 			}
-			LocalisationUtil.TryParseToLanguage(text, out var language);
-			int num = (int)language;
-			if (string.IsNullOrEmpty(text3))
+			LocalisationUtil.TryParseToLanguage(languageCode, out var language);
+			int languageIndex = (int)language;
+			if (string.IsNullOrEmpty(columnName))
 			{
 				continue;
 			}
-			switch (text3)
+			switch (columnName)
 			{
 			case "name":
 			{
 				// An unknown name sets the id to -1.
-				m_ID = Enum.TryParse<DeathType>(text2, out var result) ? (int)result : -1;
+				m_ID = Enum.TryParse<DeathType>(cellText, out var deathType) ? (int)deathType : -1;
 				break;
 			}
 			case "title":
 				// Blank cells are skipped so the slot stays null, which lets Append fill it later.
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(cellText))
 				{
-					m_Title[num] = text2;
+					m_Title[languageIndex] = cellText;
 				}
 				break;
 			case "description":
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(cellText))
 				{
-					m_Description[num] = text2;
+					m_Description[languageIndex] = cellText;
 				}
 				break;
 			case "summary":
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(cellText))
 				{
-					m_Summary[num] = text2;
+					m_Summary[languageIndex] = cellText;
 				}
 				break;
 			}
@@ -151,11 +151,11 @@ public class DeathLoc : ISheetParseable
 				m_Description[j] = loc.m_Description[j];
 			}
 		}
-		for (int num = 0; num < m_Summary.Length; num++)
+		for (int k = 0; k < m_Summary.Length; k++)
 		{
-			if (string.IsNullOrEmpty(m_Summary[num]))
+			if (string.IsNullOrEmpty(m_Summary[k]))
 			{
-				m_Summary[num] = loc.m_Summary[num];
+				m_Summary[k] = loc.m_Summary[k];
 			}
 		}
 	}
