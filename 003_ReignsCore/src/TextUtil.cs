@@ -91,16 +91,16 @@ public static class TextUtil
 
 	public static string GetStringBetweenCharacters(string input, char charFrom, char charTo)
 	{
-		int num = input.IndexOf(charFrom);
-		if (num == -1)
+		int openIndex = input.IndexOf(charFrom);
+		if (openIndex == -1)
 		{
 			// An empty string means either no opening char or no closing char after it.
 			return string.Empty;
 		}
-		int num2 = input.IndexOf(charTo, num + 1);
-		if (num2 != -1)
+		int closeIndex = input.IndexOf(charTo, openIndex + 1);
+		if (closeIndex != -1)
 		{
-			return input.Substring(num + 1, num2 - num - 1);
+			return input.Substring(openIndex + 1, closeIndex - openIndex - 1);
 		}
 		return string.Empty;
 	}
@@ -125,7 +125,7 @@ public static class TextUtil
 
 	public static string ProcessCurrentGender(string value, bool isMale, int langIndex = -1)
 	{
-		char c = patternSyntaxOpen.ToCharArray()[0];
+		char openChar = patternSyntaxOpen.ToCharArray()[0];
 		// Text with no '|' variant marker is returned unchanged, braces and all.
 		if (!value.Contains(patternSplit.ToString()))
 		{
@@ -137,15 +137,15 @@ public static class TextUtil
 		}
 		// One pass per '{' in the text. Each pass rewrites the first remaining {a|b} group, so
 		// "{he|she} and {his|her}" with isMale gives "he and his" after two passes.
-		int num = value.Count((char ele) => ele == c);
-		for (int i = 0; i < num; i++)
+		int openBraceCount = value.Count((char ele) => ele == openChar);
+		for (int i = 0; i < openBraceCount; i++)
 		{
-			int num2 = value.IndexOf(patternSyntaxOpen, i, StringComparison.Ordinal) + 1;
-			int num3 = value.IndexOf(patternSyntaxClose, i, StringComparison.Ordinal);
-			string arg = value.Substring(0, num2 - 1);
-			string arg2 = value.Substring(num3 + 1);
-			string arg3 = SplitGender(value.Substring(num2, (num3 - num2 >= 0) ? (num3 - num2) : 0), isMale);
-			value = $"{arg}{arg3}{arg2}";
+			int groupStart = value.IndexOf(patternSyntaxOpen, i, StringComparison.Ordinal) + 1;
+			int groupEnd = value.IndexOf(patternSyntaxClose, i, StringComparison.Ordinal);
+			string textBefore = value.Substring(0, groupStart - 1);
+			string textAfter = value.Substring(groupEnd + 1);
+			string chosenVariant = SplitGender(value.Substring(groupStart, (groupEnd - groupStart >= 0) ? (groupEnd - groupStart) : 0), isMale);
+			value = $"{textBefore}{chosenVariant}{textAfter}";
 		}
 		return value;
 	}
@@ -154,10 +154,10 @@ public static class TextUtil
 	{
 		// The first variant is the male wording and the second the female one. A fragment with no
 		// '|' is kept whole after its braces are stripped and it is trimmed.
-		string[] array = value.Split('|');
-		if (array.Length > 1)
+		string[] variants = value.Split('|');
+		if (variants.Length > 1)
 		{
-			value = (isMale ? array[0] : array[1]);
+			value = (isMale ? variants[0] : variants[1]);
 		}
 		string patternSyntaxOpen = GetPatternSyntaxOpen(langIndex);
 		string patternSyntaxClose = GetPatternSyntaxClose(langIndex);
@@ -189,19 +189,19 @@ public static class TextUtil
 		}
 		// Everything from the first open brace to the last close brace collapses into one red
 		// "(?)". For example, "a{b}c" becomes "a<color="red">(?)</color>c".
-		int num = value.IndexOf(patternSyntaxOpen, StringComparison.Ordinal) + 1;
-		int num2 = value.LastIndexOf(patternSyntaxClose, StringComparison.Ordinal);
+		int start = value.IndexOf(patternSyntaxOpen, StringComparison.Ordinal) + 1;
+		int end = value.LastIndexOf(patternSyntaxClose, StringComparison.Ordinal);
 		// When a close brace comes before the open one, the search is mirrored so that Substring
 		// gets a non-negative length.
-		if (num2 - num < 0)
+		if (end - start < 0)
 		{
-			num = value.IndexOf(patternSyntaxClose, StringComparison.Ordinal) + 1;
-			num2 = value.LastIndexOf(patternSyntaxOpen, StringComparison.Ordinal);
+			start = value.IndexOf(patternSyntaxClose, StringComparison.Ordinal) + 1;
+			end = value.LastIndexOf(patternSyntaxOpen, StringComparison.Ordinal);
 		}
-		string arg = value.Substring(0, num - 1);
-		string arg2 = value.Substring(num2 + 1);
-		value.Substring(num, num2 - num);
-		return $"{arg}<color=\"red\">(?)</color>{arg2}";
+		string textBefore = value.Substring(0, start - 1);
+		string textAfter = value.Substring(end + 1);
+		value.Substring(start, end - start);
+		return $"{textBefore}<color=\"red\">(?)</color>{textAfter}";
 	}
 
 	public static string ReplaceChineseEllipsis(string value)
@@ -215,10 +215,10 @@ public static class TextUtil
 		// keyword, the keyword itself is shown.
 		if (count <= 1)
 		{
-			string[] array = NameUtil.NameFromKeyword(singleKeyword);
-			if (array != null)
+			string[] singleNames = NameUtil.NameFromKeyword(singleKeyword);
+			if (singleNames != null)
 			{
-				return array[LocalisationUtil.CurrentLanguageIndex];
+				return singleNames[LocalisationUtil.CurrentLanguageIndex];
 			}
 			return singleKeyword;
 		}
