@@ -157,8 +157,8 @@ public static class SerialisationUtil
 		{
 			if (objectives[index])
 			{
-				var bearer = (ObjectiveType)index;
-				yield return bearer;
+				var objective = (ObjectiveType)index;
+				yield return objective;
 			}
 		}
 	}
@@ -193,8 +193,8 @@ public static class SerialisationUtil
 		{
 			if (deaths[index])
 			{
-				var bearer = (DeathType)index;
-				yield return bearer;
+				var death = (DeathType)index;
+				yield return death;
 			}
 		}
 	}
@@ -229,8 +229,8 @@ public static class SerialisationUtil
 		{
 			if (effects[index])
 			{
-				var bearer = (EffectType)index;
-				yield return bearer;
+				var effect = (EffectType)index;
+				yield return effect;
 			}
 		}
 	}

@@ -178,8 +178,8 @@ namespace ReignsCore.DoD
             success &= SerialisationUtil.Tints_DataToIntArray(data.ReadData("Tints"), this.tints);
             success &= data.TryReadIntArray("LinkTarget", out var targets);
             linkTarget = targets.ToList();
-            success &= data.TryReadIntArray("LinkTicks", out var links);
-            linkTicks = links.ToList();
+            success &= data.TryReadIntArray("LinkTicks", out var ticks);
+            linkTicks = ticks.ToList();
 
             success &= SerialisationUtil.Bearers_EnumArrayToToBoolArray(data.ReadEnumArray<BearerType>("BearersMet"), m_BearersMet);
             success &= SerialisationUtil.Bearers_EnumArrayToToBoolArray(data.ReadEnumArray<BearerType>("CombatLost"), m_CombatsLost);

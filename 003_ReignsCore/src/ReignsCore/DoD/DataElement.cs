@@ -80,25 +80,25 @@ namespace ReignsCore.DoD
         /// </summary>
         public string UIDtoString(DataElementType type, int uid)
         {
-            string s = string.Empty;
+            string uidName = string.Empty;
             switch (type)
             {
-                case DataElementType.custom: s = ((CustomType)uid).ToString(); break;
-                case DataElementType.header: s = ((HeaderType)uid).ToString(); break;
-                case DataElementType.objective: s = ((ObjectiveType)uid).ToString(); break;
-                case DataElementType.time: s = ((TimeType)uid).ToString(); break;
-                case DataElementType.link: s = uid.ToString(); break;
-                case DataElementType.seen: s = uid.ToString(); break;
-                case DataElementType.tint: s = ((TintType)uid).ToString(); break;
-                case DataElementType.bearer: s = ((BearerType)uid).ToString(); break;
-                case DataElementType.companion: s = ((CompanionType)uid).ToString(); break;
-                case DataElementType.musing: s = ((AudienceType)uid).ToString(); break;
-                case DataElementType.trigger: s = "Trigger"; break;
-                case DataElementType.death: s = ((DeathType)uid).ToString(); break;
-                default: s = $"UNKNOWN TYPE ({uid})"; break;
+                case DataElementType.custom: uidName = ((CustomType)uid).ToString(); break;
+                case DataElementType.header: uidName = ((HeaderType)uid).ToString(); break;
+                case DataElementType.objective: uidName = ((ObjectiveType)uid).ToString(); break;
+                case DataElementType.time: uidName = ((TimeType)uid).ToString(); break;
+                case DataElementType.link: uidName = uid.ToString(); break;
+                case DataElementType.seen: uidName = uid.ToString(); break;
+                case DataElementType.tint: uidName = ((TintType)uid).ToString(); break;
+                case DataElementType.bearer: uidName = ((BearerType)uid).ToString(); break;
+                case DataElementType.companion: uidName = ((CompanionType)uid).ToString(); break;
+                case DataElementType.musing: uidName = ((AudienceType)uid).ToString(); break;
+                case DataElementType.trigger: uidName = "Trigger"; break;
+                case DataElementType.death: uidName = ((DeathType)uid).ToString(); break;
+                default: uidName = $"UNKNOWN TYPE ({uid})"; break;
             }
 
-            return s;
+            return uidName;
         }
 
         public override string ToString() => Stringify();
