@@ -67,7 +67,7 @@ public class BearerData : ScriptableObject
 	/// </summary>
 	public IEnumerable<BearerType> GetBearersByTrait(TraitType traitType)
 	{
-		for (int bearerID = 0; bearerID < 134; bearerID++)
+		for (int bearerID = 0; bearerID < ReignsConstants.bearerCount; bearerID++)
 		{
 			if (m_Traits[bearerID].Traits.Contains(traitType))
 			{

@@ -372,10 +372,10 @@ public class NodeManager : MonoBehaviour
         // Draws 10051 times from weights 10000, 50, 1 to inspect the spread in a debugger; the
         // null bearers array is only read when a bearer is excluded.
         int[] testWeightArray = new int[3] { 10000, 50, 1 };
-        int num = 10000 + 50 + 1;
-        int[] histogram = new int[num];
+        int drawCount = 10000 + 50 + 1;
+        int[] histogram = new int[drawCount];
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < drawCount; i++)
         {
             histogram[i] = GetRandomWeightedNodeIndex(testWeightArray, null);
         }

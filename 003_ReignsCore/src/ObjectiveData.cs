@@ -60,7 +60,7 @@ public class ObjectiveData : ScriptableObject
 	public int[] GetActiveObjectives(int[] completeObjectives)
 	{
 		List<int> list = new List<int>();
-		for (int i = 0; i < 53; i++)
+		for (int i = 0; i < ReignsConstants.objectiveCount; i++)
 		{
 			// An objective is active only when valid and its state is neither 0 nor 2.
 			if (valid[i] && completeObjectives[i] != 2 && completeObjectives[i] != 0)
