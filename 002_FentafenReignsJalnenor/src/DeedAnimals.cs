@@ -68,26 +68,26 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
 
             // This uses the answer count rather than DEED_ANIMALS_ANIMALS_MET, so the reward
             // follows CountAnswers' rules, not the swipe counter.
             int animalsMet = CountAnswers(TraitType.CAN_BREED_ANIMALS, true, true);
             if (animalsMet > 0)
-                list.Add(GenerateMultiplierAwardedRecord(animalsMet, deedEffectParameters.animalsMetRepMultiplier, "deed_animals_reward_animals_sg", "deed_animals_reward_animals_pl"));
+                records.Add(GenerateMultiplierAwardedRecord(animalsMet, deedEffectParameters.animalsMetRepMultiplier, "deed_animals_reward_animals_sg", "deed_animals_reward_animals_pl"));
 
             // Nothing in this class increments DEED_ANIMALS_COMBAT_AVOIDED; its value is set
             // elsewhere.
             int combatHandled = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_ANIMALS_COMBAT_AVOIDED);
             if (combatHandled > 0)
-                list.Add(GenerateRepAwardedRecord(combatHandled, deedEffectParameters.combatAvoidedRepAwarded, "deed_animals_reward_combat_sg", "deed_animals_reward_combat_pl"));
+                records.Add(GenerateRepAwardedRecord(combatHandled, deedEffectParameters.combatAvoidedRepAwarded, "deed_animals_reward_combat_sg", "deed_animals_reward_combat_pl"));
 
             int monsterHeaderMinus = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_ANIMALS_MONSTER_HEADER_MINUS);
             if (monsterHeaderMinus > 0)
-                list.Add(GenerateRepAwardedRecord(monsterHeaderMinus, deedEffectParameters.monsterHeaderMinusAwarded, "deed_animals_score_sg", "deed_animals_score_pl"));
+                records.Add(GenerateRepAwardedRecord(monsterHeaderMinus, deedEffectParameters.monsterHeaderMinusAwarded, "deed_animals_score_sg", "deed_animals_score_pl"));
 
-            return list;
+            return records;
         }
 
 

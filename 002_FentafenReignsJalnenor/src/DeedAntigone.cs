@@ -45,20 +45,20 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
             int afterlifeCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_antigone_afterlifecount);
             if (afterlifeCount > 0)
-                list.Add(GenerateRepAwardedRecord(afterlifeCount, deedEffectParameters.afterlifeEncounterRepAwarded, "deed_antigone_reward_afterlife_sg", "deed_antigone_reward_afterlife_pl"));
+                records.Add(GenerateRepAwardedRecord(afterlifeCount, deedEffectParameters.afterlifeEncounterRepAwarded, "deed_antigone_reward_afterlife_sg", "deed_antigone_reward_afterlife_pl"));
 
 
             int unearthedCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_ANTIGONE_UNEARTHED);
             // The singular and plural keys are the same, so the text does not change with the
             // count.
             if (unearthedCount > 0)
-                list.Add(GenerateMultiplierAwardedRecord(unearthedCount, deedEffectParameters.unearthedRepMultiplier, "deed_antigone_reward_solved", "deed_antigone_reward_solved"));
+                records.Add(GenerateMultiplierAwardedRecord(unearthedCount, deedEffectParameters.unearthedRepMultiplier, "deed_antigone_reward_solved", "deed_antigone_reward_solved"));
 
-            return list;
+            return records;
         }
 
         public override List<RunRecordEntry> GenerateStarRatingRecords()

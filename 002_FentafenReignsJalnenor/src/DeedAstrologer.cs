@@ -101,14 +101,14 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
 
             int magesMet = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_astrologer_magecount);
             // This record is added even when the count is zero, unlike most deeds.
-            list.Add(GenerateMultiplierAwardedRecord(magesMet, deedEffectParameters.repMultiplier, "deed_astrologer_reward_mage_sg", "deed_astrologer_reward_mage_pl"));
+            records.Add(GenerateMultiplierAwardedRecord(magesMet, deedEffectParameters.repMultiplier, "deed_astrologer_reward_mage_sg", "deed_astrologer_reward_mage_pl"));
 
-            return list;
+            return records;
         }
 
         public override List<RunRecordEntry> GenerateStarRatingRecords()

@@ -56,35 +56,35 @@ namespace Fentafen.Reigns.Jalnenor
             if (!greedyPlusAnswer)
                 return null;
 
-            int currentHeader = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
-            int currentBusiness = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
-            int currentSecret = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentNonhuman = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentHuman = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentSorcerer = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
             int currentMonster = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
-            int nextHeader = currentHeader + headerState.Values[HeaderType.nonhuman];
-            int nextBusiness = currentBusiness + headerState.Values[HeaderType.human];
-            int nextSecret = currentSecret + headerState.Values[HeaderType.sorcerer];
+            int nextNonhuman = currentNonhuman + headerState.Values[HeaderType.nonhuman];
+            int nextHuman = currentHuman + headerState.Values[HeaderType.human];
+            int nextSorcerer = currentSorcerer + headerState.Values[HeaderType.sorcerer];
             int nextMonster = currentMonster + headerState.Values[HeaderType.monster];
 
-            int newHeader = CalculateNewHeaderValue(nextHeader);
-            int newBusiness = CalculateNewHeaderValue(nextBusiness);
-            int newSecret = CalculateNewHeaderValue(nextSecret);
+            int newNonhuman = CalculateNewHeaderValue(nextNonhuman);
+            int newHuman = CalculateNewHeaderValue(nextHuman);
+            int newSorcerer = CalculateNewHeaderValue(nextSorcerer);
             int newMonster = CalculateNewHeaderValue(nextMonster);
 
             // Converted back to deltas against the current values. Example: current 30 with a
             // delta of +5 gives 35, moved to 45, so the returned delta is +15.
-            int modifiedHeader = newHeader - currentHeader;
-            int modifiedBusiness = newBusiness - currentBusiness;
-            int modifiedSecret = newSecret - currentSecret;
+            int modifiedNonhuman = newNonhuman - currentNonhuman;
+            int modifiedHuman = newHuman - currentHuman;
+            int modifiedSorcerer = newSorcerer - currentSorcerer;
             int modifiedMonster = newMonster - currentMonster;
 
             return new HeaderState
             {
                 Values =
                 {
-                    [HeaderType.nonhuman] = modifiedHeader,
-                    [HeaderType.human] = modifiedBusiness,
-                    [HeaderType.sorcerer] = modifiedSecret,
+                    [HeaderType.nonhuman] = modifiedNonhuman,
+                    [HeaderType.human] = modifiedHuman,
+                    [HeaderType.sorcerer] = modifiedSorcerer,
                     [HeaderType.monster] = modifiedMonster
                 }
             };
@@ -125,20 +125,20 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
 
             int countGreedyAnswers = CountAnswers(CustomType.greedy, true, true, true);
             if (countGreedyAnswers > 0)
-                list.Add(GenerateMultiplierAwardedRecord(countGreedyAnswers, deedEffectParameters.greedyRepMultiplier, "deed_avarice_reward_plus_sg", "deed_avarice_reward_plus_pl"));
+                records.Add(GenerateMultiplierAwardedRecord(countGreedyAnswers, deedEffectParameters.greedyRepMultiplier, "deed_avarice_reward_plus_sg", "deed_avarice_reward_plus_pl"));
 
             // Same var as the greedy count, but with different flags, so the selfless answers are
             // counted instead.
             int countSelflessAnswers = CountAnswers(CustomType.greedy, true, true, false, true);
             if (countSelflessAnswers > 0)
-                list.Add(GenerateRepAwardedRecord(countSelflessAnswers, deedEffectParameters.selflessnessRepAwarded, "deed_avarice_reward_minus_sg", "deed_avarice_reward_minus_pl"));
+                records.Add(GenerateRepAwardedRecord(countSelflessAnswers, deedEffectParameters.selflessnessRepAwarded, "deed_avarice_reward_minus_sg", "deed_avarice_reward_minus_pl"));
 
-            return list;
+            return records;
         }
 
 

@@ -96,7 +96,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
             // Each reward needs both its choice flag and a positive count. The two branches can
             // both add records.
@@ -106,7 +106,7 @@ namespace Fentafen.Reigns.Jalnenor
                 int vigilanteCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_bartek_vigilante_count);
 
                 if (vigilanteCount > 0)
-                    list.Add(GenerateRepAwardedRecord(vigilanteCount, deedEffectParameters.vigilanteRepAwarded, "deed_bartek_reward_vigilante", "deed_bartek_reward_vigilante"));
+                    records.Add(GenerateRepAwardedRecord(vigilanteCount, deedEffectParameters.vigilanteRepAwarded, "deed_bartek_reward_vigilante", "deed_bartek_reward_vigilante"));
             }
 
             bool isMutant = GameModel.CurrentContext.GetCustomVarValue(CustomType.bartek_authority) > 0;
@@ -116,10 +116,10 @@ namespace Fentafen.Reigns.Jalnenor
                 int mutantCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_bartek_authority_count);
 
                 if (mutantCount > 0)
-                    list.Add(GenerateRepAwardedRecord(mutantCount, deedEffectParameters.draconianRepAwarded, "deed_bartek_reward_draconian", "deed_bartek_reward_draconian"));
+                    records.Add(GenerateRepAwardedRecord(mutantCount, deedEffectParameters.draconianRepAwarded, "deed_bartek_reward_draconian", "deed_bartek_reward_draconian"));
             }
 
-            return list;
+            return records;
         }
 
         public override List<RunRecordEntry> GenerateStarRatingRecords()

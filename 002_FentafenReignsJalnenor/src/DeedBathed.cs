@@ -46,9 +46,9 @@ namespace Fentafen.Reigns.Jalnenor
             RunRecordEntry runRecordEntry = new RunRecordEntry(RunRecordType.Deed, "", 0, totalValue * deedEffectParameters.repMultiplierPerRomanceAnswer,
                 0, false, null, (int)type);
 
-            List<RunRecordEntry> list = new List<RunRecordEntry> {runRecordEntry};
+            List<RunRecordEntry> records = new List<RunRecordEntry> {runRecordEntry};
 
-            return list;
+            return records;
         }
 
         public override List<RunRecordEntry> GenerateStarRatingRecords()

@@ -38,15 +38,15 @@ public class DeedBathedVFX : MonoBehaviour
                 var button = bubble.GetComponent<UIClickable>();
                 button.Ref()?.Clicked.AddListener(Bubble_Clicked);
 
-                var random = Random.Range(0.5f, 1.5f);
-                bubble.transform.localScale = new Vector3(random, random, 1f);
+                var bubbleScale = Random.Range(0.5f, 1.5f);
+                bubble.transform.localScale = new Vector3(bubbleScale, bubbleScale, 1f);
                 // Bubbles spawn below the view and rise to 1500 local units, so the parent's scale
                 // decides what is visible.
                 bubble.transform.localPosition = new Vector3(Random.Range(-1100f, 1100f), -1100f, 0f);
                 
                 // SetLink ties the infinite wobble tweens to the bubble, so they die with it.
-                bubble.transform.DOScaleX(random + (random * 0.2f), Random.Range(0.5f, 2.5f)).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo).SetLink(bubble);
-                bubble.transform.DOScaleY(random + (random * 0.2f), Random.Range(0.5f, 2.5f)).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo).SetLink(bubble);
+                bubble.transform.DOScaleX(bubbleScale + (bubbleScale * 0.2f), Random.Range(0.5f, 2.5f)).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo).SetLink(bubble);
+                bubble.transform.DOScaleY(bubbleScale + (bubbleScale * 0.2f), Random.Range(0.5f, 2.5f)).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo).SetLink(bubble);
                 
                 var seqTween = DOTween.Sequence().SetLink(bubble);
                 seqTween.Append(bubble.transform.DOLocalMoveY(1500f, Random.Range(m_GameFeel.BubbleMinLifespan, m_GameFeel.BubbleMaxLifespan)).SetEase(Ease.InSine));

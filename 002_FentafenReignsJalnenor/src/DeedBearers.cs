@@ -32,14 +32,14 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
             int uniqueTotal = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_unique_bearers_count);
             // With no unique bearers the result is an empty list and no record is added.
-            if (uniqueTotal <= 0) return list;
-            list.Add(GenerateMultiplierAwardedRecord(uniqueTotal, deedEffectParameters.highFiveRepMultiplier, "deed_bearers_reward_highfive_sg", "deed_bearers_reward_highfive_pl"));
+            if (uniqueTotal <= 0) return records;
+            records.Add(GenerateMultiplierAwardedRecord(uniqueTotal, deedEffectParameters.highFiveRepMultiplier, "deed_bearers_reward_highfive_sg", "deed_bearers_reward_highfive_pl"));
 
-            return list;
+            return records;
         }
 
         public override List<RunRecordEntry> GenerateStarRatingRecords()
