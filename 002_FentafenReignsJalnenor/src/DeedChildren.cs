@@ -41,7 +41,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public override List<RunRecordEntry> GetResults()
         {
-            List<RunRecordEntry> list = new List<RunRecordEntry>();
+            List<RunRecordEntry> records = new List<RunRecordEntry>();
 
             int childAnswers = GameModel.CurrentContext.GetCustomVarValue(CustomType.DEED_CHILDREN_NICE_ANSWER);
             
@@ -49,7 +49,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Added even with zero answers; the reputation is the answer count times
             // niceAnswerRepAwarded.
             RunRecordEntry runRecordEntryOne = new RunRecordEntry(RunRecordType.Deed, objective, childAnswers * deedEffectParameters.niceAnswerRepAwarded, 0, 0, false, null, (int)type);
-            list.Add(runRecordEntryOne);
+            records.Add(runRecordEntryOne);
 
 
             int girlReturned = GameModel.CurrentContext.GetCustomVarValue(CustomType.childreturned);
@@ -59,10 +59,10 @@ namespace Fentafen.Reigns.Jalnenor
                 // A flat multiplier that does not scale with girlReturned.
                 RunRecordEntry runRecordEntryTwo = new RunRecordEntry(RunRecordType.Deed, objective, 0,
                     deedEffectParameters.girlReturnedRepMultiplier, 0, false, null, (int)type);
-                list.Add(runRecordEntryTwo);
+                records.Add(runRecordEntryTwo);
             }
 
-            return list;
+            return records;
         }
 
         public override List<RunRecordEntry> GenerateStarRatingRecords()

@@ -44,12 +44,12 @@ namespace Fentafen.Reigns.Jalnenor
             // Only right swipes count; left or other zones leave the counter unchanged.
             if (inputState == CardSelectionZones.Right)
             {
-                var trs = Services.Get<NodeManager>();
+                var nodeManager = Services.Get<NodeManager>();
 
                 var currentIndex = GameModel.CurrentNodeIndex;
                 // Indexed by the current node, so bearerTrait must cover every node index that can
                 // be current.
-                if (trs.nodeData.bearerTrait[currentIndex] == TraitType.commoner)
+                if (nodeManager.nodeData.bearerTrait[currentIndex] == TraitType.commoner)
                 {
                     GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_cormoran_commonercount, 1);
                     OnEffectTriggered?.Invoke();
@@ -85,18 +85,18 @@ namespace Fentafen.Reigns.Jalnenor
             }
             
             int pureYesswipes = 0;
-            var trs = Services.Get<NodeManager>();
+            var nodeManager = Services.Get<NodeManager>();
             // Walks the whole path of the reign, so a node visited twice is counted twice.
             for (int i = 0; i < GameModel.CurrentReign.NodePath.Count; i++)
             {
                 var nodeIndex = GameModel.CurrentReign.NodePath.ElementAt(i);
                 // This sums commoner-bearer nodes, the same trait the live counter tracks.
-                if (trs.nodeData.bearerTrait[nodeIndex] == TraitType.commoner)
+                if (nodeManager.nodeData.bearerTrait[nodeIndex] == TraitType.commoner)
                 {
                     // Adds the number of yes values on the node, not one per node: for example,
                     // two commoner nodes with 3 and 2 yes values give 5, times
                     // repPerCommonerYesSwipe.
-                    pureYesswipes += trs.nodeData.yes[nodeIndex].values.Length;
+                    pureYesswipes += nodeManager.nodeData.yes[nodeIndex].values.Length;
                 }
             }
 

@@ -69,8 +69,8 @@ public class DeedCosyVFX : MonoBehaviour
 
 
         // Copy of the chosen tint with zero alpha, used as the fade-out target.
-        Color c = splatImage.color;
-        c.a = 0.0f;
+        Color fadedColor = splatImage.color;
+        fadedColor.a = 0.0f;
 
         splat.transform.DOLocalRotate(new Vector3(0, 0, rot), rotTime).SetEase(Ease.InSine);
         Sequence splatSequence = DOTween.Sequence();
@@ -78,7 +78,7 @@ public class DeedCosyVFX : MonoBehaviour
         // and is not part of the sequence.
         splatSequence.Append(splat.transform.DOScale(Random.Range(2.0f, 4.0f), Random.Range(0.25f, 0.5f)).SetEase(Ease.InOutSine));
         splatSequence.Append(splat.transform.DOLocalMoveY(splat.transform.localPosition.y - fallDist, rotTime).SetEase(Ease.InSine));
-        splatSequence.Append(splatImage.DOColor(c, Random.Range(1.0f, 2.0f)));
+        splatSequence.Append(splatImage.DOColor(fadedColor, Random.Range(1.0f, 2.0f)));
         splatSequence.OnComplete(() =>
             {
                 Destroy(splat);

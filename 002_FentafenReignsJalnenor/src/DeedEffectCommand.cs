@@ -100,11 +100,11 @@ namespace Fentafen.Reigns.Jalnenor
 		private bool ShowDeeds(IConsoleManager console, Command command)
 		{
 			var formatter = console.Formatter;
-			var modData = m_GameModel.Ref.ObjectiveData;
+			var objectiveData = m_GameModel.Ref.ObjectiveData;
 			// Slots marked invalid are skipped, so the printed indices can have gaps.
-			for (int i = 0; i < modData.valid.Length; i++)
+			for (int i = 0; i < objectiveData.valid.Length; i++)
 			{
-				if (!modData.valid[i])
+				if (!objectiveData.valid[i])
 				{
 					continue;
 				}
@@ -136,15 +136,15 @@ namespace Fentafen.Reigns.Jalnenor
 
 			if (command.TryGetStringParameter(1, out string deedID))
 			{
-				var modData = m_GameModel.Ref.ObjectiveData;
-				for (int i = 0; i < modData.valid.Length; i++)
+				var objectiveData = m_GameModel.Ref.ObjectiveData;
+				for (int i = 0; i < objectiveData.valid.Length; i++)
 				{
-					if (!modData.valid[i])
+					if (!objectiveData.valid[i])
 					{
 						continue;
 					}
 
-					string testID = modData.uid[i];
+					string testID = objectiveData.uid[i];
 					string testTitle = GetDeedTitle(i);
 
 					// IDs match case-sensitively; titles match ignoring case, so either form can
@@ -190,13 +190,13 @@ namespace Fentafen.Reigns.Jalnenor
 		{
 			var formatter = console.Formatter;
 
-			var modData = m_GameModel.Ref.ObjectiveData;
+			var objectiveData = m_GameModel.Ref.ObjectiveData;
 			int count = 0;
-			for (int i = 0; i < modData.valid.Length; i++)
+			for (int i = 0; i < objectiveData.valid.Length; i++)
 			{
 				// Only valid, active slots are tried; count holds only the removals the manager
 				// confirmed.
-				if (modData.valid[i] && IsDeedActive(i))
+				if (objectiveData.valid[i] && IsDeedActive(i))
 				{
 					if (m_DeedEffectManager.Ref.Remove(i))
 					{
@@ -215,8 +215,8 @@ namespace Fentafen.Reigns.Jalnenor
 		
 		private string GetDeedID(int index)
 		{
-			var modData = m_GameModel.Ref.ObjectiveData;
-			return modData.uid[index];
+			var objectiveData = m_GameModel.Ref.ObjectiveData;
+			return objectiveData.uid[index];
 		}
 		
 		private string GetDeedTitle(int index)
@@ -233,17 +233,17 @@ namespace Fentafen.Reigns.Jalnenor
 		
 		private int FindDeed(string deedID)
 		{
-			var modData = m_GameModel.Ref.ObjectiveData;
-			for (int i = 0; i < modData.valid.Length; i++)
+			var objectiveData = m_GameModel.Ref.ObjectiveData;
+			for (int i = 0; i < objectiveData.valid.Length; i++)
 			{
-				if (!modData.valid[i])
+				if (!objectiveData.valid[i])
 				{
 					continue;
 				}
 
 				// The ID is checked before the title, so an ID match wins at the first slot that
 				// has it.
-				if (deedID == modData.uid[i])
+				if (deedID == objectiveData.uid[i])
 				{
 					return i;
 				}
