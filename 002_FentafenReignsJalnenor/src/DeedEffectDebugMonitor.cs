@@ -160,12 +160,12 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ShowHeaderChanges(Config config, HeaderState before, HeaderState after)
         {
-            string h0 = ColouriseHeaderValue(config, before.Values[HeaderType.human], after.Values[HeaderType.human]);
-            string h1 = ColouriseHeaderValue(config, before.Values[HeaderType.nonhuman], after.Values[HeaderType.nonhuman]);
-            string h2 = ColouriseHeaderValue(config, before.Values[HeaderType.sorcerer], after.Values[HeaderType.sorcerer]);
-            string h3 = ColouriseHeaderValue(config, before.Values[HeaderType.monster], after.Values[HeaderType.monster]);
+            string humanText = ColouriseHeaderValue(config, before.Values[HeaderType.human], after.Values[HeaderType.human]);
+            string nonhumanText = ColouriseHeaderValue(config, before.Values[HeaderType.nonhuman], after.Values[HeaderType.nonhuman]);
+            string sorcererText = ColouriseHeaderValue(config, before.Values[HeaderType.sorcerer], after.Values[HeaderType.sorcerer]);
+            string monsterText = ColouriseHeaderValue(config, before.Values[HeaderType.monster], after.Values[HeaderType.monster]);
             
-            m_Output.AppendLine(h0 + " " + h1 + " " + h2 + " " + h3);
+            m_Output.AppendLine(humanText + " " + nonhumanText + " " + sorcererText + " " + monsterText);
         }
 
         /// <summary>
@@ -174,22 +174,22 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ShowUniqueEffects(Config config, string deedName, HeaderState headers)
         {
-            string h0 = ColouriseValue(config, headers.Values[HeaderType.human]);
-            string h1 = ColouriseValue(config, headers.Values[HeaderType.nonhuman]);
-            string h2 = ColouriseValue(config, headers.Values[HeaderType.sorcerer]);
-            string h3 = ColouriseValue(config, headers.Values[HeaderType.monster]);
+            string humanText = ColouriseValue(config, headers.Values[HeaderType.human]);
+            string nonhumanText = ColouriseValue(config, headers.Values[HeaderType.nonhuman]);
+            string sorcererText = ColouriseValue(config, headers.Values[HeaderType.sorcerer]);
+            string monsterText = ColouriseValue(config, headers.Values[HeaderType.monster]);
             
-            m_Output.AppendLine(deedName + " : " + h0 + " " + h1 + " " + h2 + " " + h3);
+            m_Output.AppendLine(deedName + " : " + humanText + " " + nonhumanText + " " + sorcererText + " " + monsterText);
         }
 
         private void ShowNormaliseEffects(Config config, string deedName, HeaderState headers)
         {
-            string h0 = ColouriseValue(config, headers.Values[HeaderType.human]);
-            string h1 = ColouriseValue(config, headers.Values[HeaderType.nonhuman]);
-            string h2 = ColouriseValue(config, headers.Values[HeaderType.sorcerer]);
-            string h3 = ColouriseValue(config, headers.Values[HeaderType.monster]);
+            string humanText = ColouriseValue(config, headers.Values[HeaderType.human]);
+            string nonhumanText = ColouriseValue(config, headers.Values[HeaderType.nonhuman]);
+            string sorcererText = ColouriseValue(config, headers.Values[HeaderType.sorcerer]);
+            string monsterText = ColouriseValue(config, headers.Values[HeaderType.monster]);
             
-            m_Output.AppendLine(deedName + " : " + h0 + " " + h1 + " " + h2 + " " + h3);
+            m_Output.AppendLine(deedName + " : " + humanText + " " + nonhumanText + " " + sorcererText + " " + monsterText);
         }
 
         /// <summary>
@@ -198,17 +198,17 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ShowMultipliers(Config config, string deedName, MonitorDeedMultiplierRecord multipliers )
         {
-            float h0 = multipliers.DeedMultiplierRecord[HeaderType.human];
-            float h1 = multipliers.DeedMultiplierRecord[HeaderType.nonhuman];
-            float h2 = multipliers.DeedMultiplierRecord[HeaderType.sorcerer];
-            float h3 = multipliers.DeedMultiplierRecord[HeaderType.monster];
+            float humanMultiplier = multipliers.DeedMultiplierRecord[HeaderType.human];
+            float nonhumanMultiplier = multipliers.DeedMultiplierRecord[HeaderType.nonhuman];
+            float sorcererMultiplier = multipliers.DeedMultiplierRecord[HeaderType.sorcerer];
+            float monsterMultiplier = multipliers.DeedMultiplierRecord[HeaderType.monster];
 
-            var h0text = ColouriseMultiplier(config, h0);
-            var h1text = ColouriseMultiplier(config, h1);
-            var h2text = ColouriseMultiplier(config, h2);
-            var h3text = ColouriseMultiplier(config, h3);
+            var humanText = ColouriseMultiplier(config, humanMultiplier);
+            var nonhumanText = ColouriseMultiplier(config, nonhumanMultiplier);
+            var sorcererText = ColouriseMultiplier(config, sorcererMultiplier);
+            var monsterText = ColouriseMultiplier(config, monsterMultiplier);
             
-            m_Output.AppendLine("mult - " + deedName + " : " + h0text + " " + h1text + " " + h2text + " " + h3text);
+            m_Output.AppendLine("mult - " + deedName + " : " + humanText + " " + nonhumanText + " " + sorcererText + " " + monsterText);
         }
         
         private string ColouriseHeaderValue(Config config, int valueBefore, int valueAfter)
