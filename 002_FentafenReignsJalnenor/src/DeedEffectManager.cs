@@ -204,9 +204,9 @@ namespace Fentafen.Reigns.Jalnenor
 
             // Each deed model is initialised once per manager, whether or not its effect is
             // active.
-            foreach (DeedEffectModel d in baseDeedEffects)
+            foreach (DeedEffectModel deedEffect in baseDeedEffects)
             {
-                d.Init();
+                deedEffect.Init();
             }
 
             // The per-run star lists are created here, so CalculateObjectiveRatings and
@@ -752,17 +752,13 @@ namespace Fentafen.Reigns.Jalnenor
             // multiplier 0.5 gives -10.
             if (secondLifeActive)
             {
-                int tempHeader = Mathf.RoundToInt(workingHeader.Values[HeaderType.human] * multiplier);
-                workingHeader.Values[HeaderType.human] = tempHeader;
+                workingHeader.Values[HeaderType.human] = Mathf.RoundToInt(workingHeader.Values[HeaderType.human] * multiplier);
                 
-                int tempHeader2 = Mathf.RoundToInt(workingHeader.Values[HeaderType.nonhuman] * multiplier);
-                workingHeader.Values[HeaderType.nonhuman] = tempHeader2;
+                workingHeader.Values[HeaderType.nonhuman] = Mathf.RoundToInt(workingHeader.Values[HeaderType.nonhuman] * multiplier);
                 
-                int tempHeader3 = Mathf.RoundToInt(workingHeader.Values[HeaderType.sorcerer] * multiplier);
-                workingHeader.Values[HeaderType.sorcerer] = tempHeader3;
+                workingHeader.Values[HeaderType.sorcerer] = Mathf.RoundToInt(workingHeader.Values[HeaderType.sorcerer] * multiplier);
                 
-                int tempHeader4 = Mathf.RoundToInt(workingHeader.Values[HeaderType.monster] * multiplier);
-                workingHeader.Values[HeaderType.monster] = tempHeader4;
+                workingHeader.Values[HeaderType.monster] = Mathf.RoundToInt(workingHeader.Values[HeaderType.monster] * multiplier);
                 
                 m_HeaderStateChanges.Add(GenerateRecord(workingHeader, HeaderChangeType.SecondLife, "SecondLife"));
             }
@@ -1236,23 +1232,23 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             //Go through the outcome values and unset them
-            DataElement[] hueins = m_GameModel.Ref.ObjectiveData.selectionOutcomes[index].values;
-            foreach (DataElement hueinElement in hueins)
+            DataElement[] outcomeElements = m_GameModel.Ref.ObjectiveData.selectionOutcomes[index].values;
+            foreach (DataElement outcomeElement in outcomeElements)
             {
-                switch (hueinElement.type)
+                switch (outcomeElement.type)
                 {
                     case DataElementType.custom:
                         // SetValue's returned element is integrated, so the value written is the
                         // one it returns.
-                        DataElement disabledElement = hueinElement.SetValue(0);
+                        DataElement disabledElement = outcomeElement.SetValue(0);
                         m_GameModel.Ref.IntegrateOutcomes(new[] { disabledElement });
                         break;
                     case DataElementType.DeedJournalContext:
-                        DataElement unsetElement = hueinElement.SetValue(-1);
+                        DataElement unsetElement = outcomeElement.SetValue(-1);
                         m_GameModel.Ref.IntegrateOutcomes(new[] { unsetElement });
                         break;
                     default:
-                        Log.Error("DataElementType not implemented for deedEffect. " + hueinElement, null, null, default(Log.Redirect));
+                        Log.Error("DataElementType not implemented for deedEffect. " + outcomeElement, null, null, default(Log.Redirect));
                         break;
                 }
             }
@@ -1317,7 +1313,7 @@ namespace Fentafen.Reigns.Jalnenor
         public HeaderState GetCardBasedHeaderChanges(bool isLeft)
         {
             var result = new HeaderState();
-            DataElement[] headerUpdates = Array.FindAll(m_GameModel.Ref.GetOutcomeValues(isLeft), ele => ele.type == DataElementType.header);
+            DataElement[] headerUpdates = Array.FindAll(m_GameModel.Ref.GetOutcomeValues(isLeft), element => element.type == DataElementType.header);
             foreach (DataElement headerChange in headerUpdates)
             {
                 // NarrativeIndex values are signed indexes into the balance table. Example: -3
@@ -1764,23 +1760,23 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private void ProcessSpecialCaseConditions(ObjectiveType objectiveType, ObjectiveParameters conditions, string popUp)
         {
-            GameState gs = m_GameModel.Ref.CurrentGame;
-            ReignState lt = m_GameModel.Ref.CurrentReign;
-            Context c = m_GameModel.Ref.CurrentContext;
+            GameState gameState = m_GameModel.Ref.CurrentGame;
+            ReignState reign = m_GameModel.Ref.CurrentReign;
+            Context context = m_GameModel.Ref.CurrentContext;
             
             if (objectiveType == ObjectiveType.GwentDouble)
             {
                 // Reign length is the count of nodes on the reign path, compared against the first
                 // condition's value for each tier.
-                int reignLength = lt.NodePath.Count;
+                int reignLength = reign.NodePath.Count;
                 if (reignLength >= conditions.threeStars[0].Value)
                 {
                     m_ObjectivesThreeStarredThisRun.Add((int)ObjectiveType.GwentDouble);
                     OnObjectiveStarsEarned?.Invoke(objectiveType, 3);
                     
-                    if (gs.ObjectiveRatings[(int)objectiveType] < 3)
+                    if (gameState.ObjectiveRatings[(int)objectiveType] < 3)
                     {
-                        gs.ObjectiveRatings[(int)objectiveType] = 3;
+                        gameState.ObjectiveRatings[(int)objectiveType] = 3;
                     }
                 }
                 else if (reignLength >= conditions.twoStars[0].Value)
@@ -1788,18 +1784,18 @@ namespace Fentafen.Reigns.Jalnenor
                     m_ObjectivesTwoStarredThisRun.Add((int)ObjectiveType.GwentDouble);
                     OnObjectiveStarsEarned?.Invoke(objectiveType, 2);
                     
-                    if (gs.ObjectiveRatings[(int)objectiveType] < 2)
+                    if (gameState.ObjectiveRatings[(int)objectiveType] < 2)
                     {
-                        gs.ObjectiveRatings[(int)objectiveType] = 2;
+                        gameState.ObjectiveRatings[(int)objectiveType] = 2;
                     }
                 }
                 else
                 {
-                    if (gs.ObjectiveRatings[(int)objectiveType] == 0)
+                    if (gameState.ObjectiveRatings[(int)objectiveType] == 0)
                     {
-                        if (c.GetTimeValue(TimeType.days) >= 1)
+                        if (context.GetTimeValue(TimeType.days) >= 1)
                         {
-                            gs.ObjectiveRatings[(int)objectiveType] = 1;
+                            gameState.ObjectiveRatings[(int)objectiveType] = 1;
                             OnObjectiveStarsEarned?.Invoke(objectiveType, 1);
                         }
                     }
@@ -1809,19 +1805,19 @@ namespace Fentafen.Reigns.Jalnenor
             if (objectiveType == ObjectiveType.MirrorObjective) //mirror
             {
                 //check to see the user selected Mirrored Objective
-                bool checkMirrorOutcome = c.GetCustomVarValue(CustomType.T_Mirrored_Objective) == 1;
-                bool checkSwitchedbtwGwentOutcome = c.GetCustomVarValue(CustomType.T_Swtich_Gwent_Objs) == 1;
-                int sixNodes = conditions.threeStars[0].Value;
-                int sevenNodes = conditions.threeStars[0].Value;
-                if ((checkMirrorOutcome && c.GetCustomVarValue(CustomType.CI_Total_Reign_Length) > sixNodes) ||
-                    (checkSwitchedbtwGwentOutcome && c.GetCustomVarValue(CustomType.CI_Total_Reign_Length_Since_Switch) > sevenNodes))
+                bool checkMirrorOutcome = context.GetCustomVarValue(CustomType.T_Mirrored_Objective) == 1;
+                bool checkSwitchedbtwGwentOutcome = context.GetCustomVarValue(CustomType.T_Swtich_Gwent_Objs) == 1;
+                int mirrorLengthNeeded = conditions.threeStars[0].Value;
+                int switchLengthNeeded = conditions.threeStars[0].Value;
+                if ((checkMirrorOutcome && context.GetCustomVarValue(CustomType.CI_Total_Reign_Length) > mirrorLengthNeeded) ||
+                    (checkSwitchedbtwGwentOutcome && context.GetCustomVarValue(CustomType.CI_Total_Reign_Length_Since_Switch) > switchLengthNeeded))
                 {
                     m_ObjectivesThreeStarredThisRun.Add((int)ObjectiveType.MirrorObjective);
                     OnObjectiveStarsEarned?.Invoke(objectiveType, 3);
                 
-                    if (gs.ObjectiveRatings[(int)objectiveType] < 3)
+                    if (gameState.ObjectiveRatings[(int)objectiveType] < 3)
                     {
-                        gs.ObjectiveRatings[(int)objectiveType] = 3;
+                        gameState.ObjectiveRatings[(int)objectiveType] = 3;
                     }
                 }
                 else if (checkMirrorOutcome | checkSwitchedbtwGwentOutcome)
@@ -1829,18 +1825,18 @@ namespace Fentafen.Reigns.Jalnenor
                     m_ObjectivesTwoStarredThisRun.Add((int)ObjectiveType.MirrorObjective);
                     OnObjectiveStarsEarned?.Invoke(objectiveType, 2);
                 
-                    if (gs.ObjectiveRatings[(int)objectiveType] < 2)
+                    if (gameState.ObjectiveRatings[(int)objectiveType] < 2)
                     {
-                        gs.ObjectiveRatings[(int)objectiveType] = 2;
+                        gameState.ObjectiveRatings[(int)objectiveType] = 2;
                     }
                 }
                 else
                 {
-                    if (gs.ObjectiveRatings[(int)objectiveType] == 0)
+                    if (gameState.ObjectiveRatings[(int)objectiveType] == 0)
                     {
-                        if (c.GetTimeValue(TimeType.days) >= 1)
+                        if (context.GetTimeValue(TimeType.days) >= 1)
                         {
-                            gs.ObjectiveRatings[(int)objectiveType] = 1;
+                            gameState.ObjectiveRatings[(int)objectiveType] = 1;
                             OnObjectiveStarsEarned?.Invoke(objectiveType, 1);
                         }
                     }
