@@ -403,10 +403,10 @@ namespace Fentafen.Reigns.Jalnenor
             bool foundTrigger = false;
             foreach (string statName in Parameters.footerFeedbackTriggers)
             {
-                CustomType type;
-                if (!Enum.TryParse(statName, out type))
+                CustomType triggerType;
+                if (!Enum.TryParse(statName, out triggerType))
                     continue;
-                if (uid == type)
+                if (uid == triggerType)
                 {
                     foundTrigger = true;
                     break;
