@@ -42,21 +42,21 @@ namespace Fentafen.Reigns.Jalnenor
             
             // Builds an absolute outcome from current header values: health, money and population
             // each rise by moneyActionRepAwarded while military is passed through unchanged.
-            int v1 = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
-            int v2 = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
-            int v3 = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
-            int v4 = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
+            int humanValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int nonhumanValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int sorcererValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int monsterValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
-            v1 += deedEffectParameters.moneyActionRepAwarded;
-            v2 += deedEffectParameters.moneyActionRepAwarded;
-            v3 += deedEffectParameters.moneyActionRepAwarded;
+            humanValue += deedEffectParameters.moneyActionRepAwarded;
+            nonhumanValue += deedEffectParameters.moneyActionRepAwarded;
+            sorcererValue += deedEffectParameters.moneyActionRepAwarded;
             
             // The shared deedActivationEffect array is overwritten on every trigger, so its four
             // slots must stay in health, money, population, military order.
-            ConstantDataElements.deedActivationEffect[0].SetValue(v1);
-            ConstantDataElements.deedActivationEffect[1].SetValue(v2);
-            ConstantDataElements.deedActivationEffect[2].SetValue(v3);
-            ConstantDataElements.deedActivationEffect[3].SetValue(v4);
+            ConstantDataElements.deedActivationEffect[0].SetValue(humanValue);
+            ConstantDataElements.deedActivationEffect[1].SetValue(nonhumanValue);
+            ConstantDataElements.deedActivationEffect[2].SetValue(sorcererValue);
+            ConstantDataElements.deedActivationEffect[3].SetValue(monsterValue);
             
             GameModel.IntegrateOutcomes(ConstantDataElements.deedActivationEffect);
         }
@@ -65,10 +65,10 @@ namespace Fentafen.Reigns.Jalnenor
             
             var records = new List<RunRecordEntry>();
             var moneyAnswersChosen = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDeedEntrepreneurMoney);
-            var str = "";
+            var recordText = "";
             // Reputation scales with how many money answers were chosen, e.g. 3 answers at 10 each
             // give 30.
-            var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: moneyAnswersChosen * deedEffectParameters.moneyAnswerRepAwarded, 0f, 0, Theme : (int)type);
+            var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: moneyAnswersChosen * deedEffectParameters.moneyAnswerRepAwarded, 0f, 0, Theme : (int)type);
             records.Add(firstEntry);
 
             return records;

@@ -19,21 +19,21 @@ namespace Fentafen.Reigns.Jalnenor
         
         public override List<RunRecordEntry> GetResults() {
             var records = new List<RunRecordEntry>();
-            var str = "";
+            var recordText = "";
             
             // The tattoo reward is a flat amount, given once however high the eyeball counter
             // goes.
             if(GameModel.CurrentContext.GetCustomVarValue(CustomType.eyeballtattoo) > 0) {
-                str = "";
-                var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, deedEffectParameters.tattooRepAwarded, Theme : (int)type);
+                recordText = "";
+                var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, deedEffectParameters.tattooRepAwarded, Theme : (int)type);
                 records.Add(firstEntry);
             }
 
             // The squirrel entry is always added, even at zero, with a multiplier of counter times
             // proSquirrelRepMultiplier and no reputation.
             var proSquirrelValue = GameModel.CurrentContext.GetCustomVarValue(CustomType.prosquirrel);
-            str = "";
-            var secondEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: 0, Mul: proSquirrelValue * deedEffectParameters.proSquirrelRepMultiplier, Theme : (int)type);
+            recordText = "";
+            var secondEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: 0, Mul: proSquirrelValue * deedEffectParameters.proSquirrelRepMultiplier, Theme : (int)type);
             records.Add(secondEntry);
 
             return records;

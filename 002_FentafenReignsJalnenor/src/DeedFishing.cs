@@ -31,12 +31,12 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState) {
 
-            var before1 = headerState.Values[HeaderType.nonhuman];
-            var before2 = headerState.Values[HeaderType.sorcerer];
+            var nonhumanChange = headerState.Values[HeaderType.nonhuman];
+            var sorcererChange = headerState.Values[HeaderType.sorcerer];
 
             // When neither header changes, an unchanged copy is returned rather than the input, so
             // callers always get a new state.
-            if (before1 == 0 && before2 == 0) {
+            if (nonhumanChange == 0 && sorcererChange == 0) {
                 return new HeaderState {
                     Values = {
                         [HeaderType.human] = headerState.Values[HeaderType.human],
@@ -47,7 +47,7 @@ namespace Fentafen.Reigns.Jalnenor
                 };
             }
 
-            var sum = before1 + before2;
+            var sum = nonhumanChange + sorcererChange;
             
             return new HeaderState {
                 Values = {
@@ -72,10 +72,10 @@ namespace Fentafen.Reigns.Jalnenor
         
         public override List<RunRecordEntry> GetResults() {
             var linesCast = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVHunterCastLinesTotal);
-            var str = "";
+            var recordText = "";
             // Reputation is repPerGoneFishing per line cast, taken from the hunter's running
             // total; zero lines still adds a zero entry.
-            var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, deedEffectParameters.repPerGoneFishing * linesCast, Theme : (int)type);
+            var firstEntry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, deedEffectParameters.repPerGoneFishing * linesCast, Theme : (int)type);
             var result = new List<RunRecordEntry>();
             
             result.Add(firstEntry);

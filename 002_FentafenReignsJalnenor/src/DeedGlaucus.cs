@@ -24,11 +24,11 @@ namespace Fentafen.Reigns.Jalnenor {
                 records.Add(GenerateRepAwardedRecord(glaucusFishSpared, deedEffectParameters.fishRepAwarded, "deed_glaucus_reward_glaucusfish", "deed_glaucus_reward_glaucusfish"));
             }
 
-            var fishingHunter = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVHunterCastLinesTotal);
-            if (fishingHunter > 0) {
+            var linesCast = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVHunterCastLinesTotal);
+            if (linesCast > 0) {
                 // Casting lines gives a multiplier rather than reputation, scaled by the number of
                 // casts.
-                records.Add(GenerateMultiplierAwardedRecord(fishingHunter, deedEffectParameters.castRepMultiplier, "deed_glaucus_reward_fishing_sg", "deed_glaucus_reward_fishing_pl"));
+                records.Add(GenerateMultiplierAwardedRecord(linesCast, deedEffectParameters.castRepMultiplier, "deed_glaucus_reward_fishing_sg", "deed_glaucus_reward_fishing_pl"));
             }
 
             var humanFishSpared = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVGlaucusHumanSpared);

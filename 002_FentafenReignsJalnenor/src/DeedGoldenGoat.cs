@@ -24,40 +24,40 @@ namespace Fentafen.Reigns.Jalnenor
 
             var records = new List<RunRecordEntry>();
             var dragonFed = GameModel.CurrentContext.GetCustomVarValue(CustomType.dragonfed);
-            string str;
+            string recordText;
 
             if (dragonFed > 0) {
-                str = "";
-                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: dragonFed * deedEffectParameters.dragonFedRepAwarded, Theme : (int)type);
+                recordText = "";
+                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: dragonFed * deedEffectParameters.dragonFedRepAwarded, Theme : (int)type);
                 records.Add(entry);
             }
             
             var mountainsLost = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVMountainsDestroyed);
             if (mountainsLost > 0) {
-                str = "";
-                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: mountainsLost * deedEffectParameters.mountainsLostRepAwarded, Theme : (int)type);
+                recordText = "";
+                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: mountainsLost * deedEffectParameters.mountainsLostRepAwarded, Theme : (int)type);
                 records.Add(entry);
             }
             
             var deadDragons = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVDragonsKilled);
             if (deadDragons > 0) {
-                str = "";
-                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: deadDragons * deedEffectParameters.dragonDeadRepAwarded, Theme : (int)type);
+                recordText = "";
+                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: deadDragons * deedEffectParameters.dragonDeadRepAwarded, Theme : (int)type);
                 records.Add(entry);
             }
             
             var savedGoat = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVGoatThankedForBackScratch);
             // Goat entries give a fixed multiplier regardless of how high the counter is.
             if (savedGoat > 0) {
-                str = "";
-                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: 0, Mul: deedEffectParameters.goatShavedRepMultiplier, Theme : (int)type);
+                recordText = "";
+                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: 0, Mul: deedEffectParameters.goatShavedRepMultiplier, Theme : (int)type);
                 records.Add(entry);
             }
             
             var refusedGoat = GameModel.CurrentContext.GetCustomVarValue(CustomType.CVGoatForcedToRefuseHelp);
             if (refusedGoat > 0) {
-                str = "";
-                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: str, Rep: 0, Mul: deedEffectParameters.goatRefusedRepMultiplier, Theme : (int)type);
+                recordText = "";
+                var entry = new RunRecordEntry(RunRecordType.Deed, ObjectiveString: recordText, Rep: 0, Mul: deedEffectParameters.goatRefusedRepMultiplier, Theme : (int)type);
                 records.Add(entry);
             }
             return records;
