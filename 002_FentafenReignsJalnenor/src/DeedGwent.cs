@@ -49,20 +49,20 @@ namespace Fentafen.Reigns.Jalnenor
         /// other; staying put or returning to mid does not count.
         /// </summary>
         private bool CheckLifeOnTheEdge(int before, int after) {
-            var header1inLowRange = HeaderInLowRange(before);
-            var header1inHighRange = HeaderInHighRange(before);
+            var beforeInLowRange = HeaderInLowRange(before);
+            var beforeInHighRange = HeaderInHighRange(before);
 
-            if (!header1inLowRange && !header1inHighRange) {
+            if (!beforeInLowRange && !beforeInHighRange) {
                 if (HeaderInLowRange(after) || HeaderInHighRange(after)) {
                     //We went from mid to high or low.
                     return true;
                 }
             }
-            else if (header1inLowRange) {
+            else if (beforeInLowRange) {
                 if (HeaderInHighRange(after)) {
                     return true;
                 }
-            } else if (header1inHighRange) {
+            } else if (beforeInHighRange) {
                 if (HeaderInLowRange(after)) {
                     return true;
                 }
@@ -75,13 +75,13 @@ namespace Fentafen.Reigns.Jalnenor
 
             // The range test uses the live header values before the change, not the pending deltas
             // in headerState.
-            var before1 = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
-            var before2 = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
-            var before3 = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
-            var before4 = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
+            var humanValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            var nonhumanValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            var sorcererValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            var monsterValue = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
-            var wantsToDoubleNext = HeaderInLowRange(before1) || HeaderInLowRange(before2) || HeaderInLowRange(before3) || HeaderInLowRange(before4);
-            var wantsToDoubleAfter = HeaderInHighRange(before1) || HeaderInHighRange(before2) || HeaderInHighRange(before3) || HeaderInHighRange(before4);
+            var wantsToDoubleNext = HeaderInLowRange(humanValue) || HeaderInLowRange(nonhumanValue) || HeaderInLowRange(sorcererValue) || HeaderInLowRange(monsterValue);
+            var wantsToDoubleAfter = HeaderInHighRange(humanValue) || HeaderInHighRange(nonhumanValue) || HeaderInHighRange(sorcererValue) || HeaderInHighRange(monsterValue);
 
             var doubleEffectOnHeader = wantsToDoubleAfter || wantsToDoubleNext;
 

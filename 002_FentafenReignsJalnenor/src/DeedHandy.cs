@@ -30,12 +30,12 @@ namespace Fentafen.Reigns.Jalnenor {
         /// </summary>
         public override HeaderState ProcessUniqueDeedEffects(HeaderState headerState) {
 
-            var before1 = headerState.Values[HeaderType.nonhuman];
-            var before2 = headerState.Values[HeaderType.sorcerer];
+            var nonhumanChange = headerState.Values[HeaderType.nonhuman];
+            var sorcererChange = headerState.Values[HeaderType.sorcerer];
 
             // When both are zero, an unchanged copy is returned so callers always receive a new
             // state.
-            if (before1 == 0 && before2 == 0) {
+            if (nonhumanChange == 0 && sorcererChange == 0) {
                 return new HeaderState {
                     Values = {
                         [HeaderType.human] = headerState.Values[HeaderType.human],
@@ -49,12 +49,12 @@ namespace Fentafen.Reigns.Jalnenor {
             int chosenVal;
             
             // Example: +4 and -7 both become -7, since 7 exceeds 4.
-            if (Math.Abs(before1) > Math.Abs(before2)) {
-                chosenVal = before1;
-            } else if (Math.Abs(before2) > Math.Abs(before1)) {
-                chosenVal = before2;
-            } else if (before1 == before2) {
-                chosenVal = before1;
+            if (Math.Abs(nonhumanChange) > Math.Abs(sorcererChange)) {
+                chosenVal = nonhumanChange;
+            } else if (Math.Abs(sorcererChange) > Math.Abs(nonhumanChange)) {
+                chosenVal = sorcererChange;
+            } else if (nonhumanChange == sorcererChange) {
+                chosenVal = nonhumanChange;
             } else {
                 // Remaining case is equal magnitude with opposite signs, e.g. +5 and -5: a left
                 // swipe takes -5, any other zone +5. The view model is dereferenced without a null
@@ -63,10 +63,10 @@ namespace Fentafen.Reigns.Jalnenor {
                 var currentSelection   = (CardSelectionZones)narrativeViewModel.CardZone;
 
                 if (currentSelection == CardSelectionZones.Left) {
-                    chosenVal = Math.Min(before1, before2);
+                    chosenVal = Math.Min(nonhumanChange, sorcererChange);
                 }
                 else {
-                    chosenVal = Math.Max(before1, before2);
+                    chosenVal = Math.Max(nonhumanChange, sorcererChange);
                 }
             }
 

@@ -83,8 +83,8 @@ namespace Fentafen.Reigns.Jalnenor
         {
             HeaderState change = this.DeedEffectManager.GetCardBasedHeaderChanges(isLeft);
                    
-            int monsterIncrease = change.Values[HeaderType.monster];
-            if (monsterIncrease < 0)
+            int monsterChange = change.Values[HeaderType.monster];
+            if (monsterChange < 0)
             {
                 this.GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_monster_header_down_count);
             }
@@ -99,7 +99,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (this.GameModel.CurrentContext.GetCustomVarValue(CustomType.BOOL_DEED_NOT_TELL_ARCHITECT_SEEING) > 0 && 
                 this.GameModel.CurrentGame.ObjectivesState[(int)ObjectiveType.ARTIFACT_ARCHITECT_SEEING] == 0)
             {
-                ReignsCore.DoD.DataElement[] e = new[]
+                ReignsCore.DoD.DataElement[] unlockOutcomes = new[]
                 {
                     new ReignsCore.DoD.DataElement(
                         DataElementType.objective,
@@ -111,61 +111,61 @@ namespace Fentafen.Reigns.Jalnenor
                 };
 
                 string popUp = "";
-                RunRecordEntry res = new RunRecordEntry(
+                RunRecordEntry record = new RunRecordEntry(
                     RunRecordType.Deed,
                     popUp,
                     this.deedEffectParameters.cultWitnessRepAwarded,
                     0f,
                     0,
                     true,
-                    e,
+                    unlockOutcomes,
                     (int)this.type);
-                results.Add(res);
+                results.Add(record);
                 // The unlock is applied here, while the record is being built, so calling
                 // GetResults a second time after this finds the objective already set and adds no
                 // entry.
-                this.GameModel.IntegrateOutcomes(e);
+                this.GameModel.IntegrateOutcomes(unlockOutcomes);
             }
 
             // Paid as a multiplier, not flat reputation: 3 helps with a multiplier of 0.1 give
             // 0.3.
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_HUMAN_HELPED);
-            if (num > 0)
+            int count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_HUMAN_HELPED);
+            if (count > 0)
             {
                 string popUp = "";
-                RunRecordEntry res = new RunRecordEntry(
+                RunRecordEntry record = new RunRecordEntry(
                     RunRecordType.Deed,
                     popUp,
                     0,
-                    num * this.deedEffectParameters.cultistHelpedRepMultiplier,
+                    count * this.deedEffectParameters.cultistHelpedRepMultiplier,
                     0,
                     false,
                     null,
                     (int)this.type);
-                results.Add(res);
+                results.Add(record);
             }
 
             // Flat reputation per avoided fight: 2 avoided with an award of 5 give 10.
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_FIGHTS_AVOIDED);
-            if (num > 0)
+            count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_FIGHTS_AVOIDED);
+            if (count > 0)
             {
                 string popUp = "";
-                RunRecordEntry res = new RunRecordEntry(
+                RunRecordEntry record = new RunRecordEntry(
                     RunRecordType.Deed,
                     popUp,
-                    num * this.deedEffectParameters.fightAvoidanceAwarded,
+                    count * this.deedEffectParameters.fightAvoidanceAwarded,
                     0f,
                     0,
                     false,
                     null,
                     (int)this.type);
-                results.Add(res);
+                results.Add(record);
             }
 
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_monster_header_down_count);
-            if (num > 0)
+            count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_monster_header_down_count);
+            if (count > 0)
             {
-                results.Add(GenerateRepAwardedRecord(num, this.deedEffectParameters.monsterHeaderMinusAwarded, "deed_cultists_score_sg", "deed_cultists_score_pl"));
+                results.Add(GenerateRepAwardedRecord(count, this.deedEffectParameters.monsterHeaderMinusAwarded, "deed_cultists_score_sg", "deed_cultists_score_pl"));
             }
 
             return results;
@@ -175,10 +175,10 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
                         
-            int repTransferred = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_HUMAN_HELPED);
+            int humansHelped = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_LEBIODA_HUMAN_HELPED);
             // One star always shows the objective text; two and three stars show the help count
             // once there is at least one.
-            string starPopUpText = repTransferred > 0 ? TextUtil.GetTextForReward(repTransferred, "deed_cultists_score_sg", "deed_cultists_score_pl") : this.ObjectiveString;
+            string starPopUpText = humansHelped > 0 ? TextUtil.GetTextForReward(humansHelped, "deed_cultists_score_sg", "deed_cultists_score_pl") : this.ObjectiveString;
 
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, this.ObjectiveString, 0, 0, 0, false, null, (int)this.type));
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));

@@ -79,16 +79,16 @@ namespace Fentafen.Reigns.Jalnenor
                         
             // INT_COUNT_MERCHANT_DEAD_MONSTERS is never incremented here; this class only reads
             // it.
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_MERCHANT_DEAD_MONSTERS);
-            if (num > 0)
+            int count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_MERCHANT_DEAD_MONSTERS);
+            if (count > 0)
             {
-                results.Add(GenerateMultiplierAwardedRecord(num, this.deedEffectParameters.fakeMonsterRepMultiplier, "deed_merchant_reward_fake_sg", "deed_merchant_reward_fake_pl"));
+                results.Add(GenerateMultiplierAwardedRecord(count, this.deedEffectParameters.fakeMonsterRepMultiplier, "deed_merchant_reward_fake_sg", "deed_merchant_reward_fake_pl"));
             }
 
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_merchant_nonhumans);
-            if (num > 0)
+            count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_merchant_nonhumans);
+            if (count > 0)
             {
-                results.Add(GenerateRepAwardedRecord(num, this.deedEffectParameters.nonHumanRepAwarded, "deed_merchant_reward_nonhumans_sg", "deed_merchant_reward_nonhumans_pl"));
+                results.Add(GenerateRepAwardedRecord(count, this.deedEffectParameters.nonHumanRepAwarded, "deed_merchant_reward_nonhumans_sg", "deed_merchant_reward_nonhumans_pl"));
             }
 
             return results;
@@ -98,8 +98,8 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
                         
-            int repTransferred = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_MERCHANT_DEAD_MONSTERS);
-            string starPopUpText = repTransferred > 0 ? TextUtil.GetTextForReward(repTransferred, "deed_merchant_score_sg", "deed_merchant_score_pl") : this.ObjectiveString;
+            int deadMonsters = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_MERCHANT_DEAD_MONSTERS);
+            string starPopUpText = deadMonsters > 0 ? TextUtil.GetTextForReward(deadMonsters, "deed_merchant_score_sg", "deed_merchant_score_pl") : this.ObjectiveString;
                         
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));

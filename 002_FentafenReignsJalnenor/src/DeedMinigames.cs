@@ -55,11 +55,11 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> results = new List<RunRecordEntry>();
                         
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_minigamewin);
-            if (num > 0)
+            int wins = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_minigamewin);
+            if (wins > 0)
             {
                 // The reward is a multiplier per win; nothing is added when no duel was won.
-                results.Add(GenerateMultiplierAwardedRecord(num, this.deedEffectParameters.duelsRepMultiplier, "deed_minigames_reward_win_sg", "deed_minigames_reward_win_pl"));
+                results.Add(GenerateMultiplierAwardedRecord(wins, this.deedEffectParameters.duelsRepMultiplier, "deed_minigames_reward_win_sg", "deed_minigames_reward_win_pl"));
             }
 
             return results;
