@@ -68,19 +68,19 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> results = new List<RunRecordEntry>();
 
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_NOBLE_DEATH);
+            int nobleDeaths = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_NOBLE_DEATH);
             string popUp = "";
             // Always added, even when no noble died, giving a zero multiplier entry.
-            RunRecordEntry res = new RunRecordEntry(
+            RunRecordEntry record = new RunRecordEntry(
                 RunRecordType.Deed,
                 popUp,
                 0,
-                num * this.deedEffectParameters.repMultiplier,
+                nobleDeaths * this.deedEffectParameters.repMultiplier,
                 0,
                 false,
                 null,
                 (int)this.type);
-            results.Add(res);
+            results.Add(record);
                         
             return results;
         }
@@ -89,8 +89,8 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
             
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_NOBLE_DEATH);
-            string starPopUpText = num > 0 ? TextUtil.GetTextForReward(num, "deed_nobledeaths_score_sg", "deed_nobledeaths_score_pl") : this.ObjectiveString;
+            int nobleDeaths = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_NOBLE_DEATH);
+            string starPopUpText = nobleDeaths > 0 ? TextUtil.GetTextForReward(nobleDeaths, "deed_nobledeaths_score_sg", "deed_nobledeaths_score_pl") : this.ObjectiveString;
 
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));

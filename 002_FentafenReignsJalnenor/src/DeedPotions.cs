@@ -95,10 +95,10 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> results = new List<RunRecordEntry>();
                         
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_POTION_COUNT);
-            if (num > 0)
+            int potionCount = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_POTION_COUNT);
+            if (potionCount > 0)
             {
-                results.Add(GenerateMultiplierAwardedRecord(num, this.deedEffectParameters.potionRepMultiplier, "deed_potions_reward_potions_sg", "deed_potions_reward_potions_pl"));
+                results.Add(GenerateMultiplierAwardedRecord(potionCount, this.deedEffectParameters.potionRepMultiplier, "deed_potions_reward_potions_sg", "deed_potions_reward_potions_pl"));
             }
 
             return results;
@@ -108,8 +108,8 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
             
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_POTION_COUNT);
-            string starPopUpText = num > 0 ? TextUtil.GetTextForReward(num, "deed_potions_score_sg", "deed_potions_score_pl") : this.ObjectiveString;
+            int potionCount = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_POTION_COUNT);
+            string starPopUpText = potionCount > 0 ? TextUtil.GetTextForReward(potionCount, "deed_potions_score_sg", "deed_potions_score_pl") : this.ObjectiveString;
 
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));

@@ -33,31 +33,31 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Exactly two entries are always returned, even with zero kills.
             List<RunRecordEntry> results = new List<RunRecordEntry>(2);
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_RATS_KILLED);
+            int count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_RATS_KILLED);
             string popUp = "";
-            RunRecordEntry res = new RunRecordEntry(
+            RunRecordEntry record = new RunRecordEntry(
                 RunRecordType.Deed,
                 popUp,
                 0,
-                num * this.deedEffectParameters.repMultiplierPerRat,
+                count * this.deedEffectParameters.repMultiplierPerRat,
                 0,
                 false,
                 null,
                 (int)this.type);
-            results.Add(res);
+            results.Add(record);
 
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_CATS_KILLED);
+            count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_CATS_KILLED);
             popUp = "";
-            res = new RunRecordEntry(
+            record = new RunRecordEntry(
                 RunRecordType.Deed,
                 popUp,
                 0,
-                num * this.deedEffectParameters.repMultiplierPerCat,
+                count * this.deedEffectParameters.repMultiplierPerCat,
                 0,
                 false,
                 null,
                 (int)this.type);
-            results.Add(res);
+            results.Add(record);
             return results;
         }
 
@@ -66,8 +66,8 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> starRatingEntries = new List<RunRecordEntry>();
             
             // Stars show only the rat count; cat kills do not affect the text.
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_RATS_KILLED);
-            string starPopUpText = num > 0 ? TextUtil.GetTextForReward(num, "deed_rats_score_sg", "deed_rats_score_pl") : this.ObjectiveString;
+            int ratsKilled = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_RATS_KILLED);
+            string starPopUpText = ratsKilled > 0 ? TextUtil.GetTextForReward(ratsKilled, "deed_rats_score_sg", "deed_rats_score_pl") : this.ObjectiveString;
 
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, starPopUpText, 0, 0, 0, false, null, (int)this.type));

@@ -52,17 +52,17 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> results = new List<RunRecordEntry>();
             
-            int num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_PILGRIMS_KILLED);
-            if (num > 0)
+            int count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_COUNT_PILGRIMS_KILLED);
+            if (count > 0)
             {
                 // Same key for singular and plural, so the text does not change with the count.
-                results.Add(GenerateMultiplierAwardedRecord(num, this.deedEffectParameters.murderRepMultiplier, "deed_richhalfling_reward_killed", "deed_richhalfling_reward_killed"));
+                results.Add(GenerateMultiplierAwardedRecord(count, this.deedEffectParameters.murderRepMultiplier, "deed_richhalfling_reward_killed", "deed_richhalfling_reward_killed"));
             }
 
-            num = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_BLOOD_NOSEBLEEDS_COUNT);
-            if (num > 0)
+            count = this.GameModel.CurrentContext.GetCustomVarValue(CustomType.INT_BLOOD_NOSEBLEEDS_COUNT);
+            if (count > 0)
             {
-                results.Add(GenerateRepAwardedRecord(num, this.deedEffectParameters.bloodRepAwarded, "deed_richhalfling_reward_minigame_sg", "deed_richhalfling_reward_minigame_pl"));
+                results.Add(GenerateRepAwardedRecord(count, this.deedEffectParameters.bloodRepAwarded, "deed_richhalfling_reward_minigame_sg", "deed_richhalfling_reward_minigame_pl"));
             }
 
             return results;
@@ -74,11 +74,11 @@ namespace Fentafen.Reigns.Jalnenor
                         
             // The three-star text is looked up directly for the current language; one and two
             // stars show the objective text.
-            string text = NameUtil.NameFromKeyword("deed_richhalfling_score")[LocalisationUtil.CurrentLanguageIndex];
+            string threeStarText = NameUtil.NameFromKeyword("deed_richhalfling_score")[LocalisationUtil.CurrentLanguageIndex];
                        
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.OneStar, this.ObjectiveString, 0, 0, 0, false, null, (int)this.type));
             starRatingEntries.Add(new RunRecordEntry(RunRecordType.TwoStar, this.ObjectiveString, 0, 0, 0, false, null, (int)this.type));
-            starRatingEntries.Add(new RunRecordEntry(RunRecordType.ThreeStar, text, 0, 0, 0, false, null, (int)this.type));
+            starRatingEntries.Add(new RunRecordEntry(RunRecordType.ThreeStar, threeStarText, 0, 0, 0, false, null, (int)this.type));
 
             return starRatingEntries;
         }

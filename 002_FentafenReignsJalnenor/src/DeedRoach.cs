@@ -80,7 +80,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
         }
 
-        private void TriggerShake(CardSelectionZones zones)
+        private void TriggerShake(CardSelectionZones zone)
         {
             // The shake only plays while BloodEyeActivated is above zero; the swipe zone itself is
             // ignored.
