@@ -121,11 +121,11 @@ namespace Fentafen.Reigns.Jalnenor
         {
             var starRecords = new List<RunRecordEntry>();
             // Only star three uses the score text; stars one and two show the objective string.
-            string descriptionOneTwo = NameUtil.NameFromKeyword("deed_serialkillertricked_score")[LocalisationUtil.CurrentLanguageIndex];
+            string descriptionThree = NameUtil.NameFromKeyword("deed_serialkillertricked_score")[LocalisationUtil.CurrentLanguageIndex];
             
             starRecords.Add(new RunRecordEntry(RunRecordType.OneStar, ObjectiveString, 0, 0f, 0, false, null, (int)type));
             starRecords.Add(new RunRecordEntry(RunRecordType.TwoStar, ObjectiveString, 0, 0f, 0, false, null, (int)type));
-            starRecords.Add(new RunRecordEntry(RunRecordType.ThreeStar, descriptionOneTwo, 0, 0f, 0, false, null, (int)type));
+            starRecords.Add(new RunRecordEntry(RunRecordType.ThreeStar, descriptionThree, 0, 0f, 0, false, null, (int)type));
 
             return starRecords;
         }

@@ -64,38 +64,38 @@ namespace Fentafen.Reigns.Jalnenor
                 return null;
             }
             
-            int currentJalnenor = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
-            int currentPeople = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
-            int currentOmega = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
-            int currentMagic = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
+            int currentHuman = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentNonhuman = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentSorcerer = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentMonster = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
             // The card's change is applied first, and the normalisation is calculated on the
             // result.
-            int afterJalnenor = currentJalnenor + headerState.Values[HeaderType.human];
-            int afterPeople = currentPeople + headerState.Values[HeaderType.nonhuman];
-            int afterOmega = currentOmega + headerState.Values[HeaderType.sorcerer];
-            int afterMagic = currentMagic + headerState.Values[HeaderType.monster];
+            int afterHuman = currentHuman + headerState.Values[HeaderType.human];
+            int afterNonhuman = currentNonhuman + headerState.Values[HeaderType.nonhuman];
+            int afterSorcerer = currentSorcerer + headerState.Values[HeaderType.sorcerer];
+            int afterMonster = currentMonster + headerState.Values[HeaderType.monster];
             
             // Calc shift back to 50
-            int newJalnenor = CalculateNewHeaderValue(afterJalnenor);
-            int newPeople = CalculateNewHeaderValue(afterPeople);
-            int newOmega = CalculateNewHeaderValue(afterOmega);
-            int newMagic = CalculateNewHeaderValue(afterMagic);
+            int newHuman = CalculateNewHeaderValue(afterHuman);
+            int newNonhuman = CalculateNewHeaderValue(afterNonhuman);
+            int newSorcerer = CalculateNewHeaderValue(afterSorcerer);
+            int newMonster = CalculateNewHeaderValue(afterMonster);
 
             // Difference to apply to normalise
-            int jalnenorDifference = newJalnenor - currentJalnenor;
-            int peopleDifference = newPeople - currentPeople;
-            int omegaDifference = newOmega - currentOmega;
-            int magicDifference = newMagic - currentMagic;
+            int humanDifference = newHuman - currentHuman;
+            int nonhumanDifference = newNonhuman - currentNonhuman;
+            int sorcererDifference = newSorcerer - currentSorcerer;
+            int monsterDifference = newMonster - currentMonster;
 
             return new HeaderState
             {
                 Values =
                 {
-                    [HeaderType.human] = jalnenorDifference,
-                    [HeaderType.nonhuman] = peopleDifference,
-                    [HeaderType.sorcerer] = omegaDifference,
-                    [HeaderType.monster] = magicDifference,
+                    [HeaderType.human] = humanDifference,
+                    [HeaderType.nonhuman] = nonhumanDifference,
+                    [HeaderType.sorcerer] = sorcererDifference,
+                    [HeaderType.monster] = monsterDifference,
                 }
             };
         }
@@ -141,14 +141,14 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
             
-            NodeManager NodeManager = Services.Get<NodeManager>(false);
+            NodeManager nodeManager = Services.Get<NodeManager>(false);
             int currentNodeIndex = GameModel.CurrentNodeIndex;
-            BearerType bearerType = NodeManager.nodeData.bearerType[currentNodeIndex];
+            BearerType bearerType = nodeManager.nodeData.bearerType[currentNodeIndex];
             bool hitMage = false;
             
             // A bearer counts as a party mage if it is one of the listed types or carries a party
             // trait.
-            if (LostPartyMembers.Contains(bearerType) || PartyMemberTraits.Contains(NodeManager.nodeData.bearerTrait[currentNodeIndex]))
+            if (LostPartyMembers.Contains(bearerType) || PartyMemberTraits.Contains(nodeManager.nodeData.bearerTrait[currentNodeIndex]))
             {
                 GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_shrunkcouple_magecount, 1);
                 hitMage = true;

@@ -54,36 +54,36 @@ namespace Fentafen.Reigns.Jalnenor
                 return null;
             }
 
-            int currentJalnenor = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
-            int currentPeople = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
-            int currentOmega = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
-            int currentMagic = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
+            int currentHuman = GameModel.CurrentContext.GetHeaderValue(HeaderType.human);
+            int currentNonhuman = GameModel.CurrentContext.GetHeaderValue(HeaderType.nonhuman);
+            int currentSorcerer = GameModel.CurrentContext.GetHeaderValue(HeaderType.sorcerer);
+            int currentMonster = GameModel.CurrentContext.GetHeaderValue(HeaderType.monster);
 
-            int afterJalnenor = currentJalnenor + headerState.Values[HeaderType.human];
-            int afterPeople = currentPeople + headerState.Values[HeaderType.nonhuman];
-            int afterOmega = currentOmega + headerState.Values[HeaderType.sorcerer];
-            int afterMagic = currentMagic + headerState.Values[HeaderType.monster];
+            int afterHuman = currentHuman + headerState.Values[HeaderType.human];
+            int afterNonhuman = currentNonhuman + headerState.Values[HeaderType.nonhuman];
+            int afterSorcerer = currentSorcerer + headerState.Values[HeaderType.sorcerer];
+            int afterMonster = currentMonster + headerState.Values[HeaderType.monster];
             
             // Calc shift back to 50
-            int newJalnenor = CalculateNewHeaderValue(afterJalnenor);
-            int newPeople = CalculateNewHeaderValue(afterPeople);
-            int newOmega = CalculateNewHeaderValue(afterOmega);
-            int newMagic = CalculateNewHeaderValue(afterMagic);
+            int newHuman = CalculateNewHeaderValue(afterHuman);
+            int newNonhuman = CalculateNewHeaderValue(afterNonhuman);
+            int newSorcerer = CalculateNewHeaderValue(afterSorcerer);
+            int newMonster = CalculateNewHeaderValue(afterMonster);
 
             // Difference to apply to normalise
-            int jalnenorDifference = newJalnenor - currentJalnenor;
-            int peopleDifference = newPeople - currentPeople;
-            int omegaDifference = newOmega - currentOmega;
-            int magicDifference = newMagic - currentMagic;
+            int humanDifference = newHuman - currentHuman;
+            int nonhumanDifference = newNonhuman - currentNonhuman;
+            int sorcererDifference = newSorcerer - currentSorcerer;
+            int monsterDifference = newMonster - currentMonster;
 
             return new HeaderState
             {
                 Values =
                 {
-                    [HeaderType.human] = jalnenorDifference,
-                    [HeaderType.nonhuman] = peopleDifference,
-                    [HeaderType.sorcerer] = omegaDifference,
-                    [HeaderType.monster] = magicDifference,
+                    [HeaderType.human] = humanDifference,
+                    [HeaderType.nonhuman] = nonhumanDifference,
+                    [HeaderType.sorcerer] = sorcererDifference,
+                    [HeaderType.monster] = monsterDifference,
                 }
             };
         }
@@ -94,10 +94,10 @@ namespace Fentafen.Reigns.Jalnenor
         public override void ProcessPostHeaderChangeEffects(HeaderState before, HeaderState after, Dictionary<CustomType, int> postHeaderEffectChanges)
         {
             // After applying headers, reset the counter once it goes over 2
-            int shieldFiveCounter = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_snakewoman_consecutive);
-            if (shieldFiveCounter > 2)
+            int consecutiveCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.deedeffect_snakewoman_consecutive);
+            if (consecutiveCount > 2)
             {
-                postHeaderEffectChanges[CustomType.deedeffect_snakewoman_consecutive] = -shieldFiveCounter;
+                postHeaderEffectChanges[CustomType.deedeffect_snakewoman_consecutive] = -consecutiveCount;
             }
         }
           
@@ -141,8 +141,8 @@ namespace Fentafen.Reigns.Jalnenor
             
             // Unlike the other rewards in this method, all three records are added even when the
             // count is zero.
-            int countedRecordCakeCovers = CountAnswers(TraitType.RevealedWoman);
-            records.Add(GenerateRepAwardedRecord(countedRecordCakeCovers, deedEffectParameters.femaleYesRepAwarded, "deed_snakewoman_reward_female_sg", "deed_snakewoman_reward_female_pl"));
+            int revealedWomanAnswers = CountAnswers(TraitType.RevealedWoman);
+            records.Add(GenerateRepAwardedRecord(revealedWomanAnswers, deedEffectParameters.femaleYesRepAwarded, "deed_snakewoman_reward_female_sg", "deed_snakewoman_reward_female_pl"));
 
             int snakeWomanSaveCount = GameModel.CurrentContext.GetCustomVarValue(CustomType.SnakeWomanSaved);
             // The multiplier is already scaled by the count and the count is passed as well, so

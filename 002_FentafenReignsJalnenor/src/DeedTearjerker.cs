@@ -56,37 +56,37 @@ namespace Fentafen.Reigns.Jalnenor
                 };
             }
 
-            int repAward;
+            int chosenValue;
             // The side with the larger absolute change wins, e.g. left -3 and right 2 gives 3 > 2,
             // so both sides become -3.
             if (Math.Abs(leftAffectedHeader) > Math.Abs(rightAffectedHeader))
             {
-                repAward = leftAffectedHeader;
+                chosenValue = leftAffectedHeader;
             }
             else if (Math.Abs(rightAffectedHeader) > Math.Abs(leftAffectedHeader))
             {
-                repAward = rightAffectedHeader;
+                chosenValue = rightAffectedHeader;
             }
             else if (leftAffectedHeader == rightAffectedHeader)
             {
-                repAward = leftAffectedHeader;
+                chosenValue = leftAffectedHeader;
             }
             else if (Scaffold.Services.Get<INarrativeViewModel>().CardZone == CardSelectionZones.Left)
             {
-                repAward = Math.Min(leftAffectedHeader, rightAffectedHeader);
+                chosenValue = Math.Min(leftAffectedHeader, rightAffectedHeader);
             }
             else
             {
-                repAward = Math.Max(leftAffectedHeader, rightAffectedHeader);
+                chosenValue = Math.Max(leftAffectedHeader, rightAffectedHeader);
             }
 
             return new HeaderState()
             {
                 Values =
                 {
-                    [HeaderType.human] = repAward,
+                    [HeaderType.human] = chosenValue,
                     [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman],
-                    [HeaderType.sorcerer] = repAward,
+                    [HeaderType.sorcerer] = chosenValue,
                     [HeaderType.monster] = headerState.Values[HeaderType.monster]
                 }
             };
