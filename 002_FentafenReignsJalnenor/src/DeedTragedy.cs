@@ -70,12 +70,11 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> starGoals = new List<RunRecordEntry>();
 
-            // This is the same count as the multiplier reward above, in spite of the variable's
-            // name.
-            int numNegativeCards = CountAnswers(CustomType.BreakupPresented);
+            // This is the same count as the multiplier reward above.
+            int numPositiveCards = CountAnswers(CustomType.BreakupPresented);
             // With no cards counted, the plain objective text is shown so the goal never reads as
             // zero.
-            string scoreString = numNegativeCards > 0 ? TextUtil.GetTextForReward(numNegativeCards, "deed_tragedy_score_sg", "deed_tragedy_score_pl") : ObjectiveString;
+            string scoreString = numPositiveCards > 0 ? TextUtil.GetTextForReward(numPositiveCards, "deed_tragedy_score_sg", "deed_tragedy_score_pl") : ObjectiveString;
             starGoals.Add(new RunRecordEntry(RunRecordType.OneStar, scoreString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
             starGoals.Add(new RunRecordEntry(RunRecordType.TwoStar, scoreString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
             starGoals.Add(new RunRecordEntry(RunRecordType.ThreeStar, scoreString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));

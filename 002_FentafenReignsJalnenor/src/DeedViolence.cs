@@ -69,10 +69,10 @@ namespace Fentafen.Reigns.Jalnenor
         {
             List<RunRecordEntry> starGoals = new List<RunRecordEntry>();
 
-            // Despite the name, this counts the same answers as the multiplier reward.
-            int numNegativeCards = CountAnswers(CustomType.FistsOfFury);
+            // This counts the same answers as the multiplier reward.
+            int numPositiveCards = CountAnswers(CustomType.FistsOfFury);
             // A zero count falls back to the objective text so the goal is never shown as zero.
-            string scoreString = numNegativeCards > 0 ? TextUtil.GetTextForReward(numNegativeCards, "deed_violence_score_sg", "deed_violence_score_pl") : ObjectiveString;
+            string scoreString = numPositiveCards > 0 ? TextUtil.GetTextForReward(numPositiveCards, "deed_violence_score_sg", "deed_violence_score_pl") : ObjectiveString;
             starGoals.Add(new RunRecordEntry(RunRecordType.OneStar, scoreString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
             starGoals.Add(new RunRecordEntry(RunRecordType.TwoStar, scoreString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));
             starGoals.Add(new RunRecordEntry(RunRecordType.ThreeStar, scoreString, 0, 0, 0, false, null, (int)type, RunRecordTheme.None));

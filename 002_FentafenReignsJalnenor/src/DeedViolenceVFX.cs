@@ -87,17 +87,17 @@ public class DeedViolenceVFX : MonoBehaviour
         Transform startMarker = (leftSide == true) ? m_RightStart : m_LeftStart;
         Transform endMarker = (leftSide == true) ? m_RightEnd : m_LeftEnd;
 
-        float d_x = endMarker.localPosition.x - startMarker.localPosition.x;
-        float d_y = endMarker.localPosition.y - startMarker.localPosition.y;
+        float deltaX = endMarker.localPosition.x - startMarker.localPosition.x;
+        float deltaY = endMarker.localPosition.y - startMarker.localPosition.y;
 
         float xMult = (leftSide == true) ? 1.0f : 1.0f;
 
-        // Each endpoint is pushed along the marker-to-marker delta by a random fraction, e.g. d_x
-        // 400 and deviation 0.1 shifts it 40 units.
-        float startX = startMarker.localPosition.x + (d_x * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax)); 
-        float endX = endMarker.localPosition.x + (d_x * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax)); 
-        float startY = startMarker.localPosition.y + (d_y * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax));
-        float endY = endMarker.localPosition.y + (d_y * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax));
+        // Each endpoint is pushed along the marker-to-marker delta by a random fraction, e.g.
+        // deltaX 400 and deviation 0.1 shifts it 40 units.
+        float startX = startMarker.localPosition.x + (deltaX * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax)); 
+        float endX = endMarker.localPosition.x + (deltaX * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax)); 
+        float startY = startMarker.localPosition.y + (deltaY * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax));
+        float endY = endMarker.localPosition.y + (deltaY * Random.Range(m_GameFeel.BloodMarkerDeviationMin, m_GameFeel.BloodMarkerDeviationMax));
 
         Vector3 splatterPath = new Vector3(endX, endY, 0.0f) - new Vector3(startX, startY, 0.0f);
 
@@ -155,9 +155,9 @@ public class DeedViolenceVFX : MonoBehaviour
 
     private IEnumerator SplatterCoroutine(GameObject splatter, Image splatterImage, bool leftSide)
     {
-        Color c = splatterImage.color;
-        c.a = 0.0f;
-        splatterImage.SetColour(c);
+        Color transparentColor = splatterImage.color;
+        transparentColor.a = 0.0f;
+        splatterImage.SetColour(transparentColor);
 
         splatterImage.DOFade(1.0f, m_GameFeel.BloodFadeTime);
 
@@ -183,13 +183,13 @@ public class DeedViolenceVFX : MonoBehaviour
         // further 90 degrees.
         if (leftSide)
         {
-            float oldX = splatter.transform.localScale.x;
-            splatter.transform.DOScaleX(oldX * m_GameFeel.BloodDribbleScale, dribbleTime);
+            float oldScaleX = splatter.transform.localScale.x;
+            splatter.transform.DOScaleX(oldScaleX * m_GameFeel.BloodDribbleScale, dribbleTime);
         }
         else
         {
-            float oldY2 = splatter.transform.localScale.y;
-            splatter.transform.DOScaleY(oldY2 * m_GameFeel.BloodDribbleScale, dribbleTime);
+            float oldScaleY = splatter.transform.localScale.y;
+            splatter.transform.DOScaleY(oldScaleY * m_GameFeel.BloodDribbleScale, dribbleTime);
         }
 
         // Fade tween lasts dribbleTime while destruction waits fadeTime, at least dribbleTime and

@@ -40,27 +40,27 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Each call checks one flag position of the last answer; at most the matching ones
             // come out true.
-            bool CheckedBoard = CheckLastAnswerCustomVar(CustomType.ChatWithWere, true, false, false);
-            bool LegitBoard = CheckLastAnswerCustomVar(CustomType.ChatWithWere, false, true, false);
-            bool AfterReuniteIn = CheckLastAnswerCustomVar(CustomType.ChatWithWere, false, false, true);
+            bool inYesOutcomes = CheckLastAnswerCustomVar(CustomType.ChatWithWere, true, false, false);
+            bool inNoOutcomes = CheckLastAnswerCustomVar(CustomType.ChatWithWere, false, true, false);
+            bool inLoadOutcomes = CheckLastAnswerCustomVar(CustomType.ChatWithWere, false, false, true);
 
-            if (!CheckedBoard && !LegitBoard && !AfterReuniteIn)
+            if (!inYesOutcomes && !inNoOutcomes && !inLoadOutcomes)
             {
                 return null;
             }
 
             // The first and third cases raise every header; the second alone lowers them. For
             // example, with a change of 5, Left 10 becomes 15 or 5.
-            int repAward = CheckedBoard || AfterReuniteIn ? 1 : -1;
+            int direction = inYesOutcomes || inLoadOutcomes ? 1 : -1;
 
             return new HeaderState()
             {
                 Values =
                     {
-                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman] + deedEffectParameters.headerValueChange * repAward,
-                        [HeaderType.human] = headerState.Values[HeaderType.human] + deedEffectParameters.headerValueChange * repAward,
-                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer] + deedEffectParameters.headerValueChange * repAward,
-                        [HeaderType.monster] = headerState.Values[HeaderType.monster] + deedEffectParameters.headerValueChange * repAward
+                        [HeaderType.nonhuman] = headerState.Values[HeaderType.nonhuman] + deedEffectParameters.headerValueChange * direction,
+                        [HeaderType.human] = headerState.Values[HeaderType.human] + deedEffectParameters.headerValueChange * direction,
+                        [HeaderType.sorcerer] = headerState.Values[HeaderType.sorcerer] + deedEffectParameters.headerValueChange * direction,
+                        [HeaderType.monster] = headerState.Values[HeaderType.monster] + deedEffectParameters.headerValueChange * direction
                     }
             };
         }
