@@ -35,28 +35,28 @@ namespace Fentafen.Reigns.Jalnenor
                 // The title summary only counts indices 2 to 52 inclusive, which is 51 entries,
                 // and 51 is printed as the denominator. It does not follow the array length the
                 // way GetLabel does.
-                int improvementCount = 51 ;
-                int inCompleteCounts = 0;
-                int validDeedCount = 0;
-                int topEmojis = 0;
+                int deedTotal = 51 ;
+                int notDoneCount = 0;
+                int achievedCount = 0;
+                int threeStarCount = 0;
     
-                for (int i = 2; i < 53; i++) //2 -- 52
+                for (int i = 2; i < ReignsConstants.objectiveCount; i++) //2 -- 52
                 {
                     // State 0 counts as not yet done and state 1 or more counts as achieved. A
                     // rating of at least 3 counts toward the green total.
-                    inCompleteCounts += gameModel.CurrentGame.ObjectivesState[i] == 0 ? 1 : 0;
-                    validDeedCount += gameModel.CurrentGame.ObjectivesState[i] >= 1 ? 1 : 0;
-                    topEmojis += gameModel.CurrentGame.ObjectiveRatings[i] >= 3 ? 1 : 0;
+                    notDoneCount += gameModel.CurrentGame.ObjectivesState[i] == 0 ? 1 : 0;
+                    achievedCount += gameModel.CurrentGame.ObjectivesState[i] >= 1 ? 1 : 0;
+                    threeStarCount += gameModel.CurrentGame.ObjectiveRatings[i] >= 3 ? 1 : 0;
                 }
 
                 m_Output.Clear();
                 
                 m_Output.Append("Deeds ");
                 m_Output.Append("[");
-                m_Output.Append($"<color=green>{topEmojis}</color>|");
-                m_Output.Append($"<color=white>{validDeedCount}</color>|");
-                m_Output.Append($"<color=red>{inCompleteCounts}</color>/");
-                m_Output.Append($"{improvementCount}");
+                m_Output.Append($"<color=green>{threeStarCount}</color>|");
+                m_Output.Append($"<color=white>{achievedCount}</color>|");
+                m_Output.Append($"<color=red>{notDoneCount}</color>/");
+                m_Output.Append($"{deedTotal}");
                 m_Output.Append("]");
                 
                 return m_Output.ToString();
@@ -126,9 +126,9 @@ namespace Fentafen.Reigns.Jalnenor
                         string deedName = deedType.ToString();
 
                         bool isDeedEffected = gameModel.CurrentGame.ActiveDeedEffects[i];
-                        bool isSelect = gameModel.CurrentGame.ObjectiveRatings[i] >= 3;
+                        bool isThreeStarred = gameModel.CurrentGame.ObjectiveRatings[i] >= 3;
 
-                        deedName = isDeedEffected ? config.Blue(deedName) : isSelect ? config.Green(deedName) : config.White(deedName);
+                        deedName = isDeedEffected ? config.Blue(deedName) : isThreeStarred ? config.Green(deedName) : config.White(deedName);
                         m_Output.Append(deedName);
 
                         m_Output.Append(", ");
