@@ -138,8 +138,8 @@ namespace Fentafen.Reigns.Jalnenor
             var dataCollection = m_NodeManager.Ref.nodeData.load[nodeIndex];
             foreach (DataElement element in dataCollection.values)
             {            
-                // Only a BeginBranch element with uid 274 enables the hand.
-                if(element.type == DataElementType.custom && element.uid == 274)
+                // Only a BeginBranch element with uid CustomType.interrogate_card enables the hand.
+                if(element.type == DataElementType.custom && element.uid == (int)CustomType.interrogate_card)
                 {
                     m_JAccuse = true;
                     return;

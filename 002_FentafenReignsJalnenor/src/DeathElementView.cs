@@ -84,9 +84,9 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 			else
 			{
-				// Death images come from a single bearer visual at index 31 and are picked by the
-				// sprite name containing the death's enum name.
-				BearerData.BearerVisual bearerVisual = Services.Get<IGameModel>(false)?.BearerData.BearerVisuals[31];
+				// Death images come from the single bearer visual of BearerType.end and are picked
+				// by the sprite name containing the death's enum name.
+				BearerData.BearerVisual bearerVisual = Services.Get<IGameModel>(false)?.BearerData.BearerVisuals[(int)BearerType.end];
 				string[] deathNames = Enum.GetNames(typeof(DeathType));
 				// The name lookup relies on enum values matching their declaration order, so
 				// (int)m_DeathID indexes the names array.
