@@ -267,7 +267,7 @@ namespace Fentafen.Reigns.Jalnenor
             // A state value of 2 marks a finished puzzle. The target is two less than the array
             // length, so with 10 entries, 8 must equal 2. With two or fewer entries the target is
             // zero or less and the check always passes.
-            int numCompleted = m_GameModel.Ref.CurrentGame.SongPuzzleState.Where(i => i == 2).Count();
+            int numCompleted = m_GameModel.Ref.CurrentGame.SongPuzzleState.Where(state => state == (int)SongPuzzleViewModel.SongPuzzleProgress.Complete).Count();
             int numSongPuzzles = m_GameModel.Ref.CurrentGame.SongPuzzleState.Length - 2;
             return numCompleted >= numSongPuzzles;
         }

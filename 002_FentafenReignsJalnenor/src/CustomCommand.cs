@@ -40,7 +40,7 @@ namespace Fentafen.Reigns.Jalnenor
 		/// <summary>
 		/// Number of custom vars listed by the 'list' subcommand.
 		/// </summary>
-		private const int CustomVarCount = 538;
+		private const int CustomVarCount = ReignsConstants.customCount;
 
 		// --------[ FIELDS ]--------
 
