@@ -82,11 +82,11 @@ namespace Fentafen.Reigns.Jalnenor
         //------------------------------------------------------------------------
         private bool ExecuteState(IConsoleManager console, Command command)
 		{
-			AppStates appStates;
+			AppStates appState;
 			// Enum.TryParse is case-sensitive here and also accepts numeric strings.
-			if(System.Enum.TryParse(command.GetParameter(0), out appStates))
+			if(System.Enum.TryParse(command.GetParameter(0), out appState))
 			{
-				SetState(console, appStates);
+				SetState(console, appState);
 				return true;
 			}
 

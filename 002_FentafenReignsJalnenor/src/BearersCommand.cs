@@ -146,10 +146,10 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Option <bearerID>
-			if (Enum.TryParse(command.GetParameter(1), out BearerType bearerID2))
+			if (Enum.TryParse(command.GetParameter(1), out BearerType parsedBearerID))
 			{
-				SetBearerMet(bearerID2, isMet: true);
-				PrintBearer(console, bearerID2);
+				SetBearerMet(parsedBearerID, isMet: true);
+				PrintBearer(console, parsedBearerID);
 				return true;
 			}
 
@@ -181,10 +181,10 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Option <bearerID>
-			if (Enum.TryParse(command.GetParameter(1), out BearerType bearerID2))
+			if (Enum.TryParse(command.GetParameter(1), out BearerType parsedBearerID))
 			{
-				SetBearerMet(bearerID2, isMet: false);
-				PrintBearer(console, bearerID2);
+				SetBearerMet(parsedBearerID, isMet: false);
+				PrintBearer(console, parsedBearerID);
 				return true;
 			}
 
@@ -219,10 +219,10 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Option <bearerID>
-			if (Enum.TryParse(command.GetParameter(1), out BearerType bearerID2))
+			if (Enum.TryParse(command.GetParameter(1), out BearerType parsedBearerID))
 			{
-				SetBearerAvailable(bearerID2, value: 1);
-				PrintBearer(console, bearerID2);
+				SetBearerAvailable(parsedBearerID, value: 1);
+				PrintBearer(console, parsedBearerID);
 				return true;
 			}
 
@@ -254,10 +254,10 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Option <bearerID>
-			if (Enum.TryParse(command.GetParameter(1), out BearerType bearerID2))
+			if (Enum.TryParse(command.GetParameter(1), out BearerType parsedBearerID))
 			{
-				SetBearerAvailable(bearerID2, value: 0);
-				PrintBearer(console, bearerID2);
+				SetBearerAvailable(parsedBearerID, value: 0);
+				PrintBearer(console, parsedBearerID);
 				return true;
 			}
 

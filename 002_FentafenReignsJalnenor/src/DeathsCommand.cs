@@ -140,10 +140,10 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Option <deathID>
-			if (Enum.TryParse(command.GetParameter(1), out DeathType deathID2))
+			if (Enum.TryParse(command.GetParameter(1), out DeathType parsedDeathID))
 			{
-				SetDeathMet(deathID2, isMet: true);
-				PrintDeath(console, deathID2);
+				SetDeathMet(parsedDeathID, isMet: true);
+				PrintDeath(console, parsedDeathID);
 				return true;
 			}
 
@@ -178,10 +178,10 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Option <deathID>
-			if (Enum.TryParse(command.GetParameter(1), out DeathType deathID2))
+			if (Enum.TryParse(command.GetParameter(1), out DeathType parsedDeathID))
 			{
-				SetDeathMet(deathID2, isMet: false);
-				PrintDeath(console, deathID2);
+				SetDeathMet(parsedDeathID, isMet: false);
+				PrintDeath(console, parsedDeathID);
 				return true;
 			}
 
