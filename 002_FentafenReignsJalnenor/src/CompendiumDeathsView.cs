@@ -73,11 +73,11 @@ namespace Fentafen.Reigns.Jalnenor
 		private void SyncItems()
 		{
 			// The cheats component is optional; without it nothing is forced visible.
-			bool flag = Services.Get<CheatsComponent>(false)?.GameState.ShowAllCompendiumItems ?? false;
+			bool showAll = Services.Get<CheatsComponent>(false)?.GameState.ShowAllCompendiumItems ?? false;
 			foreach (DeathElementView item in m_Items)
 			{
-				bool flag2 = m_CompendiumVM.Ref.IsDeathMet(item.DeathID);
-				item.Setup(item.DeathID, flag2 || flag);
+				bool isMet = m_CompendiumVM.Ref.IsDeathMet(item.DeathID);
+				item.Setup(item.DeathID, isMet || showAll);
 			}
 		}
 

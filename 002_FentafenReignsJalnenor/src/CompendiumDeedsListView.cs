@@ -71,13 +71,13 @@ namespace Fentafen.Reigns.Jalnenor
 		protected void SyncItems()
 		{
 			// The cheats component is optional; without it nothing is forced visible.
-			bool flag = Services.Get<CheatsComponent>(false)?.GameState.ShowAllCompendiumItems ?? false;
+			bool showAll = Services.Get<CheatsComponent>(false)?.GameState.ShowAllCompendiumItems ?? false;
 			foreach (DeedElementView item in m_Items)
 			{
-				bool flag2 = m_CompendiumVM.Ref.IsDeedUnlocked(item.DeedID);
+				bool isUnlocked = m_CompendiumVM.Ref.IsDeedUnlocked(item.DeedID);
 				// List entries never show effect, lyrics or counter; those appear only on the
 				// details screen.
-				item.Setup(item.DeedID, flag2 || flag, showEffect: false, showLyrics: false, showCounter: false);
+				item.Setup(item.DeedID, isUnlocked || showAll, showEffect: false, showLyrics: false, showCounter: false);
 			}
 		}
 
