@@ -294,7 +294,7 @@ namespace Fentafen.Reigns.Jalnenor
 			}
 
 			// Match convention for custom vars, e.g.  popup_character_met
-			var customVarTypeName = ((global::CustomType)customID).ToString();
+			var customVarTypeName = customID.ToString();
 			// Only custom vars whose name starts with "popup_" map to a banner; the position must
 			// be exactly 0.
 			if(customVarTypeName.IndexOf("popup_") != 0)

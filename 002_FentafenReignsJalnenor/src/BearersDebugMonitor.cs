@@ -99,8 +99,7 @@ namespace Fentafen.Reigns.Jalnenor
                     if (context.bearer[i].value > 0)
                     {
                         var id = (BearerType)i;
-                        var str = id.ToString();
-                        m_Output.Append(str);
+                        m_Output.Append(id.ToString());
                         m_Output.Append(", ");
                         if (++col >= m_ListWidth)
                         {

@@ -39,7 +39,7 @@ namespace Fentafen.Reigns.Jalnenor
 			CompendiumViewModel compendiumVM = CompendiumVM;
 			// The view model may be absent when Start runs; then no bindings are made and the
 			// destroy path skips unbinding only when the reference is unset.
-			if ((UnityEngine.Object)compendiumVM != (UnityEngine.Object)null)
+			if (compendiumVM != null)
 			{
 				compendiumVM.IsActive.Bind(CompendiumVM_IsActiveChanged);
 				compendiumVM.StateChanged += CompendiumVM_StateChanged;
