@@ -148,7 +148,7 @@ namespace Fentafen.Reigns.Jalnenor
             // The index in m_Items matches the label's position in the array passed to
             // CreateItems, because items are added in that order. A click from a component not in
             // the list is ignored.
-            var index = m_Items.FindIndex(i => i.Clickable == clickable);
+            var index = m_Items.FindIndex(item => item.Clickable == clickable);
             if (index >= 0)
             {
                 m_ConfirmationDialogVM.Ref?.PerformAction(index);

@@ -49,13 +49,13 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 for (int i = 0; i < count; i++)
                 {
-                    var h = (CustomType)i;
-                    var hStr = h.ToString();
-                    int value = context.GetCustomVarValue(h);
+                    var customID = (CustomType)i;
+                    var customName = customID.ToString();
+                    int value = context.GetCustomVarValue(customID);
                     if (value > 0)
                     {
                         var valueStr = config.Green(value.ToString().PadLeft(5));
-                        m_Output.Append(hStr);
+                        m_Output.Append(customName);
                         m_Output.Append(" ");
                         m_Output.Append(valueStr);
                         m_Output.AppendLine();
@@ -67,12 +67,12 @@ namespace Fentafen.Reigns.Jalnenor
                 int col = 0;
                 for (int i = 0; i < count; i++)
                 {
-                    var h = (CustomType)i;
-                    var hStr = h.ToString();
-                    int value = context.GetCustomVarValue(h);
+                    var customID = (CustomType)i;
+                    var customName = customID.ToString();
+                    int value = context.GetCustomVarValue(customID);
                     if (value > 0)
                     {
-                        m_Output.Append(config.Bold(hStr));
+                        m_Output.Append(config.Bold(customName));
                         m_Output.Append("=");
                         m_Output.Append(config.Green(value.ToString()));
                         m_Output.Append(", ");

@@ -34,10 +34,10 @@ namespace Fentafen.Reigns.Jalnenor
                 // Upper bound is exclusive and already reduced by one, so the last monster node is
                 // never chosen; with one node the range is (0,0) and returns 0.
                 var node = nodes[Random.Range(0, nodes.Count -1)];
-                var death = Random.Range(0, System.Enum.GetNames(typeof(AudienceType)).Length);
+                var audienceIndex = Random.Range(0, System.Enum.GetNames(typeof(AudienceType)).Length);
                 var audience = new bool[System.Enum.GetNames(typeof(AudienceType)).Length];
                 // Exactly one audience flag is set per record, chosen at random.
-                audience[death] = true;
+                audience[audienceIndex] = true;
                 var feedback = new bool[nodeManager.nodeData.numNodes];
 
                 Debug.LogWarning("DUMMY DATA INCOMPLETE - AUDIENCE DATA NOT IMPL PROPERLY");
