@@ -461,7 +461,7 @@ namespace Fentafen.Reigns.Jalnenor
             // Allow cheat changed ending
             if (m_Cheats.Ref?.GameFlow.TriggerEnding ?? false)
             {
-                m_EndingViewModel.Ref.CurrentEnding = (EndingType)(m_Cheats.Ref?.GameFlow.Ending ?? 0);
+                m_EndingViewModel.Ref.CurrentEnding = m_Cheats.Ref?.GameFlow.Ending ?? EndingType.None;
             }
 
             // Save ending to memory first

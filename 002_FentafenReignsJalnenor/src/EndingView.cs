@@ -166,7 +166,7 @@ namespace Fentafen.Reigns.Jalnenor
 			{
 				// The cheat ending replaces the real one before the Geralt check below, so it
 				// decides which route is played.
-				m_EndingVM.CurrentEnding = (EndingType)(m_Cheats.Ref?.GameFlow.Ending ?? 0);
+				m_EndingVM.CurrentEnding = m_Cheats.Ref?.GameFlow.Ending ?? EndingType.None;
 			}
 
 			if (IsGeraltEnding())
@@ -377,7 +377,7 @@ namespace Fentafen.Reigns.Jalnenor
 			m_EndingPhase = EndingPhase.ThemeEnding;
 
 			var locKey = "";
-			var loc = Services.Get<LocalisationManager>();
+			var localisationManager = Services.Get<LocalisationManager>();
 			// Only the three Dandelion endings set a sprite and a text key here.
 			switch (m_EndingVM.CurrentEnding)
 			{
@@ -401,7 +401,7 @@ namespace Fentafen.Reigns.Jalnenor
 					}
 			}
 
-			var locVal = loc.GetGeneralLoc(locKey);
+			var locVal = localisationManager.GetGeneralLoc(locKey);
 			m_ThemeEndingTMP.text = locVal.GetValue();
 			m_ThemeEndingParent.gameObject.SetActive(true);
 
@@ -448,9 +448,9 @@ namespace Fentafen.Reigns.Jalnenor
 		{
 			m_EndingPhase = EndingPhase.Congratulations;
 			
-			var loc = Services.Get<LocalisationManager>();
-			var loc1 = loc.GetGeneralLoc("gameover_screen_text1");
-			var loc2 = loc.GetGeneralLoc("gameover_screen_text2");
+			var localisationManager = Services.Get<LocalisationManager>();
+			var loc1 = localisationManager.GetGeneralLoc("gameover_screen_text1");
+			var loc2 = localisationManager.GetGeneralLoc("gameover_screen_text2");
 			m_Congratulations1TMP.text = loc1.GetValue();
 			m_Congratulations2TMP.text = loc2.GetValue();
 			m_CongratulationsParent.gameObject.SetActive(true);
