@@ -162,7 +162,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
         }
 
-        private void CompendiumButton_Clicked(UIClickable arg0)
+        private void CompendiumButton_Clicked(UIClickable button)
         {
             CompendiumViewModel compendiumVM = Services.Get<CompendiumViewModel>();
             if (compendiumVM == null)
@@ -172,7 +172,7 @@ namespace Fentafen.Reigns.Jalnenor
                 compendiumVM.Open(CompendiumViewModel.CompendiumState.Stats);
         }
 
-        private void DeedsButton_Clicked(UIClickable arg0)
+        private void DeedsButton_Clicked(UIClickable button)
         {
             ShowDeedInfo();
         }
@@ -288,8 +288,8 @@ namespace Fentafen.Reigns.Jalnenor
             var footerFlipParameters = this.GameFeel.FooterFlip;
             float flipTimer = footerFlipParameters.flipInitialDelay;
             float scale = this.GameFeel.FooterDeeds.baseScale;
-            Ease ease1 = Ease.InCubic;
-            Ease ease2 = Ease.OutCubic;
+            Ease shrinkEase = Ease.InCubic;
+            Ease growEase = Ease.OutCubic;
             
             int deedCount = m_ObjectiveSelectionVM.Ref.Selection.Length;
             for(int i = 0; i < deedCount; i++)
@@ -301,7 +301,7 @@ namespace Fentafen.Reigns.Jalnenor
                 // timer is per card; flipTimer only moves by flipInterval, so the cards overlap in
                 // a stagger.
                 float timer = flipTimer;
-                sequence.Insert(timer, card.transform.DOScaleX(0f, footerFlipParameters.flipDuration).SetEase(ease1));
+                sequence.Insert(timer, card.transform.DOScaleX(0f, footerFlipParameters.flipDuration).SetEase(shrinkEase));
                 timer += footerFlipParameters.flipDuration;
 
                 sequence.InsertCallback(timer, () =>
@@ -309,7 +309,7 @@ namespace Fentafen.Reigns.Jalnenor
                     SetCardAppearance(index);
                 });
                 
-                sequence.Insert(timer, card.transform.DOScaleX(scale, footerFlipParameters.flipDuration).SetEase(ease2));
+                sequence.Insert(timer, card.transform.DOScaleX(scale, footerFlipParameters.flipDuration).SetEase(growEase));
                 flipTimer += footerFlipParameters.flipInterval;
             }
         }
