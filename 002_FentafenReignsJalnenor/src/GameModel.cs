@@ -228,10 +228,10 @@ namespace Fentafen.Reigns.Jalnenor
 			switch (trigger)
 			{
 				case "shuffle": 		OnShuffleRequest?.Invoke();    	   return false;
-				case "human":			OnHeaderIntroTrigger?.Invoke(2);  return false;
-				case "nonhuman":		OnHeaderIntroTrigger?.Invoke(3); return false;
-				case "sorcerer":		OnHeaderIntroTrigger?.Invoke(4); return false;
-				case "monster": 		OnHeaderIntroTrigger?.Invoke(5); return false;
+				case "human":			OnHeaderIntroTrigger?.Invoke((int)HeaderType.human);  return false;
+				case "nonhuman":		OnHeaderIntroTrigger?.Invoke((int)HeaderType.nonhuman); return false;
+				case "sorcerer":		OnHeaderIntroTrigger?.Invoke((int)HeaderType.sorcerer); return false;
+				case "monster": 		OnHeaderIntroTrigger?.Invoke((int)HeaderType.monster); return false;
 				case "header_popup": 	OnHeaderValuePopupTrigger?.Invoke(); return false;
 				case "end": 			OnEndRequest?.Invoke();         	return true;
 				case "rate_game":		OnRateGame?.Invoke(); return false;
@@ -343,7 +343,7 @@ namespace Fentafen.Reigns.Jalnenor
 
 			// One flag per node id. The start node id 0 is not recorded, so every id on the path
 			// must be between 1 and 1277, or the write throws.
-			var discoveredNodes = new bool[1277];
+			var discoveredNodes = new bool[ReignsConstants.nodeCount];
 			foreach (var id in CurrentReign.NodePath.Distinct())
 				discoveredNodes[id - 1] = true; // start node is not included in records.
 
@@ -907,7 +907,7 @@ namespace Fentafen.Reigns.Jalnenor
 		{
 			// Death art is found by matching sprite names without the "Sprite" suffix to the
 			// DeathType name. Returns null when no sprite matches.
-			var visualsPerIndex  = m_BearerData.BearerVisuals[31].SpriteVariation;
+			var visualsPerIndex  = m_BearerData.BearerVisuals[(int)BearerType.end].SpriteVariation;
 			var nameAtDeathIndex = ((DeathType)deathID).ToString();
 			Sprite targetDeath   = null;
 			foreach (var art in visualsPerIndex)
@@ -945,7 +945,7 @@ namespace Fentafen.Reigns.Jalnenor
 
 			if (m_Cheats.Ref.GameState.UnlockAllBearers)
 			{
-				for (int i = 0; i < 134; i++)
+				for (int i = 0; i < ReignsConstants.bearerCount; i++)
 				{
 					//0 because we want all bearers to start as not spawnable, if test game you'll want default to use default values
 					if (this.CurrentContext.bearer[i].value == 0)
@@ -955,7 +955,7 @@ namespace Fentafen.Reigns.Jalnenor
 				}
 			}
 
-			for (int i = 0; i < 53; i++)
+			for (int i = 0; i < ReignsConstants.objectiveCount; i++)
 			{
 				// Objectives not flagged locked start active (1), and locked ones stay at 0 until
 				// an Objective outcome activates them.
@@ -1066,7 +1066,7 @@ namespace Fentafen.Reigns.Jalnenor
 			// met. State moves from 0 to 1 and never goes back here.
 			if (firstCond && secondCond)
 			{
-				for (int songID = 0; songID < 13; songID++)
+				for (int songID = 0; songID < ReignsConstants.songPuzzleCount; songID++)
 				{
 					if (!m_SongPuzzleData.valid[songID])
 						continue;
