@@ -195,21 +195,21 @@ namespace Fentafen.Reigns.Jalnenor
 			// caller must accept a different id than the one it passed.
 			if (nID == -1 || m_CurrentGame.IsNodeLocked(nID))
 			{
-				var res = m_NodeManager.Ref.Select(CurrentContext, m_CurrentGame.NodeLocks);
-				if (res.selectedNode == -1)
+				var selection = m_NodeManager.Ref.Select(CurrentContext, m_CurrentGame.NodeLocks);
+				if (selection.selectedNode == -1)
 				{
 					Log.Error("No node available for selection.");
 					return -1;
 				}
 
-				nID = res.selectedNode;
+				nID = selection.selectedNode;
 			}
 
 			// The node goes on the path before its load outcomes run, so anything reading
 			// CurrentNodeIndex during those outcomes already sees the new node.
 			CurrentReign.AddNodeChoice(nID, ChoiceType.None);
-			var lOutcomes = m_NodeManager.Ref.nodeData.load[nID];
-			IntegrateOutcomes(lOutcomes.values);
+			var loadOutcomes = m_NodeManager.Ref.nodeData.load[nID];
+			IntegrateOutcomes(loadOutcomes.values);
 			// The lock comes after the load outcomes so the node cannot be picked again for its
 			// lockTurn ticks.
 			m_CurrentGame.LockNode(nID, m_NodeManager.Ref.nodeData.lockTurn[nID]);
@@ -245,12 +245,12 @@ namespace Fentafen.Reigns.Jalnenor
 			{
 				var split   = trigger.Split('>', StringSplitOptions.RemoveEmptyEntries);
 				var success = Enum.TryParse(split[1], out BearerType enemyID);
-				var winAls  = split.ElementAtOrDefault(2);
-				var losAls  = split.ElementAtOrDefault(3);
+				var winAlias = split.ElementAtOrDefault(2);
+				var lossAlias = split.ElementAtOrDefault(3);
 				// The current node is marked as a battle before the combat event fires, so
 				// handlers see the choice already recorded.
 				CurrentReign.SetNodeChoice(ChoiceType.Battle);
-				TriggerCombat(success ? enemyID : BearerType.none, winAls, losAls, true);
+				TriggerCombat(success ? enemyID : BearerType.none, winAlias, lossAlias, true);
 				return true;
 			}
 
@@ -277,9 +277,9 @@ namespace Fentafen.Reigns.Jalnenor
 
 		void AddDefaultBearers()
 		{
-			var defs     = m_BearerData.DefaultBearers;
-			for (int i = 0; i < defs.Length; i++)
-				if (defs[i])
+			var defaultBearers = m_BearerData.DefaultBearers;
+			for (int i = 0; i < defaultBearers.Length; i++)
+				if (defaultBearers[i])
 					IntegrateOutcome(new DataElement(DataElementType.bearer, i, 1, ElementOp.Soft, true, ""));
 		}
 
@@ -364,30 +364,30 @@ namespace Fentafen.Reigns.Jalnenor
 			{
 				var nodeLoc = m_LocalisationManager.Ref.GetNodeLoc(CurrentReign.NodePath.ElementAt(i));
 
-				string ans = string.Empty;
+				string answerSummary = string.Empty;
 				switch (CurrentReign.ChoicesMade[i])
 				{
-					case ChoiceType.Yes: ans = nodeLoc.GetYesSummary();
+					case ChoiceType.Yes: answerSummary = nodeLoc.GetYesSummary();
 						break;
-					case ChoiceType.No: ans = nodeLoc.GetNoSummary();
+					case ChoiceType.No: answerSummary = nodeLoc.GetNoSummary();
 						break;
 				}
-				if (!string.IsNullOrEmpty(ans))
+				if (!string.IsNullOrEmpty(answerSummary))
 				{
-					runRecord.AddEntry(new RunRecordEntry(RunRecordType.MusingResponse, ans, 10));
+					runRecord.AddEntry(new RunRecordEntry(RunRecordType.MusingResponse, answerSummary, 10));
 					musings.Add(new (CurrentReign.NodePath.ElementAt(i), CurrentReign.ChoicesMade[i]));
 				}
 			}
 
-			var consts = m_DesignerVars.Ref.NarrativeBalance;
+			var balance = m_DesignerVars.Ref.NarrativeBalance;
 
 			int charactersMet = CurrentContext.GetCustomVarValue(CustomType.new_characters_met);
 			if (charactersMet > 0)
-				runRecord.AddEntry(new RunRecordEntry(RunRecordType.Character, "", charactersMet * consts.NewCharacterXP));
+				runRecord.AddEntry(new RunRecordEntry(RunRecordType.Character, "", charactersMet * balance.NewCharacterXP));
 
 			var victories = CurrentContext.GetCustomVarValue(CustomType.new_victories_won);
 			if (victories > 0)
-				runRecord.AddEntry(new RunRecordEntry(RunRecordType.Fight, "", victories * consts.NewVictoryXP));
+				runRecord.AddEntry(new RunRecordEntry(RunRecordType.Fight, "", victories * balance.NewVictoryXP));
 
 			var theme = DetermineRunTheme();
 			if (theme != null)
@@ -395,17 +395,17 @@ namespace Fentafen.Reigns.Jalnenor
 
 			for (int i = 0; i < m_CurrentGame.ActiveDeedEffects.Length; i++)
 			{
-				if (!m_CurrentGame.ActiveDeedEffects[i] || !m_DeedEffectManager.Ref.Has(i, out DeedEffectModel wrap))
+				if (!m_CurrentGame.ActiveDeedEffects[i] || !m_DeedEffectManager.Ref.Has(i, out DeedEffectModel deedEffect))
 					continue;
-				foreach (var result in wrap.GetResults())
+				foreach (var result in deedEffect.GetResults())
 					if (result.WorthShowing())
 						runRecord.AddEntry(result);
 
-				var added = wrap.GenerateStarRatingRecords();
+				var added = deedEffect.GenerateStarRatingRecords();
 				if (added != null)
 					foreach (var entry in added)
 						runRecord.AddEntry(entry);
-				runRecord.AddEntry(wrap.GenerateDeedFrameRecord());
+				runRecord.AddEntry(deedEffect.GenerateDeedFrameRecord());
 			}
 
 			int totalXpGained = runRecord.GetXPGained();
@@ -493,9 +493,9 @@ namespace Fentafen.Reigns.Jalnenor
 		{
 			//make sure we don't repe
 			var allIndicies = Enumerable.Range(0, bucketLength).ToList();
-			foreach (var a in bucket)
+			foreach (var takenIndex in bucket)
 			{
-				allIndicies.Remove(a);
+				allIndicies.Remove(takenIndex);
 			}
 			return allIndicies.RandomElement();
 		}
@@ -657,27 +657,27 @@ namespace Fentafen.Reigns.Jalnenor
 					// Before and after are both read from CurrentContext, even when a different
 					// context is passed in.
 					int headerBefore = CurrentContext.GetHeaderValue((HeaderType)outcome.uid);
-					var careful      = outcome;
+					var headerOutcome = outcome;
 					// Soft header values are table indices rather than amounts. The magnitude is
 					// clamped into BalanceValues and the sign is kept. For example, -3 with table
 					// {0,2,5,9} gives -9. Processors then see the scaled value.
-					if (careful.op == ElementOp.Soft)
+					if (headerOutcome.op == ElementOp.Soft)
 					{
 						var normBalance  = m_DesignerVars.Ref.NarrativeBalance;
-						int sign         = (careful.value > 0) ? 1 : -1;
-						int normValue    = (careful.value > 0) ? careful.value : careful.value * -1;
+						int sign         = (headerOutcome.value > 0) ? 1 : -1;
+						int normValue    = (headerOutcome.value > 0) ? headerOutcome.value : headerOutcome.value * -1;
 						normValue        = Mathf.Clamp(normValue, 0, normBalance.BalanceValues.Length - 1);
 						int delta     	 = normBalance.BalanceValues[normValue];
 						delta           *= sign;
-						careful          = new DataElement(DataElementType.header, careful.uid, delta, careful.op, careful.toKeep, careful.extra);
-						foreach (var mod in m_HeaderOutcomeProcessors)
-							careful = mod(careful);
+						headerOutcome    = new DataElement(DataElementType.header, headerOutcome.uid, delta, headerOutcome.op, headerOutcome.toKeep, headerOutcome.extra);
+						foreach (var processor in m_HeaderOutcomeProcessors)
+							headerOutcome = processor(headerOutcome);
 
-						context.ApplyValue(careful);
+						context.ApplyValue(headerOutcome);
 					}
 					else
-						context.ApplyValue(careful);
-					OnHeaderChanged?.Invoke(careful.uid, headerBefore, CurrentContext.GetHeaderValue((HeaderType)careful.uid), false);
+						context.ApplyValue(headerOutcome);
+					OnHeaderChanged?.Invoke(headerOutcome.uid, headerBefore, CurrentContext.GetHeaderValue((HeaderType)headerOutcome.uid), false);
 					break;
 				case DataElementType.companion:
 					context.ApplyValue(outcome);
@@ -695,13 +695,13 @@ namespace Fentafen.Reigns.Jalnenor
 					OnCustomValueSet?.Invoke((CustomType)outcome.uid, customBefore, outcome.value);
 					break;
 				case DataElementType.objective:
-					int idx = outcome.uid;
+					int objectiveIndex = outcome.uid;
 					// An objective only moves from state 0 to state 1 with its rating reset.
 					// Objectives already active keep their state and rating.
-					if (m_CurrentGame.ObjectivesState[idx] == 0)
+					if (m_CurrentGame.ObjectivesState[objectiveIndex] == 0)
 					{
-						m_CurrentGame.ObjectivesState[idx] = 1;
-						m_CurrentGame.ObjectiveRatings[idx] = 0;
+						m_CurrentGame.ObjectivesState[objectiveIndex] = 1;
+						m_CurrentGame.ObjectiveRatings[objectiveIndex] = 0;
 					}
 					break;
 				default:
@@ -1038,7 +1038,7 @@ namespace Fentafen.Reigns.Jalnenor
 		/// </summary>
 		public void DetermineAvailableSongPuzzles()
 		{
-			var consts = m_DesignerVars.Ref.NarrativeBalance;
+			var balance = m_DesignerVars.Ref.NarrativeBalance;
 
 			if (m_Cheats.Ref.Deeds.SetThreeStarDeeds)
 			{
@@ -1054,17 +1054,17 @@ namespace Fentafen.Reigns.Jalnenor
 
 			int allStarDeeds = m_CurrentGame.ObjectiveRatings.Count(e => e == 3);
 			int deathsMet    = m_CurrentGame.DeathsMet.Count(e => e);
-			bool firstCond   = false;
-			bool secondCond  = false;
-			if (allStarDeeds >= consts.MinSongPuzzleDeeds)
-				firstCond = true;
-			if (deathsMet >= consts.MinSongPuzzleDeaths)
-				secondCond = true;
+			bool hasEnoughStarDeeds = false;
+			bool hasEnoughDeaths = false;
+			if (allStarDeeds >= balance.MinSongPuzzleDeeds)
+				hasEnoughStarDeeds = true;
+			if (deathsMet >= balance.MinSongPuzzleDeaths)
+				hasEnoughDeaths = true;
 
 			int numAvailable = 0;
 			// Puzzles are considered only when enough three-star deeds and enough deaths have been
 			// met. State moves from 0 to 1 and never goes back here.
-			if (firstCond && secondCond)
+			if (hasEnoughStarDeeds && hasEnoughDeaths)
 			{
 				for (int songID = 0; songID < ReignsConstants.songPuzzleCount; songID++)
 				{
