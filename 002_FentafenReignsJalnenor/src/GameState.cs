@@ -207,8 +207,8 @@ namespace Fentafen.Reigns.Jalnenor {
         {
             m_ActiveReign = new ReignState();
             m_ReignLegacies = new List<Legacy>(16);
-            m_NodeLocks = new int[1277];
-            m_VisitedNodesIds = new bool[1277];
+            m_NodeLocks = new int[ReignsConstants.nodeCount];
+            m_VisitedNodesIds = new bool[ReignsConstants.nodeCount];
             m_ObjectivesState = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
             m_ObjectiveRatings = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
 
@@ -242,8 +242,8 @@ namespace Fentafen.Reigns.Jalnenor {
             m_Bucket11 = new List<int>();
             m_Bucket12 = new List<int>();
 
-            m_SongPuzzleState = new int[13];
-            m_SongPuzzleLockState = new int[13];
+            m_SongPuzzleState = new int[ReignsConstants.songPuzzleCount];
+            m_SongPuzzleLockState = new int[ReignsConstants.songPuzzleCount];
             m_SongPuzzleType = SongPuzzleType.none;
             m_SongPuzzleStep = 0;
             m_CurrentEnding = EndingType.None;
@@ -258,8 +258,8 @@ namespace Fentafen.Reigns.Jalnenor {
         {
             m_ActiveReign = new ReignState();
             m_ReignLegacies = new List<Legacy>(16);
-            m_NodeLocks = new int[1277];
-            m_VisitedNodesIds = new bool[1277];
+            m_NodeLocks = new int[ReignsConstants.nodeCount];
+            m_VisitedNodesIds = new bool[ReignsConstants.nodeCount];
             m_ObjectivesState = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
             m_ObjectiveRatings = new int[Enum.GetNames(typeof(ObjectiveType)).Length];
             m_CombatEncounters = new bool[Enum.GetNames(typeof(BearerType)).Length]; // must be set to zero, otherwise minigame node will lock then
@@ -292,8 +292,8 @@ namespace Fentafen.Reigns.Jalnenor {
             m_Bucket11 = new List<int>();
             m_Bucket12 = new List<int>();
 
-            m_SongPuzzleState = new int[13];
-            m_SongPuzzleLockState = new int[13];
+            m_SongPuzzleState = new int[ReignsConstants.songPuzzleCount];
+            m_SongPuzzleLockState = new int[ReignsConstants.songPuzzleCount];
             m_SongPuzzleType = SongPuzzleType.none;
             m_SongPuzzleStep = 0;
             m_CurrentEnding = EndingType.None;
@@ -645,8 +645,8 @@ namespace Fentafen.Reigns.Jalnenor {
 
             //backwards compatibility
             //if any of the containers are wrong size, resize and allow the load to carry on...
-            Array.Resize(ref m_NodeLocks, 1277);
-            Array.Resize(ref m_VisitedNodesIds, 1277);
+            Array.Resize(ref m_NodeLocks, ReignsConstants.nodeCount);
+            Array.Resize(ref m_VisitedNodesIds, ReignsConstants.nodeCount);
             Array.Resize(ref m_ObjectivesState, Enum.GetNames(typeof(ObjectiveType)).Length);
             Array.Resize(ref m_ObjectiveRatings, Enum.GetNames(typeof(ObjectiveType)).Length);
             Array.Resize(ref m_DeathsMet, Enum.GetNames(typeof(DeathType)).Length);
@@ -656,8 +656,8 @@ namespace Fentafen.Reigns.Jalnenor {
             // m_ActiveEffects is dropped.
             Array.Resize(ref m_ActiveEffects, 0);
             Array.Resize(ref m_ActiveDeedEffects, Enum.GetNames(typeof(ObjectiveType)).Length);
-            Array.Resize(ref m_SongPuzzleState, 13);
-            Array.Resize(ref m_SongPuzzleLockState, 13);
+            Array.Resize(ref m_SongPuzzleState, ReignsConstants.songPuzzleCount);
+            Array.Resize(ref m_SongPuzzleLockState, ReignsConstants.songPuzzleCount);
 
             return result;
         }
