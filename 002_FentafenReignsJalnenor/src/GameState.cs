@@ -447,8 +447,8 @@ namespace Fentafen.Reigns.Jalnenor {
         /// </summary>
         public void UnlockClosestNonDeletedNode()
         {
-            var t = Array.FindAll<Hash128>(m_NodeLocks, ele => ele > 0);
-            var id = Array.IndexOf(m_NodeLocks, t.Min());
+            var timedLocks = Array.FindAll<Hash128>(m_NodeLocks, ele => ele > 0);
+            var id = Array.IndexOf(m_NodeLocks, timedLocks.Min());
             this.UnlockNode(id);
         }
         /// <summary>
@@ -566,10 +566,10 @@ namespace Fentafen.Reigns.Jalnenor {
             // loaded at all.
             if (result && readLegacies != null)
             {
-                foreach (var l in readLegacies)
+                foreach (var legacyData in readLegacies)
                 {
                     var legacy = new Legacy();
-                    result &= legacy.Deserialise(l);
+                    result &= legacy.Deserialise(legacyData);
                     m_ReignLegacies.Add(legacy);
                 }
             }

@@ -72,17 +72,17 @@ namespace Fentafen.Reigns.Jalnenor
 
         private bool ExecuteStatus(IConsoleManager console, Command command)
         {
-            var currentState = m_GameModel.Ref.CurrentNodeIndex;
+            var currentNodeIndex = m_GameModel.Ref.CurrentNodeIndex;
 
             // A negative index is printed in error colour rather than rejected, so status never
             // fails.
-            if (currentState >= 0)
+            if (currentNodeIndex >= 0)
             {
-                console.Print(console.Formatter.Success(currentState.ToString()));
+                console.Print(console.Formatter.Success(currentNodeIndex.ToString()));
             }
             else
             {
-                console.Print(console.Formatter.Error(currentState.ToString()));
+                console.Print(console.Formatter.Error(currentNodeIndex.ToString()));
             }
 
             return true;
