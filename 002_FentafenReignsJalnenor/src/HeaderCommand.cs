@@ -76,7 +76,7 @@ namespace Fentafen.Reigns.Jalnenor
                     var index = (int)header;
                     // The printed number is the enum value minus 2, so a header whose enum value
                     // is 5 shows as "#3".
-                    console.Print($"#{index - 2}: {header} = {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)}");
+                    console.Print($"#{index - (int)HeaderType.human}: {header} = {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)}");
                 }
 
                 return true;
@@ -86,13 +86,13 @@ namespace Fentafen.Reigns.Jalnenor
                 // Any integer is cast without a range check, so a value with no matching enum
                 // member is still passed to the context.
                 var header = (HeaderType)headerID;
-                console.Print($"#{headerID - 2}: {header} = {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)}");
+                console.Print($"#{headerID - (int)HeaderType.human}: {header} = {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)}");
                 return true;
             }
             else if (System.Enum.TryParse<HeaderType>(command.GetParameter(1), out var headerType))
             {
                 var index = (int)headerType;
-                console.Print($"#{index-2}: {headerType} = {m_GameModel.Ref.CurrentContext.GetHeaderValue(headerType)}");
+                console.Print($"#{index - (int)HeaderType.human}: {headerType} = {m_GameModel.Ref.CurrentContext.GetHeaderValue(headerType)}");
                 return true;
             }
 
@@ -121,7 +121,7 @@ namespace Fentafen.Reigns.Jalnenor
                     var index = (int)header;
                     // The old value is read and printed before it is overwritten, so the log shows
                     // the change.
-                    console.Print($"#{index - 2}: Setting {header} to {value} (from {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)})");
+                    console.Print($"#{index - (int)HeaderType.human}: Setting {header} to {value} (from {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)})");
                     m_GameModel.Ref.CurrentContext.SetHeaderValue(header, value);
                 }
 
@@ -130,14 +130,14 @@ namespace Fentafen.Reigns.Jalnenor
             else if (command.TryGetIntParameter(1, out int headerID))
             {
                 var header = (HeaderType)headerID;
-                console.Print($"#{headerID - 2}: Setting {header} to {value} (from {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)})");
+                console.Print($"#{headerID - (int)HeaderType.human}: Setting {header} to {value} (from {m_GameModel.Ref.CurrentContext.GetHeaderValue(header)})");
                 m_GameModel.Ref.CurrentContext.SetHeaderValue(header, value);
                 return true;
             }
             else if (System.Enum.TryParse<HeaderType>(command.GetParameter(1), out var headerType))
             {
                 var index = (int)headerType;
-                console.Print($"#{index-2}: Setting {headerType} to {value} (from {m_GameModel.Ref.CurrentContext.GetHeaderValue(headerType)})");
+                console.Print($"#{index - (int)HeaderType.human}: Setting {headerType} to {value} (from {m_GameModel.Ref.CurrentContext.GetHeaderValue(headerType)})");
                 m_GameModel.Ref.CurrentContext.SetHeaderValue(headerType, value);
                 return true;
             }
