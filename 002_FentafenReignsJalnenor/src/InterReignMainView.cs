@@ -469,7 +469,7 @@ namespace Fentafen.Reigns.Jalnenor
             // A step with no captions shows only its image and keeps the caption box hidden.
             if (m_OnboardingSteps[m_OnboardingStep].Captions.Any())
             {
-                Sequence sequence2 = DOTween.Sequence();
+                Sequence captionSequence = DOTween.Sequence();
                 string[] parsedString = NameUtil.NameFromKeyword(m_OnboardingSteps[m_OnboardingStep].Captions[m_CaptionIndex]);
                 string captionText = ParseOnboardingText(parsedString[LocalisationUtil.CurrentLanguageIndex]);
                 int numChars = captionText.Length;
@@ -478,7 +478,7 @@ namespace Fentafen.Reigns.Jalnenor
                 m_CaptionTMP.maxVisibleCharacters = 0;
                 m_CaptionParent.gameObject.SetActive(true);
 
-                sequence2.InsertCallback(lastInterval,
+                captionSequence.InsertCallback(lastInterval,
                     () =>
                     {
                         m_TextAppearingVoice = m_SfxManager.Ref?.Play(m_TextAppearingSFX) ?? -1;
@@ -487,7 +487,7 @@ namespace Fentafen.Reigns.Jalnenor
                 for (int j = 0; j <= numChars; j++)
                 {
                     int index = j;
-                    sequence2.InsertCallback(lastInterval,
+                    captionSequence.InsertCallback(lastInterval,
                         () =>
                         {
                             RevealText(m_CaptionTMP, captionText, index);
@@ -495,7 +495,7 @@ namespace Fentafen.Reigns.Jalnenor
                     lastInterval += m_OnboardingFeel.TextRevealInterval;
                 }
 
-                sequence2.AppendCallback(() =>
+                captionSequence.AppendCallback(() =>
                 {
                     m_SfxManager.Ref?.Stop(m_TextAppearingVoice);
                 });
