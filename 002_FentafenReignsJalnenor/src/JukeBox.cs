@@ -73,13 +73,13 @@ public class JukeBox : MonoBehaviour
                 // The volume is captured before fading so the source goes back to its level once
                 // stopped, ready for the next clip.
                 source.DOKill(true);
-                var srcVol = source.volume;
+                var sourceVolume = source.volume;
 
                 if (source.isPlaying)
                     source.DOFade(0f, length).OnComplete(() =>
                     {
                         source.Stop();
-                        source.volume = srcVol;
+                        source.volume = sourceVolume;
                     });
             }
         }
@@ -171,40 +171,40 @@ public class JukeBox : MonoBehaviour
         yield return new WaitForSeconds(delayBeforeSpeak);
         // Voices are matched by the enum name, so each Voice name must spell its BearerType
         // exactly.
-        var v = System.Array.Find(this.audioData.voices, ele => ele.name == type.ToString());
+        var voice = System.Array.Find(this.audioData.voices, ele => ele.name == type.ToString());
         //If this is a NPC or unknown delegate to the system
-        if (v == null)
+        if (voice == null)
         {
-            v = audioData.voices.RandomElement();
+            voice = audioData.voices.RandomElement();
             Log.Warning("No bearer found, using random VO");
         }
 
-        if (v.clips == null || v.clips.Length == 0)
+        if (voice.clips == null || voice.clips.Length == 0)
         {
-            Debug.LogError($"Voice: {v.name} has no samples");
+            Debug.LogError($"Voice: {voice.name} has no samples");
             yield break;
         }
 
-        var tempClip = new List<AudioClip>(v.clips);
+        var remainingClips = new List<AudioClip>(voice.clips);
         var clipsToPlay = new List<AudioClip>();
 
         //get length of string and determinate how many sound file to play
 
         var textLength = Mathf.Clamp(text.Length / this.charactersPerSecond, 0f, 1f);
         var soundLength = 0f;
-        var errornb = 0;
-        while (soundLength < textLength && tempClip.Count > 0)
+        var errorCount = 0;
+        while (soundLength < textLength && remainingClips.Count > 0)
         {
-            var uniqId = UnityEngine.Random.Range(0, tempClip.Count);
-            var clip = tempClip[uniqId];
+            var clipIndex = UnityEngine.Random.Range(0, remainingClips.Count);
+            var clip = remainingClips[clipIndex];
             if (clip == null)
             {
                 // This builds a message from a null clip's name, so it throws before the error
                 // count below can rise.
-                Debug.LogError(string.Format("Resource Load Fail: {0} couldn't find matching file.", "Audio/vo/" + v.name + "/" + tempClip[uniqId].name));
+                Debug.LogError(string.Format("Resource Load Fail: {0} couldn't find matching file.", "Audio/vo/" + voice.name + "/" + remainingClips[clipIndex].name));
                 yield return null;
             }
-            tempClip.Remove(tempClip[uniqId]);
+            remainingClips.Remove(remainingClips[clipIndex]);
             if (clip != null)
             {
                 clipsToPlay.Add(clip);
@@ -212,9 +212,9 @@ public class JukeBox : MonoBehaviour
             }
             else
             {
-                errornb++;
+                errorCount++;
             }
-            if (errornb > 10)
+            if (errorCount > 10)
             {
                 Debug.LogError($"DoSpeak Routine failed for UnitType: {type}. Failed to get clip more than 10 times.");
                 yield break;
@@ -231,8 +231,8 @@ public class JukeBox : MonoBehaviour
         var longestClip = clipsToPlay.Aggregate((clip1, clip2) => clip2.length > clip1.length ? clip2 : clip1);
         if (longestClip != null)
         {
-            var emf = clipsToPlay.FindIndex(c => System.Math.Abs(c.length - longestClip.length) < 0.01f);
-            clipsToPlay.RemoveAt(emf);
+            var longestIndex = clipsToPlay.FindIndex(c => System.Math.Abs(c.length - longestClip.length) < 0.01f);
+            clipsToPlay.RemoveAt(longestIndex);
             clipsToPlay.Add(longestClip);
         }
         
@@ -245,7 +245,7 @@ public class JukeBox : MonoBehaviour
                 break;
             }
             var source = sources[i];
-            var clip = source.clip;
+            var previousClip = source.clip;
 
             source.DOKill(true);
             source.clip = clipsToPlay[i];
@@ -255,16 +255,16 @@ public class JukeBox : MonoBehaviour
             var totalLength = GetClipLength(clipsToPlay[i]);
             yield return new WaitForSeconds(totalLength);
             // This unloads the clip the source held before, not the one that just played.
-            Resources.UnloadAsset(clip); //release clip
+            Resources.UnloadAsset(previousClip); //release clip
         }
 
         var count = clipsToPlay.Count;
         // This loop never runs once the first selection loop has finished, because that loop
         // already ran until the same condition was false.
-        while (soundLength < textLength && tempClip.Count > 0)
+        while (soundLength < textLength && remainingClips.Count > 0)
         {
-            var uniqId = UnityEngine.Random.Range(0, tempClip.Count);
-            var name = $"Audio/vo/{type}/{tempClip[uniqId]}";
+            var clipIndex = UnityEngine.Random.Range(0, remainingClips.Count);
+            var name = $"Audio/vo/{type}/{remainingClips[clipIndex]}";
             var clip = Resources.Load(name, typeof(AudioClip)) as AudioClip;
 
             if (clip == null)
@@ -272,7 +272,7 @@ public class JukeBox : MonoBehaviour
                 Debug.LogError("Resource Load Fail: " + name + " couldn't find matching file.");
                 yield return null;
             }
-            tempClip.Remove(tempClip[uniqId]);
+            remainingClips.Remove(remainingClips[clipIndex]);
             soundLength += GetClipLength(clip);
 
             count++;
