@@ -55,8 +55,8 @@ namespace Fentafen.Reigns.Jalnenor
 			data.WriteBool("Populated", m_IsPopulated);
 
 			// objectives
-			var objs = SerialisationUtil.Objectives_BoolArrayToEnumArray(m_ObjectivesCompleted);
-			data.WriteEnumArray("ObjectiveIDs", objs);
+			var objectiveIDs = SerialisationUtil.Objectives_BoolArrayToEnumArray(m_ObjectivesCompleted);
+			data.WriteEnumArray("ObjectiveIDs", objectiveIDs);
 
 			// seen nodes
 			data.WriteBoolArray("SeenNodes", m_SeenNodes);
@@ -96,8 +96,8 @@ namespace Fentafen.Reigns.Jalnenor
 
 			// Restores the fixed sizes after loading: short saved arrays are padded with false and
 			// longer ones are cut off, so indexing by objective or node ID stays in range.
-			Array.Resize(ref m_ObjectivesCompleted, 53);
-			Array.Resize(ref m_SeenNodes, 1277);
+			Array.Resize(ref m_ObjectivesCompleted, ReignsConstants.objectiveCount);
+			Array.Resize(ref m_SeenNodes, ReignsConstants.nodeCount);
 
 			return hasAll;
 		}
@@ -106,8 +106,8 @@ namespace Fentafen.Reigns.Jalnenor
 		/// Sizes here must match the resize in Deserialise.
 		/// </summary>
 		private DeathType m_DeathType;
-		private bool[] m_ObjectivesCompleted = new bool[53];
-		private bool[] m_SeenNodes = new bool[1277];
+		private bool[] m_ObjectivesCompleted = new bool[ReignsConstants.objectiveCount];
+		private bool[] m_SeenNodes = new bool[ReignsConstants.nodeCount];
 		private (int, ChoiceType)[] m_SummaryChoices;
 
 		private int m_EndYear;
