@@ -74,17 +74,17 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
 
-            var loc = context.location;
+            var location = context.location;
             // With no location in the context and none chosen yet, Kaer is used as the default.
             // Once a location is held, a None context keeps it.
-            if (loc == LocationType.none && m_Location == LocationType.none)
+            if (location == LocationType.none && m_Location == LocationType.none)
             {
-                loc = LocationType.castle;
+                location = LocationType.castle;
             }
 
-            if (loc != LocationType.none)
+            if (location != LocationType.none)
             {
-                SetLocation(loc);
+                SetLocation(location);
             }
         }
 
@@ -116,12 +116,12 @@ namespace Fentafen.Reigns.Jalnenor
 
             // Picks one allowed location at random. With exactly one flag set, the result is
             // always that location.
-            var region = selection[Random.Range(0, selection.Length)];
-            m_Location = region;
+            var chosenLocation = selection[Random.Range(0, selection.Length)];
+            m_Location = chosenLocation;
 
             // If no entry matches, the default struct has null sfx and music, so both are stopped
             // instead of carrying over.
-            var info = m_Locations.FirstOrDefault(t => t.m_Location == region);
+            var info = m_Locations.FirstOrDefault(t => t.m_Location == chosenLocation);
             PlaySfx(info.m_AmbientSfx);
             PlayMusic(info.m_Music);
 
