@@ -137,10 +137,10 @@ namespace Fentafen.Reigns.Jalnenor
 			if (value > 0)
 			{
 				string dayCaption = value == 1 ? "day_sg" : "day_pl";
-				// If localisation is unavailable, loc is null and only the number with its line
-				// break is shown.
-				string loc = LocalisationUtil.LocalisationManager.Ref()?.GetGeneralLoc(dayCaption)?.GetValue();
-				m_YearInPowerText.text = $"{value}\n<size=80%>{loc}";
+				// If localisation is unavailable, daySuffix is null and only the number with its
+				// line break is shown.
+				string daySuffix = LocalisationUtil.LocalisationManager.Ref()?.GetGeneralLoc(dayCaption)?.GetValue();
+				m_YearInPowerText.text = $"{value}\n<size=80%>{daySuffix}";
 			}
 			else
 			{

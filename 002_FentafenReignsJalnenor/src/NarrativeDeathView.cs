@@ -74,7 +74,7 @@ namespace Fentafen.Reigns.Jalnenor
             if (m_WideBlend != wideBlend)
             {
                 m_WideBlend = wideBlend;
-                var xLimit = ((Component)m_PortraitCanvas.transform.parent).GetRT().sizeDelta.x;
+                var xLimit = m_PortraitCanvas.transform.parent.GetRT().sizeDelta.x;
                 // Width blends from 1080 to the parent's width, e.g. blend 0.5 with a 1920 parent
                 // gives 1500.
                 var targetWidth = Mathf.Lerp(1080f, xLimit, m_WideBlend);

@@ -77,7 +77,7 @@ namespace Fentafen.Reigns.Jalnenor
             m_TooltipCoroutine = StartCoroutine(Tooltip_Coroutine(headerType));
         }
 
-        private void HeaderButton_Clicked(UIClickable arg0)
+        private void HeaderButton_Clicked(UIClickable button)
         {
             m_CompendiumVM.Ref?.Open();
         }
