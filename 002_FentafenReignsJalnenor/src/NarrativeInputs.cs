@@ -173,8 +173,8 @@ namespace Fentafen.Reigns.Jalnenor
 						{
 							// A selection needs a known EventSystem and a pointer not over UI. A
 							// null result makes no selection.
-							var eventSystem = EventSystem.current.Ref()?.IsPointerOverGameObject();
-							if (eventSystem == false)
+							var isPointerOverUI = EventSystem.current.Ref()?.IsPointerOverGameObject();
+							if (isPointerOverUI == false)
 							{
 								m_Results.m_SelectedZone = m_Results.m_Zone;
 							}

@@ -23,14 +23,14 @@ namespace Fentafen.Reigns.Jalnenor
             if (m_NarrativeInputs.Ref == null)
                 return config.Red("No Game Inputs");
             
-            var raw = m_NarrativeInputs.Ref.Zone;
+            var zone = m_NarrativeInputs.Ref.Zone;
             // The zone is active only while on Left or Right; every other zone, and its position,
             // is shown grey.
-            bool active = raw == CardSelectionZones.Left || raw == CardSelectionZones.Right;
+            bool active = zone == CardSelectionZones.Left || zone == CardSelectionZones.Right;
 
             var rawPosition = m_NarrativeInputs.Ref.Position;
             m_Output.Append("Card Position: ");
-            m_Output.Append(active ? config.Green($"{raw}") : config.Grey($"{raw}"));
+            m_Output.Append(active ? config.Green($"{zone}") : config.Grey($"{zone}"));
             m_Output.Append(" | ");
             m_Output.Append(active ? config.Green($"{rawPosition:F2}") : config.Grey($"{rawPosition:F2}"));
             m_Output.AppendLine();
@@ -40,9 +40,9 @@ namespace Fentafen.Reigns.Jalnenor
             m_Output.AppendLine();
 
             bool selected = m_NarrativeInputs.Ref.HasSelection;
-            var selectedRaw = m_NarrativeInputs.Ref.SelectedZone;
+            var selectedZone = m_NarrativeInputs.Ref.SelectedZone;
             m_Output.Append(config.Bold("Selected: "));
-            m_Output.Append(selected ? config.Green($"{selectedRaw}") : config.Grey($"{selectedRaw}"));
+            m_Output.Append(selected ? config.Green($"{selectedZone}") : config.Grey($"{selectedZone}"));
             m_Output.AppendLine();
 
             m_Output.Append(config.Bold("Last Interaction: "));
