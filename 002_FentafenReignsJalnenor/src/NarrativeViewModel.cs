@@ -532,8 +532,9 @@ namespace Fentafen.Reigns.Jalnenor
         {
             ViewSnapshot bearer = null;
             int bearerType = (int)nd.bearerType[nodeIndex];
-            // 132 is compared against the raw bearer type index from the node data.
-            if (bearerType == 132) // companion
+            // BearerType.companion is compared against the raw bearer type index from the node
+            // data.
+            if (bearerType == (int)BearerType.companion) // companion
             {
                 List<int> knownCompanions = new(1);
                 for (int i = 0; i < GameModel.CurrentContext.companions.Length; i++)
@@ -582,8 +583,8 @@ namespace Fentafen.Reigns.Jalnenor
                 
             }
 
-            // 31 is treated as the death bearer for this check.
-            bool isDeath = bearerType == 31;
+            // BearerType.end is treated as the death bearer for this check.
+            bool isDeath = bearerType == (int)BearerType.end;
 
             BearerData.BearerVisual bearerVisual = GameModel.BearerData.BearerVisuals[bearerType];
             string bearerVariation = nd.bearerVariation[nodeIndex];
@@ -701,7 +702,7 @@ namespace Fentafen.Reigns.Jalnenor
             List<int> indices = new List<int>();
             // The 134 bearer slots are scanned by a fixed bound, so context.bearer must hold at
             // least 134 entries.
-            for (int i = 0; i < 134; i++)
+            for (int i = 0; i < ReignsConstants.bearerCount; i++)
             {
                 if (context.bearer[i].value > 0)
                 {
