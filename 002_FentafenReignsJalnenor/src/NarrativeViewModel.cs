@@ -124,9 +124,9 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 // The previous zone is kept so drag events fire only on a transition out of a real
                 // zone; a change away from None raises neither DragStarted nor DragEnded.
-                CardSelectionZones currentState = CardZone.Value;
+                CardSelectionZones previousZone = CardZone.Value;
                 CardZone.Value = NarrativeInputs.Zone;
-                if (currentState != CardSelectionZones.None)
+                if (previousZone != CardSelectionZones.None)
                 {
                     switch (CardZone.Value)
                     {
@@ -142,9 +142,9 @@ namespace Fentafen.Reigns.Jalnenor
                 }
             }
 
-            CardSelectionZones inputXState = NarrativeInputs.SelectedZone;
+            CardSelectionZones selectedZone = NarrativeInputs.SelectedZone;
 
-            if (inputXState is CardSelectionZones.Left or CardSelectionZones.Right)
+            if (selectedZone is CardSelectionZones.Left or CardSelectionZones.Right)
             {
                 // On an end (death) card the first left/right swipe is deferred by 0.75 seconds
                 // instead of applied at once; IsDeathTransition reports true during that wait. The
@@ -163,11 +163,11 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             // Handle swift-footed swipe selection (no input detected, use cached state)
-            inputXState = DeedEffectManager.SwiftFootedSelection;
+            selectedZone = DeedEffectManager.SwiftFootedSelection;
             // A forced selection from DeedEffectManager is only taken when the player made no
             // left/right selection this frame. It counts towards swipes_forced and is cleared
             // after use so it applies to one card only.
-            if (inputXState is CardSelectionZones.Left or CardSelectionZones.Right)
+            if (selectedZone is CardSelectionZones.Left or CardSelectionZones.Right)
             {
                 GameModel.CurrentContext.IncrementCustomVarValue(CustomType.deedeffect_swift_footed_count, 1);
                 DoSelection(DeedEffectManager.SwiftFootedSelection);
@@ -312,22 +312,22 @@ namespace Fentafen.Reigns.Jalnenor
             Refresh(newIndex);
         }
 
-        private void MakeChoice(CardSelectionZones inputXState)
+        private void MakeChoice(CardSelectionZones selectedZone)
         {
-            if (inputXState == CardSelectionZones.Centre || inputXState == CardSelectionZones.None)
+            if (selectedZone == CardSelectionZones.Centre || selectedZone == CardSelectionZones.None)
             {
                 return;
             }
 
-            bool inputIsLeft = inputXState == CardSelectionZones.Left;
+            bool inputIsLeft = selectedZone == CardSelectionZones.Left;
 
-            GameModel.RecordChoice(inputXState);
+            GameModel.RecordChoice(selectedZone);
 
             NodeLoc nodeLoc = LocalisationManager.GetNodeLoc(GameModel.CurrentNodeIndex);
             // If current node doesn't have narration corresponding to the user's choice
             ChoiceMade?.Invoke(!nodeLoc.HasNarration(inputIsLeft));
 
-            SwipeDirectionSet?.Invoke(inputXState);
+            SwipeDirectionSet?.Invoke(selectedZone);
 
             // GetNextNode returns -1 when the game is over; Refresh is skipped because there is no
             // node to show.
@@ -356,7 +356,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
 
             int nodeIndex = GameModel.CurrentNodeIndex;
-            NodeData nd = NodeManager.nodeData;
+            NodeData nodeData = NodeManager.nodeData;
 
             string narration = ProcessNarrativeText(GameModel.CurrentNarration[LocalisationUtil.CurrentLanguageIndex]);
             CurrentNarration.Value = narration;
@@ -364,7 +364,7 @@ namespace Fentafen.Reigns.Jalnenor
             NodeLoc nodeLoc = LocalisationManager.GetNodeLoc(GameModel.CurrentNodeIndex);
             ProcessQuestion(nodeLoc);
 
-            ViewSnapshot bearerInfo = GameModel.CurrentGame.Snapshot ?? GetBearer(nd, nodeIndex);
+            ViewSnapshot bearerInfo = GameModel.CurrentGame.Snapshot ?? GetBearer(nodeData, nodeIndex);
 
             bool isDeath = bearerInfo.bearer == BearerType.end;
 
@@ -393,9 +393,9 @@ namespace Fentafen.Reigns.Jalnenor
             {
                 return;
             }
-            NodeData nd = NodeManager.nodeData;
+            NodeData nodeData = NodeManager.nodeData;
 
-            ViewSnapshot bearerInfo = GetBearer(nd, nodeIndex);
+            ViewSnapshot bearerInfo = GetBearer(nodeData, nodeIndex);
 
             BearerData.BearerVisual visual = GameModel.BearerData.BearerVisuals[(int)bearerInfo.bearer];
 
@@ -765,12 +765,12 @@ namespace Fentafen.Reigns.Jalnenor
             textValue = TextUtil.ProcessCurrentGender(textValue, IsCurrentBearerMale());
 
             var bearersToReplace = NameUtil.GetBearersToReplaceInString(textValue);
-            foreach (var ele in bearersToReplace)
+            foreach (var bearerToReplace in bearersToReplace)
             {
                 // A fresh name is generated for each bearer placeholder on every call, so the same
                 // text can show different names across refreshes.
-                textValue = NameUtil.DoNameReplacement(textValue, ele,
-                    GetName((int)ele, "")[LocalisationUtil.CurrentLanguageIndex]);
+                textValue = NameUtil.DoNameReplacement(textValue, bearerToReplace,
+                    GetName((int)bearerToReplace, "")[LocalisationUtil.CurrentLanguageIndex]);
             }
 
             return textValue;
