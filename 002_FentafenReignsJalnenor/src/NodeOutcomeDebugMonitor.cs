@@ -113,9 +113,9 @@ namespace Fentafen.Reigns.Jalnenor
                 _ => null,
             };
 
-            // Header types 2 to 5 are the four shown; a " | " separator goes before each one after
-            // the first.
-            for (var i = 2; i <= 5; i++) {
+            // Header types human to monster are the four shown; a " | " separator goes before each
+            // one after the first.
+            for (var i = (int)HeaderType.human; i <= (int)HeaderType.monster; i++) {
                 var type = (HeaderType)i;
                 var name = config.Bold($"{type}");
                 // context comes from the same model whose node index passed the check above, so it
@@ -124,7 +124,7 @@ namespace Fentafen.Reigns.Jalnenor
                 var outcome = Colourise(config, value, false);
                 var outcomeValue = GetHeaderOutcome(type, outcomeElements, config);
 
-                m_Output.Append(i > 2 ? config.Grey(" | ") : "");
+                m_Output.Append(i > (int)HeaderType.human ? config.Grey(" | ") : "");
                 m_Output.Append($"{name} {outcome}{outcomeValue}");
             }
             m_Output.AppendLine();
