@@ -45,8 +45,8 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
         public float percentNodesLocked;
 
-        public bool[] poolIDs = new bool[1277];
-        public List<int> poolIDNumbers = new List<int>(1277);
+        public bool[] poolIDs = new bool[ReignsConstants.nodeCount];
+        public List<int> poolIDNumbers = new List<int>(ReignsConstants.nodeCount);
         public int poolIDsTotal;
         public float poolIDsPercent;
         public List<int> IDsNeverInPool = new List<int>();
@@ -81,9 +81,9 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             // Merges each snapshot into a running union: once an ID has been in any pool it stays
             // true. The pool passed in must hold at least as many entries as poolIDs, or indexing
             // throws.
-            for (int a = 0; a < poolIDs.Length; a++)
+            for (int nodeID = 0; nodeID < poolIDs.Length; nodeID++)
             {
-                poolIDs[a] |= pool[a];
+                poolIDs[nodeID] |= pool[nodeID];
             }
         }
 
@@ -119,10 +119,10 @@ namespace Fentafen.Reigns.Jalnenor.Automation
                 deathTypeCount.Add($"{deathGroup.Key} : {deathGroup.Value}");
             }
             List<string> allBearers = new List<string>();
-            for (int a = 0; a < Scaffold.Constants.Node.MAX_NODES; a++)
+            for (int nodeID = 0; nodeID < Scaffold.Constants.Node.MAX_NODES; nodeID++)
             {
-                if (nodeManager.nodeData.bearerType[a] == BearerType.anyone)
-                    allBearers.Add(nodeManager.nodeData.bearerVariation[a]);
+                if (nodeManager.nodeData.bearerType[nodeID] == BearerType.anyone)
+                    allBearers.Add(nodeManager.nodeData.bearerVariation[nodeID]);
             }
             // Compares distinct death IDs seen against distinct variations of Random-bearer nodes,
             // collected from the first MAX_NODES slots of node data.
@@ -130,11 +130,11 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
             
             objectivesCompleted.Clear();
-            int[] objs = gameModel.CurrentGame.ObjectivesState;
-            for (int a = 0; a < objs.Length; a++)
+            int[] objectiveStates = gameModel.CurrentGame.ObjectivesState;
+            for (int objectiveIndex = 0; objectiveIndex < objectiveStates.Length; objectiveIndex++)
             {
-                if (objs[a] == Types.Objectives.State.Complete)
-                    objectivesCompleted.Add(locMan.GetObjectiveLoc(a).GetTitle());
+                if (objectiveStates[objectiveIndex] == Types.Objectives.State.Complete)
+                    objectivesCompleted.Add(locMan.GetObjectiveLoc(objectiveIndex).GetTitle());
             }
             objectiveSummary = $"{objectivesCompleted.Count} / {gameModel.ObjectiveData.ObjectiveCount}";
 
@@ -160,10 +160,10 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             this.outcome = outcome;
             // poolIDNumbers is appended to without being cleared, so calling this method again
             // repeats every pooled ID.
-            for (int a = 0; a < poolIDs.Length; a++)
+            for (int nodeID = 0; nodeID < poolIDs.Length; nodeID++)
             {
-                if (poolIDs[a])
-                    poolIDNumbers.Add(a);
+                if (poolIDs[nodeID])
+                    poolIDNumbers.Add(nodeID);
             }
 
             int[] locks = gameModel.CurrentGame.NodeLocks;
@@ -210,16 +210,16 @@ namespace Fentafen.Reigns.Jalnenor.Automation
                 decisionPerDeathMin = decisionsPerDeathList.Min();
                 decisionPerDeathMax = decisionsPerDeathList.Max();
                 decisionPerDeathAvg = decisionsPerDeathList.Average();
-                List<double> variance = new List<double>();
-                foreach (int num in decisionsPerDeathList)
+                List<double> squaredDeviations = new List<double>();
+                foreach (int decisions in decisionsPerDeathList)
                 {
                     // Population variance, dividing by the count rather than count minus one. For
                     // [2, 0, 1]: average 1, squared deviations 1, 1, 0, variance 0.667, standard
                     // deviation about 0.816.
-                    double va = (num - decisionPerDeathAvg);
-                    variance.Add(va * va);
+                    double deviation = (decisions - decisionPerDeathAvg);
+                    squaredDeviations.Add(deviation * deviation);
                 }
-                decisionPerDeathVariance = variance.Average();
+                decisionPerDeathVariance = squaredDeviations.Average();
                 // The square root goes through float, so the result carries single precision only.
                 decisionPerDeathStdDev = Mathf.Sqrt((float)decisionPerDeathVariance);
             }

@@ -184,17 +184,17 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             var csv = new CsvWriter();
             
             //Totals
-            var reigns = m_Reigns.SelectMany(reign => reign.stepData).ToArray();
-            var nodes = reigns.Where(step => step.TypeAsEnum == DataStep.Types.Node).ToArray();
-            var combats = reigns.Where(step => step.TypeAsEnum == DataStep.Types.Combat).ToArray();
-            var deaths = reigns.Where(step => step.TypeAsEnum == DataStep.Types.Death).Select(step => step.DeathID).ToArray();
-            var interReigns = reigns.Where(step => step.TypeAsEnum == DataStep.Types.InterReign).ToArray();
+            var allSteps = m_Reigns.SelectMany(reign => reign.stepData).ToArray();
+            var nodes = allSteps.Where(step => step.TypeAsEnum == DataStep.Types.Node).ToArray();
+            var combats = allSteps.Where(step => step.TypeAsEnum == DataStep.Types.Combat).ToArray();
+            var deaths = allSteps.Where(step => step.TypeAsEnum == DataStep.Types.Death).Select(step => step.DeathID).ToArray();
+            var interReigns = allSteps.Where(step => step.TypeAsEnum == DataStep.Types.InterReign).ToArray();
             
             //Reigns
-            var runLength = interReigns.Select(step => int.Parse(step.RunLength)).ToArray();
-            var minRun = runLength.Length > 0 ? runLength.Min() : 0;
-            var maxRun = runLength.Length > 0 ? runLength.Max() : 0;
-            var averageRun = runLength.Length > 0 ? runLength.Average() : 0.0d;
+            var runLengths = interReigns.Select(step => int.Parse(step.RunLength)).ToArray();
+            var minRun = runLengths.Length > 0 ? runLengths.Min() : 0;
+            var maxRun = runLengths.Length > 0 ? runLengths.Max() : 0;
+            var averageRun = runLengths.Length > 0 ? runLengths.Average() : 0.0d;
             
             //Deaths
             var allDeaths = EnumHelper.GetValues<DeathType>(EnumHelper.SortModes.AsGroup)
@@ -224,10 +224,10 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             var totalUnseenDeaths = allUnseenDeaths.Length;
 
             //Interreigns
-            var deedRatings = interReigns.Select(step => step.MultipliedScoreAsInt).ToArray();
-            var minScore = deedRatings.Length > 0 ? deedRatings.Min() : 0;
-            var maxScore = deedRatings.Length > 0 ? deedRatings.Max() : 0;
-            var averageScore = deedRatings.Length > 0 ? deedRatings.Average() : 0.0d;
+            var scores = interReigns.Select(step => step.MultipliedScoreAsInt).ToArray();
+            var minScore = scores.Length > 0 ? scores.Min() : 0;
+            var maxScore = scores.Length > 0 ? scores.Max() : 0;
+            var averageScore = scores.Length > 0 ? scores.Average() : 0.0d;
             
             //Combats
             var allCombats = combatManager.AllCombats.Select(combat => combat.Id).OrderBy(combatID => combatID);
@@ -369,7 +369,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
             // IDs 0 and 1 are skipped. Every ID from 2 to 1276 gets a row even if it was never
             // seen, so unseen nodes appear with zero counts.
-            for (var nodeID = 2; nodeID < 1277; nodeID++)
+            for (var nodeID = 2; nodeID < ReignsConstants.nodeCount; nodeID++)
             {
                 var nodeEntries = nodes.Where(step => step.NodeIDAsInt == nodeID).ToArray();
                 var totalTimesNodeSeen = nodeEntries.Length;
@@ -414,7 +414,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             
             csv.AddRow("Index", "Bearer ID", "Met", "Intro Complete");
 
-            for (var bearerID = 2; bearerID < 134; bearerID++)
+            for (var bearerID = 2; bearerID < ReignsConstants.bearerCount; bearerID++)
             {
                 // Only node steps are counted, so this is the number of cards shown by this
                 // bearer, not the number of distinct meetings.
@@ -449,7 +449,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             csv.AddRow("Deed ID", "Deed Name", "Selected", "1 Starred", "2 Starred", "3 Starred");
             // Deed indices 2 to 52 are exported, and every one gets a row even if it was never
             // selected.
-            for (var deedIndex = 2; deedIndex < 53; deedIndex++)
+            for (var deedIndex = 2; deedIndex < ReignsConstants.objectiveCount; deedIndex++)
             {
                 var deedID = (ObjectiveType)deedIndex;
                 // One inter-reign step can hold up to three deeds. Each step counts once for every
@@ -495,13 +495,13 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             {
                 // The combat ID is compared directly with the step's bearer enum, because combat
                 // steps record their combat in the bearer field.
-                var combat = combats.Where(combat => combat.BearerIDAsEnum == combatID).ToArray().Count();
+                var timesFought = combats.Where(step => step.BearerIDAsEnum == combatID).ToArray().Count();
 
                 csv.AddRow
                 (
                     $"{(int)combatID}",
                     $"{combatID}",
-                    $"{combat}"
+                    $"{timesFought}"
                 );
             }
             
@@ -515,7 +515,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             csv.AddRow("Index", "Custom Var ID", "Value");
             // Custom variable indices 2 to 537 are read from the current context, so the values
             // are those at export time, after the last reign.
-            for (var customVarIndex = 2; customVarIndex < 538; customVarIndex++)
+            for (var customVarIndex = 2; customVarIndex < ReignsConstants.customCount; customVarIndex++)
             {
                 // Every index in the range is cast and read even if it has no named enum member.
                 // Such rows show the bare number as their ID.

@@ -26,7 +26,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
         [SerializeField]
         private List<TextAsset> m_RawDirectives;
-        int[] m_Directives = new int[1277];
+        int[] m_Directives = new int[ReignsConstants.nodeCount];
 
         [SerializeField]
         int m_Seed = -1;
@@ -57,7 +57,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
         ServiceRef<ObjectiveSelectionViewModel> m_ObjectiveSelectionVM;
 
         AutomatedTestDataStore m_DataStore;
-        readonly int[] m_PreviousDecision = new int[1277];
+        readonly int[] m_PreviousDecision = new int[ReignsConstants.nodeCount];
         Coroutine m_RunCoroutine;
         int m_GameCount;
         int m_CurrentSeed;
@@ -119,8 +119,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
         {
             // Must match the size of m_PreviousDecision, since both are indexed by node index. A
             // node index of 1277 or more throws here and in HandleNarrative.
-            int m = 1277;
-            m_Directives = new int[m];
+            m_Directives = new int[ReignsConstants.nodeCount];
             foreach (var asset in m_RawDirectives)
             {
                 string[] lines = asset.text.Split('\n');
@@ -129,21 +128,21 @@ namespace Fentafen.Reigns.Jalnenor.Automation
                     string trimmed = line.Trim();
                     if (trimmed.Length == 0)
                         continue;
-                    bool replaceWith1 = trimmed.EndsWith("+");
-                    int val;
+                    bool forceYes = trimmed.EndsWith("+");
+                    int nodeIndex;
                     string key = trimmed;
                     // Every non-empty line must end in a one-character marker: "+" sets the node
                     // to always yes, anything else to always no. The number before it is the node
-                    // index, so "42+" forces yes on node 42. If the parse fails, val is 0 and node
+                    // index, so "42+" forces yes on node 42. If the parse fails, nodeIndex is 0 and node
                     // 0 gets the directive.
-                    int.TryParse(key.Substring(0, key.Length - 1), out val);
+                    int.TryParse(key.Substring(0, key.Length - 1), out nodeIndex);
                     // A later asset overrides an earlier one for the same node. Assets are read in
                     // list order, so the last one listed wins.
-                    if (m_Directives[val] != 0)
+                    if (m_Directives[nodeIndex] != 0)
                     {
                         Log.Warning("There are conflicting directives caused by " + asset.name + " and a previous directive. Value will be overwritten by new directive");
                     }
-                    m_Directives[val] = replaceWith1 ? 1 : -1;
+                    m_Directives[nodeIndex] = forceYes ? 1 : -1;
                 }
             }
         }
@@ -407,9 +406,9 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             int[] deedIds = GameModel.CurrentGame.ActiveDeedIDs.ToArray();
             // ElementAtOrDefault gives 0 for a missing slot, so fewer than three active deeds
             // yield objective value 0.
-            ObjectiveType o1 = (ObjectiveType)deedIds.ElementAtOrDefault(0);
-            ObjectiveType o2 = (ObjectiveType)deedIds.ElementAtOrDefault(1);
-            ObjectiveType o3 = (ObjectiveType)deedIds.ElementAtOrDefault(2);
+            ObjectiveType deed1ID = (ObjectiveType)deedIds.ElementAtOrDefault(0);
+            ObjectiveType deed2ID = (ObjectiveType)deedIds.ElementAtOrDefault(1);
+            ObjectiveType deed3ID = (ObjectiveType)deedIds.ElementAtOrDefault(2);
 
             var interReignVM = Services.Get<InterReignViewModel>();
 
@@ -425,9 +424,9 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
             int length = GameModel.CurrentGame.LastPopulatedLegacy.ReignLength;
             int totalDays = GameModel.CurrentContext.GetCustomVarValue(CustomType.IN_CUSTOMTYPE_TOTALDAYS);
-            var step1 = new DataStep(DataStep.Types.InterReign);
-            step1.PopulateInterReign(GameModel,o1,o2,o3, length,  GameModel.CurrentContext.NumBearersMet, score, multiplier, totalDays);
-            m_DataStore.LogStep(step1);
+            var interReignStep = new DataStep(DataStep.Types.InterReign);
+            interReignStep.PopulateInterReign(GameModel,deed1ID,deed2ID,deed3ID, length,  GameModel.CurrentContext.NumBearersMet, score, multiplier, totalDays);
+            m_DataStore.LogStep(interReignStep);
 
 
             // Continue past InterReign
@@ -570,10 +569,10 @@ namespace Fentafen.Reigns.Jalnenor.Automation
                 bearerType = GameModel.CurrentGame.Snapshot.bearer;
             }
 
-            var step0 = new DataStep(DataStep.Types.Node);
-            step0.PopulateNodeState(curNode, bearerType, bearerVariation, pickYes);
-            step0.PopulateGameState(GameModel);
-            m_DataStore.LogStep(step0);
+            var nodeStep = new DataStep(DataStep.Types.Node);
+            nodeStep.PopulateNodeState(curNode, bearerType, bearerVariation, pickYes);
+            nodeStep.PopulateGameState(GameModel);
+            m_DataStore.LogStep(nodeStep);
 
             m_DataStore.LogNodeID(curNode);
             // When there is no bearer type, the bearer trait is recorded in its place.
