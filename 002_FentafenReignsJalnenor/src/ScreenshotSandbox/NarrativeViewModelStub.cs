@@ -264,12 +264,12 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 				else
 				{
 					// Try and find a variation
-					Sprite[] spriteVariations = Array.FindAll(bearer.SpriteVariation, ele => ele.name.RemoveSuffix("Sprite").Split('-').Contains(variation));
+					Sprite[] spriteVariations = Array.FindAll(bearer.SpriteVariation, sprite => sprite.name.RemoveSuffix("Sprite").Split('-').Contains(variation));
 
 					if (spriteVariations.Length == 0 && bearerNodeType == BearerType.end)
 					{
 						// Try just death
-						spriteVariations = Array.FindAll(bearer.SpriteVariation, ele => ele.name.RemoveSuffix("Sprite").Split('_', StringSplitOptions.RemoveEmptyEntries).Last().Contains(variation));
+						spriteVariations = Array.FindAll(bearer.SpriteVariation, sprite => sprite.name.RemoveSuffix("Sprite").Split('_', StringSplitOptions.RemoveEmptyEntries).Last().Contains(variation));
 					}
 
 					if (spriteVariations.Length != 0)
@@ -478,7 +478,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 		{
 			List<int> bearers = new List<int>();
 			// Every bearer ID from 0 to 133 counts as present, whatever the context.
-			for (int i = 0; i < 134; i++)
+			for (int i = 0; i < ReignsConstants.bearerCount; i++)
 			{
 				bearers.Add(i);
 			}

@@ -60,14 +60,14 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 
 		private void Init()
 		{
-			var objectiveManager = Services.Get<ObjectiveSelectionViewModel>();
+			var objectiveSelectionVM = Services.Get<ObjectiveSelectionViewModel>();
 
 			// Selects three fixed objectives from the 53 slots before the narrative starts.
-			var selection = new bool[53];
+			var selection = new bool[ReignsConstants.objectiveCount];
 			selection[22] = true;
 			selection[11] = true;
 			selection[39] = true;
-			objectiveManager.SetSelection(selection);
+			objectiveSelectionVM.SetSelection(selection);
 
 			m_StateMachine.ChangeState(AppStates.Narrative);
 		}
@@ -93,7 +93,7 @@ namespace Fentafen.Reigns.Jalnenor.ScreenshotSandbox
 			Time.timeScale = 32f;
 
 			int minNodeID = 2;
-			int maxNodeID = 1277;
+			int maxNodeID = ReignsConstants.nodeCount;
 
 			foreach (SupportedLanguages languageID in EnumHelper.GetValues<SupportedLanguages>())
 			{
