@@ -60,11 +60,11 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
         private void Update()
         {
-            var mgmRef = m_MinigameManager.Ref;
-            if (mgmRef == null)
+            var minigameManager = m_MinigameManager.Ref;
+            if (minigameManager == null)
                 return;
 
-            if (mgmRef.State != MinigameManager.CombatStates.Running)
+            if (minigameManager.State != MinigameManager.CombatStates.Running)
                 return;
 
             HandleControls();

@@ -119,20 +119,20 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
         private void StartFlying()
         {
-            MinigameManager mm = MinigameManager;
+            MinigameManager minigameManager = MinigameManager;
             CombatView view = this.MinigameManager.View;
 
             m_Wings.SetActive(true);
             Vector3 scale = m_Wings.transform.localScale;
 
             m_Wings.transform.DOScale(Vector3.zero, 0);
-            m_Wings.transform.DOScale(scale, mm.FractionOfTickToSeconds(0.2f));
+            m_Wings.transform.DOScale(scale, minigameManager.FractionOfTickToSeconds(0.2f));
 
             Vector2 animationPosition = view.GetFooterCell(Column.Index).GetLocalPosition(transform.parent.GetRT());
             int rowsPassed = Cell.Index;
 
             // Half a tick per remaining row: with 6 rows from row 2 that is 4 × 0.5 = 2 ticks.
-            float animationTime = mm.FractionOfTickToSeconds((mm.View.NumRows - rowsPassed) * 0.5f);
+            float animationTime = minigameManager.FractionOfTickToSeconds((minigameManager.View.NumRows - rowsPassed) * 0.5f);
             transform.DOLocalMove(animationPosition, animationTime)
                 .SetEase(Ease.Linear) 
                 .OnComplete(() => 

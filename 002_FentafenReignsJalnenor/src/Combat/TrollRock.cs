@@ -40,18 +40,18 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
         public void Init(int column1ID, int column2ID)
         {
-            var mgm = m_MinigameManager.Ref;
-            var view = mgm.View;
+            var minigameManager = m_MinigameManager.Ref;
+            var view = minigameManager.View;
 
-            var t1 = view.GetCellTransform(column1ID, 0);
-            var t2 = view.GetCellTransform(column2ID, 0);
-            var start1 = RectTransformHelper.GetLocalPosition(t1, transform.parent.GetRT());
-            var start2 = RectTransformHelper.GetLocalPosition(t2, transform.parent.GetRT());
+            var headerCell1 = view.GetCellTransform(column1ID, 0);
+            var headerCell2 = view.GetCellTransform(column2ID, 0);
+            var start1 = RectTransformHelper.GetLocalPosition(headerCell1, transform.parent.GetRT());
+            var start2 = RectTransformHelper.GetLocalPosition(headerCell2, transform.parent.GetRT());
 
-            var tf1 = view.GetFooterCell(column1ID);
-            var tf2 = view.GetFooterCell(column2ID);
-            var end1 = RectTransformHelper.GetLocalPosition(tf1, transform.parent.GetRT());
-            var end2 = RectTransformHelper.GetLocalPosition(tf2, transform.parent.GetRT());
+            var footerCell1 = view.GetFooterCell(column1ID);
+            var footerCell2 = view.GetFooterCell(column2ID);
+            var end1 = RectTransformHelper.GetLocalPosition(footerCell1, transform.parent.GetRT());
+            var end2 = RectTransformHelper.GetLocalPosition(footerCell2, transform.parent.GetRT());
 
             // Averaging the two cells centres the rock between the columns; for adjacent columns
             // it falls on their shared edge.
@@ -59,7 +59,7 @@ namespace Fentafen.Reigns.Jalnenor.Combat
             var end = (end1 + end2) * 0.5f;
 
             // DurationInTicks is passed as a tick fraction, so the flight lasts three full ticks.
-            var flightTime = mgm.FractionOfTickToSeconds(DurationInTicks);
+            var flightTime = minigameManager.FractionOfTickToSeconds(DurationInTicks);
             transform.localPosition = start;
             transform.rotation = Quaternion.Euler(0, 0, -1);
             transform.DOLocalMove(end, flightTime)
