@@ -303,26 +303,26 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
       // The sign gives the spin direction from the side the hero comes from. If it is zero, the
       // hero did not move horizontally and no spin is played.
-      float invert = Mathf.Sign(transform.position.x - m_Column.transform.position.x);
-      if (invert == 0.0f)
+      float spinDirection = Mathf.Sign(transform.position.x - m_Column.transform.position.x);
+      if (spinDirection == 0.0f)
       {
         return;
       }
 
       if (newColumn.Index == 3)
       {
-        invert = -1.0f;
+        spinDirection = -1.0f;
       }
 
       // 10% chance of a full spin, 40% of a small punch rotation, and 50% of no flourish.
       float rand = UnityEngine.Random.value;
       if (rand < 0.1f)
       {
-        Shaker.transform.DORotate(new Vector3(0, 0, 360.0f * invert), MinigameManager.FractionOfTickToSeconds(0.7f), RotateMode.FastBeyond360);
+        Shaker.transform.DORotate(new Vector3(0, 0, 360.0f * spinDirection), MinigameManager.FractionOfTickToSeconds(0.7f), RotateMode.FastBeyond360);
       }
       else if (rand <  0.5f)
       {
-        Shaker.transform.DOPunchRotation(new Vector3(0, 0, 20.0f * invert), MinigameManager.FractionOfTickToSeconds(0.6f), 1, 0.0f);
+        Shaker.transform.DOPunchRotation(new Vector3(0, 0, 20.0f * spinDirection), MinigameManager.FractionOfTickToSeconds(0.6f), 1, 0.0f);
       }
     }
 

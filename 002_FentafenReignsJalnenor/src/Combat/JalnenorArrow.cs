@@ -27,10 +27,10 @@ namespace Fentafen.Reigns.Jalnenor.Combat
             _manager = Services.Get<MinigameManager>();
 
             var direction = _manager.View.Monster.transform.position - _manager.View.Jalnenor.transform.position;
-            var angel = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+            var angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
             // Runs once in Start, so the lerp moves only a small step of the way towards the
             // target angle rather than fully aiming.
-            var newRotation = Mathf.LerpAngle(transform.eulerAngles.z, angel, Time.deltaTime * 5f);
+            var newRotation = Mathf.LerpAngle(transform.eulerAngles.z, angle, Time.deltaTime * 5f);
             transform.rotation = Quaternion.Euler(0, 0, newRotation);
 
             // Speed is a tick fraction, so a larger value makes a slower arrow.

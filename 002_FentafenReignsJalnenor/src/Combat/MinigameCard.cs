@@ -395,12 +395,12 @@ namespace Fentafen.Reigns.Jalnenor.Combat
             Vector2 cellPosition = cell.transform.GetLocalPosition(transform.parent.GetRT());
             float timeFactor = 0;
 
-            Sequence seq1 = DOTween.Sequence().SetLink(gameObject);
+            Sequence sequence = DOTween.Sequence().SetLink(gameObject);
             float speedFactor = 0;
 
             // 0.6 of a tick, shorter than the tick so the card settles before the next move.
             float time = MinigameManager.FractionOfTickToSeconds(1 + speedFactor - 0.4f);
-            seq1.Insert(timeFactor, transform.DOLocalMove(cellPosition, time)
+            sequence.Insert(timeFactor, transform.DOLocalMove(cellPosition, time)
                 .SetEase(Ease.OutQuad));
         }
 

@@ -424,25 +424,25 @@ namespace Fentafen.Reigns.Jalnenor.Combat
 
 		private void RegisterCVars()
 		{
-			if (Services.Get<ICVarManager>(false) is not { } cvar)
+			if (Services.Get<ICVarManager>(false) is not { } cvarManager)
 			{
 				return;
 			}
 
 			// The accessibility speed is limited to 0.75..1, so it slows the beat by at most a
 			// quarter.
-			cvar.Register(new FloatCVar("combat_speed", this, "Combat speed for accessibility", () => m_AccessibilitySpeedFactor, value => m_AccessibilitySpeedFactor = value, new FloatRange(0.75f, 1f)));
-			cvar.Register(new BoolCVar("combat_skip", this, "Combat skip for accessibility", () => m_SkipCombat, value => m_SkipCombat = value));
+			cvarManager.Register(new FloatCVar("combat_speed", this, "Combat speed for accessibility", () => m_AccessibilitySpeedFactor, value => m_AccessibilitySpeedFactor = value, new FloatRange(0.75f, 1f)));
+			cvarManager.Register(new BoolCVar("combat_skip", this, "Combat skip for accessibility", () => m_SkipCombat, value => m_SkipCombat = value));
 		}
 
 		private void UnregisterCVars()
 		{
-			if (Services.Get<ICVarManager>(false) is not { } cvar)
+			if (Services.Get<ICVarManager>(false) is not { } cvarManager)
 			{
 				return;
 			}
 
-			cvar.UnregisterAll(this);
+			cvarManager.UnregisterAll(this);
 		}
 	}
 }
