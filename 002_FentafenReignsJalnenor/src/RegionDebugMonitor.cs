@@ -21,14 +21,14 @@ namespace Fentafen.Reigns.Jalnenor
         {
             m_Output.Clear();
             var context = Services.Get<IGameModel>(false)?.CurrentContext;
-            var location = Services.Get<LocationManager>(false);
+            var locationManager = Services.Get<LocationManager>(false);
 
             // These warnings do not stop the output; the sections below still print, with null
             // parts left blank.
             if (context == null) {
                 m_Output.AppendLine(config.Red("No Context"));
             }
-            if (location == null) {
+            if (locationManager == null) {
                 m_Output.AppendLine(config.Red("No Location Manager"));
             }
 
@@ -41,26 +41,26 @@ namespace Fentafen.Reigns.Jalnenor
         private void GetLocation(Config config)
         {
             var context = Services.Get<IGameModel>(false)?.CurrentContext;
-            var location = Services.Get<LocationManager>(false);
+            var locationManager = Services.Get<LocationManager>(false);
 
             m_Output.AppendLine("Location:");
             m_Output.AppendLine($"  Node: {context?.location}");
-            m_Output.AppendLine($"  Current: {location?.Location}");
+            m_Output.AppendLine($"  Current: {locationManager?.Location}");
             m_Output.AppendLine();
         }
 
         private void GetRegion(Config config)
         {
             var context = Services.Get<IGameModel>(false)?.CurrentContext;
-            var region = Services.Get<RegionManager>(false);
+            var regionManager = Services.Get<RegionManager>(false);
 
             // A missing region manager shows each name as a red "None", then wrapped in green as
             // well.
-            var regionName = region?.RegionName ?? config.Error("None");
-            var cityName = region?.CityName ?? config.Error("None");
-            var townName = region?.TownName ?? config.Error("None");
-            var villageName = region?.VillageName ?? config.Error("None");
-            var riverName = region?.RiverName ?? config.Error("None");
+            var regionName = regionManager?.RegionName ?? config.Error("None");
+            var cityName = regionManager?.CityName ?? config.Error("None");
+            var townName = regionManager?.TownName ?? config.Error("None");
+            var villageName = regionManager?.VillageName ?? config.Error("None");
+            var riverName = regionManager?.RiverName ?? config.Error("None");
 
             m_Output.AppendLine("Region:");
             // The bracketed value is the context's id, shown so it can be compared with the

@@ -43,8 +43,8 @@ namespace Fentafen.Reigns.Jalnenor
 		/// </summary>
 		public void SelectRegion(Context context)
 		{
-			int r = Random.Range(0, m_Regions.Length);
-			RegionData region = m_Regions[r];
+			int regionIndex = Random.Range(0, m_Regions.Length);
+			RegionData region = m_Regions[regionIndex];
 			// Range with ints leaves out the upper bound; an empty list gives 0, which later
 			// resolves to no name.
 			int city = Random.Range(0, region.CityNameIDs.Count);
@@ -52,7 +52,7 @@ namespace Fentafen.Reigns.Jalnenor
 			int village = Random.Range(0, region.VillageNameIDs.Count);
 			int river = Random.Range(0, region.RiverNameIDs.Count);
 
-			context.region = r;
+			context.region = regionIndex;
 			context.regionCity = city;
 			context.regionTown = town;
 			context.regionVillage = village;

@@ -38,12 +38,12 @@ namespace Fentafen.Reigns.Jalnenor
             (transform as RectTransform).GetLocalCorners(bounds);
             float minX = bounds[0].x;
             float maxX = bounds[3].x;
-            float minZ = bounds[0].y;
-            float maxZ = bounds[1].y;
+            float minY = bounds[0].y;
+            float maxY = bounds[1].y;
 
             for (int i = 0; i < m_Stars.Length; ++i)
             {
-                var position = new Vector3(Mathf.Lerp(minX, maxX, Random.value), Mathf.Lerp(minZ, maxZ, Random.value), 0.0f);
+                var position = new Vector3(Mathf.Lerp(minX, maxX, Random.value), Mathf.Lerp(minY, maxY, Random.value), 0.0f);
                 var star = GameObject.Instantiate(m_StarTemplate, transform, false);
                 star.transform.localPosition = position;
                 star.gameObject.SetActive(true);
@@ -62,8 +62,8 @@ namespace Fentafen.Reigns.Jalnenor
                 // Each star's position offsets its noise sample so stars pulse out of step;
                 // m_Scale sets how far apart neighbours' samples sit.
                 float x = position.x * m_Scale + time;
-                float z = position.y * m_Scale + time;
-                float noiseValue = Mathf.PerlinNoise(x, z);
+                float y = position.y * m_Scale + time;
+                float noiseValue = Mathf.PerlinNoise(x, y);
                 float scale = Mathf.Lerp(m_Size.Min, m_Size.Max, noiseValue);
                 m_Stars[i].transform.localScale = new Vector3(scale, scale, 1.0f);
             }
