@@ -52,7 +52,7 @@ namespace Fentafen.Reigns.Jalnenor
         private void Start()
         {
             m_UIComponent.Selectable.IsSelectedChanged += IsSelectedChanged;
-            ((UnityEvent<UIToggleable, bool>)m_UIComponent.Toggleable.IsToggledChanged).AddListener((UIToggleable clickable, bool isToggled) => IsToggledChanged(isToggled));
+            m_UIComponent.Toggleable.IsToggledChanged.AddListener((UIToggleable toggleable, bool isToggled) => IsToggledChanged(isToggled));
         }
 
         public void SetNodeState(SongPuzzleViewModel.SongPuzzleProgress progress)

@@ -70,21 +70,21 @@ namespace Fentafen.Reigns.Jalnenor
                     // The array index is cast to TintType, so tints has to be ordered like the
                     // enum.
                     var type = (TintType)i;
-                    var val = context.tints[i];
-                    if (val <= 0) {
+                    var tintValue = context.tints[i];
+                    if (tintValue <= 0) {
                         continue;
                     }
 
                     var name = type.ToString();
-                    var value = val.ToString().PadLeft(5);
+                    var value = tintValue.ToString().PadLeft(5);
                     // 7 and over is red, 4 to 6 yellow, 1 to 3 green.
-                    var col = val switch {
+                    var colouredValue = tintValue switch {
                         >= 7 => config.Red(value),
                         >= 4 => config.Yellow(value),
                         _ => config.Green(value)
                     };
 
-                    m_Output.Append(col);
+                    m_Output.Append(colouredValue);
                     m_Output.Append(" ");
                     m_Output.Append(name);
                     m_Output.AppendLine();

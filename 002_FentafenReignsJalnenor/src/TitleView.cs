@@ -73,12 +73,12 @@ namespace Fentafen.Reigns.Jalnenor
 
         private void RaiseCurtain()
         {
-            var curtain = Services.Get<CurtainManager>();
+            var curtainManager = Services.Get<CurtainManager>();
 	        var seq = DG.Tweening.DOTween.Sequence();
-	        var p = Services.Get<DesignerVarsComponent>().GameFeel.Curtain;
-	        seq.InsertCallback(p.MainMenuDelay, () =>
+	        var curtainParams = Services.Get<DesignerVarsComponent>().GameFeel.Curtain;
+	        seq.InsertCallback(curtainParams.MainMenuDelay, () =>
 	        {
-				curtain.Raise(false);
+				curtainManager.Raise(false);
 	        });
         }
 

@@ -105,8 +105,8 @@ namespace Fentafen.Reigns.Jalnenor
 
         private void ShowDeedImage(Sprite sprite, Action onFlip)
         {
-            var dm = Services.Get<DeedEffectManager>();
-            var model = dm.Get((ObjectiveType)m_ObjectiveIndex);
+            var deedEffectManager = Services.Get<DeedEffectManager>();
+            var model = deedEffectManager.Get((ObjectiveType)m_ObjectiveIndex);
             // Unlike the review card, this assumes the deed always has an effect model.
             ObjectiveFrame objectiveFrame = model.Parameters.frame;
 
