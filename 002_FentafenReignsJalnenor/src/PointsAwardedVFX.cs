@@ -19,7 +19,7 @@ public class PointsAwardedVFX : MonoBehaviour
     /// </summary>
     public void Trigger(int score, Transform parentTransform)
     {
-        var deedData = GameFeel.FooterDeedScore;
+        var scoreParameters = GameFeel.FooterDeedScore;
         
         string _scoreText = score.ToString();
 
@@ -52,19 +52,19 @@ public class PointsAwardedVFX : MonoBehaviour
         var _sequence = DOTween.Sequence();
 
         //Start fading in
-        float _delayTimerCounter = deedData.scoreDelayTime;
+        float _delayTimerCounter = scoreParameters.scoreDelayTime;
         // Timeline: delay, fade in while moving down, hold, fade out, then destroy; e.g. delay
         // 0.2, in 0.3, hold 1, out 0.5 ends at 2.0.
-        _sequence.Insert(_delayTimerCounter, m_TMPro.DOFade(1, deedData.scoreFadeInTime));
+        _sequence.Insert(_delayTimerCounter, m_TMPro.DOFade(1, scoreParameters.scoreFadeInTime));
 
         //Start y movement
-        _sequence.Insert(_delayTimerCounter, transform.DOMoveY(transform.position.y - deedData.scoreYTravelDistance, deedData.scoreFadeInTime));
+        _sequence.Insert(_delayTimerCounter, transform.DOMoveY(transform.position.y - scoreParameters.scoreYTravelDistance, scoreParameters.scoreFadeInTime));
 
         //Start fade out
-        _delayTimerCounter+= deedData.scoreFadeInTime + deedData.scoreHoldTime;
-        _sequence.Insert(_delayTimerCounter, m_TMPro.DOFade(0, deedData.scoreFadeOutTime));
+        _delayTimerCounter+= scoreParameters.scoreFadeInTime + scoreParameters.scoreHoldTime;
+        _sequence.Insert(_delayTimerCounter, m_TMPro.DOFade(0, scoreParameters.scoreFadeOutTime));
 
-        _delayTimerCounter += deedData.scoreFadeOutTime;
+        _delayTimerCounter += scoreParameters.scoreFadeOutTime;
 
         //Kill gameObject
         _sequence.InsertCallback(_delayTimerCounter, () =>

@@ -58,10 +58,10 @@ namespace Fentafen.Reigns.Jalnenor {
 		/// first one.
 		/// </summary>
 		public void Reset() {
-			foreach (Transform transform in m_Icons) {
-				transform.gameObject.SetActive(false);
+			foreach (Transform icon in m_Icons) {
+				icon.gameObject.SetActive(false);
 			}
-			// Here transform is this component's own transform, not the loop variable above.
+			// Here transform is this component's own transform, not an icon from the loop above.
 			transform.localPosition = m_LuteStart.localPosition;
 			Color stringColor = m_Strings[0].color;
 			stringColor.a = 0f;
@@ -123,12 +123,12 @@ namespace Fentafen.Reigns.Jalnenor {
 		/// <summary>
 		/// All icons are hidden first, so an unknown ID leaves none showing and plays no voice.
 		/// </summary>
-		IEnumerator SetHeaderIcons(string icons, string dialogue, BearerType bearerType) {
-			foreach (Transform transform in m_Icons) {
-				transform.gameObject.SetActive(false);
+		IEnumerator SetHeaderIcons(string iconsID, string dialogue, BearerType bearerType) {
+			foreach (Transform icon in m_Icons) {
+				icon.gameObject.SetActive(false);
 			}
 
-			var headerSprites = m_HeaderSprites.FirstOrDefault(x => x.ID == icons);
+			var headerSprites = m_HeaderSprites.FirstOrDefault(x => x.ID == iconsID);
 			if (headerSprites == null) {
 				yield break;
 			}
