@@ -72,11 +72,11 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         private bool ExecuteIDs(IConsoleManager console, Command command)
         {
-            foreach (var songs in m_GameModel.Ref.SongPuzzleData.type.Distinct().ToArray())
+            foreach (var songPuzzleType in m_GameModel.Ref.SongPuzzleData.type.Distinct().ToArray())
             {
-                if (songs != SongPuzzleType.all && (int)songs != 0)
+                if (songPuzzleType != SongPuzzleType.all && (int)songPuzzleType != 0)
                 {
-                    console.Print($"{songs.ToString()} - ({(int)songs})");
+                    console.Print($"{songPuzzleType.ToString()} - ({(int)songPuzzleType})");
                 }
             }
 
@@ -118,17 +118,17 @@ namespace Fentafen.Reigns.Jalnenor
                 var answerValues = m_GameModel.Ref.SongPuzzleData.answer[i].values;
                 if (answerValues.Length <= 0) continue;
                 
-                var e = answerValues.RandomElement();
+                var answer = answerValues.RandomElement();
 
                 // Only Deaths and Objects answers change state; other answer types leave the game
                 // unchanged for that puzzle.
-                switch (e.type)
+                switch (answer.type)
                 {
                     case AnswerType.Death:
-                        m_GameModel.Ref.CurrentGame.DeathsMet[e.id] = true;
+                        m_GameModel.Ref.CurrentGame.DeathsMet[answer.id] = true;
                         break;
                     case AnswerType.Deed:
-                        m_GameModel.Ref.CurrentGame.ObjectivesState[e.id] = 1;
+                        m_GameModel.Ref.CurrentGame.ObjectivesState[answer.id] = 1;
                         break;
                 }
             }
@@ -162,15 +162,15 @@ namespace Fentafen.Reigns.Jalnenor
                 var answerValues = m_GameModel.Ref.SongPuzzleData.answer[i].values;
                 if (answerValues.Length <= 0) continue;
                 
-                var e = answerValues.RandomElement();
+                var answer = answerValues.RandomElement();
 
-                switch (e.type)
+                switch (answer.type)
                 {
                     case AnswerType.Death:
-                        m_GameModel.Ref.CurrentGame.DeathsMet[e.id] = true;
+                        m_GameModel.Ref.CurrentGame.DeathsMet[answer.id] = true;
                         break;
                     case AnswerType.Deed:
-                        m_GameModel.Ref.CurrentGame.ObjectivesState[e.id] = 1;
+                        m_GameModel.Ref.CurrentGame.ObjectivesState[answer.id] = 1;
                         break;
                 }
             }

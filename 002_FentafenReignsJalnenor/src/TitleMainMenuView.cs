@@ -67,10 +67,10 @@ namespace Fentafen.Reigns.Jalnenor
 
             if (Application.isMobilePlatform)
             {
-                var platform = m_PlatformManager.Ref;
+                var platformManager = m_PlatformManager.Ref;
                 // Shown if the platform allows either logging in or showing achievements; a
                 // missing platform manager counts as neither.
-                bool showPlatformButton = (platform?.CanLogIn ?? false) | (platform?.CanShowAchievementsUI ?? false);
+                bool showPlatformButton = (platformManager?.CanLogIn ?? false) | (platformManager?.CanShowAchievementsUI ?? false);
                 m_AchievementsButton.Ref()?.gameObject.SetActive(showPlatformButton);
             }
             else
@@ -131,18 +131,18 @@ namespace Fentafen.Reigns.Jalnenor
 
         private void AchievementsButton_Clicked()
         {
-            var pManager = Services.Get<IPlatformManager>();
-            if (pManager == null)
+            var platformManager = Services.Get<IPlatformManager>();
+            if (platformManager == null)
                 return;
 
             // The first press logs in when needed; achievements open only once logged in.
-            if (pManager.IsLoggedIn)
+            if (platformManager.IsLoggedIn)
             {
-                pManager.ShowAchievementsUI();
+                platformManager.ShowAchievementsUI();
             }
             else
             {
-                pManager.LogIn(true);
+                platformManager.LogIn(true);
             }
         }
 
