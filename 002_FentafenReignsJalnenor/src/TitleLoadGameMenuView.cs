@@ -193,7 +193,7 @@ namespace Fentafen.Reigns.Jalnenor
             }
         }
 
-        private void SaveSlotInfo_Changed(SavesManager.SlotInfo[] obj)
+        private void SaveSlotInfo_Changed(SavesManager.SlotInfo[] slotInfo)
         {
             // A change arriving while hidden is skipped, since the next showing syncs anyway.
             if (gameObject.activeInHierarchy)

@@ -142,8 +142,8 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public void CreateNewGame(int slotID)
         {
-            IAppManager manager = m_AppManager.Ref;
-            if (manager == null)
+            IAppManager appManager = m_AppManager.Ref;
+            if (appManager == null)
             {
                 return;
             }
@@ -156,18 +156,18 @@ namespace Fentafen.Reigns.Jalnenor
 
             savesManager.CreateSlot(slotID);
 
-            manager.LoadGame(slotID);
+            appManager.LoadGame(slotID);
         }
 
         public void LoadGame(int slotID)
         {
-            IAppManager manager = m_AppManager.Ref;
-            if (manager == null)
+            IAppManager appManager = m_AppManager.Ref;
+            if (appManager == null)
             {
                 return;
             }
 
-            manager.LoadGame(slotID);
+            appManager.LoadGame(slotID);
         }
 
         public void DeleteGame(int slotID)

@@ -60,12 +60,12 @@ namespace Fentafen.Reigns.Jalnenor
 		{
 			// Ref() is applied before taking gameObject, so a view that is missing or not a
 			// Component reports "No View" instead of throwing.
-			var gameObject = (view as Component).Ref()?.gameObject;
-			if (gameObject == null)
+			var viewObject = (view as Component).Ref()?.gameObject;
+			if (viewObject == null)
 				m_Output.Append(config.Red($" (No View)"));
-			else if (gameObject.activeSelf && !gameObject.activeInHierarchy)
+			else if (viewObject.activeSelf && !viewObject.activeInHierarchy)
 				m_Output.Append(config.Grey($" (View Deactivated by Parent)"));
-			else if (!gameObject.activeSelf)
+			else if (!viewObject.activeSelf)
 				m_Output.Append(config.Grey($" (View)"));
 			else
 				m_Output.Append(config.Green($" (View)"));
