@@ -126,8 +126,8 @@ namespace Fentafen.Reigns.Jalnenor
 			data.WriteDataArray("ContextHistory", m_ContextHistory.Select((c) => c.Serialise()));
 			data.WriteIntArray("NodePath", m_NodePath);
 			data.WriteIntArray("ChoicesMade", m_ChoicesMade.Select((e) => (int)e));
-			var objs = SerialisationUtil.Objectives_BoolArrayToEnumArray(m_ObjectivesComplete);
-			data.WriteEnumArray("ObjectivesComplete", objs);
+			var completedObjectives = SerialisationUtil.Objectives_BoolArrayToEnumArray(m_ObjectivesComplete);
+			data.WriteEnumArray("ObjectivesComplete", completedObjectives);
 			data.WriteDataArray("GeneratedBearerValues", m_GeneratedBearers.Values.Select((c) => c.Serialise()));
 			data.WriteStringArray("GeneratedBearerKeys", m_GeneratedBearers.Keys.ToArray());
 			return data;
@@ -147,9 +147,9 @@ namespace Fentafen.Reigns.Jalnenor
 			hasAll &= data.TryReadDataArray("ContextHistory", out var history);
 			foreach (var contextData in history)
 			{
-				Context data1 = new Context();
-				data1.Deserialise(contextData);
-				m_ContextHistory.Add(data1);
+				Context historyContext = new Context();
+				historyContext.Deserialise(contextData);
+				m_ContextHistory.Add(historyContext);
 			}
 
 			hasAll &= data.TryReadIntArray("NodePath", out var nodePath);
@@ -174,7 +174,7 @@ namespace Fentafen.Reigns.Jalnenor
 				m_GeneratedBearers.Add(keyState, state);
 			}
 
-			Array.Resize(ref m_ObjectivesComplete, 53);
+			Array.Resize(ref m_ObjectivesComplete, ReignsConstants.objectiveCount);
 
 			return hasAll;
 		}
@@ -190,7 +190,7 @@ namespace Fentafen.Reigns.Jalnenor
 			m_ContextHistory = new List<Context>(32);
 			m_NodePath = new List<int>(32);
 			m_ChoicesMade = new List<ChoiceType>(32);
-			m_ObjectivesComplete = new bool[53];
+			m_ObjectivesComplete = new bool[ReignsConstants.objectiveCount];
 			m_ContextHistory = new List<Context> { m_ActiveContext };
 		}
 

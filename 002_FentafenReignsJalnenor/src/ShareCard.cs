@@ -65,8 +65,8 @@ namespace Fentafen.Reigns.Jalnenor {
             ResetText(daysText, m_DaysText, color);
             m_DeathImage.sprite = deathSprite;
             m_DeathImage.SetColour(new Color(0,0,0,1));
-            foreach (ShareCardObjective obj in m_Objectives) {
-                obj.Hide();
+            foreach (ShareCardObjective objective in m_Objectives) {
+                objective.Hide();
             }
             m_ThemeImage.gameObject.SetActive(false);
             m_Feel = m_GameFeel.Ending;
@@ -89,10 +89,10 @@ namespace Fentafen.Reigns.Jalnenor {
                 return titles;
             }
 
-            var loc = Services.Get<LocalisationManager>(false);
+            var localisationManager = Services.Get<LocalisationManager>(false);
             for (int i = 0; i < viewModel.Selection.Length; ++i) {
                 int objectiveIndex = viewModel.Selection[i].index;
-                ObjectiveLoc objective = loc.GetObjectiveLoc(objectiveIndex);
+                ObjectiveLoc objective = localisationManager.GetObjectiveLoc(objectiveIndex);
                 titles.Add(objective.GetTitle());
             }
 

@@ -225,9 +225,9 @@ namespace Fentafen.Reigns.Jalnenor
                 // reading m_MapNodes.Count, which is past the end.
                 int nodeIndex = i;
                 
-                var loc = Services.Get<LocalisationManager>();
+                var localisationManager = Services.Get<LocalisationManager>();
                 
-                GeneralLoc nodeLoc = loc.GetGeneralLoc(m_MapNodes[i].locKey);
+                GeneralLoc nodeLoc = localisationManager.GetGeneralLoc(m_MapNodes[i].locKey);
                         
                 // Nodes only become clickable after the intro finishes. The GeneralLoc is fetched
                 // now, but its text is read at click time.
