@@ -120,20 +120,20 @@ namespace Fentafen.Reigns.Jalnenor
         public int MostRecentSlotID
         {
             get {
-                DateTime ts = DateTime.MinValue;
-                int rst = -1;
+                DateTime latestTimestamp = DateTime.MinValue;
+                int mostRecentSlotID = -1;
 
                 for(int i = 0, count = NumSlots; i < count; ++i)
                 {
                     var current = m_SaveSlotsManager.Ref.GetTimestamp(i);
-                    if(current != null && current > ts)
+                    if(current != null && current > latestTimestamp)
                     {
-                        ts = current.Value;
-                        rst = i;
+                        latestTimestamp = current.Value;
+                        mostRecentSlotID = i;
                     }
                 }
 
-                return rst;
+                return mostRecentSlotID;
             }
         }
 
@@ -318,13 +318,13 @@ namespace Fentafen.Reigns.Jalnenor
         {
             // Reputation shown in the slot picker comes from the Rulers custom variable of the
             // active reign.
-            var rep = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.reputation);
-            var lvl = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.level);
+            var reputation = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.reputation);
+            var level = state.ActiveReign.ActiveContext.GetCustomVarValue(CustomType.level);
 
             return new SlotMetadata()
             {
-                Level = lvl,
-                Reputation = rep,
+                Level = level,
+                Reputation = reputation,
             };
         }
 

@@ -280,15 +280,14 @@ namespace Fentafen.Reigns.Jalnenor
             if (masterControl != null)
                 m_MasterControl.Set(masterControl[0] > 0.5f, masterControl[1]);
 
-            var result8 = result & data.TryReadFloatArray("musicControl", out var musicControl);
+            result &= data.TryReadFloatArray("musicControl", out var musicControl);
             if (musicControl != null)
             {
                 m_MusicControl.Set(musicControl[0] > 0.5f, musicControl[1]);
                 // Ambient shares music's stored setting.
                 m_AmbientControl.Set(musicControl[0] > 0.5f, musicControl[1]);
             }
-            var result6 = result8 &
-            data.TryReadFloatArray("sfxControl", out var sfxControl);
+            result &= data.TryReadFloatArray("sfxControl", out var sfxControl);
             if (sfxControl != null)
             {
                 m_SfxControl.Set(sfxControl[0] > 0.5f, sfxControl[1]);
@@ -296,11 +295,10 @@ namespace Fentafen.Reigns.Jalnenor
                 m_UIControl.Set(sfxControl[0] > 0.5f, sfxControl[1]);
             }
 
-            var result9 = result6 &
-            data.TryReadFloatArray("voiceControl", out var voiceControl);
+            result &= data.TryReadFloatArray("voiceControl", out var voiceControl);
             if (voiceControl != null)
                 m_VoiceControl.Set(voiceControl[0] > 0.5f, voiceControl[1]);
-            return result9;
+            return result;
         }
 
         float GetMasterVolume()
