@@ -302,16 +302,16 @@ namespace Fentafen.Reigns.Jalnenor
 			if (m_SummaryView.FeatherViews.Count == 0)
 				return;
 
-			FeatherView _CandleView = m_SummaryView.FeatherViews[m_SummaryView.FeatherViews.Count - 1];
+			FeatherView _FeatherView = m_SummaryView.FeatherViews[m_SummaryView.FeatherViews.Count - 1];
 
             Sequence _Sequence = DOTween.Sequence();
 
             float _Time = 0.0f;
             float _Duration = 1.0f;
 
-            _Sequence.Insert (_Time, _CandleView.transform.DOPunchRotation (new Vector3 (0.0f, 0.0f, 15.0f), _Duration * 0.3f, 10, 1.0f));
-            _Sequence.Insert (_Time, _CandleView.transform.DOScale (Vector3.one * 1.5f, _Duration));
-            _Sequence.Insert (_Time, _CandleView.CandleCanvasGroup.DOFade (0.0f, _Duration));
+            _Sequence.Insert (_Time, _FeatherView.transform.DOPunchRotation (new Vector3 (0.0f, 0.0f, 15.0f), _Duration * 0.3f, 10, 1.0f));
+            _Sequence.Insert (_Time, _FeatherView.transform.DOScale (Vector3.one * 1.5f, _Duration));
+            _Sequence.Insert (_Time, _FeatherView.CandleCanvasGroup.DOFade (0.0f, _Duration));
 
             _Time += _Duration;
 
@@ -319,8 +319,8 @@ namespace Fentafen.Reigns.Jalnenor
             // counted until then.
             _Sequence.InsertCallback (_Time, () =>
             {
-				m_SummaryView.FeatherViews.Remove (_CandleView);
-				Destroy (_CandleView.gameObject);
+				m_SummaryView.FeatherViews.Remove (_FeatherView);
+				Destroy (_FeatherView.gameObject);
 			});
 		}
 

@@ -348,14 +348,14 @@ namespace Fentafen.Reigns.Jalnenor
             var objectiveSelectionVM = Services.Get<ObjectiveSelectionViewModel>();
             var deedEffectManager = Services.Get<DeedEffectManager>();
 
-            List<int> starredThisRun = deedEffectManager.ObjectivesThreeStarredThisRun;
+            List<int> threeStarredThisRun = deedEffectManager.ObjectivesThreeStarredThisRun;
             List<int> twoStarredThisRun = deedEffectManager.ObjectivesTwoStarredThisRun;
 
             int stars = 1;
 
             // Three stars wins over two if an index is in both lists; any other deed gets one
             // star.
-            if (starredThisRun.Contains(m_ObjectiveCardView.ObjectiveIndex))
+            if (threeStarredThisRun.Contains(m_ObjectiveCardView.ObjectiveIndex))
             {
                 stars = 3;
             }
