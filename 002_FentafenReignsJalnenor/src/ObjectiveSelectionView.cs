@@ -428,24 +428,24 @@ namespace Fentafen.Reigns.Jalnenor
 
 			yield return new WaitForSeconds(m_GameFeel.BackgroundRevealPause);
 
-			string flavourText, buttonText;
+			string flavourKey, buttonKey;
 			if (m_ViewModel.Selection.Length == 1)
 			{
-				flavourText = "deed_choice_screen_text_onboarding";
-				buttonText = "deed_choice_screen_button_onboarding";
+				flavourKey = "deed_choice_screen_text_onboarding";
+				buttonKey = "deed_choice_screen_button_onboarding";
 			}
 			else
 			{
-				flavourText = "deed_choice_screen_text";
-				buttonText = "deed_choice_screen_button";
+				flavourKey = "deed_choice_screen_text";
+				buttonKey = "deed_choice_screen_button";
 			}
 
-			var text = NameUtil.NameFromKeyword(flavourText);
-			m_FlavourTMP.text = text[LocalisationUtil.CurrentLanguageIndex];
+			var flavourTexts = NameUtil.NameFromKeyword(flavourKey);
+			m_FlavourTMP.text = flavourTexts[LocalisationUtil.CurrentLanguageIndex];
 			m_FlavourTMP.DOFade(1.0f, 1.0f);
 
-			var text2 = NameUtil.NameFromKeyword(buttonText);
-			m_AcceptButtonTMP.text = text2[LocalisationUtil.CurrentLanguageIndex];
+			var buttonTexts = NameUtil.NameFromKeyword(buttonKey);
+			m_AcceptButtonTMP.text = buttonTexts[LocalisationUtil.CurrentLanguageIndex];
 
 			string rerollText = NameUtil.NameFromKeyword("redraw_text")[LocalisationUtil.CurrentLanguageIndex];
 			// Same label rule as OnRerollComplete; both places must stay in sync.

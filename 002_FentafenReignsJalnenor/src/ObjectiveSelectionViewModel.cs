@@ -136,7 +136,7 @@ namespace Fentafen.Reigns.Jalnenor
                 return;
             }
 
-            for (int i = 0; i < 53; ++i)
+            for (int i = 0; i < ReignsConstants.objectiveCount; ++i)
             {
                 if (activeDeeds[i])
                 {
@@ -165,7 +165,7 @@ namespace Fentafen.Reigns.Jalnenor
             // - availablePreferredDeeds : Incomplete deeds listed as preferred in the designer vars
             // - availableDeeds          : Other incomplete deeds
             // - availableThreeStarredDeeds : Completed deeds
-            for (int i = 0; i < 53; ++i)
+            for (int i = 0; i < ReignsConstants.objectiveCount; ++i)
             {
                 // Deeds still in the Collectible state are never offered.
                 if (_model.Ref.ObjectiveData.valid[i] && _model.Ref.CurrentGame.ObjectivesState[i] != (int)ObjectiveState.Collectible)
@@ -314,7 +314,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         private void GetNewRerolls(List<SelectionData> results)
         {
-            for (int i = 0; i < 53; ++i)
+            for (int i = 0; i < ReignsConstants.objectiveCount; ++i)
             {
                 if (_model.Ref.ObjectiveData.valid[i] && _model.Ref.CurrentGame.ObjectivesState[i] != (int)ObjectiveState.Collectible)
                 {
