@@ -186,7 +186,7 @@ namespace Fentafen.Reigns.Jalnenor
 
         public int GetNumAvailablePuzzles()
         {
-            int num = 0;
+            int numAvailable = 0;
             
             int[] puzzleStates = m_GameModel.Ref.CurrentGame.SongPuzzleState;
             int[] puzzleLockState = m_GameModel.Ref.CurrentGame.SongPuzzleLockState;
@@ -196,11 +196,11 @@ namespace Fentafen.Reigns.Jalnenor
                 if (puzzleStates[i] == (int)SongPuzzleProgress.Available &&
                     puzzleLockState[i] == 0)
                 {
-                    ++num;
+                    ++numAvailable;
                 }
             }
 
-            return num;
+            return numAvailable;
         }
 
         #endregion // Set / Get
@@ -242,8 +242,8 @@ namespace Fentafen.Reigns.Jalnenor
                 case SongPuzzleState.Deeds:
                 {
                     //Wrong answer
-                    int[] solvabilityValues = GetValidAnswerIndices();
-                    if (solvabilityValues.Contains(SelectedCarouselItemIndex) == false)
+                    int[] validAnswerIndices = GetValidAnswerIndices();
+                    if (validAnswerIndices.Contains(SelectedCarouselItemIndex) == false)
                     {
                         SongPuzzleStep = m_GameModel.Ref.SongPuzzleData.fail[SongPuzzleStep];
                         failed = true;
@@ -270,8 +270,8 @@ namespace Fentafen.Reigns.Jalnenor
                 case SongPuzzleState.Death:
                 {
                     //Wrong answer
-                    int[] solvabilityValues = GetValidAnswerIndices();
-                    if (solvabilityValues.Contains(SelectedCarouselItemIndex) == false)
+                    int[] validAnswerIndices = GetValidAnswerIndices();
+                    if (validAnswerIndices.Contains(SelectedCarouselItemIndex) == false)
                     {
                         SongPuzzleStep = m_GameModel.Ref.SongPuzzleData.fail[SongPuzzleStep];
                         failed = true;
