@@ -185,15 +185,15 @@ namespace Fentafen.Reigns.Jalnenor
 
             // Cards left from a previous showing are destroyed from both lists before the state is
             // reset.
-            foreach (RunReviewCard crd in m_RunReviewCards)
+            foreach (RunReviewCard card in m_RunReviewCards)
             {
-                GameObject.Destroy(crd.gameObject);
+                GameObject.Destroy(card.gameObject);
             }
             m_RunReviewCards.Clear();
 
-            foreach (RunReviewCard crd in m_UnpackedRunReviewCards)
+            foreach (RunReviewCard card in m_UnpackedRunReviewCards)
             {
-                GameObject.Destroy(crd.gameObject);
+                GameObject.Destroy(card.gameObject);
             }
             m_UnpackedRunReviewCards.Clear();
 
@@ -213,9 +213,9 @@ namespace Fentafen.Reigns.Jalnenor
         /// </summary>
         public void Hide(Action onComplete)
         {
-            foreach (RunReviewCard crd in m_UnpackedRunReviewCards)
+            foreach (RunReviewCard card in m_UnpackedRunReviewCards)
             {
-                GameObject.Destroy(crd.gameObject);
+                GameObject.Destroy(card.gameObject);
             }
             m_UnpackedRunReviewCards.Clear();
 
@@ -276,26 +276,26 @@ namespace Fentafen.Reigns.Jalnenor
             RunRecordEntry twoStarRecord = record.RunRecordEntries.Where(e => e.type == RunRecordType.TwoStar).Where(e => e.id == card.ObjectiveCard.ObjectiveIndex).FirstOrDefault();
             RunRecordEntry threeStarRecord = record.RunRecordEntries.Where(e => e.type == RunRecordType.ThreeStar).Where(e => e.id == card.ObjectiveCard.ObjectiveIndex).FirstOrDefault();
 
-            string buffer = card.ObjectiveDescription;
+            string summaryText = card.ObjectiveDescription;
 
             // For zero stars, or any other count, the plain objective description is kept.
             switch (card.StarsAfterUnpack)
             {
                 case 1:
                     //find one star entry
-                    buffer = ParseSummaryText(oneStarRecord, card);
+                    summaryText = ParseSummaryText(oneStarRecord, card);
                     break;
                 case 2:
                     //find two star entry
-                    buffer = ParseSummaryText(twoStarRecord, card);
+                    summaryText = ParseSummaryText(twoStarRecord, card);
                     break;
                 case 3:
                     //find three star entry
-                    buffer = ParseSummaryText(threeStarRecord, card);
+                    summaryText = ParseSummaryText(threeStarRecord, card);
                     break;
             }
 
-            m_CardDescriptionTMP.text = buffer;
+            m_CardDescriptionTMP.text = summaryText;
         }
 
         private string ParseSummaryText(RunRecordEntry record, RunReviewCard card)
@@ -314,16 +314,16 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> days = m_InterReignVM.Ref.GetRunRecordEntries(RunReviewCard.RunReviewCardType.RunLength);
             if(days.Count > 0)
             {
-                RunReviewCard dayCrd = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
-                dayCrd.transform.position = m_SpawnPoint.position;
-                dayCrd.transform.localScale =  new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
-                dayCrd.ObjectiveCard.ShowStarRating(false);
-                dayCrd.ObjectiveCard.SetFrame(ObjectiveFrame.Bronze);
-                dayCrd.ObjectiveCard.SetCardImage(m_RunLengthSprite);
-                dayCrd.CardType = RunReviewCard.RunReviewCardType.RunLength;
-                dayCrd.SetDays(legacy.ReignLength);
-                dayCrd.RunRecordEntries = days;
-                m_RunReviewCards.Add(dayCrd);
+                RunReviewCard daysCard = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
+                daysCard.transform.position = m_SpawnPoint.position;
+                daysCard.transform.localScale =  new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
+                daysCard.ObjectiveCard.ShowStarRating(false);
+                daysCard.ObjectiveCard.SetFrame(ObjectiveFrame.Bronze);
+                daysCard.ObjectiveCard.SetCardImage(m_RunLengthSprite);
+                daysCard.CardType = RunReviewCard.RunReviewCardType.RunLength;
+                daysCard.SetDays(legacy.ReignLength);
+                daysCard.RunRecordEntries = days;
+                m_RunReviewCards.Add(daysCard);
             }
             
 
@@ -331,13 +331,13 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> unlocks = m_InterReignVM.Ref.GetRunRecordEntries(RunReviewCard.RunReviewCardType.Unlocks);
             if(unlocks.Count > 0)
             {
-                RunReviewCard unlockCrd = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
-                unlockCrd.transform.position = m_SpawnPoint.position;
-                unlockCrd.transform.localScale = new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
-                unlockCrd.ObjectiveCard.ShowStarRating(false);
-                unlockCrd.ObjectiveCard.SetFrame(ObjectiveFrame.Bronze);
-                unlockCrd.ObjectiveCard.SetCardImage(m_UnlocksSprite);
-                unlockCrd.CardType = RunReviewCard.RunReviewCardType.Unlocks;
+                RunReviewCard unlocksCard = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
+                unlocksCard.transform.position = m_SpawnPoint.position;
+                unlocksCard.transform.localScale = new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
+                unlocksCard.ObjectiveCard.ShowStarRating(false);
+                unlocksCard.ObjectiveCard.SetFrame(ObjectiveFrame.Bronze);
+                unlocksCard.ObjectiveCard.SetCardImage(m_UnlocksSprite);
+                unlocksCard.CardType = RunReviewCard.RunReviewCardType.Unlocks;
 
                 int epic = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.NEW_POINTS_EPIC);
                 int great = m_GameModel.Ref.CurrentContext.GetCustomVarValue(CustomType.NEW_POINTS_GREAT);
@@ -345,9 +345,9 @@ namespace Fentafen.Reigns.Jalnenor
                 // card's bonus number.
                 int bonusCount = unlocks.Where(e => e.type == RunRecordType.Death && e.newBonus > 0).Count();
 
-                unlockCrd.SetUnlocks(epic, great, bonusCount);
-                unlockCrd.RunRecordEntries = unlocks;
-                m_RunReviewCards.Add(unlockCrd);                
+                unlocksCard.SetUnlocks(epic, great, bonusCount);
+                unlocksCard.RunRecordEntries = unlocks;
+                m_RunReviewCards.Add(unlocksCard);                
             }
             
 
@@ -355,36 +355,36 @@ namespace Fentafen.Reigns.Jalnenor
             List<RunRecordEntry> agendas = m_InterReignVM.Ref.GetRunRecordEntries(RunReviewCard.RunReviewCardType.Theme);
             if(agendas.Count > 0)
             {
-                RunReviewCard agendaCrd = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
-                agendaCrd.transform.position = m_SpawnPoint.position;
-                agendaCrd.transform.localScale = new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
-                agendaCrd.ObjectiveCard.ShowStarRating(false);
-                agendaCrd.ObjectiveCard.SetFrame(ObjectiveFrame.Bronze);
-                agendaCrd.CardType = RunReviewCard.RunReviewCardType.Theme;
-                agendaCrd.RunRecordEntries = agendas;
-                agendaCrd.SetCardTheme();                
-                m_RunReviewCards.Add(agendaCrd);
+                RunReviewCard agendaCard = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
+                agendaCard.transform.position = m_SpawnPoint.position;
+                agendaCard.transform.localScale = new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
+                agendaCard.ObjectiveCard.ShowStarRating(false);
+                agendaCard.ObjectiveCard.SetFrame(ObjectiveFrame.Bronze);
+                agendaCard.CardType = RunReviewCard.RunReviewCardType.Theme;
+                agendaCard.RunRecordEntries = agendas;
+                agendaCard.SetCardTheme();                
+                m_RunReviewCards.Add(agendaCard);
             }
 
             //objectives
             var objectiveSelection = Scaffold.Services.Get<ObjectiveSelectionViewModel>();
-            SelectionData[] sets = objectiveSelection.Selection;
+            SelectionData[] selection = objectiveSelection.Selection;
             // Without a selection, only the run length, unlocks and agenda cards are made, and
             // each of those only if it has run record entries.
-            if (sets == null)
+            if (selection == null)
                 return; // no selection when coming in from script
 
             int i = 0;
-            foreach(SelectionData card in sets)
+            foreach(SelectionData deed in selection)
             {
-                RunReviewCard crd = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
-                crd.SetupObjectiveCard(card);             
-                crd.transform.position = m_SpawnPoint.position;
-                crd.transform.localScale = new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
-                crd.CardType = RunReviewCard.RunReviewCardType.Deed;                                
+                RunReviewCard deedCard = GameObject.Instantiate(m_RunReviewCardPrefab, m_ObjectivesParent);
+                deedCard.SetupObjectiveCard(deed);             
+                deedCard.transform.position = m_SpawnPoint.position;
+                deedCard.transform.localScale = new Vector3(m_Feel.CardIntroScale, m_Feel.CardIntroScale, 1.0f);
+                deedCard.CardType = RunReviewCard.RunReviewCardType.Deed;                                
                 //Each card per deed score, so pull out the run records of the card from the deed.
-                crd.RunRecordEntries = m_InterReignVM.Ref.GetRunRecordEntries(RunReviewCard.RunReviewCardType.Deed, crd.ObjectiveCard.ObjectiveIndex);
-                m_RunReviewCards.Add(crd);
+                deedCard.RunRecordEntries = m_InterReignVM.Ref.GetRunRecordEntries(RunReviewCard.RunReviewCardType.Deed, deedCard.ObjectiveCard.ObjectiveIndex);
+                m_RunReviewCards.Add(deedCard);
                 i++;
             }
         }
@@ -625,18 +625,18 @@ namespace Fentafen.Reigns.Jalnenor
             float cardDispersionMagnitude = 50.0f;
             float cardFanAngle = 25.0f;
             Vector3 cardDestination = m_FanHomePos.localPosition;
-            Vector3 cardDest = UnityEngine.Random.onUnitSphere * cardDispersionMagnitude;
-            cardDestination.x += cardDest.x;
-            cardDestination.y += cardDest.y;
+            Vector3 cardOffset = UnityEngine.Random.onUnitSphere * cardDispersionMagnitude;
+            cardDestination.x += cardOffset.x;
+            cardDestination.y += cardOffset.y;
 
-            float cardDir = (cardFanAngle * -0.5f) + UnityEngine.Random.Range(0.0f, cardFanAngle);
+            float cardAngle = (cardFanAngle * -0.5f) + UnityEngine.Random.Range(0.0f, cardFanAngle);
 
             Sequence cardDrop = DOTween.Sequence();
             float delay = 0.0f;
 
             cardDrop.Insert(delay, card.transform.DOLocalMove(cardDestination, ApplySpeedUp(m_Feel.CardExitTime)).SetEase(m_Feel.CardExitEase));
             cardDrop.Insert(delay, card.transform.DOScale(new Vector3(m_Feel.CardFanScale, m_Feel.CardFanScale, 1.0f), ApplySpeedUp(m_Feel.CardExitTime)).SetEase(m_Feel.CardExitScaleEase));
-            cardDrop.Insert(delay, card.transform.DORotate(new Vector3(0.0f, 0.0f, cardDir), ApplySpeedUp(m_Feel.CardExitTime), RotateMode.Fast).SetEase(m_Feel.CardExitScaleEase));
+            cardDrop.Insert(delay, card.transform.DORotate(new Vector3(0.0f, 0.0f, cardAngle), ApplySpeedUp(m_Feel.CardExitTime), RotateMode.Fast).SetEase(m_Feel.CardExitScaleEase));
             cardDrop.InsertCallback(delay + ApplySpeedUp(m_Feel.CardExitSFXDelay), () =>
             {
                 m_CardsLeavingSFX.Play();
@@ -659,9 +659,9 @@ namespace Fentafen.Reigns.Jalnenor
             m_CardAdvanceNubbin.gameObject.SetActive(false);
 
             yield return null;
-            var lang = global::NameUtil.NameFromKeyword("reputation_score_text");
-            string run_review_title = lang[LocalisationUtil.CurrentLanguageIndex];
-            m_RunReviewHeaderTMP.text = run_review_title;
+            var titleTexts = global::NameUtil.NameFromKeyword("reputation_score_text");
+            string runReviewTitle = titleTexts[LocalisationUtil.CurrentLanguageIndex];
+            m_RunReviewHeaderTMP.text = runReviewTitle;
             m_RunReviewHeaderTMP.DOFade(1.0f, ApplySpeedUp(m_Feel.TextFadeInTime));
 
             // Cards are created only after the initial pause, and before the score fades in,
@@ -846,9 +846,9 @@ namespace Fentafen.Reigns.Jalnenor
             m_RunReviewHeaderTMP.DOFade(0.0f, m_GameFeel.RunReview.TextFadeOutTime);
             m_MultiplierTMP.DOFade(0.0f, m_GameFeel.RunReview.TextFadeOutTime);
 
-            foreach (RunReviewCard crd in m_UnpackedRunReviewCards)
+            foreach (RunReviewCard card in m_UnpackedRunReviewCards)
             {
-                crd.CardCanvasGroup.DOFade(0.0f, m_GameFeel.RunReview.TextFadeOutTime);
+                card.CardCanvasGroup.DOFade(0.0f, m_GameFeel.RunReview.TextFadeOutTime);
             }
 
             // The unscaled fade-out time is waited in full before the inter-reign flow continues,
