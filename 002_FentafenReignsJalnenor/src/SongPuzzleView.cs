@@ -492,10 +492,10 @@ namespace Fentafen.Reigns.Jalnenor
 
 		private void FadeCarouselItems(float fadeTarget)
 		{
-			var carousel = m_DesignerVars.Ref.GameFeel.Carousel;
+			var carouselFeel = m_DesignerVars.Ref.GameFeel.Carousel;
 			foreach (var view in m_CarouselItems)
 			{
-				view.CardCanvasGroup.DOFade(fadeTarget, carousel.cardFadeTime);
+				view.CardCanvasGroup.DOFade(fadeTarget, carouselFeel.cardFadeTime);
 			}
 		}
 
@@ -838,8 +838,8 @@ namespace Fentafen.Reigns.Jalnenor
 			// This must run before ResetCarousel below. Some steps read the chosen item from
 			// m_CarouselItems, which is still filled because ShowNextCarousel only fades the items
 			// out.
-			var text = GetPuzzleStepLyrics();
-			m_BannerManager.Ref.RequestTutorialBanner(text);
+			var lyrics = GetPuzzleStepLyrics();
+			m_BannerManager.Ref.RequestTutorialBanner(lyrics);
 			// Set after the request; the loop below waits for the banner's dismissed event to
 			// clear it.
 			m_TutorialActive = true;
@@ -873,8 +873,8 @@ namespace Fentafen.Reigns.Jalnenor
 			{
 				// This must run before ResetCarousel below, because the default case reads the
 				// selected carousel item.
-				var text = GetPuzzleDeathLyrics();
-				m_BannerManager.Ref.RequestTutorialBanner(text);
+				var lyrics = GetPuzzleDeathLyrics();
+				m_BannerManager.Ref.RequestTutorialBanner(lyrics);
 				m_TutorialActive = true;
 			}
 			
