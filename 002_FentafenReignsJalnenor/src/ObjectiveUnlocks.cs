@@ -217,14 +217,14 @@ namespace Fentafen.Reigns.Jalnenor
 
                 // The unlock uid is used directly as an index into the icon array and the
                 // localisation table, so each deed uid must be a valid index in both.
-                Sprite _Icon = m_GameModel.Ref.ObjectiveData.deedIcon [(int)_UnlockReceived.uid];
-                ObjectiveLoc _Localised = _LocalisationManager.GetObjectiveLoc((int)_UnlockReceived.uid);
+                Sprite _Icon = m_GameModel.Ref.ObjectiveData.deedIcon [_UnlockReceived.uid];
+                ObjectiveLoc _Localised = _LocalisationManager.GetObjectiveLoc(_UnlockReceived.uid);
 
                 string _Title = _Localised.GetTitle();
                 string _Effect = _Localised.GetEffect();
                 string _Objective = _Localised.GetObjective();
 
-                _UnlockCardView.Setup (_Icon, (int)_UnlockReceived.uid, _Title, _Effect, _Objective);
+                _UnlockCardView.Setup (_Icon, _UnlockReceived.uid, _Title, _Effect, _Objective);
                 m_UnlockCards.Add (_UnlockCardView);
             }
         }
