@@ -23,8 +23,6 @@ namespace Fentafen.Reigns.Jalnenor
                 }
             }
 
-            // Tracks the previous record's year; records take the chosen monster node as their ID.
-            int nodeID = 603;
             List<Legacy> dummyData = new();
             for (int loop = 0; loop < count; loop++)
             {
@@ -44,7 +42,6 @@ namespace Fentafen.Reigns.Jalnenor
                 
                 legacy.Populate(node, year, default(DeathType), audience, feedback);
                 dummyData.Add(legacy);
-                nodeID = year;
             }
 
             return dummyData;
