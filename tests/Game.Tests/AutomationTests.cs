@@ -87,6 +87,35 @@ public class AutomationTests
 		Assert.Contains(File.ReadAllLines(second), l => l.StartsWith("Node,"));
 	}
 
+	// The inspector's settings: a day limit plays on until the total days reach it, whatever the death count, and a bias of 1
+	// always answers yes.
+	[Fact]
+	public void ADayLimitPlaysOnUntilTheDaysReachItAndABiasOfOneAnswersYes()
+	{
+		var saves = Session.NewSaves();
+		int days = 0;
+		using (var run = new Session(saves, () =>
+		{
+			Scene.BuildAutomatedTest(new string[0]);
+			var automation = UnityEngine.HeadlessHost.AllGameObjects.Select(g => g.GetComponent<Fentafen.Reigns.Jalnenor.Automation.AutomatedTesting>()).First(a => a != null);
+			foreach (var (field, value) in new (string, object)[] { ("m_UntilDeathCount", 0), ("m_UntilTotalDays", 30), ("m_DecisionBias", 1f) })
+			{
+				automation.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(automation, value);
+			}
+			var model = Services.Get<IGameModel>();
+			model.OnNodeIndexChanged += node => days = Math.Max(days, model.CurrentContext.GetTimeValue(TimeType.totaldays));
+		}))
+		{
+			RunToTheEnd(run);
+		}
+
+		Assert.True(days >= 30);
+		var steps = File.ReadAllLines(Directory.GetFiles(Path.Combine(saves, "Tests"), "*_Steps.csv", SearchOption.AllDirectories).Single());
+		var cards = steps.Select(l => l.Split(',')).Where(s => s[0] == "Node").ToList();
+		Assert.NotEmpty(cards);
+		Assert.All(cards, c => Assert.Equal("L", c[6]));
+	}
+
 	[Fact]
 	public void TheScreenshotSandboxCapturesEachNodeOnEitherSideInEachLanguage()
 	{

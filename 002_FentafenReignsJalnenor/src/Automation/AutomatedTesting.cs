@@ -231,11 +231,11 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
         bool GetChoice()
         {
-            // Gives a value in [-1, 1). With bias b the answer is yes when the value exceeds b. So
-            // a bias of 1 never says yes, -1 almost always does, and 0.5 says yes about a quarter
-            // of the time.
+            // Gives a value in [-1, 1). With bias b the answer is yes when the value exceeds -b. So
+            // a bias of 1 almost always says yes, -1 never does, and 0.5 says yes about three
+            // quarters of the time.
             float choiceValue = Random.Range(-1, 1f);
-            choiceValue -= m_DecisionBias;
+            choiceValue += m_DecisionBias;
 
             if (m_SmartExplore)
             {
@@ -258,7 +258,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
 
         /// <summary>
         /// The checks run in order: m_UntilEnd alone decides if set. Otherwise, with a day limit
-        /// set, the loop stops while total days are below that limit. Past both checks, the loop
+        /// set, the loop continues while total days are below that limit. Past both checks, the loop
         /// continues while the reign count is below m_UntilDeathCount. With the default of -1 that
         /// check fails at once.
         /// </summary>
@@ -272,7 +272,7 @@ namespace Fentafen.Reigns.Jalnenor.Automation
             {
                 if(GameModel.CurrentContext.GetTimeValue(TimeType.totaldays) < m_UntilTotalDays)
                 {
-                    return false;
+                    return true;
                 }
             }
 
