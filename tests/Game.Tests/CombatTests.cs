@@ -170,6 +170,16 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void ARotfiendBurstsAsItDiesAndTheBurstHurtsTheHero()
+	{
+		using var game = new Session(Session.NewSaves());
+		game.Type("combat rotfiend");
+		int hero = Combat.Jalnenor.CurrentHealth;
+		Services.Get<MinigameCardsEventManager>().MonsterLosingHealth(Combat.Monster.CurrentHealth);
+		Assert.Equal((0, hero - 1), (Combat.Monster.CurrentHealth, Combat.Jalnenor.CurrentHealth));
+	}
+
+	[Fact]
 	public void TheFinalBattleIsTheTutorialUntilAFightHasBeenPlayed()
 	{
 		using var game = AtTheFightCard();

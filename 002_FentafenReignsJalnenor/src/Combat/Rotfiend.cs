@@ -50,8 +50,8 @@ namespace Fentafen.Reigns.Jalnenor.Combat
         //-------------------------------------------------------------------------------------------------------------- 
         private void Explode()
         {
-            // The hidden shaker marks an explosion that already happened; this guard stops the
-            // extra damage below from exploding again.
+            // The hidden shaker marks an explosion that already happened; this guard stops later
+            // hits at zero health from exploding again.
             if (!Shaker.activeSelf)
             {
                 return;
@@ -60,9 +60,8 @@ namespace Fentafen.Reigns.Jalnenor.Combat
             Shaker.SetActive(false);
             m_Explosion.Ref()?.SetActive(true);
 
-            // This re-enters the damage handler at zero health, which is why the guard above is
-            // needed.
-            CardsEventManager.MonsterLosingHealth(1);
+            // The explosion hurts the hero.
+            CardsEventManager.JalnenorLosingHealth(1);
         }
 
         #endregion
