@@ -134,8 +134,8 @@ namespace Fentafen.Reigns.Jalnenor
 		}
 
 		/// <summary>
-		/// Contexts, nodes and bearers are appended to whatever this instance already holds, so it
-		/// should be freshly built. Init's starting context stays at the front of the history.
+		/// Bearers are added to whatever this instance already holds, so it should be freshly built.
+		/// The loaded history replaces the one Init starts.
 		/// </summary>
 		public bool Deserialise(JsonData data)
 		{
@@ -145,6 +145,7 @@ namespace Fentafen.Reigns.Jalnenor
 			m_ActiveContext.Deserialise(context);
 
 			hasAll &= data.TryReadDataArray("ContextHistory", out var history);
+			m_ContextHistory.Clear();
 			foreach (var contextData in history)
 			{
 				Context historyContext = new Context();

@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using Fentafen.Reigns.Jalnenor;
-using Newtonsoft.Json.Linq;
 using Scaffold;
 using Xunit;
 
@@ -106,10 +105,7 @@ public class SavesTests
 			Saves.OpenSlot(0);
 			Saves.LoadGameState(out var loaded, out var appState);
 			Assert.Equal(AppStates.Narrative, appState);
-			// The load keeps a fresh reign's starting context at the front of the history; all else is as saved.
-			var after = JObject.Parse(Serialisation.ToJson(loaded.Serialise()));
-			((JArray)after["Reign"]["ContextHistory"]).RemoveAt(0);
-			Assert.Equal(before, after.ToString());
+			Assert.Equal(before, Serialisation.ToJson(loaded.Serialise()));
 		}
 	}
 
