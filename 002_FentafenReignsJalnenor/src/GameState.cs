@@ -335,6 +335,7 @@ namespace Fentafen.Reigns.Jalnenor {
             Array.Copy(other.m_DeathsMet, m_DeathsMet, other.m_DeathsMet.Length);
             Array.Copy(other.m_CombatEncounters, m_CombatEncounters, other.m_CombatEncounters.Length);
             Array.Copy(other.m_CombatWins, m_CombatWins, other.m_CombatWins.Length);
+            m_CombatTotalWins = other.m_CombatTotalWins;
 
             m_ActiveReign = new ReignState(other.m_ActiveReign, withoutContextHistory);
             // Only the list is new; the Legacy objects inside are the same instances as in the
@@ -448,6 +449,7 @@ namespace Fentafen.Reigns.Jalnenor {
         public void UnlockClosestNonDeletedNode()
         {
             var timedLocks = Array.FindAll<Hash128>(m_NodeLocks, ele => ele > 0);
+            if (timedLocks.Length == 0) return;
             var id = Array.IndexOf(m_NodeLocks, timedLocks.Min());
             this.UnlockNode(id);
         }
