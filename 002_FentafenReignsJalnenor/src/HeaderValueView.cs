@@ -144,8 +144,6 @@ namespace Fentafen.Reigns.Jalnenor
             // idle and immunity would not block the change.
             m_DotRect.gameObject.SetActive(previewValue != 0 && !m_DisplayQuestionMark && !m_DisplayHeaderValues && !m_GameModel.Ref.ProcessingNarration && !immunityActive);
             
-
-            m_NumericalRect.gameObject.SetActive(previewValue != 0 && m_DisplayHeaderValues && !m_DisplayQuestionMark);
             var isPreviewRunning = false;
             // The question mark is shown if any of the four headers changes, not just this one, so
             // it hides which stat is affected.
@@ -157,7 +155,7 @@ namespace Fentafen.Reigns.Jalnenor
                 }
             }
 
-            // Events fire only on the transition to visible, checked before the rect is activated
+            // Events fire only on the transition to visible, checked before the rects are activated
             // below, so they fire once per preview rather than on every update.
             if (m_DisplayQuestionMark && !m_DisplayHeaderValues && isPreviewRunning &&
                 !m_QuestionMarkRect.gameObject.activeSelf)
@@ -170,6 +168,7 @@ namespace Fentafen.Reigns.Jalnenor
                 OnNumericalValueShown?.Invoke();
             }
 
+            m_NumericalRect.gameObject.SetActive(previewValue != 0 && m_DisplayHeaderValues && !m_DisplayQuestionMark);
             m_QuestionMarkRect.gameObject.SetActive(isPreviewRunning && m_DisplayQuestionMark);
             // Changes above 15 in size get the large dot, e.g. -20 gives scale 1 and 10 gives 0.5.
             float scaleMagnitude = Mathf.Abs(previewValue) > 15 ? ms_DotLarge : ms_DotSmall;
